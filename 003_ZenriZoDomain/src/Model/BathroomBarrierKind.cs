@@ -1,0 +1,11 @@
+namespace ZenriZo.Domain.Model;
+
+/// <summary>
+/// The kinds of barrier that can surround a shower or bath.
+/// </summary>
+public enum BathroomBarrierKind
+{
+    FixedScreen,
+    ClosedShowerDoor,
+    Curtain,
+}

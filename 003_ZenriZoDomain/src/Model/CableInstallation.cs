@@ -1,0 +1,11 @@
+namespace ZenriZo.Domain.Model;
+
+/// <summary>
+/// Cable installation methods.
+/// </summary>
+public enum CableInstallation
+{
+    InsulatedWallA2,
+    ConduitWallB2,
+    DirectWallC,
+}

@@ -1,0 +1,11 @@
+namespace ZenriZo.Domain.Model;
+
+/// <summary>
+/// Protective measures for an electrical circuit.
+/// </summary>
+public enum ElectricalProtectiveMeasure
+{
+    AutomaticDisconnection,
+    Selv,
+    Separation,
+}

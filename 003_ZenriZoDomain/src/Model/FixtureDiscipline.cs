@@ -1,0 +1,14 @@
+namespace ZenriZo.Domain.Model;
+
+/// <summary>
+/// The discipline a fixture belongs to.
+/// </summary>
+public enum FixtureDiscipline
+{
+    Furniture,
+    Appliance,
+    Plumbing,
+    Heating,
+    Electrics,
+    Lighting,
+}

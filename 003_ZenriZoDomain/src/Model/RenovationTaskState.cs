@@ -1,0 +1,11 @@
+namespace ZenriZo.Domain.Model;
+
+/// <summary>
+/// Task states, declared in order of progress.
+/// </summary>
+public enum RenovationTaskState
+{
+    Planned,
+    InProgress,
+    Complete,
+}

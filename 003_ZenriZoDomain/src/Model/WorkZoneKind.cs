@@ -1,0 +1,14 @@
+namespace ZenriZo.Domain.Model;
+
+/// <summary>
+/// The kinds of work zone.
+/// </summary>
+public enum WorkZoneKind
+{
+    FloorFinish,
+    Plaster,
+    Screed,
+    Waterproofing,
+    ThermalInsulation,
+    AcousticInsulation,
+}

@@ -1,0 +1,25 @@
+namespace ZenriZo.Domain.Persistence;
+
+/// <summary>
+/// Stored form of the electrical plan, holding circuits, cable routes and lighting links as
+/// separate lists.
+/// </summary>
+internal sealed record ElectricalDto(List<CircuitDto> Circuits, List<CableRouteDto> Routes, List<LightingLinkDto> Links);
+
+internal sealed record CircuitDto(
+    Guid Id,
+    string Name,
+    List<Guid> Consumers,
+    Guid? Panel,
+    string Cable,
+    decimal Voltage,
+    int Phases,
+    decimal DemandFactor,
+    decimal BreakerAmps,
+    int BreakerModules,
+    decimal RcdMilliamps,
+    int ProtectionModules,
+    ZenriZo.Domain.Model.CableDesign? Design = null,
+    ZenriZo.Domain.Model.ElectricalSafety? Safety = null);
+
+internal sealed record RoutePointDto(decimal X, decimal Y);

@@ -1,0 +1,12 @@
+namespace ZenriZo.Domain.Persistence;
+
+/// <summary>
+/// The reasons a project file could not be opened.
+/// </summary>
+public enum ProjectFileError
+{
+    NotAProject,
+    NewerVersion,
+    Corrupted,
+    TooLarge,
+}

@@ -1,0 +1,15 @@
+using Avalonia.Controls;
+
+namespace ZenriZo.App.Controls;
+
+public partial class OutletHeightPanel : UserControl
+{
+    /// <summary>
+    /// DataContext must be a StudioViewModel, usually inherited from the parent.
+    /// </summary>
+    public OutletHeightPanel()
+    {
+        // Loads the XAML; without it the panel stays empty.
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Media;
+
+namespace ZenriZo.App.Controls
+{
+    public partial class RenovationControlPanel : UserControl
+    {
+        private partial class XamlClosure_3
+        {
+            /// <summary>
+            /// Builds one cost-list row; the bindings have no Source, so each resolves against the
+            /// DataContext inherited from wherever the returned grid is placed.
+            /// </summary>
+            public static object Build_3(IServiceProvider serviceProvider)
+            {
+                // Fixed pixel widths keep the five columns aligned from row to row, since each row
+                // is its own Grid and star or auto sizing would differ per row.
+                var grid = new Grid
+                {
+                    ColumnDefinitions = new ColumnDefinitions("240,120,100,180,100"),
+                    Margin = new Thickness(0, 3, 0, 3)
+                };
+
+                // No Grid.SetColumn call, so it stays in the default column 0, the only column
+                // where long names wrap.
+                var nameText = new TextBlock { TextWrapping = TextWrapping.Wrap };
+                nameText.Bind(TextBlock.TextProperty, new Binding("Name"));
+                grid.Children.Add(nameText);
+
+                var areaText = new TextBlock();
+                Grid.SetColumn(areaText, 1);
+                // "0.##" drops trailing zeros: 12.5 shows "12.5 м²", 12 shows "12 м²".
+                areaText.Bind(TextBlock.TextProperty, new Binding("Area") { StringFormat = "{0:0.##} м²" });
+                grid.Children.Add(areaText);
+
+                var countText = new TextBlock();
+                Grid.SetColumn(countText, 2);
+                countText.Bind(TextBlock.TextProperty, new Binding("Count") { StringFormat = "{0} шт" });
+                grid.Children.Add(countText);
+
+                var rateText = new TextBlock();
+                Grid.SetColumn(rateText, 3);
+                // N2 always shows two decimals with culture group separators, e.g. 1500 shows
+                // "1,500.00 ₽" in an invariant culture.
+                rateText.Bind(TextBlock.TextProperty, new Binding("Rate") { StringFormat = "{0:N2} ₽" });
+                grid.Children.Add(rateText);
+
+                var totalText = new TextBlock();
+                Grid.SetColumn(totalText, 4);
+                // No StringFormat, so the total shows the source value's own string form, unlike
+                // the rate column.
+                totalText.Bind(TextBlock.TextProperty, new Binding("TotalSum"));
+                grid.Children.Add(totalText);
+
+                return grid;
+            }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+namespace ZenriZo.App.Printing;
+
+public static partial class AlbumContent
+{
+}

@@ -1,0 +1,306 @@
+using System.Collections.Immutable;
+using ZenriZo.App.Resources;
+using ZenriZo.App.Sheets;
+using ZenriZo.App.ViewModels;
+using ZenriZo.Domain.Estimating;
+using ZenriZo.Domain.Geometry;
+using ZenriZo.Domain.Model;
+using ZenriZo.Export;
+using Strings = ZenriZo.App.Resources.Strings;
+
+namespace ZenriZo.App.Printing;
+
+/// <summary>
+/// Collects the constructive-stage sheets of a project into album pages: floor
+/// plans with their tables assembled on the sheet, trade takeoffs, and a wall
+/// elevation for every wall of each room. Long tables continue on their own
+/// sheets, like any other sheet in the set.
+/// </summary>
+public static partial class AlbumContent
+{
+    /// <summary>The localized title of one constructive-stage sheet.</summary>
+    public static string NameOf(AlbumPart part) => part switch
+    {
+        AlbumPart.Survey => Strings.AlbumSurveyPlan,
+        AlbumPart.Demolition => Strings.AlbumDemolitionPlan,
+        AlbumPart.Partitions => Strings.AlbumPartitionsPlan,
+        AlbumPart.Rooms => Strings.AlbumRoomsPlan,
+        AlbumPart.Flooring => Strings.AlbumFlooringPlan,
+        AlbumPart.WallFinish => Strings.AlbumWallFinishPlan,
+        AlbumPart.Ceilings => Strings.AlbumCeilingPlan,
+        AlbumPart.Furniture => Strings.AlbumFurniturePlan,
+        AlbumPart.Plumbing => Strings.AlbumPlumbingPlan,
+        AlbumPart.Electrics => Strings.AlbumElectricsPlan,
+        AlbumPart.Lighting => Strings.AlbumLightingPlan,
+        AlbumPart.ElectricalPoints => Strings.AlbumElectricalPoints,
+        AlbumPart.ElectricalGroups => Strings.AlbumElectricalGroups,
+        AlbumPart.CableRoutes => Strings.AlbumCableRoutes,
+        AlbumPart.ElectricalDiagram => Strings.AlbumElectricalDiagram,
+        AlbumPart.FurnitureSchedule => Strings.AlbumFurnitureSchedule,
+        AlbumPart.WallElevations => Strings.AlbumWallElevations,
+        AlbumPart.WallAreas => Strings.AlbumWallAreas,
+        AlbumPart.WallpaperCuts => Strings.AlbumWallpaperCuts,
+        AlbumPart.Coverings => Strings.AlbumCoverings,
+        AlbumPart.CoveringCuts => Strings.AlbumCoveringCuts,
+        AlbumPart.Rough => Strings.SheetRough,
+        AlbumPart.RoughSchedule => Strings.AlbumRoughSchedule,
+        AlbumPart.CeilingSchedule => Strings.AlbumCeilingSchedule,
+        AlbumPart.CableDesign => Strings.AlbumCableDesign,
+        AlbumPart.LightingSchedule => Strings.AlbumLightingSchedule,
+        AlbumPart.Bathroom => Strings.AlbumBathroom,
+        AlbumPart.Access => Strings.AccessAlbum,
+        AlbumPart.Services => Strings.ServiceAlbum,
+        AlbumPart.ServiceParts => Strings.ServicePartsAlbum,
+        AlbumPart.Climate => Strings.ClimateAlbum,
+        AlbumPart.FloorHeating => Strings.HeatFloorAlbum,
+        AlbumPart.Budget => Strings.ControlBudget,
+        AlbumPart.Expenses => Strings.ControlExpenses,
+        AlbumPart.Payments => Strings.ControlPayments,
+        AlbumPart.Offers => Strings.ControlOffers,
+        AlbumPart.Tasks => Strings.ControlTasks,
+        AlbumPart.Acceptance => Strings.ControlAcceptance,
+        AlbumPart.Journal => Strings.ControlJournal,
+        AlbumPart.Photos => Strings.ControlPhotosAlbum,
+        AlbumPart.Comparison => Strings.ControlComparison,
+        AlbumPart.Versions => Strings.ControlVersions,
+        AlbumPart.Checks => Strings.RulesTitle,
+        AlbumPart.Makers => Strings.MakerTitle,
+        AlbumPart.Palette => Strings.PaletteTitle,
+        AlbumPart.Hydraulic => Strings.HydraulicHeading,
+        AlbumPart.Explication => Strings.AlbumExplication,
+        AlbumPart.FloorSchedule => Strings.AlbumFloorSchedule,
+        AlbumPart.FinishSchedule => Strings.AlbumFinishSchedule,
+        AlbumPart.Equipment => Strings.AlbumEquipment,
+        AlbumPart.QuantitiesDemolition => Strings.QuantitiesDemolition,
+        AlbumPart.QuantitiesPartitions => Strings.QuantitiesPartitions,
+        AlbumPart.Estimate => Strings.AlbumEstimate,
+        AlbumPart.LinearCuts => Strings.AlbumLinearCuts,
+        AlbumPart.Windows => Strings.AlbumWindows,
+        AlbumPart.Doors => Strings.AlbumDoors,
+        AlbumPart.CustomSheets => Strings.AlbumCustomSheets,
+        _ => Strings.AlbumMaterials,
+    };
+
+    /// <summary>The short tables printed side by side with the plans on the plan pages.</summary>
+    public static readonly IReadOnlyList<AlbumPart> TableParts =
+    [
+        AlbumPart.Explication, AlbumPart.FloorSchedule, AlbumPart.FinishSchedule,
+        AlbumPart.Equipment, AlbumPart.RoughSchedule, AlbumPart.CeilingSchedule,
+    ];
+
+    /// <summary>
+    /// A new set of localized captions is built on every read, so the current UI language applies
+    /// when the album is printed.
+    /// </summary>
+    public static AlbumTexts Texts => new(
+        Strings.AlbumProject, Strings.AlbumSheet, Strings.AlbumScale, Strings.AlbumDate, Strings.AlbumSheetOf, Strings.AlbumContents, Strings.AlbumAuthor);
+
+    /// <summary>
+    /// The album pages of the project's floor plans and the displayed figures for the selected sheets.
+    /// </summary>
+    public static IReadOnlyList<IAlbumPage> Pages(Project project, AlbumSettings options,
+        IReadOnlyList<MaterialOption> materials)
+    {
+        // An empty part list, or parts with nothing to show, returns an empty list rather than
+        // null.
+        var pages = new List<IAlbumPage>();
+        // The estimate is built only when a part needs it, and then only once for the whole album.
+        // Photo, task, elevation, panel and plan parts never read it. So an album without
+        // estimate-based tables never computes one, and several estimate tables share one result.
+        var estimate = new Lazy<Estimate>(() => EstimateOf(project));
+        // Pages follow the order of the selected parts. Each part appends all of its pages before
+        // the next part starts, and a part selected twice prints twice.
+        foreach (var part in options.Parts)
+            if (part == AlbumPart.Photos)
+            {
+                // Every recorded photo and every expense receipt printed whole
+                // — no plan, no tables.
+                foreach (var record in project.Control.Journal)
+                    foreach (var (name, index) in record.Photos.Select((name, index) => (name, index)))
+                        if (project.Attachments.TryGetValue(name, out var content))
+                            pages.Add(new RenovationPhotoPage(project, record, content, index + 1));
+                // A receipt has no journal record of its own, so a throwaway note record is built
+                // from the expense to carry its date, name, payee and note. Its new id is never
+                // looked up, and each receipt prints as photo number 1.
+                foreach (var expense in project.Control.Expenses.Where(item => item.Receipt is not null))
+                    if (project.Attachments.TryGetValue(expense.Receipt!, out var content))
+                        pages.Add(new RenovationPhotoPage(project,
+                            new RenovationJournal(Guid.NewGuid(), expense.Date, JournalKind.Note, expense.Name,
+                                expense.Payee, expense.Note), content, 1));
+            }
+            else if (part == AlbumPart.Tasks)
+            {
+                // The task table, then the chart in slices of 28 tasks by start
+                // date, so the bars stay readable.
+                pages.AddRange(AlbumTable.Pages(RenovationReports.Table(project, part, options.WithPrices),
+                    Continued(NameOf(part)), PaperFormat.A4Portrait));
+                // Ordering by start before chunking keeps the chart in chronological slices. For
+                // example, 60 tasks give pages of 28, 28 and 4. With no tasks there is no chart
+                // page, but the task table is still added above.
+                foreach (var slice in project.Control.Tasks.OrderBy(task => task.Start).Chunk(28))
+                    pages.Add(new RenovationGanttPage(slice, NameOf(part)));
+            }
+            else if (part == AlbumPart.WallElevations)
+            {
+                // One elevation page per wall of each detected room that has
+                // a room record.
+                foreach (var floor in project.Floors)
+                    foreach (var outline in RoomDetection.Detect(floor.Active.Walls, PlanView.Detected))
+                    {
+                        // Detected outlines that match no room record are skipped. Such rooms get
+                        // no elevation pages.
+                        var room = RoomDetection.RecordOf(outline, floor.Active.Rooms.Values);
+                        if (room is null) continue;
+                        // The elevations come from the floor's active plan and use the floor's
+                        // ceiling height. They are numbered from 1 within each room, not across
+                        // the album.
+                        var elevations = WallFinishLayout.OfRoom(floor.Active, room, outline,
+                            floor.CeilingHeight, CatalogFile.Of(project));
+                        pages.AddRange(elevations.Select((elevation, index) =>
+                            new WallElevationPage(project, floor, room, outline, elevation, index + 1)));
+                    }
+            }
+            else if (part == AlbumPart.ElectricalDiagram)
+            {
+                // Every panel on every floor: its circuits in blocks of eight
+                // (an empty panel still gets one page), then its layout in
+                // rows of eight.
+                foreach (var floor in project.Floors)
+                    foreach (var panel in floor.Active.Objects.Values
+                                 .Where(item => item.Kind == PlanObjectKind.ElectricalPanel))
+                    {
+                        // The circuit blocks, layout rows and both page titles all come from this
+                        // one assembly, so they describe the same panel.
+                        var assembly = ElectricalSchedule.Panel(floor.Active, panel.Id);
+                        // A panel with no circuits still yields one block, an empty array, so the
+                        // panel gets a diagram page. For example, 20 circuits give blocks of 8, 8
+                        // and 4, which is three pages.
+                        var blocks = assembly.Circuits.Length == 0
+                            ? new[] { System.Array.Empty<CircuitLine>() }
+                            : assembly.Circuits.Chunk(8);
+                        // The flag passed to the panel page is false for the first block of
+                        // circuits and true for every later block of the same panel. It is reset
+                        // for each panel, so each panel's sequence starts over.
+                        var first = false;
+                        foreach (var block in blocks)
+                        {
+                            // The title repeats the floor name and the panel label, falling back
+                            // to the generic panel name when the label is null. This lets pages of
+                            // equally named panels on different floors be told apart.
+                            pages.Add(new ElectricalPanelPage(assembly, block,
+                                $"{Strings.AlbumElectricalDiagram} · {floor.Name} · "
+                                + $"{panel.Label ?? Strings.ElectricalPanel}", first));
+                            // Set after the first page is added, so only the first block of each
+                            // panel gets false.
+                            first = true;
+                        }
+                        // The layout prints eight rows per page, and the last page takes whatever
+                        // is left. For example, 19 rows give pages starting at rows 0, 8 and 16,
+                        // holding 8, 8 and 3 rows. A panel with zero rows gets no layout page.
+                        for (var row = 0; row < assembly.Rows; row += 8)
+                            pages.Add(new ElectricalPanelLayoutPage(assembly, row, Math.Min(8, assembly.Rows - row),
+                                $"{Strings.AlbumElectricalLayout} · {floor.Name} · "
+                                + $"{panel.Label ?? Strings.ElectricalPanel}"));
+                    }
+            }
+            else if (part == AlbumPart.CustomSheets)
+            {
+                // The plans YOU drew: each custom sheet on its own page chain,
+                // in the view and frame it was given in the composer.
+                pages.AddRange(project.CustomSheets.SelectMany(sheet =>
+                    Plans(project, SheetPresentation.ForCustom(sheet), sheet.Name, options)));
+            }
+            else if (PlanSheetOf(part) is { } plan)
+                pages.AddRange(Plans(project, SheetPresentation.For(plan, false), NameOf(part), options));
+            else
+                pages.AddRange(AlbumTable.Pages(TableOf(project, part, estimate, options.WithPrices, materials),
+                    Continued(NameOf(part)), PaperFormat.A4Portrait));
+        // Returned as a mutable list typed read-only. Callers see the pages in the order they were
+        // added.
+        return pages;
+    }
+
+    /// <summary>The short tables of the project, for printing beside its plans.</summary>
+    public static IReadOnlyList<Report> Tables(Project project, bool withPrices,
+        IReadOnlyList<MaterialOption> materials)
+    {
+        // Lazy for the same reason as in Pages: only the estimate-based short tables trigger it,
+        // and they share one result.
+        var estimate = new Lazy<Estimate>(() => EstimateOf(project));
+        var tables = new List<Report>();
+        // The tables come back in the order of TableParts, one report per part, even when a report
+        // has no rows.
+        tables.AddRange(TableParts.Select(part => TableOf(project, part, estimate, withPrices, materials)));
+        return tables.AsReadOnly();
+    }
+
+    /// <summary>
+    /// Takes the catalog from the project file together with the project's own estimate settings.
+    /// The album and the short tables therefore price the same way as each other.
+    /// </summary>
+    private static Estimate EstimateOf(Project project)
+        => Estimate.Of(project, CatalogFile.Of(project), project.Estimate);
+
+    /// <summary>The plan sheet a part prints on its pages, when it IS a plan part.</summary>
+    private static SheetKind? PlanSheetOf(AlbumPart part) => part switch
+    {
+        AlbumPart.Survey => SheetKind.Survey,
+        AlbumPart.Demolition => SheetKind.Demolition,
+        AlbumPart.Partitions => SheetKind.Partitions,
+        AlbumPart.Rooms => SheetKind.Rooms,
+        AlbumPart.Flooring => SheetKind.Flooring,
+        AlbumPart.WallFinish => SheetKind.WallFinish,
+        AlbumPart.Ceilings => SheetKind.Ceilings,
+        AlbumPart.Furniture => SheetKind.Furniture,
+        AlbumPart.Plumbing => SheetKind.Plumbing,
+        AlbumPart.Electrics => SheetKind.Electrics,
+        AlbumPart.Lighting => SheetKind.Lighting,
+        AlbumPart.Rough => SheetKind.Rough,
+        _ => null,
+    };
+
+    /// <summary>The report a table part prints — the same figures the sheet shows.</summary>
+    private static Report TableOf(Project project, AlbumPart part, Lazy<Estimate> estimate,
+        bool withPrices, IReadOnlyList<MaterialOption> materials) => part switch
+    {
+        AlbumPart.Explication => ExplicationTable(project),
+        AlbumPart.FloorSchedule => FloorScheduleTable(project),
+        AlbumPart.FinishSchedule => FinishScheduleTable(project),
+        AlbumPart.QuantitiesDemolition => QuantityTable(project, ElementStatus.Existing, part, materials),
+        AlbumPart.QuantitiesPartitions => QuantityTable(project, ElementStatus.New, part, materials),
+        AlbumPart.Estimate => EstimateTable(project, estimate.Value, withPrices),
+        AlbumPart.Windows => WindowTable(project),
+        AlbumPart.Doors => DoorTable(project),
+        AlbumPart.LinearCuts => CutTable(project, estimate.Value),
+        AlbumPart.ElectricalPoints => ElectricalPointsTable(project),
+        AlbumPart.ElectricalGroups => ElectricalGroupsTable(project),
+        AlbumPart.CableRoutes => CableRoutesTable(project),
+        AlbumPart.Equipment => EquipmentTable(project),
+        AlbumPart.FurnitureSchedule => FurnitureTable(project, withPrices),
+        AlbumPart.WallAreas => WallAreasTable(project),
+        AlbumPart.WallpaperCuts => WallpaperTable(estimate.Value),
+        AlbumPart.Coverings => CoveringTable(estimate.Value),
+        AlbumPart.CoveringCuts => CoveringCutsTable(estimate.Value),
+        AlbumPart.RoughSchedule => RoughTable(project),
+        AlbumPart.CeilingSchedule => CeilingTable(project),
+        AlbumPart.CableDesign => CableDesignTable(project),
+        AlbumPart.LightingSchedule => LightingTable(project),
+        AlbumPart.Bathroom => BathroomTable(project),
+        AlbumPart.Access => FurnitureAccessTable(project),
+        AlbumPart.Services => ServicesTable(project),
+        AlbumPart.ServiceParts => ServiceComponentsTable(project, withPrices),
+        AlbumPart.Climate => ClimateTable(project),
+        AlbumPart.FloorHeating => FloorHeatingTable(project),
+        // The renovation control's bookkeeping and execution tables.
+        AlbumPart.Budget or AlbumPart.Expenses or AlbumPart.Payments or AlbumPart.Offers
+            or AlbumPart.Tasks or AlbumPart.Acceptance or AlbumPart.Journal
+            or AlbumPart.Comparison or AlbumPart.Versions
+            => RenovationReports.Table(project, part, withPrices),
+        // The reports of the plan checks, furniture makers, palette and hydraulics.
+        AlbumPart.Checks => PlanChecksReport.Of(project),
+        AlbumPart.Makers => FurnitureMakerReport.Of(project),
+        AlbumPart.Palette => PaletteReport.Of(project),
+        AlbumPart.Hydraulic => HydraulicReport.Of(project),
+        _ => MaterialTable(estimate.Value, withPrices),
+    };
+}

@@ -1,0 +1,49 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using ZenriZo.App.Resources;
+using ZenriZo.App.Services;
+using ZenriZo.Domain.Checks;
+
+namespace ZenriZo.App.ViewModels;
+
+public sealed partial class ProblemReportViewModel : ObservableObject {
+    private readonly bool afterCrash;
+    private readonly IShell shell;
+
+    public ProblemReportViewModel(string text, bool afterCrash, IShell shell) {
+        this.afterCrash = afterCrash;
+        this.shell = shell;
+        Text = text;
+    }
+
+    public string Text { get; }
+    public string Heading => afterCrash ? Strings.ReportAfterCrash : Strings.ReportHeading;
+    [ObservableProperty] public partial string? Notice { get; private set; }
+
+    [RelayCommand]
+    private async Task Save() {
+        // A null target means no file was chosen; nothing is written and the notice stays
+        // unchanged.
+        string? target = await shell.PickReportToSave();
+        if (target is not null) {
+            await File.WriteAllTextAsync(target, Text);
+            // Set only after the write completes, so a throwing write shows no notice.
+            Notice = Strings.ReportSaved;
+        }
+    }
+
+    [RelayCommand]
+    private async Task Copy() {
+        await shell.CopyText(Text);
+        // Set only after the copy completes.
+        Notice = Strings.ReportCopied;
+    }
+
+    [RelayCommand]
+    private void WriteInMax() => shell.OpenLink(new Uri(ProductIdentity.Support.Max));
+
+    [RelayCommand]
+    private void WriteInTelegram() => shell.OpenLink(new Uri(ProductIdentity.Support.Telegram));
+}
+
+public sealed record ProblemLine(Problem Problem, string Mark, string Message);

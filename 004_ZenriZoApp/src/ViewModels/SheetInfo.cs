@@ -1,0 +1,7 @@
+using ZenriZo.Domain.Model;
+
+namespace ZenriZo.App.ViewModels;
+
+/// <summary>One selectable immediate-entry canvas.</summary>
+public sealed record SheetInfo(SheetKind Kind, string Name, bool IsAvailable,
+	CustomSheetId? Custom = null);
