@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace ZenriZo.App.Controls;
 
@@ -16,13 +15,5 @@ public partial class LightingDesignPanel : UserControl
         // The XAML must be loaded here before any bindings resolve; without it the panel stays
         // empty and none of the lighting fields appear.
         InitializeComponent();
-    }
-
-    /// <summary>
-    /// Loads the XAML for this control.
-    /// </summary>
-    private void InitializeComponent()
-    {
-        AvaloniaXamlLoader.Load(this);
     }
 }

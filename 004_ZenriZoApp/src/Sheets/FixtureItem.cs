@@ -38,7 +38,7 @@ public sealed class FixtureItem : CanvasItem
     private readonly double scale;
     private readonly SKColor ink;
 
-    public FixtureItem(Fixture fixture, FixtureType type, int drawingScale, bool faded)
+    public FixtureItem(Fixture fixture, FixtureType? type, int drawingScale, bool faded)
     {
         Fixture = fixture;
         Symbol = type?.Symbol ?? FixtureSymbol.Custom;

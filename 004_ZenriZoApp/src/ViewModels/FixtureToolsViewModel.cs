@@ -12,6 +12,7 @@ using ZenriZo.Domain.Units;
 using ZenriZo.App.Services;
 using ForgeCanvas.Rendering;
 using ForgeCanvas.Tools;
+using PolylineTool = ZenriZo.App.Editing.PolylineTool;
 using SkiaSharp;
 
 namespace ZenriZo.App.ViewModels;
@@ -338,6 +339,47 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         this.trades = trades;
         Passages.Refresh();
         RefreshTypes();
+    }
+
+    /// <summary>
+    /// Rebuilds the groups and the tiles the view's trades, the chosen group, the search text and
+    /// the favourites filter let through, keeping the chosen type where it is still listed.
+    /// </summary>
+    private void RefreshTypes()
+    {
+        // Setting SelectedGroup below calls back here; the outer refresh does the work.
+        if (refreshingTypes) return;
+        refreshingTypes = true;
+        try
+        {
+            var chosen = SelectedType?.Value.Code;
+            var scale = context.Document.Project.Settings.DrawingScale;
+            var fitting = Catalog.Types.Where(Fits).ToList();
+            var groups = fitting.Select(type => type.Group).OfType<string>().Distinct(StringComparer.Ordinal)
+                .OrderBy(group => Array.IndexOf(GroupOrder, group) is var index and >= 0 ? index : GroupOrder.Length)
+                .ThenBy(group => group, StringComparer.Ordinal);
+            // The first entry, with no group, shows every group.
+            Groups = [new Choice<string>(null!, GroupName(null!)), .. groups.Select(group => new Choice<string>(group, GroupName(group)))];
+            SelectedGroup = Groups.FirstOrDefault(choice => choice.Value == SelectedGroup?.Value) ?? Groups[0];
+            Types = [.. fitting.Where(type => (SelectedGroup.Value is null || type.Group == SelectedGroup.Value)
+                    && (string.IsNullOrWhiteSpace(SearchText)
+                        || type.Name.Contains(SearchText, StringComparison.CurrentCultureIgnoreCase)
+                        || type.Code.Contains(SearchText, StringComparison.OrdinalIgnoreCase))
+                    && (!FavoritesOnly || context.Document.Project.FavoriteFixtures.Contains(type.Code)))
+                .Select(type => new FixtureTile(type, type.Name, PreviewOf(type, scale)))];
+            SelectedType = Types.FirstOrDefault(tile => tile.Value.Code == chosen) ?? Types.FirstOrDefault();
+            OnPropertyChanged(nameof(HasGroups));
+            OnPropertyChanged(nameof(IsAvailable));
+            OnPropertyChanged(nameof(FavoriteButtonText));
+            OnPropertyChanged(nameof(CanBuildKitchen));
+            // With no trades a placing tool has nowhere to go, so it is put down.
+            if ((ReferenceEquals(tools.ActiveTool, placeTool) || ReferenceEquals(tools.ActiveTool, shapeTool)) && trades.Count == 0)
+                tools.Use(null);
+        }
+        finally
+        {
+            refreshingTypes = false;
+        }
     }
 
     /// <summary>Chooses tap-to-place; the canvas then reports the tap (§2.16).</summary>

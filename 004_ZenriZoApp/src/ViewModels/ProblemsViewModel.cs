@@ -16,7 +16,7 @@ namespace ZenriZo.App.ViewModels;
 /// <summary>
 /// Список проблем проекта с описанием каждой и переходом к элементу-источнику.
 /// </summary>
-public sealed class ProblemsViewModel : ObservableObject
+public sealed partial class ProblemsViewModel : ObservableObject
 {
     private EditorContext _context;
     private System.Func<IEnumerable<CanvasItem>> _selectableItems;
