@@ -13,6 +13,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Input;
+using Avalonia.Input.Platform;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
 using Avalonia.Styling;
@@ -341,7 +342,7 @@ public partial class MainWindow : Window, IShell
 
     private void OnToolsChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(ToolPaletteViewModel.ActiveTool))
+        if (e.PropertyName == nameof(SurveyToolsViewModel.ActiveTool))
         {
             Canvas.Tool = viewModel.IsElevationView || !viewModel.CanEdit
                 ? null

@@ -63,7 +63,7 @@ public sealed class RoomInputDialog : Window
 
     private Services.RoomRequest? Read()
     {
-        if (!Domain.Geometry.RoomContour.TryParseSides(sides.Text ?? "", Domain.Units.LengthUnit.Millimeter,
+        if (!Domain.Geometry.RoomContour.TryParseSides(sides.Text ?? "", Domain.Units.LengthUnit.Millimetre,
             out var parsedSides))
         {
             // Empty side input clears the summary instead of showing an error, so a fresh dialog
@@ -71,7 +71,7 @@ public sealed class RoomInputDialog : Window
             summary.Text = string.IsNullOrWhiteSpace(sides.Text) ? "" : Strings.RoomInvalid;
             return null;
         }
-        if (!Domain.Geometry.RoomContour.TryParseDiagonals(diagonals.Text ?? "", Domain.Units.LengthUnit.Millimeter,
+        if (!Domain.Geometry.RoomContour.TryParseDiagonals(diagonals.Text ?? "", Domain.Units.LengthUnit.Millimetre,
             out var parsedDiagonals))
         { summary.Text = Strings.RoomInvalid; return null; }
         // When diagonals are given there must be exactly sides minus three of them, e.g. 5 sides
@@ -92,7 +92,7 @@ public sealed class RoomInputDialog : Window
             angle.ToString("0.#", System.Globalization.CultureInfo.CurrentCulture) + "°"));
         summary.Text = string.Format(System.Globalization.CultureInfo.CurrentCulture,
             Strings.RoomSummary, preview.Points.Count,
-            perimeter.Format(Domain.Units.LengthUnit.Millimeter), preview.ClosureGap.Format(Domain.Units.LengthUnit.Millimeter))
+            perimeter.Format(Domain.Units.LengthUnit.Millimetre), preview.ClosureGap.Format(Domain.Units.LengthUnit.Millimetre))
             + Environment.NewLine + string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.RoomAngles, angles);
         return request;
     }

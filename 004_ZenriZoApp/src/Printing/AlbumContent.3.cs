@@ -4,7 +4,6 @@ using ZenriZo.App.ViewModels;
 using ZenriZo.Domain.Checks;
 using ZenriZo.Domain.Geometry;
 using ZenriZo.Domain.Model;
-using ZenriZo.Domain.Services;
 using ZenriZo.Export;
 
 namespace ZenriZo.App.Printing;
@@ -52,7 +51,7 @@ public static partial class AlbumContent
                             Resources.Strings.BathBarrierReport,
                             kind, barrier.Start.X, barrier.Start.Y, barrier.End.X, barrier.End.Y,
                             barrier.ThicknessMillimetres, barrier.BottomMillimetres, barrier.TopMillimetres,
-                            FormatOptional(barrier.WatertightFixedVerified), barrier.Evidence);
+                            BoolCell(barrier.WatertightFixedVerified), barrier.Evidence);
                         // A curtain is always marked in the issues cell. Any other barrier is
                         // marked for review only when it cannot limit zones.
                         rows.Add(new ReportRow([barrier.Name, null, null, geometry,
@@ -73,8 +72,8 @@ public static partial class AlbumContent
                     (layout.Room.Bathroom is { Basis: BathroomGeometryBasis.MeasuredFigures } ?
                         Resources.Strings.BathFigures : Resources.Strings.BathConservative)
                         + Environment.NewLine + layout.Room.Bathroom?.GeometryEvidence +
-                        $"; {Resources.Strings.BathBondingVerified}: {FormatOptional(layout.Room.Bathroom?.BondingVerified)}; " +
-                        $"{Resources.Strings.BathJets}: {FormatOptional(layout.Room.Bathroom?.JetCleaning)}",
+                        $"; {Resources.Strings.BathBondingVerified}: {BoolCell(layout.Room.Bathroom?.BondingVerified)}; " +
+                        $"{Resources.Strings.BathJets}: {BoolCell(layout.Room.Bathroom?.JetCleaning)}",
                     string.Join(Environment.NewLine,
                         problems.Where(layout.Covers).Select(ProblemsViewModel.Describe).Distinct())], ReportRowKind.Data));
 
@@ -104,7 +103,7 @@ public static partial class AlbumContent
                     var equipment = fixture.BathroomEquipment;
                     string provenance = equipment is null ?
                         Resources.Strings.BathEquipmentMissing :
-                        $"{equipment.SupplyVoltage:0.##} В {(equipment.DirectCurrent ? "DC" : "AC")}; {Resources.Strings.BathFixed}: {FormatOptional(equipment.Fixed)}; {Resources.Strings.BathPermanent}: {FormatOptional(equipment.PermanentConnection)}. {Resources.Strings.BathApproved0}: {FormatOptional(equipment.ApprovedZone0)}; {Resources.Strings.BathApproved1}: {FormatOptional(equipment.ApprovedZone1)}. {Resources.Strings.BathPowerOutside}: {FormatOptional(equipment.PowerSourceOutside01)}; {Resources.Strings.BathBasicVerified}: {FormatOptional(equipment.BasicProtectionVerified)}; {Resources.Strings.BathRazorVerified}: {FormatOptional(equipment.RazorStandardVerified)}; {Resources.Strings.BathSplashPossible}: {FormatOptional(equipment.DirectSplashPossible)}. {equipment.Evidence}";
+                        $"{equipment.SupplyVoltage:0.##} В {(equipment.DirectCurrent ? "DC" : "AC")}; {Resources.Strings.BathFixed}: {BoolCell(equipment.Fixed)}; {Resources.Strings.BathPermanent}: {BoolCell(equipment.PermanentConnection)}. {Resources.Strings.BathApproved0}: {BoolCell(equipment.ApprovedZone0)}; {Resources.Strings.BathApproved1}: {BoolCell(equipment.ApprovedZone1)}. {Resources.Strings.BathPowerOutside}: {BoolCell(equipment.PowerSourceOutside01)}; {Resources.Strings.BathBasicVerified}: {BoolCell(equipment.BasicProtectionVerified)}; {Resources.Strings.BathRazorVerified}: {BoolCell(equipment.RazorStandardVerified)}; {Resources.Strings.BathSplashPossible}: {BoolCell(equipment.DirectSplashPossible)}. {equipment.Evidence}";
                     // Only findings whose subject is this fixture and whose rule id starts with
                     // "RF-BAT-" are listed. Distinct drops repeated descriptions when one rule
                     // reports the same fixture more than once.
@@ -150,7 +149,7 @@ public static partial class AlbumContent
                     string[] ids = [.. problems.Where(problem => problem.Subject == Global.SubjectId(circuit.Id)
                         && problem.Rule.Id.StartsWith("RF-BAT-0", StringComparison.Ordinal)).Select(ProblemsViewModel.Describe).Distinct()];
                     rows.Add(new ReportRow([circuit.Name, null, null,
-                        $"{measure}; {Resources.Strings.AlbumRcdMilliamps}: {circuit.RcdMilliamps:0.##}; {Resources.Strings.BathNeutralVerified}: {FormatOptional(safety?.NeutralDisconnection)}; {Resources.Strings.BathEarthVerified}: {FormatOptional(safety?.ProtectiveEarth)}; {Resources.Strings.BathSpecialVerified}: {FormatOptional(safety?.SpecialMeasureVerified)}; {Resources.Strings.BathRcdCompatibleVerified}: {FormatOptional(safety?.RcdCompatible)}. {safety?.Evidence}",
+                        $"{measure}; {Resources.Strings.AlbumRcdMilliamps}: {circuit.RcdMilliamps:0.##}; {Resources.Strings.BathNeutralVerified}: {BoolCell(safety?.NeutralDisconnection)}; {Resources.Strings.BathEarthVerified}: {BoolCell(safety?.ProtectiveEarth)}; {Resources.Strings.BathSpecialVerified}: {BoolCell(safety?.SpecialMeasureVerified)}; {Resources.Strings.BathRcdCompatibleVerified}: {BoolCell(safety?.RcdCompatible)}. {safety?.Evidence}",
                         string.Join(Environment.NewLine, ids)], ReportRowKind.Data));
                 }
             }

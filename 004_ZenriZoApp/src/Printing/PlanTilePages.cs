@@ -1,6 +1,5 @@
 using System.Globalization;
 using Avalonia.Platform.Storage;
-using ForgeCanvas.Export;
 using ForgeCanvas.Geometry;
 using ForgeCanvas.Rendering;
 using ZenriZo.App.Resources;

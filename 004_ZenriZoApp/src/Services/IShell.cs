@@ -14,7 +14,7 @@ public interface IShell
     /// <summary>Where to save the plan; <c>null</c> if cancelled.</summary>
     Task<string?> PickProjectToSave(string suggestedName);
 
-    /// <summary>A picture to trace (PNG, JPEG, SVG); <c>null</c> if cancelled.</summary>
+    /// <summary>A Remplanner plan to import; <c>null</c> if cancelled.</summary>
     Task<string?> PickPlanToImport();
 
     /// <summary>"The plan has unsaved changes" — answered by the user.</summary>

@@ -7,7 +7,7 @@ namespace ZenriZo.App.Services;
 /// <summary>Presentation preferences.</summary>
 public sealed record UiPreferences(UiTheme Theme = UiTheme.System, int ScalePercent = 100,
     bool TouchNavigation = true, bool LargeHandles = false,
-    bool TutorialCompleted = false, int TutorialStep = 0, int Format = 1)
+    bool TutorialCompleted = false, int TutorialStep = 0, bool InspectorOpen = true, int Format = 1)
 {
     /// <summary>
     /// Excluded from JSON so the computed flag is never written or read back.

@@ -34,7 +34,7 @@ internal static class GeometryDrawing
 
     /// <summary>A path under <paramref name="point"/>, with <see cref="SKPathFillType.EvenOdd"/> so the
     /// rings of a shape with holes punch through rather than being painted over.</summary>
-    public static SKPath PathOf(Geometry geometry, Func<Coordinate, SKPoint> point)
+    public static SKPath PathOf(this Geometry geometry, Func<Coordinate, SKPoint> point)
     {
         // Even-odd also leaves areas unfilled where separate polygons of a collection overlap. The
         // caller owns the path and disposes it.

@@ -12,7 +12,6 @@ using ZenriZo.App.Printing;
 using ZenriZo.App.Services;
 using ZenriZo.Domain.Model;
 using ZenriZo.Export;
-using ZenriZo.Domain.Resources;
 using SkiaSharp;
 
 namespace ZenriZo.App.ViewModels;

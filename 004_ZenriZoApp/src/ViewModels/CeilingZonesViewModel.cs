@@ -86,7 +86,7 @@ public sealed partial class CeilingZonesViewModel : ObservableObject
                 .Select(finish => new Choice<string>(finish.Code, finish.Name)).ToList();
             OnPropertyChanged(nameof(Finishes));
             Zones = (room?.Finish.CeilingZones ?? ImmutableArray<CeilingZone>.Empty).Select(zone =>
-                new WorkZoneRow(zone.Id, $"{zone.Name} · {zone.Height.Format(LengthUnit.Millimetres)}")).ToList();
+                new WorkZoneRow(zone.Id, $"{zone.Name} · {zone.Height.Format(LengthUnit.Millimetre)}")).ToList();
             OnPropertyChanged(nameof(Zones));
             Selected = Zones.FirstOrDefault(zone => zone.Id == selected);
             // Falls back to the plasterboard finish, then to the first finish, when the earlier
@@ -115,7 +115,7 @@ public sealed partial class CeilingZonesViewModel : ObservableObject
     private void Fill(CeilingZone zone)
     {
         Name = zone.Name;
-        Height = zone.Height.Format(LengthUnit.Millimetres);
+        Height = zone.Height.Format(LengthUnit.Millimetre);
         Finish = Finishes.FirstOrDefault(finish => finish.Value == zone.Finish);
         EdgeFinish = Finishes.FirstOrDefault(finish => finish.Value == zone.EdgeFinish);
     }
@@ -124,7 +124,7 @@ public sealed partial class CeilingZonesViewModel : ObservableObject
     {
         // Accepts heights above zero and up to 100000 mm, for example "2400" for 2.4 m.
         if (Finish == null || EdgeFinish == null
-            || !Length.TryParse(Height, LengthUnit.Millimetres, out var height)
+            || !Length.TryParse(Height, LengthUnit.Millimetre, out var height)
             || !height.IsPositive || height > Length.Mm(100000m))
         {
             Error = Strings.CeilingInvalid;

@@ -20,7 +20,7 @@ public static class FaceSurveyText
             : string.Join("; ",
                 new[] { survey.Bottom, survey.Middle, survey.Top }
                     .Select(value =>
-                        value.Format(LengthUnit.Metres, CultureInfo.CurrentCulture)));
+                        value.Format(LengthUnit.Metre, CultureInfo.CurrentCulture)));
 
     /// <summary>
     /// Reads a typed survey back; false when there are not three valid lengths.
@@ -33,7 +33,7 @@ public static class FaceSurveyText
         var parts = text.Split(';', StringSplitOptions.TrimEntries);
         var lengths = new Length[parts.Length];
         for (var i = 0; i < parts.Length; i++)
-            if (!Length.TryParse(parts[i], LengthUnit.Metres, out lengths[i]))
+            if (!Length.TryParse(parts[i], LengthUnit.Metre, out lengths[i]))
                 return false;
         // The count is checked after parsing, so two or four valid lengths still fail, and one bad
         // part fails before the count is known.

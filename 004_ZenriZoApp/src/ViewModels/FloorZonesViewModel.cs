@@ -8,7 +8,6 @@ using ZenriZo.App.Services;
 using ZenriZo.Domain.Estimating;
 using ZenriZo.Domain.Geometry;
 using ZenriZo.Domain.Model;
-using ZenriZo.Domain.Tiling;
 using ZenriZo.Domain.Units;
 
 namespace ZenriZo.App.ViewModels;

@@ -52,7 +52,7 @@ public sealed partial class HeightMarkPropertiesViewModel : ObservableObject
             return levels.Length < 2 ? ""
                 : string.Format(
                     CultureInfo.CurrentCulture, Strings.FloorLevelSpread,
-                    (levels.Max() - levels.Min()).Format(LengthUnit.Millimeters));
+                    (levels.Max() - levels.Min()).Format(LengthUnit.Millimetre));
         }
     }
     /// <summary>
@@ -67,7 +67,7 @@ public sealed partial class HeightMarkPropertiesViewModel : ObservableObject
         // A mark whose reading is unset reads as null, so a mix of set and unset marks also shows
         // empty.
         return first is { } length && chosen.All(mark => read(mark) == first)
-            ? length.Format(LengthUnit.Millimeters)
+            ? length.Format(LengthUnit.Millimetre)
             : "";
     }
 
@@ -104,7 +104,7 @@ public sealed partial class HeightMarkPropertiesViewModel : ObservableObject
             Apply(mark => change(mark, null));
             return;
         }
-        if (Length.TryParse(text, LengthUnit.Millimeters, out var length)
+        if (Length.TryParse(text, LengthUnit.Millimetre, out var length)
             && (!positiveOnly || length.IsPositive))
         {
             Apply(mark => change(mark, length));

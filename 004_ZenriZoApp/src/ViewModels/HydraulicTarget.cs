@@ -2,8 +2,6 @@ using System;
 using Avalonia.Platform.Storage;
 using CommunityToolkit.Mvvm.ComponentModel;
 using ZenriZo.App.Documents;
-using ZenriZo.App.ViewModels.Help;
-using ZenriZo.Domain.Data;
 using ZenriZo.Domain.Geometry;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Units;

@@ -6,6 +6,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ForgeCanvas.Scene;
 using ForgeCanvas.Editing;
+using ForgeCanvas.Geometry;
 using Avalonia;
 using PkUtils.UI.Dialogs;
 using PkUtils.Platform.Updates;
@@ -50,6 +51,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
     {
         this.paths = paths;
         Preferences = new PreferencesViewModel(paths);
+        IsInspectorOpen = Preferences.Configuration.InspectorOpen;
         context = new EditorContext(shell);
         recovery = new RecoveryStore(paths.Recovery);
         recent = new RecentProjects(paths.RecentProjects);
@@ -81,7 +83,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
         var hydraulicFloorSelection = default(Guid?);
         RoomProperties.Climate.FloorHeating.PropertyChanged += (_, args) =>
         {
-            if (args.PropertyName == nameof(FloorHeatingSectionViewModel.Selected)
+            if (args.PropertyName == nameof(FloorHeatingViewModel.Selected)
                 && RoomProperties.Climate.FloorHeating.Selected?.Value.Id is { } floorId
                 && hydraulicFloorSelection != floorId)
             {
@@ -283,6 +285,38 @@ public sealed partial class MainWindowViewModel : ObservableObject
     [ObservableProperty, NotifyPropertyChangedFor(nameof(ShowsInspector))]
     public partial bool IsInspectorOpen { get; set; } = true;
 
+    /// <summary>True while the window's width fit opens or closes the inspector.</summary>
+    private bool fittingInspector;
+
+    /// <summary>
+    /// Opens or closes the inspector for the window's width; unlike the user's own choice, this
+    /// is not kept in the preferences.
+    /// </summary>
+    public void SetInspectorOpenFromFit(bool open)
+    {
+        fittingInspector = true;
+        try
+        {
+            IsInspectorOpen = open;
+        }
+        finally
+        {
+            fittingInspector = false;
+        }
+    }
+
+    partial void OnIsInspectorOpenChanged(bool value)
+    {
+        if (!fittingInspector)
+            Preferences.SetInspectorOpen(value);
+    }
+
+    /// <summary>Asks the view to bring a selection's extent into view.</summary>
+    public event EventHandler<Aabb>? SelectionFocusRequested;
+
+    /// <summary>Set by the view: commits a field that is still being edited, before saving.</summary>
+    public Action? CommitFocusedField { get; set; }
+
     /// <summary>Left navigation may be hidden.</summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(ShowsNavigation))]
     public partial bool IsNavigationOpen { get; set; } = true;
@@ -316,6 +350,9 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
     /// <summary>Whether the wall finish sheet is selected.</summary>
     public bool IsWallFinishSheet => SelectedSheet.Kind == SheetKind.WallFinish;
+
+    /// <summary>Whether a named custom sheet is selected.</summary>
+    public bool IsCustomSheet => SelectedSheet.Custom is not null;
 
     public bool IsElevationView => IsWallFinishSheet && Elevations.IsActive;
 
@@ -394,8 +431,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
             OnPropertyChanged(nameof(IsArchitectureSheet));
             OnPropertyChanged(nameof(IsElectricalSheet));
             OnPropertyChanged(nameof(ShowsSurveyTools));
-            // This is raised by string because no IsCustomSheet member is declared in this class.
-            OnPropertyChanged("IsCustomSheet");
+            OnPropertyChanged(nameof(IsCustomSheet));
             OnPropertyChanged(nameof(IsWallFinishSheet));
             Tools.ActiveCustomSheet = value.Custom;
             FixtureTools.ShowTrades(PresentationOf(value).Fixtures);
@@ -549,10 +585,8 @@ public sealed partial class MainWindowViewModel : ObservableObject
         var result = PlanExport.RenderPng(project, Document.Floor, Document.Variant, pixel);
         // The image is rendered before the save dialog opens, so cancelling the dialog discards
         // work that is already done.
-        var path = await context.Shell.PickImageToSave(
-            Strings.ExportPicture,
-            Document.DisplayName + " — " + Sheets.First(sheet => sheet.Kind == SheetKind.Survey).Title,
-            "PNG|*.png");
+        var path = await context.Shell.PickPngToSave(
+            Document.DisplayName + " — " + Sheets.First(sheet => sheet.Kind == SheetKind.Survey).Name);
         if (path is null) return;
         await System.IO.File.WriteAllBytesAsync(path, result.Bytes);
     }
@@ -859,7 +893,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
             return;
         }
 
-        var path = await context.Shell.PickArchiveToOpen();
+        var path = await context.Shell.PickPlanToImport();
         if (path is null)
         {
             return;
@@ -1351,6 +1385,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
     private async Task<bool> SaveTo(string path)
     {
+        CommitFocusedField?.Invoke();
         try
         {
             Document.Save(path, new ProjectFileOptions

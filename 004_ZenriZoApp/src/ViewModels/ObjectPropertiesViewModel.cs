@@ -58,8 +58,8 @@ public sealed partial class ObjectPropertiesViewModel : ObservableObject
         refreshing = true;
         // A shared value shows in its field; differing values or an empty selection show empty,
         // and an empty field is never applied.
-        WidthText = Common<Length?>(chosen, item => item.Width)?.Format(LengthUnit.Millimeter) ?? "";
-        DepthText = Common<Length?>(chosen, item => item.Depth)?.Format(LengthUnit.Millimeter) ?? "";
+        WidthText = Common<Length?>(chosen, item => item.Width)?.Format(LengthUnit.Millimetre) ?? "";
+        DepthText = Common<Length?>(chosen, item => item.Depth)?.Format(LengthUnit.Millimetre) ?? "";
         RotationText = Common<double?>(chosen, item => item.Rotation)?.ToString("0.#", CultureInfo.CurrentCulture) ?? "";
         LabelText = Common(chosen, item => item.Label) ?? "";
         // Objects without panel settings count as having the defaults, so they match panels that
@@ -125,7 +125,7 @@ public sealed partial class ObjectPropertiesViewModel : ObservableObject
         if (refreshing || text.Length == 0)
             return;
         // Zero and negative lengths set Error and leave the plan unchanged.
-        if (Length.TryParse(text, LengthUnit.Millimeter, out var length) && length.IsPositive)
+        if (Length.TryParse(text, LengthUnit.Millimetre, out var length) && length.IsPositive)
             Apply(item => change(item, length));
         else
             Error = string.Format(CultureInfo.CurrentCulture, Strings.InvalidInput, text);

@@ -77,7 +77,7 @@ public sealed partial class OpeningPropertiesViewModel : ObservableObject
 
             return extension.IsPositive
                 ? string.Format(CultureInfo.CurrentCulture, Strings.DoorExtension,
-                    extension.Format(LengthUnit.Centimetres))
+                    extension.Format(LengthUnit.Centimetre))
                 : Strings.DoorNoExtension;
         }
     }
@@ -219,7 +219,7 @@ public sealed partial class OpeningPropertiesViewModel : ObservableObject
 
         // Width, height and depths must be above zero; only the sill (positiveOnly false) may also
         // be exactly zero. A negative value is always rejected.
-        if (Length.TryParse(text, LengthUnit.Centimetres, out var length)
+        if (Length.TryParse(text, LengthUnit.Centimetre, out var length)
             && (length.IsPositive || !positiveOnly && length == Length.Zero))
         {
             Apply(opening => change(opening, length));
@@ -327,7 +327,7 @@ public sealed partial class OpeningPropertiesViewModel : ObservableObject
 
     /// <summary>The centimetre entry for a length, empty for none of them.</summary>
     private static string Text(Length? length) => length is { } value
-        ? value.Format(LengthUnit.Centimetres)
+        ? value.Format(LengthUnit.Centimetre)
         : "";
 
     /// <summary>The value every one of the chosen openings shares, or none when they differ.</summary>

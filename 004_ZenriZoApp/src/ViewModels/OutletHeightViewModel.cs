@@ -3,7 +3,6 @@ using System.Globalization;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ZenriZo.App.Resources;
-using ZenriZo.Domain.Editor;
 using ZenriZo.Domain.Model;
 
 namespace ZenriZo.App.ViewModels;

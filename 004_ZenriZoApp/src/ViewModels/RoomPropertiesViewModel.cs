@@ -38,7 +38,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
 
         var types = new List<Choice<RoomType>>();
         types.AddRange(Enum.GetValues<RoomType>().Select(type => new Choice<RoomType>(type, TypeName(type))));
-        Types = new Choices<Choice<RoomType>>(types);
+        Types = new ItemList<Choice<RoomType>>(types);
         Measurements = "";
         Finishes = [];
         Works = [];
@@ -349,7 +349,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
                         Strings.UndoRoomFinish);
                 return new RoomFinishPicker(surface, SurfaceName(surface), options, choice, changed);
             }));
-        return new Choices<RoomFinishPicker>(pickers);
+        return new ItemList<RoomFinishPicker>(pickers);
     }
 
     private static string SurfaceName(FinishSurface surface) => surface switch
@@ -388,7 +388,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
                     Strings.UndoRoomWorks);
             });
         }));
-        return new Choices<RoomWorkChoice>(works);
+        return new ItemList<RoomWorkChoice>(works);
     }
 
     /// <summary>Edits the selected rooms through the document, so undo and the rest of the

@@ -331,7 +331,7 @@ public sealed partial class RoughViewModel : ObservableObject
         return new WorkZone(Guid.NewGuid(), string.IsNullOrWhiteSpace(Name) ? Kind.Label : Name.Trim(), Kind.Value, Surface.Value, Work.Value,
             ImmutableArray<PlanPoint>.Empty)
         {
-            Thickness = string.IsNullOrWhiteSpace(Thickness) || !Length.TryParse(Thickness, LengthUnit.Millimetres, out Length thick) ? null : thick,
+            Thickness = string.IsNullOrWhiteSpace(Thickness) || !Length.TryParse(Thickness, LengthUnit.Millimetre, out Length thick) ? null : thick,
             WallUpturn = Surface.Value == FinishSurface.Floor && Kind.Value == WorkZoneKind.Waterproofing ? upturn : Length.Zero,
         };
     }
@@ -375,12 +375,12 @@ public sealed partial class RoughViewModel : ObservableObject
     /// </summary>
     private bool Read(string text, out Length length, bool positive = false, bool signed = false)
     {
-        if (Length.TryParse(text, LengthUnit.Millimetres, out length) && (signed || (positive ? length.IsPositive : length >= Length.Zero))) { return true; }
+        if (Length.TryParse(text, LengthUnit.Millimetre, out length) && (signed || (positive ? length.IsPositive : length >= Length.Zero))) { return true; }
         Error = Strings.RoughInvalid;
         return false;
     }
 
-    private static string Number(Length length) => length.Format(LengthUnit.Millimetres, null);
+    private static string Number(Length length) => length.Format(LengthUnit.Millimetre, null);
     private static string Describe(RoughLayout layout, Catalog catalog)
     {
         // Sums area and volume per work code across all zones, so several zones with the same work

@@ -289,7 +289,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
     {
         // Negative lengths are rejected here for every field; zero is accepted, so a zero lower
         // height or zero repeat passes.
-        if (LengthParser.TryParse(text, out length) && length.Millimetres >= 0m)
+        if (Length.TryParse(text, LengthUnit.Millimetre, out length) && length.Millimetres >= 0m)
         {
             return true;
         }
@@ -314,7 +314,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
             : plan, Strings.UndoRoomFinish);
     }
 
-    private static string Number(Length length) => length.Format(LengthUnit.Millimetres);
+    private static string Number(Length length) => length.Format(LengthUnit.Millimetre);
 
     /// <summary>A newly chosen face makes its full length the default end of a section.</summary>
     partial void OnFaceChanged(WallFaceOption? value)

@@ -48,7 +48,7 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
         // An empty thickness is ignored rather than applied, since a wall always needs a positive
         // thickness; blanking the field leaves the walls unchanged.
         if (_refreshing || value.Length == 0) return;
-        if (Length.TryParse(value, LengthUnit.Millimeter, out var thickness) && thickness.IsPositive)
+        if (Length.TryParse(value, LengthUnit.Millimetre, out var thickness) && thickness.IsPositive)
             Apply(wall => wall with { Thickness = thickness }, Strings.UndoThickness);
         else Error = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.InvalidInput, value);
     }
@@ -63,7 +63,7 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
             Apply(wall => wall with { Height = null }, Strings.UndoHeight);
             return;
         }
-        if (Length.TryParse(value, LengthUnit.Millimeter, out var height) && height.IsPositive)
+        if (Length.TryParse(value, LengthUnit.Millimetre, out var height) && height.IsPositive)
             Apply(wall => wall with { Height = height }, Strings.UndoHeight);
         else Error = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.InvalidInput, value);
     }
@@ -99,7 +99,7 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
             Apply(wall => wall with { EndHeight = null }, Strings.UndoHeight);   // 水平な頂部に戻す
             return;
         }
-        if (Length.TryParse(value, LengthUnit.Millimeter, out var height) && height.IsPositive)
+        if (Length.TryParse(value, LengthUnit.Millimetre, out var height) && height.IsPositive)
             Apply(wall => wall with { EndHeight = height }, Strings.UndoHeight);
         else Error = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.InvalidInput, value);
     }
@@ -115,7 +115,7 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
             return;
         }
         // 符号に意味がある（どちらの側へ膨らむか）ので正負を判定しない
-        if (Length.TryParse(value, LengthUnit.Millimeter, out var bulge))
+        if (Length.TryParse(value, LengthUnit.Millimetre, out var bulge))
             Apply(wall => wall with { Bulge = bulge }, Strings.UndoBulge);
         else Error = string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.InvalidInput, value);
     }
@@ -156,9 +156,9 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
         _refreshing = true;
         // Common returns null when walls differ, so a mixed selection shows a blank field; the
         // cast to Length? makes a non-nullable value nullable so null can mean mixed.
-        ThicknessText = Common(chosen, wall => (Length?)wall.Thickness)?.Format(LengthUnit.Millimeter) ?? "";
+        ThicknessText = Common(chosen, wall => (Length?)wall.Thickness)?.Format(LengthUnit.Millimetre) ?? "";
         // 高さは全部が持っている値が揃うときだけ見せる。解除は空欄での確定で行う
-        HeightText = Common(chosen, wall => wall.Height)?.Format(LengthUnit.Millimeter) ?? "";
+        HeightText = Common(chosen, wall => wall.Height)?.Format(LengthUnit.Millimetre) ?? "";
         var material = Common(chosen, wall => (WallMaterial?)wall.Material);
         // First throws if no option matches, so Materials must contain every material a shown wall
         // can have; the same holds for Alignments and Statuses below.
@@ -170,8 +170,8 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
         // Checked only when every selected wall is load-bearing; a mixed or empty selection shows
         // unchecked, and ticking it then sets the flag on all walls.
         IsLoadBearing = chosen.Length > 0 && chosen.All(wall => wall.IsLoadBearing);
-        BulgeText = Common(chosen, wall => (Length?)wall.Bulge)?.Format(LengthUnit.Millimeter) ?? "";
-        EndHeightText = Common(chosen, wall => wall.EndHeight)?.Format(LengthUnit.Millimeter) ?? "";
+        BulgeText = Common(chosen, wall => (Length?)wall.Bulge)?.Format(LengthUnit.Millimetre) ?? "";
+        EndHeightText = Common(chosen, wall => wall.EndHeight)?.Format(LengthUnit.Millimetre) ?? "";
         LeftSurveyText = FaceSurveyText.Format(Common(chosen, wall => wall.LeftSurvey));
         RightSurveyText = FaceSurveyText.Format(Common(chosen, wall => wall.RightSurvey));
         // The summary is only built for a single wall, since per-face values of several walls
@@ -211,7 +211,7 @@ public sealed partial class WallPropertiesViewModel : ObservableObject
         var lines = faces.Where(face => face.Item2 is not null)
             .Select(face => string.Format(System.Globalization.CultureInfo.CurrentCulture,
                 Strings.FaceSurveySummary, face.Item1,
-                face.Item2!.Spread.Format(LengthUnit.Millimeter), face.Item2.Lean.Format(LengthUnit.Millimeter)));
+                face.Item2!.Spread.Format(LengthUnit.Millimetre), face.Item2.Lean.Format(LengthUnit.Millimetre)));
         return string.Join(System.Environment.NewLine, lines);
     }
 
