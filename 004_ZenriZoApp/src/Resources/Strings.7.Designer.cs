@@ -90,5 +90,185 @@ namespace ZenriZo.App.Resources {
                 return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
+        
+        public static string FixtureGroupAll {
+            get {
+                return ResourceManager.GetString("FixtureGroupAll", resourceCulture);
+            }
+        }
+        
+        public static string FixtureGroupCeiling {
+            get {
+                return ResourceManager.GetString("FixtureGroupCeiling", resourceCulture);
+            }
+        }
+        
+        public static string FixtureGroupLinear {
+            get {
+                return ResourceManager.GetString("FixtureGroupLinear", resourceCulture);
+            }
+        }
+        
+        public static string FixtureGroupSpot {
+            get {
+                return ResourceManager.GetString("FixtureGroupSpot", resourceCulture);
+            }
+        }
+        
+        public static string FixtureGroupTrack {
+            get {
+                return ResourceManager.GetString("FixtureGroupTrack", resourceCulture);
+            }
+        }
+        
+        public static string FixtureGroupWall {
+            get {
+                return ResourceManager.GetString("FixtureGroupWall", resourceCulture);
+            }
+        }
+        
+        public static string FixtureGroupWet {
+            get {
+                return ResourceManager.GetString("FixtureGroupWet", resourceCulture);
+            }
+        }
+        
+        public static string FridgeLetter {
+            get {
+                return ResourceManager.GetString("FridgeLetter", resourceCulture);
+            }
+        }
+        
+        public static string ImportFailed {
+            get {
+                return ResourceManager.GetString("ImportFailed", resourceCulture);
+            }
+        }
+        
+        public static string ImportTitle {
+            get {
+                return ResourceManager.GetString("ImportTitle", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageAlarm {
+            get {
+                return ResourceManager.GetString("LowVoltageAlarm", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageCableNetwork {
+            get {
+                return ResourceManager.GetString("LowVoltageCableNetwork", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageCableSignal {
+            get {
+                return ResourceManager.GetString("LowVoltageCableSignal", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageCableTelevision {
+            get {
+                return ResourceManager.GetString("LowVoltageCableTelevision", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageCableVideo {
+            get {
+                return ResourceManager.GetString("LowVoltageCableVideo", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageIntercom {
+            get {
+                return ResourceManager.GetString("LowVoltageIntercom", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageLine {
+            get {
+                return ResourceManager.GetString("LowVoltageLine", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageLineName {
+            get {
+                return ResourceManager.GetString("LowVoltageLineName", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageNetwork {
+            get {
+                return ResourceManager.GetString("LowVoltageNetwork", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageOther {
+            get {
+                return ResourceManager.GetString("LowVoltageOther", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltagePanelPoints {
+            get {
+                return ResourceManager.GetString("LowVoltagePanelPoints", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageRouteOpenEnd {
+            get {
+                return ResourceManager.GetString("LowVoltageRouteOpenEnd", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageRouteSummary {
+            get {
+                return ResourceManager.GetString("LowVoltageRouteSummary", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageSelectLine {
+            get {
+                return ResourceManager.GetString("LowVoltageSelectLine", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageSummary {
+            get {
+                return ResourceManager.GetString("LowVoltageSummary", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageTelevision {
+            get {
+                return ResourceManager.GetString("LowVoltageTelevision", resourceCulture);
+            }
+        }
+        
+        public static string LowVoltageVideo {
+            get {
+                return ResourceManager.GetString("LowVoltageVideo", resourceCulture);
+            }
+        }
+        
+        public static string ObjectLowVoltagePanel {
+            get {
+                return ResourceManager.GetString("ObjectLowVoltagePanel", resourceCulture);
+            }
+        }
+        
+        public static string UndoLowVoltage {
+            get {
+                return ResourceManager.GetString("UndoLowVoltage", resourceCulture);
+            }
+        }
+        
+        public static string UnitCentimetreSymbol {
+            get {
+                return ResourceManager.GetString("UnitCentimetreSymbol", resourceCulture);
+            }
+        }
     }
 }
