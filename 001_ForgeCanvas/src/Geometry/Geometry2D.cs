@@ -17,7 +17,7 @@ public static class Geometry2D
 
     public static double Angle(Vector vector) => System.Math.Atan2(vector.Y, vector.X);
 
-    public static Vector FromAngle(double radians, double length) =>
+    public static Vector FromAngle(double radians, double length = 1) =>
         new(System.Math.Cos(radians) * length, System.Math.Sin(radians) * length);
 
     /// <summary>

@@ -24,7 +24,7 @@ public static class CanvasFonts
     public static void Register(string family, SKTypeface typeface, bool bold = false)
         => Registered[(family, bold)] = typeface;
 
-    public static SKTypeface Resolve(string? family, bool bold)
+    public static SKTypeface Resolve(string? family, bool bold = false)
     {
         family ??= DefaultFamily;
         if (family is null)

@@ -77,6 +77,12 @@ public sealed class RenderContext : IDisposable
     /// </summary>
     public double OnScreen(double worldLength) => worldLength * PixelsPerWorld;
 
+    /// <summary>
+    /// A dash or gap length of <paramref name="length"/> for the <see cref="StrokeStyle.Dashes"/> of a stroke whose
+    /// weight is in paper millimetres.
+    /// </summary>
+    public double DashPattern(LineWeight length) => ToWorld(length) / ToWorld(LineWeight.PaperMillimetres(1));
+
     /// <summary>A shared, do-not-dispose-or-modify-it paint for <paramref name="style"/>, created the first time one asks.</summary>
     public SKPaint Stroke(StrokeStyle style)
     {

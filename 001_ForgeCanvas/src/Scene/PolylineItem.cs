@@ -89,6 +89,21 @@ public sealed class PolylineItem : CanvasItem, IEditableItem
         SetPoints(points, IsClosed);
     }
 
+    /// <summary>
+    /// Removes the vertex at <paramref name="index"/> unless that would leave an open chain under two
+    /// points or a closed ring under three; returns whether it was removed.
+    /// </summary>
+    public bool RemoveVertex(int index)
+    {
+        if (index < 0 || index >= Points.Count || Points.Count <= (IsClosed ? 3 : 2))
+        {
+            return false;
+        }
+
+        SetPoints(Points.Where((_, i) => i != index).ToArray(), IsClosed);
+        return true;
+    }
+
     private IEnumerable<(Point A, Point B)> Segments()
     {
         for (var index = 1; index < Points.Count; index++)

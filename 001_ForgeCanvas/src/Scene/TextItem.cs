@@ -50,6 +50,8 @@ public sealed class TextItem : CanvasItem, IEditableItem
         NotifyChanged();
     }
 
+    public void Set(Point anchor, string text) => Set(anchor, text, Rotation);
+
     public void SetStyle(TextStyle style)
     {
         Style = style;

@@ -16,14 +16,14 @@ namespace ForgeCanvas.Tools {
         /// <summary>
         /// A tool must not touch any of these until Activate has supplied the host.
         /// </summary>
-        CanvasScene Scene { get; }
+        CanvasScene? Scene { get; }
         Viewport Viewport { get; }
         SelectionSet Selection { get; }
         SnapEngine Snapping { get; }
-        ICanvasEditHandler EditHandler { get; }
+        ICanvasEditHandler? EditHandler { get; }
 
         /// <summary>The line shown to the user: the tool's current step hint.</summary>
-        string Prompt { get; set; }
+        string? Prompt { get; set; }
 
         /// <summary>Ask for a redraw of the overlay only, without rebuilding content.</summary>
         void InvalidateOverlay();
@@ -106,6 +106,50 @@ namespace ForgeCanvas.Tools {
                 canvas.DrawRect(x - r, y - r, r * 2, r * 2, fill);
                 canvas.DrawRect(x - r, y - r, r * 2, r * 2, ring);
             }
+        }
+
+        /// <summary>
+        /// The snap marker: a shape per snap kind at the snapped point, in the snap colour, and for
+        /// ortho or polar tracking a dashed guide from the point tracked from. Nothing when unsnapped.
+        /// </summary>
+        public static void DrawSnapMarker(SKCanvas canvas, Viewport viewport, SnapResult snap) {
+            if (!snap.IsSnapped) return;
+            const float r = 5;
+            var screen = viewport.ToScreen(snap.Point);
+            float x = (float)screen.X, y = (float)screen.Y;
+            using var pen = new SKPaint { Color = SnapColor, Style = SKPaintStyle.Stroke, StrokeWidth = 1.5f, IsAntialias = true };
+            if (snap.TrackingFrom is { } from) {
+                var origin = viewport.ToScreen(from);
+                using var dash = SKPathEffect.CreateDash([4, 4], 0);
+                using var guide = new SKPaint { Color = SnapColor, Style = SKPaintStyle.Stroke, StrokeWidth = 1, IsAntialias = true, PathEffect = dash };
+                canvas.DrawLine((float)origin.X, (float)origin.Y, x, y, guide);
+            }
+            using var path = new SKPath();
+            switch (snap.Kind) {
+                case SnapKind.Endpoint:
+                    path.AddRect(new SKRect(x - r, y - r, x + r, y + r));
+                    break;
+                case SnapKind.Midpoint:
+                    path.AddPoly([new SKPoint(x, y - r), new SKPoint(x + r, y + r), new SKPoint(x - r, y + r)]);
+                    break;
+                case SnapKind.Center or SnapKind.Node:
+                    path.AddCircle(x, y, r);
+                    break;
+                case SnapKind.Perpendicular:
+                    path.AddPoly([new SKPoint(x - r, y - r), new SKPoint(x - r, y + r), new SKPoint(x + r, y + r)], close: false);
+                    path.AddPoly([new SKPoint(x - r, y), new SKPoint(x, y), new SKPoint(x, y + r)], close: false);
+                    break;
+                case SnapKind.Grid:
+                    path.MoveTo(x - r, y); path.LineTo(x + r, y);
+                    path.MoveTo(x, y - r); path.LineTo(x, y + r);
+                    break;
+                default:
+                    // Intersection, nearest and tracking: a diagonal cross.
+                    path.MoveTo(x - r, y - r); path.LineTo(x + r, y + r);
+                    path.MoveTo(x - r, y + r); path.LineTo(x + r, y - r);
+                    break;
+            }
+            canvas.DrawPath(path, pen);
         }
     }
 }

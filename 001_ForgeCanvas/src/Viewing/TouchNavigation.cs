@@ -60,8 +60,8 @@ public sealed class TouchNavigation
         {
             var oldCenter = Midpoint(before[0], before[1]);
             var newCenter = Midpoint(after[0], after[1]);
-            var oldSpan = (before[1] - before[0]).Length;
-            var newSpan = (after[1] - after[0]).Length;
+            var oldSpan = ((Vector)(before[1] - before[0])).Length;
+            var newSpan = ((Vector)(after[1] - after[0])).Length;
             // Spans under 1 px make the ratio unstable, so the scale is kept.
             var newScale = oldSpan < 1 || newSpan < 1
                 ? viewport.Scale
