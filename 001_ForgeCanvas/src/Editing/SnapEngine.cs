@@ -145,6 +145,7 @@ public sealed class SnapEngine
         SnapKind.Intersection => Modes.HasFlag(SnapModes.Intersection),
         SnapKind.Midpoint => Modes.HasFlag(SnapModes.Midpoint),
         SnapKind.Center => Modes.HasFlag(SnapModes.Center),
+        SnapKind.Node => Modes.HasFlag(SnapModes.Node),
         SnapKind.Perpendicular => Modes.HasFlag(SnapModes.Perpendicular),
         SnapKind.Nearest => Modes.HasFlag(SnapModes.Nearest),
         _ => false

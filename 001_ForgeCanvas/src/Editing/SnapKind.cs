@@ -27,7 +27,8 @@ public enum SnapModes
     Perpendicular = 16,
     Nearest = 32,
     Grid = 64,
+    Node = 128,
 
     /// <summary>Every snap to an item's geometry.</summary>
-    Objects = Endpoint | Intersection | Midpoint | Center | Perpendicular | Nearest,
+    Objects = Endpoint | Intersection | Midpoint | Center | Node | Perpendicular | Nearest,
 }
