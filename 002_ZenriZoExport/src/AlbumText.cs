@@ -24,7 +24,7 @@ public static class AlbumText
 
     // Shrink towards the width in small steps, down to a floor of CapHeight times the requested
     // height.
-    public static void Fit(SKCanvas canvas, string text, float x, float baseline, float width, float height, bool bold,
+    public static void Fit(SKCanvas canvas, string text, float x, float baseline, float width, float height, bool bold = false,
         SKTextAlign align = SKTextAlign.Left)
     {
         // In 0.2 steps the size can end up to 0.2 below the floor.
@@ -39,7 +39,7 @@ public static class AlbumText
         Draw(canvas, shown, x, baseline, size, bold, align);
     }
 
-    public static float Measure(string text, float height, bool bold, bool narrow = false)
+    public static float Measure(string text, float height, bool bold = false, bool narrow = false)
     {
         using var font = Font(height, bold, narrow);
         return font.MeasureText(text);

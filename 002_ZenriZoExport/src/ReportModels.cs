@@ -8,6 +8,9 @@ public enum PaperSize
 
     /// <summary>ISO A3: 297 mm by 420 mm.</summary>
     A3,
+
+    /// <summary>ISO A1: 594 mm by 841 mm.</summary>
+    A1,
 }
 
 /// <summary>Which way up the sheet is printed.</summary>
@@ -50,4 +53,13 @@ public enum CellKind
 
     /// <summary>A right-aligned volume with the record's unit, three decimal places.</summary>
     Volume,
+
+    /// <summary>Right-aligned text.</summary>
+    Right,
+
+    /// <summary>A right-aligned quantity.</summary>
+    Quantity,
+
+    /// <summary>A unit of measure beside a quantity, left-aligned.</summary>
+    Unit,
 }
