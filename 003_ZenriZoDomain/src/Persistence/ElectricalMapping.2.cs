@@ -53,6 +53,15 @@ internal static class ElectricalMapping
                 .Select(pair => new LightingLinkDto(
                     pair.Key.Value,
                     pair.Value.Select(id => id.Value).Order().ToList()))
+                .ToList(),
+            plan.LowVoltageLines.Values.OrderBy(line => line.Id.Value)
+                .Select(line => new LowVoltageLineDto(
+                    line.Id.Value,
+                    line.Name,
+                    line.System,
+                    line.Consumers.Select(id => id.Value).Order().ToList(),
+                    line.Panel?.Value,
+                    line.Cable))
                 .ToList());
 
     /// <summary>
@@ -131,6 +140,14 @@ internal static class ElectricalMapping
                 link => new FixtureId(link.Switch),
                 link => link.Lights.Select(id => new FixtureId(id))
                     .ToImmutableHashSet()),
+            LowVoltageLines = (dto.LowVoltageLines ?? []).ToImmutableDictionary(
+                line => new CircuitId(line.Id),
+                line => new LowVoltageLine(new CircuitId(line.Id), line.Name, line.System)
+                {
+                    Consumers = line.Consumers.Select(id => new FixtureId(id)).ToImmutableHashSet(),
+                    Panel = line.Panel is null ? null : new PlanObjectId(line.Panel.Value),
+                    Cable = line.Cable,
+                }),
         };
     }
 

@@ -5,7 +5,7 @@ namespace ZenriZo.Domain.Persistence;
 /// </summary>
 public enum ProjectFileError
 {
-    NotAProject,
+    NotAFile,
     NewerVersion,
     Corrupted,
     TooLarge,

@@ -1,11 +1,11 @@
 namespace ZenriZo.Domain.Persistence;
 
-/// <summary>Tuning knobs for <see cref="ProjectFileService"/>.</summary>
+/// <summary>Tuning knobs for <see cref="ProjectFile"/>.</summary>
 public sealed record ProjectFileOptions
 {
     /// <summary>
-    /// Relative folder (next to the .rfproj) for versioned backups.
-    /// Null = "ZenriZoBackups". Must not be an absolute path.
+    /// Folder for versioned backups: absolute, or relative to the project file's folder.
+    /// Null = "ZenriZoBackups".
     /// </summary>
     public string? BackupDirectory { get; init; }
 
@@ -13,5 +13,5 @@ public sealed record ProjectFileOptions
     public int BackupCount { get; init; } = 5;
 
     /// <summary>Stamp in the project <c>modified</c> field (empty → omitted).</summary>
-    public string WrittenBy { get; init; } = ProjectFileService.DefaultWriter;
+    public string WrittenBy { get; init; } = ProjectFile.DefaultWriter;
 }
