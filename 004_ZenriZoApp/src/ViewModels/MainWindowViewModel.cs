@@ -878,7 +878,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
                 IsStartVisible = false;
             }
         }
-        catch (Exception exception) when (exception is ZenriZoException or IOException or UnauthorizedAccessException)
+        catch (Exception exception) when (exception is RemplannerImportException or IOException or UnauthorizedAccessException)
         {
             AppLog.Warning(exception, "Cannot import {Path}", path);
             await context.Shell.ShowError(string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.ImportFailed, exception.Message));
