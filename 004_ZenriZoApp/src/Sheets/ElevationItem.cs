@@ -21,6 +21,9 @@ public sealed class ElevationItem(IAlbumPage page) : CanvasItem
 
     private readonly SKRect area = new(0, 0, 360, 210);
 
+    /// <summary>The page at its display scale.</summary>
+    public override Aabb Bounds => new(area.Left * ViewScale, area.Top * ViewScale, area.Right * ViewScale, area.Bottom * ViewScale);
+
     public override void Render(RenderContext context)
     {
         // Save and Restore keep the scale from leaking into the items drawn after this one.

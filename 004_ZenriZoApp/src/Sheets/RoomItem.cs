@@ -60,6 +60,32 @@ public sealed class RoomItem : CanvasItem
 
     public override Aabb Bounds => bounds;
 
+    /// <summary>
+    /// The label's fill over the whole area, the covering's pieces where they are large enough to
+    /// tell apart, and the label's lines centred on the label point.
+    /// </summary>
+    public override void Render(RenderContext context)
+    {
+        using (var path = Footprint())
+            context.Canvas.DrawPath(path, context.Fill(new FillStyle(label.Fill)));
+        // On screen, pieces narrower than a few pixels would only grey the room over.
+        if (coveringRings.Length > 0 && (context.IsPrint || context.OnScreen(coveringWidth) >= 4))
+        {
+            var stroke = context.Stroke(new StrokeStyle(new SKColor(0x80, 0x80, 0x80), LineWeight.PaperMillimetres(0.1)));
+            foreach (var ring in coveringRings)
+            {
+                using var path = new SKPath();
+                path.AddPoly(ring);
+                context.Canvas.DrawPath(path, stroke);
+            }
+        }
+        // Lines step down by 5 scale units around the label point, 3 scale units high.
+        var top = labelPoint.Y - (Lines.Count - 1) * 2.5 * scale;
+        for (var index = 0; index < Lines.Count; index++)
+            new TextItem(new Point(labelPoint.X, top + index * 5 * scale), Lines[index],
+                new TextStyle(SKColors.Black, 3 * scale), HorizontalAnchor.Center, VerticalAnchor.Middle).Render(context);
+    }
+
     public override void DrawHighlight(RenderContext context, StrokeStyle highlight)
     {
         using var path = Footprint();

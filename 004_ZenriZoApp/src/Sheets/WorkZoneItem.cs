@@ -61,6 +61,25 @@ public sealed class WorkZoneItem : CanvasItem
     public WorkZone Zone { get; }
     public override Aabb Bounds { get; }
 
+    /// <summary>The zone's shape, translucent in its kind's colour and outlined, with its label.</summary>
+    public override void Render(RenderContext context)
+    {
+        var fill = context.Fill(new FillStyle(color.WithAlpha(64)));
+        var outline = context.Stroke(new StrokeStyle(color, LineWeight.PaperMillimetres(0.25)));
+        foreach (var ring in rings)
+        {
+            using var path = new SKPath();
+            path.AddPoly(ring);
+            context.Canvas.DrawPath(path, fill);
+            context.Canvas.DrawPath(path, outline);
+        }
+        // A label moved off the shape is tied back to it by a thin leader.
+        if (centre != anchor)
+            context.Canvas.DrawLine((float)anchor.X, (float)anchor.Y, (float)centre.X, (float)centre.Y,
+                context.Stroke(new StrokeStyle(color, LineWeight.PaperMillimetres(0.1))));
+        new TextItem(centre, label, new TextStyle(color, 3 * scale), HorizontalAnchor.Center).Render(context);
+    }
+
     /// <summary>One colour per zone kind.</summary>
     public static SKColor ColorOf(WorkZoneKind kind) => kind switch
     {
