@@ -1,5 +1,6 @@
 using System.Globalization;
 using ForgeCanvas.Geometry;
+using ForgeCanvas.Rendering;
 using SkiaSharp;
 using ZenriZo.App.Resources;
 using ZenriZo.App.Sheets;
@@ -111,6 +112,19 @@ public sealed class PlanAlbumPage : IAlbumPage
 
     /// <summary>The album scale, rendered as the line of the title block.</summary>
     public string Scale => $"1:{ScaleDenominator.ToString(CultureInfo.InvariantCulture)}";
+
+    /// <summary>
+    /// The plan at its scale from the top left of the content area; the drawing-north mark stands
+    /// in the notes strip beside it.
+    /// </summary>
+    public void Draw(SKCanvas canvas, SKRect area)
+    {
+        // The same strip as Fits holds back for notes.
+        const float notes = 24;
+        var plan = SKRect.Create(area.Left, area.Top, area.Width - notes, area.Height);
+        CanvasExport.RenderToPaper(canvas, builder.Scene, extents, plan, ScaleDenominator);
+        DrawNorthArrow(canvas, new SKPoint(plan.Right + notes / 2, area.Top + NorthArrowSize), floor.NorthAngle);
+    }
 
     /// <summary>Draws the drawing-north mark — a small compass rose turned by the plan's north angle.</summary>
     private static void DrawNorthArrow(SKCanvas canvas, SKPoint centre, double northAngle)
