@@ -14,7 +14,7 @@ public static class BathroomChecks
 	{
 		// A fixture marked Passive is never equipment, even if its catalog discipline or wattage
 		// would qualify it; any other explicit device record qualifies on its own.
-		return fixture.BathroomEquipment?.Role != BathroomEquipmentRole.Passive && (fixture.BathroomEquipment != null || catalog.Type(fixture.Type)?.Discipline is FixtureDiscipline.Appliance or FixtureDiscipline.Heating or FixtureDiscipline.Ventilation || (fixture.PowerWatts > 0 && catalog.Type(fixture.Type)?.Discipline is FixtureDiscipline.Electrical or FixtureDiscipline.Lighting));
+		return fixture.BathroomEquipment?.Role != BathroomEquipmentRole.Passive && (fixture.BathroomEquipment != null || catalog.Type(fixture.Type)?.Discipline is FixtureDiscipline.Appliance or FixtureDiscipline.Heating or FixtureDiscipline.Ventilation || (fixture.PowerWatts > 0 && catalog.Type(fixture.Type)?.Discipline is FixtureDiscipline.Electrics or FixtureDiscipline.Lighting));
 	}
 
 	/// <summary>Role used by the zone table; an explicit device role takes precedence over the legacy fixture symbol.</summary>
@@ -98,7 +98,7 @@ public static class BathroomChecks
 				// A route crossing zone 0 without supplying a fixture there is always an error.
 				if (layout.RouteIntersects(plan, route, 0) && !SuppliesZone(plan, layout, route, circuit, catalog, [0]))
 				{
-					yield return new Problem(ProblemKind.BathroomUnsupplied, Severity.Error, route.Id, route.ResolvedPoints(plan)[0].ToVec2()) { CircuitName = circuit.Name, BathroomZone = 0, Room = layout.Room.Id, Circuit = circuit.Id };
+					yield return new Problem(ProblemKind.BathroomRouteZero, Severity.Error, route.Id, route.ResolvedPoints(plan)[0].ToVec2()) { CircuitName = circuit.Name, BathroomZone = 0, Room = layout.Room.Id, Circuit = circuit.Id };
 				}
 				// Circuits whose routes enter zones 1 or 2 get circuit checks even when none of
 				// their consumers lies in this bathroom.
@@ -133,7 +133,7 @@ public static class BathroomChecks
 			{
 				continue;
 			}
-			yield return new Problem(ProblemKind.BathroomEquipmentUnassigned, Severity.Warning, fixture.Id, fixture.Position.ToVec2());
+			yield return new Problem(ProblemKind.BathroomSourceOutside, Severity.Warning, fixture.Id, fixture.Position.ToVec2());
 		}
 	}
 
@@ -189,7 +189,7 @@ public static class BathroomChecks
 		var confirmedSpecial = circuit.Safety?.Measure is ElectricalProtectiveMeasure.Selv or ElectricalProtectiveMeasure.Separation && ConfirmedSpecial(plan, circuit);
 		if (suppliesZone && route.Installation.ZoneSupplyEntryVerified != true && !confirmedSpecial)
 		{
-			yield return Finding(ProblemKind.BathroomZoneEntryUnverified, route.Installation.ZoneSupplyEntryVerified == false ? Severity.Error : Severity.Notice);
+			yield return Finding(ProblemKind.BathroomRouteEntry, route.Installation.ZoneSupplyEntryVerified == false ? Severity.Error : Severity.Notice);
 		}
 		if (route.Installation.Kind != CableInstallationKind.Concealed)
 		{
@@ -227,7 +227,7 @@ public static class BathroomChecks
 		// early exit below.
 		if (circuit.Safety?.NeutralDisconnection != true)
 		{
-			yield return Finding(ProblemKind.BathroomNeutralDisconnection, circuit.Safety?.NeutralDisconnection == false ? Severity.Error : Severity.Notice);
+			yield return Finding(ProblemKind.BathroomNeutral, circuit.Safety?.NeutralDisconnection == false ? Severity.Error : Severity.Notice);
 		}
 		if (circuit.Safety?.Measure is ElectricalProtectiveMeasure.Selv or ElectricalProtectiveMeasure.Separation)
 		{

@@ -93,7 +93,7 @@ public static class CeilingChecks
                     f => fixtures.Type(f.Type)?.Discipline is FixtureDiscipline.Plumbing
                         or FixtureDiscipline.Heating
                         or FixtureDiscipline.Ventilation
-                        or FixtureDiscipline.Furnishing))
+                        or FixtureDiscipline.Furniture))
                 {
                     // A fixture whose top is at or below the region's height cannot collide, so
                     // the footprint is never built for it.
@@ -107,7 +107,7 @@ public static class CeilingChecks
                     // touch the region along an edge are not reported.
                     if (polygon.Intersection(region.Shape).Area > 1d)
                     {
-                        yield return new Problem(ProblemKind.CeilingFixtureCollision,
+                        yield return new Problem(ProblemKind.CeilingFixtureConflict,
                             Severity.Error, fixture.Id, fixture.Position.ToVec2());
                     }
                 }
@@ -120,12 +120,12 @@ public static class CeilingChecks
             {
                 // Spans of regions without a zone are dropped, so only drawn finishes are compared
                 // with the wall and its openings.
-                var spans = layout.WallSpans(face).Where(span => span.region.Zone != null).ToArray();
+                var spans = layout.WallSpans(face).Where(span => span.Region.Zone != null).ToArray();
 
                 // the wall is lower there than the ceiling is high
-                if (spans.Any(span => span.region.Height.ToDouble() > Math.Min(
-                    face.Height.ToDouble() + (face.EndHeight - face.Height).ToDouble() * span.from / face.Length.ToDouble(),
-                    face.Height.ToDouble() + (face.EndHeight - face.Height).ToDouble() * span.to / face.Length.ToDouble())))
+                if (spans.Any(span => span.Region.Height.ToDouble() > Math.Min(
+                    face.Height.ToDouble() + (face.EndHeight - face.Height).ToDouble() * span.From / face.Length.ToDouble(),
+                    face.Height.ToDouble() + (face.EndHeight - face.Height).ToDouble() * span.To / face.Length.ToDouble())))
                 {
                     yield return new Problem(ProblemKind.CeilingAboveSurvey,
                         Severity.Error, room.Id, outline.LabelPoint);
@@ -146,10 +146,10 @@ public static class CeilingChecks
                         / plan.Walls.PathOf(wall.Id).Length;
                     // The span and the opening must overlap with a length above zero; if they only
                     // touch at an end, nothing is reported.
-                    if (spans.Any(span => span.from < to && span.to > from
-                        && span.region.Height < opening.SillHeight + opening.Height))
+                    if (spans.Any(span => span.From < to && span.To > from
+                        && span.Region.Height < opening.SillHeight + opening.Height))
                     {
-                        yield return new Problem(ProblemKind.CeilingBelowOpening,
+                        yield return new Problem(ProblemKind.CeilingOpeningConflict,
                             Severity.Error, opening.Id,
                             plan.Walls.PathOf(wall.Id).PointAt(
                                 opening.CenterOffset.ToDouble(), 0));

@@ -55,7 +55,7 @@ public static class ClimateChecks
                     };
                 // Unknown data is a notice.
                 if (floor.Watts <= 0m || string.IsNullOrWhiteSpace(floor.Zone.Source) ||
-                    (floor.Zone.Kind is FloorHeatingKind.Electric or FloorHeatingKind.Water &&
+                    (floor.Zone.Kind is FloorHeatingKind.Cable or FloorHeatingKind.Mat or FloorHeatingKind.Film or FloorHeatingKind.Water &&
                      floor.Metres is null) ||
                     (floor.Zone.Kind != FloorHeatingKind.Water &&
                      floor.Zone.RatedElectricalWatts < floor.Watts))

@@ -23,18 +23,18 @@ public static class ElectricalChecks
             var discipline = catalog.Type(fixture.Type)?.Discipline;
             // Only appliance, electrical and communications fixtures must be on a circuit, and
             // switches are exempt. Fixtures of unknown type are skipped.
-            if (discipline is not (FixtureDiscipline.Appliance or FixtureDiscipline.Electrical
+            if (discipline is not (FixtureDiscipline.Appliance or FixtureDiscipline.Electrics
                 or FixtureDiscipline.Communications) ||
                 catalog.Type(fixture.Type)!.Symbol == FixtureSymbol.Switch) continue;
             // A stranded fixture gets no load check.
             if (!consumers.Contains(fixture.Id))
             {
-                yield return new Problem(ProblemKind.ElectricalStranded, Severity.Warning,
+                yield return new Problem(ProblemKind.ElectricalWithoutCircuit, Severity.Warning,
                     fixture.Id, fixture.Position.ToVec2());
                 continue;
             }
             if (ElectricalSchedule.LoadIsKnown(plan, fixture)) continue;
-            yield return new Problem(ProblemKind.ElectricalLoadUnknown, Severity.Notice,
+            yield return new Problem(ProblemKind.ElectricalWithoutPower, Severity.Notice,
                 fixture.Id, fixture.Position.ToVec2());
         }
         foreach (var line in ElectricalSchedule.Of(plan))
@@ -124,7 +124,7 @@ public static class ElectricalChecks
         // route with no points falls back to the default point.
         foreach (var route in plan.Electrical.Routes.Values.Where(route =>
             !plan.Electrical.Circuits.ContainsKey(route.Circuit)))
-            yield return new Problem(ProblemKind.ElectricalDisconnectedRoute, Severity.Warning,
+            yield return new Problem(ProblemKind.ElectricalRouteWithoutCircuit, Severity.Warning,
                 route.Id, route.Points.FirstOrDefault().ToVec2());
     }
 }

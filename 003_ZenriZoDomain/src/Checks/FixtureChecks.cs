@@ -30,10 +30,10 @@ public static class FixtureChecks
         // and other disciplines are left out of both checks.
         var bodies = plan.Fixtures.Values
             .Where(fixture => catalog.Type(fixture.Type)?.Discipline is
-                FixtureDiscipline.AccessibilityAccesorio
-                or FixtureDiscipline.DistribucionPiping
-                or FixtureDiscipline.DrenajeVentilacion
-                or FixtureDiscipline.RevestimientoTerminaciones)
+                FixtureDiscipline.Furniture
+                or FixtureDiscipline.Appliance
+                or FixtureDiscipline.Plumbing
+                or FixtureDiscipline.Heating)
             .Select(fixture => (fixture, geometry: Polygon(fixture.Corners(catalog.Type(fixture.Type)))))
             .ToDictionary(entry => entry.fixture.Id, entry => entry);
         var tree = new STRtree<FixtureId>();

@@ -27,7 +27,7 @@ public static class FloorZoneChecks
                 var entry = catalog.Finish(zone.Finish);
                 // An unknown or non-floor finish does not skip the empty check, so one zone can
                 // yield both problems.
-                if (entry is null || entry.Surface != FloorFinishSurface.Floor)
+                if (entry is null || entry.Surface != FinishSurface.Floor)
                 {
                     yield return new Problem(ProblemKind.FloorZoneUnknownFinish, Severity.Warning, room.Id, outline.LabelPoint);
                 }

@@ -78,7 +78,7 @@ public static class FurnitureAccessChecks
             // Height blocking takes priority in the reported kind, even when the width is also too
             // narrow.
             yield return new Problem(
-                result.HeightBlocked ? ProblemKind.PassageHeightBlocked : ProblemKind.PassageWidthBlocked,
+                result.HeightBlocked ? ProblemKind.PassageHeightBlocked : ProblemKind.PassageBlocked,
                 Severity.Warning, result.Passage.Id, result.Passage.Start.ToVec2())
             {
                 AccessName = result.Passage.Name,
@@ -172,8 +172,8 @@ public static class FurnitureAccessChecks
     public static IEnumerable<(Fixture, Geometry)> Bodies(PlanVariant plan, FixtureCatalog catalog) =>
         plan.Fixtures.Values
             .Where(fixture => catalog.Type(fixture.Type)?.Discipline is null or
-                FixtureDiscipline.Cabinetry or FixtureDiscipline.Appliance
-                    or FixtureDiscipline.Fixture or FixtureDiscipline.Other)
+                FixtureDiscipline.Furniture or FixtureDiscipline.Appliance
+                    or FixtureDiscipline.Plumbing or FixtureDiscipline.Other)
             .Select(fixture => (fixture, FurnitureAccessGeometry.Polygon(fixture.Corners(catalog.Type(fixture.Type)))));
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Frozen;
 using System.Collections.Immutable;
-using ZenriZo.Domain.Errors;
 using ZenriZo.Domain.Estimating;
 using ZenriZo.Domain.Geometry;
 using ZenriZo.Domain.Model;
@@ -129,7 +128,7 @@ public static class PlanChecks
                 bool joined = graph.WallsAt(end).Any(other => other.Id != wall.Id);
 
                 yield return new Problem(
-                    joined ? ProblemKind.OpeningAtWallJunction : ProblemKind.OpeningPastWallEnd,
+                    joined ? ProblemKind.OpeningOverJunction : ProblemKind.OpeningBeyondWall,
                     Severity.Error,
                     opening.Id,
                     where);

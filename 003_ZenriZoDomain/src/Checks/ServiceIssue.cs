@@ -1,4 +1,3 @@
-using CutPlanner.Optimization;
 using ZenriZo.Domain.Geometry;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Units;

@@ -10,6 +10,8 @@ using Length = ZenriZo.Domain.Units.Length;
 
 namespace ZenriZo.Domain.Estimating;
 
+using Geometry = NetTopologySuite.Geometries.Geometry;
+
 /// <summary>Deterministic cable quantities.</summary>
 public static class CableQuantities
 {

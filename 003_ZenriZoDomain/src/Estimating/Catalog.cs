@@ -1,6 +1,5 @@
 using System.Collections.Immutable;
 using ZenriZo.Domain.Model;
-using ZenriZo.Domain.Spatial;
 
 namespace ZenriZo.Domain.Estimating;
 

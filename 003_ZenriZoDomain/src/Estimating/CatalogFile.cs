@@ -125,4 +125,8 @@ namespace ZenriZo.Domain.Estimating
       catch (FormulaException error) { throw new CatalogException($"Work '{work}': {error.Message} at {error.Position + 1} in «{text}».", error); }
     }
   }
+
+  /// <summary>The file as written: the catalog itself carries compiled formulas and immutable collections.</summary>
+  internal sealed record CatalogDto(int Format, string Name, string Version, List<MaterialDto> Materials, List<WorkDto> Works,
+    List<TemplateDto>? Templates = null, List<FinishDto>? Finishes = null, List<RoomDefaultsDto>? RoomDefaults = null);
 }

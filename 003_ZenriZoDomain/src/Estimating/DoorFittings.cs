@@ -22,7 +22,7 @@ public static class DoorFittings
         var rooms = RoomDetection.Detect(plan.Walls, PlanView.ToBe);
 
         return plan.Walls.Openings.Values
-            .Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.Internal && opening.Status.IsVisibleIn(PlanView.ToBe) && geometry.Openings.ContainsKey(opening.Id))
+            .Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.Doorway && opening.Status.IsVisibleIn(PlanView.ToBe) && geometry.Openings.ContainsKey(opening.Id))
             .Select(opening =>
             {
                 var (left, right) = OpeningSchedule.RoomsBeside(geometry.Openings[opening.Id], rooms, plan.Rooms.Values);

@@ -284,7 +284,7 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                 .Where(component => component.Price > 0))],
             Equipment = [.. project.Floors.SelectMany(floor => floor.Active.Fixtures.Values
                     .Where(fixture => fixture.PurchasePrice > 0 && fixtureCatalog.Type(fixture.Type)?.Discipline
-                        is FixtureDiscipline.Electrical or FixtureDiscipline.Sanitary)
+                        is FixtureDiscipline.Electrics or FixtureDiscipline.Plumbing)
                     .Select(fixture => new FixturePurchase(floor.Id, fixture,
                         fixtureCatalog.Type(fixture.Type)?.Name ?? fixture.Type)))] };
 

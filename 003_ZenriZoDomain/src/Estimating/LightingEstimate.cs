@@ -41,6 +41,9 @@ public sealed record LightingCalculation(
     decimal? TargetLux, decimal? AverageLux, decimal? RequiredLumens,
     decimal? RequiredCount, decimal? RequiredWatts)
 {
+    /// <summary>Every light has its data and both the average and the target illuminance are known.</summary>
+    public bool IsComplete => MissingData == 0 && AverageLux is not null && TargetLux is not null;
+
     public static LightingCalculation Of(PlanVariant plan, Room room, DetectedRoom outline,
         FixtureCatalog catalog, Length? ceiling = null, Catalog? finishes = null)
     {

@@ -232,9 +232,9 @@ public static class Measures
         // reveals.
         var doors = faces.SelectMany(entry => plan.Walls.OpeningsIn(entry.Wall.Id)
             .Where(opening => opening.Status.IsVisibleIn(PlanView.ToBe) && opening.GoesThrough)).ToArray();
-        // DoorFrame is counted as a door here. It breaks the skirting and counts in Doors just
+        // A doorway is counted as a door here. It breaks the skirting and counts in Doors just
         // like a door leaf does.
-        var through = doors.Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.DoorFrame).ToArray();
+        var through = doors.Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.Doorway).ToArray();
         var windows = doors.Where(opening => opening.Kind == OpeningKind.Window).ToArray();
 
         // A door reveal counts in full only when the opening leads nowhere else. When a
@@ -322,7 +322,7 @@ public static class Measures
         var doors = RoomFaces.Of(plan.Walls, geometry, outline)
             .SelectMany(entry => plan.Walls.OpeningsIn(entry.Wall.Id)
                 .Where(opening => opening.Status.IsVisibleIn(PlanView.ToBe) && opening.GoesThrough))
-            .Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.DoorFrame);
+            .Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.Doorway);
         return SkirtingOf(outline, geometry, doors);
     }
 
@@ -381,7 +381,7 @@ public static class Measures
         // Heating, refrigerant, condensate and ventilation take their purchase length, not their
         // laid length.
         builder[HeatingPipeLength] = plan.Services.Routes
-            .Where(route => route.System is ServiceSystem.HeatingFloor or ServiceSystem.HeatingRadiator)
+            .Where(route => route.System is ServiceSystem.HeatingSupply or ServiceSystem.HeatingReturn)
             .Sum(route => route.PurchaseMetres(plan));
         builder[RefrigerantLength] = plan.Services.Routes.Where(route => route.System == ServiceSystem.Refrigerant)
             .Sum(route => route.PurchaseMetres(plan));
@@ -393,7 +393,7 @@ public static class Measures
         var zones = plan.Rooms.Values.SelectMany(room => ClimateCalculation.OfRoom(plan, room, floorCeiling,
             FixtureCatalog.BuiltIn(), 0d)?.FloorHeating ?? System.Array.Empty<FloorHeatingResult>()).ToArray();
         // One kit is counted per cable zone with positive area. Zones of zero area get no kit.
-        builder[FloorHeatingCableKits] = zones.Count(zone => zone.Zone.Kind == FloorHeatingKind.HeatingCable && zone.SquareMetres > 0);
+        builder[FloorHeatingCableKits] = zones.Count(zone => zone.Zone.Kind == FloorHeatingKind.Cable && zone.SquareMetres > 0);
         // The reserve is a percentage added on top of the area. For example, 10 m² with a 15
         // percent reserve gives 11.5 m².
         builder[FloorHeatingMatArea] = zones.Where(zone => zone.Zone.Kind == FloorHeatingKind.Mat)

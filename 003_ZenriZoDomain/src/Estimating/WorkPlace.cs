@@ -17,7 +17,7 @@ public readonly record struct WorkPlace
     /// Hand-written constructor and deconstructor keep the positional shape (work code, room) for
     /// construction and pattern matching.
     /// </summary>
-    public WorkPlace(string WorkCode, RoomId? Room) { this.WorkCode = WorkCode; this.Room = Room; }
+    public WorkPlace(string WorkCode, RoomId? Room = null) { this.WorkCode = WorkCode; this.Room = Room; }
 
     public void Deconstruct(out string WorkCode, out RoomId? Room) { WorkCode = this.WorkCode; Room = this.Room; }
 }

@@ -30,11 +30,11 @@ public sealed class BathroomBarrierReach
         // The extra 1 on the radius is a tolerance so shapes exactly at the limit are kept.
         var nearby = barriers.Items.Where(item =>
             item.Shape.Distance(seed) <= radius + 1
-            && item.Barrier.BottomMillimetres <= top && item.Barrier.TopMillimetres >= bottom).ToArray();
+            && (double)item.Barrier.BottomMillimetres <= top && (double)item.Barrier.TopMillimetres >= bottom).ToArray();
         // A barrier is complete when it spans the whole height band. It can then only be walked
         // around, so all such barriers share one route graph.
         var complete = nearby.Where(item =>
-            item.Barrier.BottomMillimetres <= bottom && item.Barrier.TopMillimetres >= top).ToArray();
+            (double)item.Barrier.BottomMillimetres <= bottom && (double)item.Barrier.TopMillimetres >= top).ToArray();
         this.complete = new(barriers, seed, boundary, complete.Select(item => item.Shape));
         // Each partial barrier gets its own graph plus its straight distance from the seed, which
         // serves as the walk before reaching over or under it.
@@ -53,7 +53,7 @@ public sealed class BathroomBarrierReach
             // A target that meets a barrier in its band grows by 60, so a contact reached from the
             // barrier's face still counts.
             var contact = barriers.Items.Any(item =>
-                item.Barrier.BottomMillimetres <= targetTop && item.Barrier.TopMillimetres >= targetBottom
+                (double)item.Barrier.BottomMillimetres <= targetTop && (double)item.Barrier.TopMillimetres >= targetBottom
                 && item.Shape.Intersects(target))
                 ? target.Buffer(60)
                 : target;
@@ -76,14 +76,14 @@ public sealed class BathroomBarrierReach
             // reach's band. Otherwise the route is the walk to the barrier plus a slanted reach:
             // with Reach 500, target 300 away, barrier top 1200 and target top 800, that gives 500
             // + √(300² + 400²) = 1000.
-            var over = barrier.Barrier.TopMillimetres >= top ? double.PositiveInfinity
+            var over = (double)barrier.Barrier.TopMillimetres >= top ? double.PositiveInfinity
                 : barrier.Reach + Math.Sqrt(leaveDistance * leaveDistance
-                    + Math.Pow(Math.Max(0, barrier.Barrier.TopMillimetres - targetTop), 2));
+                    + Math.Pow(Math.Max(0, (double)barrier.Barrier.TopMillimetres - targetTop), 2));
             // Reaching under works the same way from the barrier bottom. It is impossible when the
             // barrier starts at or below this reach's lower height.
-            var under = barrier.Barrier.BottomMillimetres <= bottom ? double.PositiveInfinity
+            var under = (double)barrier.Barrier.BottomMillimetres <= bottom ? double.PositiveInfinity
                 : barrier.Reach + Math.Sqrt(leaveDistance * leaveDistance
-                    + Math.Pow(Math.Max(0, targetBottom - barrier.Barrier.BottomMillimetres), 2));
+                    + Math.Pow(Math.Max(0, targetBottom - (double)barrier.Barrier.BottomMillimetres), 2));
             // A partial barrier is passable by walking round it or by reaching over or under it,
             // so each barrier takes the cheapest of those three ways before being combined with
             // the running result.
@@ -129,7 +129,7 @@ public sealed class BathroomBarrierReach
         var covered = pieces.Count == 0 ? Factory.CreatePolygon()
             : UnaryUnionNG.Union(pieces, new PrecisionModel(1000)).Buffer(0.01);
         var reaches = barriers.Items
-            .Where(item => item.Barrier.BottomMillimetres <= displayTop && item.Barrier.TopMillimetres >= displayBottom)
+            .Where(item => (double)item.Barrier.BottomMillimetres <= displayTop && (double)item.Barrier.TopMillimetres >= displayBottom)
             .Select(item => item.Shape).ToArray();
         if (reaches.Length != 0 && !covered.IsEmpty)
         {

@@ -117,7 +117,7 @@ public sealed record CeilingFinishLayout(IReadOnlyList<CeilingRegion> Regions, I
             var direction = (end - start).Normalized();
             // The line sits one unit off the face on the room side, so it crosses the ceiling
             // patches rather than running along their edge.
-            var outward = direction.LeftNormal() * (face.Side == WallSide.Outer ? 1 : -1);
+            var outward = direction.LeftNormal() * (face.Side == WallSide.Left ? 1 : -1);
             var line = new GeometryFactory().CreateLineString(
                 [
                     new Coordinate(start.X + outward.X, start.Y + outward.Y),

@@ -206,7 +206,7 @@ public static class ClimateCalculation
 
         // The logarithmic mean divides by ln(flow/return), which is zero when the two are equal,
         // so that case falls back to the arithmetic mean.
-        var delta = design.DeltaMethod == ClimateDelta.Arithmetic
+        var delta = design.DeltaMethod == RadiatorDeltaMethod.Arithmetic
             || Math.Abs((double)(flow / returnPart) - 1d) < 1e-8
             ? (flow + returnPart) / 2m
             : (flow - returnPart) / (decimal)Math.Log((double)(flow / returnPart));
@@ -225,7 +225,7 @@ public static class ClimateCalculation
         // cooking, are cut from the heatable area.
         foreach (var fixture in plan.Fixtures.Values.Where(fixture =>
             !fixture.StandsOnLegs && !fixture.Elevation.IsPositive
-            && catalog.Type(fixture.Type)?.Discipline is null or FixtureDiscipline.Plumbing or FixtureDiscipline.Cooking))
+            && catalog.Type(fixture.Type)?.Discipline is null or FixtureDiscipline.Plumbing or FixtureDiscipline.Appliance))
         {
             usable = usable.Difference(FurnitureAccessGeometry.Polygon(
                 fixture.Corners(catalog.Type(fixture.Type))));

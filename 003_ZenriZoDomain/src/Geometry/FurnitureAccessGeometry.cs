@@ -1,5 +1,6 @@
 using NetTopologySuite.Geometries;
 using ZenriZo.Domain.Model;
+using ZenriZo.Domain.Units;
 
 namespace ZenriZo.Domain.Geometry;
 
@@ -13,9 +14,9 @@ public static class FurnitureAccessGeometry
     {
         // Local frame is the fixture's: its centre at the origin, +x along the opening face, +y the depth.
         double edge = -fixture.Width.ToDouble() / 2 + (double)opening.Offset, back = fixture.Depth.ToDouble() / 2;
-        // Sliders and folding fronts sweep a rectangle behind the face, Width wide and Travel
+        // Drawers and fold-down fronts sweep a rectangle behind the face, Width wide and Travel
         // deep; hinged doors sweep a sector pivoting at the hinge edge.
-        var local = opening.Kind is FixtureOpeningKind.Slider or FixtureOpeningKind.Folding
+        var local = opening.Kind is FixtureOpeningKind.Drawer or FixtureOpeningKind.FoldDown
             ? new[]
             {
                 new Vec2(edge, back),
@@ -101,7 +102,7 @@ public static class FurnitureAccessGeometry
             Geometry ground = Polygon(wall.Outline);
             foreach (Opening opening in plan.Walls.OpeningsIn(wall.Wall).Where(opening =>
                          opening.Status.IsVisibleIn(PlanView.ToBe)
-                         && opening.Kind is OpeningKind.Door or OpeningKind.Rectangular
+                         && opening.Kind is OpeningKind.Door or OpeningKind.Doorway
                          && opening.SillHeight.Millimetres <= bottom
                          && opening.SillHeight.Millimetres + opening.Height.Millimetres >= top))
             {

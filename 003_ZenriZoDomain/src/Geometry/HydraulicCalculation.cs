@@ -17,8 +17,8 @@ public static class HydraulicCalculation
         "DOE-HDBK-1012/3-92; EPA EPANET 2.2 (2020), Darcy–Weisbach / Swamee–Jain / Dunlop";
 
     public static bool Supports(ServiceSystem system) => system is
-        ServiceSystem.WaterSupply or ServiceSystem.HotWater
-        or ServiceSystem.Sprinkler or ServiceSystem.DistrictHeating;
+        ServiceSystem.ColdWater or ServiceSystem.HotWater
+        or ServiceSystem.HeatingSupply or ServiceSystem.HeatingReturn;
 
     /// <summary>One service route. An anchor that does not resolve, or a system
     /// the model does not cover, is an issue rather than a thrown exception.</summary>
@@ -133,13 +133,13 @@ public static class HydraulicCalculation
                 var from = previous.ResolvedPoints(plan)[^1];
                 if (from.DistanceTo(route.ResolvedPoints(plan)[0]) > path.ConnectionToleranceMillimetres)
                     issues.Add(HydraulicIssue.DisconnectedPath);
-                // Sprinkler and district heating may follow each other; any other change of system
+                // Heating supply and return may follow each other; any other change of system
                 // is flagged.
                 if (previous.System != route.System
-                    && !(previous.System is ServiceSystem.Sprinkler
-                         or ServiceSystem.DistrictHeating
-                         && route.System is ServiceSystem.Sprinkler
-                         or ServiceSystem.DistrictHeating))
+                    && !(previous.System is ServiceSystem.HeatingSupply
+                         or ServiceSystem.HeatingReturn
+                         && route.System is ServiceSystem.HeatingSupply
+                         or ServiceSystem.HeatingReturn))
                     issues.Add(HydraulicIssue.MixedSystems);
             }
             var evaluation = Of(plan, route);

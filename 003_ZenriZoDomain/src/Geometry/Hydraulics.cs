@@ -32,7 +32,7 @@ public sealed record HydraulicResult(
         OutletPressureKPa is { } outlet && Design.RequiredOutletPressureKPa is { } required && outlet < required;
 }
 
-public sealed record HydraulicEvaluation(HydraulicResult Result, HydraulicIssue? Issue);
+public sealed record HydraulicEvaluation(HydraulicResult? Result, HydraulicIssue? Issue = null);
 
 public sealed record HydraulicPathResult(
     HydraulicPath Path,

@@ -14,7 +14,7 @@ public static class OutletHeight
     {
         // Only the water supply, hot water and sewer systems have authored outlet heights;
         // anything else is rejected, as is a height outside ±100 m.
-        if (system is not (ServiceSystem.WaterSupply or ServiceSystem.HotWater or ServiceSystem.Sewer)
+        if (system is not (ServiceSystem.ColdWater or ServiceSystem.HotWater or ServiceSystem.Sewer)
             || axisMillimetres is < -100000 or > 100000)
             throw new ArgumentOutOfRangeException(nameof(axisMillimetres));
         if (system != ServiceSystem.Sewer) return axisMillimetres;

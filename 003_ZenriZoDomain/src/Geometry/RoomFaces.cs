@@ -34,5 +34,5 @@ public static class RoomFaces
 
     /// <summary>A point <see cref="Probe"/> off <paramref name="face"/>, midway along it.</summary>
     private static Vec2 Inside(WallFace face) =>
-        face.PointAt(face.Length.ToDouble() / 2, face.Side == FaceSide.Left ? Probe : -Probe);
+        face.PointAt(face.Length.ToDouble() / 2, face.Side == WallSide.Left ? Probe : -Probe);
 }

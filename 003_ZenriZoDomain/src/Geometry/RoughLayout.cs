@@ -105,9 +105,9 @@ public sealed record RoughLayout(
             var chosenThickness = zone.Thickness?.ToDouble();
             var minimum = chosenThickness.GetValueOrDefault();
             var maximum = chosenThickness.GetValueOrDefault();
-            // Screed without a thickness still counts as Specified because it falls back to the
+            // Screed without a thickness still counts as Fixed because it falls back to the
             // room's screed thickness or to leveling; only other kinds are marked Assumed.
-            var basis = chosenThickness is null && zone.Kind != WorkZoneKind.Screed ? RoughBasis.Assumed : RoughBasis.Specified;
+            var basis = chosenThickness is null && zone.Kind != WorkZoneKind.Screed ? RoughBasis.Assumed : RoughBasis.Fixed;
             double volumeMetres;
             if (zone.Kind == WorkZoneKind.Plaster && resolved.Wall is { } wall)
             {
@@ -161,7 +161,7 @@ public sealed record RoughLayout(
             {
                 // Leveled screed fills from the measured floor up to finished floor level minus
                 // covering and additional layers.
-                basis = profile.IsPlane ? RoughBasis.PlanarSlope : profile.Samples > 0 ? RoughBasis.ProfiledSlope : RoughBasis.LevelBed;
+                basis = profile.IsPlane ? RoughBasis.FloorPlane : profile.Samples > 0 ? RoughBasis.FloorAverage : RoughBasis.FloorAssumed;
                 var target = (room.Rough.FinishedFloorLevel - room.Rough.CoveringThickness - room.Rough.AdditionalLayers).ToDouble();
                 // Negative values mean the floor already stands above the target; they are kept so
                 // the range shows the high spot.

@@ -1,5 +1,3 @@
-using CutPlanner.Domain;
-using CutPlanner.Optimization;
 using System.Collections.Immutable;
 
 namespace ZenriZo.Domain.Model;

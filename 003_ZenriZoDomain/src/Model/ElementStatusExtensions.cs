@@ -8,5 +8,5 @@ public static class ElementStatusExtensions
     /// other status shows in both.
     /// </summary>
     public static bool IsVisibleIn(this ElementStatus status, PlanView view)
-        => view == PlanView.Existing ? status != ElementStatus.New : status != ElementStatus.Demolished;
+        => view == PlanView.AsIs ? status != ElementStatus.New : status != ElementStatus.Demolished;
 }

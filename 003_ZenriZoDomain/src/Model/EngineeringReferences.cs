@@ -50,8 +50,8 @@ public static class EngineeringReferences
                 string.IsNullOrWhiteSpace(item.Source)) ||
             result.Outlets.Any(item => item.MinimumAxis < -100000m || item.MaximumAxis > 100000m ||
                 item.MinimumAxis > item.MaximumAxis || item.Systems.IsDefaultOrEmpty ||
-                item.Systems.Any(system => system is not (ServiceSystem.Cold or ServiceSystem.Hot or ServiceSystem.Waste)) ||
-                item.Kind != OutletReferenceKind.ThresholdAxisReference && string.IsNullOrWhiteSpace(item.Source)))
+                item.Systems.Any(system => system is not (ServiceSystem.ColdWater or ServiceSystem.HotWater or ServiceSystem.Sewer)) ||
+                item.Kind != OutletReferenceKind.Manual && string.IsNullOrWhiteSpace(item.Source)))
             throw new InvalidDataException("Engineering reference data is invalid.");
         return result;
     }

@@ -40,6 +40,9 @@ public sealed record Fixture(
 
     public BathroomEquipment? BathroomEquipment { get; init; }
 
+    /// <summary>The accessible surface of an electrical fixture, for the bathroom zone rules.</summary>
+    public ElectricalEquipmentSurfaceMaterial SurfaceMaterial { get; init; }
+
     /// <summary>Power factor - 1 for heaters/cooker, below 1 for motors (dryer).</summary>
     public decimal PowerFactor { get; init; } = 1m;
 

@@ -11,4 +11,7 @@ public enum FixtureDiscipline
     Heating,
     Electrics,
     Lighting,
+    Ventilation,
+    Communications,
+    Other,
 }

@@ -24,4 +24,16 @@ public sealed record FixtureType(
     /// drawn.
     /// </summary>
     public ImmutableArray<PlanPoint> Outline { get; init; } = [];
+
+    /// <summary>Rated power in watts; zero when unknown.</summary>
+    public decimal PowerWatts { get; init; }
+
+    /// <summary>Luminous flux in lumens; zero when unknown or not a light.</summary>
+    public decimal LuminousFluxLumens { get; init; }
+
+    /// <summary>Marks an accent light.</summary>
+    public bool AccentLight { get; init; }
+
+    /// <summary>The group code the type belongs to; null when none.</summary>
+    public string? Group { get; init; }
 }

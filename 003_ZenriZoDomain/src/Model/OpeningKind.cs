@@ -9,4 +9,5 @@ public enum OpeningKind
     Door,
     Doorway,
     Niche,
+    ExteriorDoor,
 }

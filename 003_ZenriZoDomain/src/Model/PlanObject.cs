@@ -57,7 +57,7 @@ public sealed record PlanObject(
     /// Is the element point-symmetric? Then the bounding box only depends on the
     /// size, not on the rotation.
     /// </summary>
-    public bool IsRound => this.Kind is PlanObjectKind.Column or PlanObjectKind.Vent or PlanObjectKind.FloorOpening or PlanObjectKind.SewerRiser;
+    public bool IsRound => this.Kind is PlanObjectKind.Column or PlanObjectKind.VentDuct or PlanObjectKind.FloorOpening or PlanObjectKind.SewerRiser;
 
     /// <summary>The corners of the footprint of the object.</summary>
     public IReadOnlyList<Vec2> Corners() => Footprint.Corners(this.Position.ToVec2(), Width.ToDouble(), Depth.ToDouble(), this.Rotation);

@@ -62,6 +62,13 @@ public sealed record CableRoute(
         return result;
     }
 
+    /// <summary>
+    /// The route with its start detached from its panel, the start vertex left where the panel
+    /// put it in the given plan.
+    /// </summary>
+    public CableRoute WithoutPanel(PlanVariant before) =>
+        this with { StartPanel = null, Points = Points.SetItem(0, ResolvedPoints(before)[0]) };
+
     /// <summary>The run's length in plan, summed over its segments.</summary>
     public decimal HorizontalMetres(PlanVariant plan)
     {
@@ -124,67 +131,4 @@ public sealed record CircuitLine(
 
     /// <summary>Modules taken by the circuit's breaker and protection.</summary>
     public int Modules => Circuit.BreakerModules + Circuit.ProtectionModules;
-}
-
-/// <summary>
-/// The electrical design on a plan variant: what is assigned to each circuit,
-/// how the cable runs, and which lights are linked together.
-/// </summary>
-public sealed record ElectricalPlan
-{
-    public ImmutableDictionary<CircuitId, ElectricalCircuit> Circuits { get; init; } = ImmutableDictionary<CircuitId, ElectricalCircuit>.Empty;
-    public ImmutableDictionary<CableRouteId, CableRoute> Routes { get; init; } = ImmutableDictionary<CableRouteId, CableRoute>.Empty;
-
-    /// <summary>Lights grouped under the fixture used as the key.</summary>
-    public ImmutableDictionary<FixtureId, ImmutableHashSet<FixtureId>> LightingLinks { get; init; } = ImmutableDictionary<FixtureId, ImmutableHashSet<FixtureId>>.Empty;
-
-    /// <summary>
-    /// Gives consumers to a circuit and takes them off any other. A fixture
-    /// lives on exactly one circuit, so assigning it elsewhere is a move.
-    /// </summary>
-    public ElectricalPlan Assign(CircuitId circuit, IEnumerable<FixtureId> fixtures)
-    {
-        // An unknown circuit is rejected before any change, since otherwise the fixtures would be
-        // taken off every circuit and given to none.
-        if (!Circuits.ContainsKey(circuit)) throw new ArgumentException("The electrical circuit does not exist.", nameof(circuit));
-        var assigned = fixtures.ToImmutableHashSet();
-        // An empty selection leaves the plan as it was, instead of rebuilding every circuit to no
-        // effect.
-        if (assigned.Count == 0) return this;
-        return this with
-        {
-            Circuits = Circuits.ToImmutableDictionary(
-                pair => pair.Key,
-                pair => pair.Value with { Consumers = pair.Key == circuit ? pair.Value.Consumers.Union(assigned) : pair.Value.Consumers.Except(assigned) })
-        };
-    }
-
-    public ElectricalPlan RemoveCircuit(CircuitId circuit) =>
-        this with
-        {
-            Circuits = Circuits.Remove(circuit),
-            Routes = Routes.RemoveRange(Routes.Values.Where(route => route.Circuit == circuit).Select(route => route.Id))
-        };
-
-    /// <summary>Called when fixtures are deleted, so no circuit is left pointing at nothing.</summary>
-    public ElectricalPlan RemoveFixtures(IEnumerable<FixtureId> fixtures)
-    {
-        // The input is copied once, so a lazy sequence is enumerated only a single time for all
-        // three filters.
-        var removed = fixtures.ToHashSet();
-        return this with
-        {
-            Circuits = Circuits.ToImmutableDictionary(
-                pair => pair.Key,
-                pair => pair.Value with { Consumers = pair.Value.Consumers.Except(removed) }),
-            // A cable end tied to a removed fixture has nothing to hold it.
-            Routes = Routes.RemoveRange(Routes.Values
-                .Where(route => route.StartFixture is { } s && removed.Contains(s)
-                             || route.EndFixture is { } e && removed.Contains(e))
-                .Select(route => route.Id)),
-            LightingLinks = LightingLinks
-                .Where(pair => !removed.Contains(pair.Key))
-                .ToImmutableDictionary(pair => pair.Key, pair => pair.Value.Except(removed))
-        };
-    }
 }

@@ -2,9 +2,7 @@ using System.Collections.Immutable;
 using System.Linq;
 using ZenriZo.Domain.Estimating;
 using ZenriZo.Domain.Geometry;
-using ZenriZo.Domain.Plan;
 using ZenriZo.Domain.Units;
-using ZenriZo.Domain.Walls;
 
 namespace ZenriZo.Domain.Model;
 

@@ -1,8 +1,6 @@
 using System.Collections.Immutable;
 using System.Text.Json.Serialization;
 using ZenriZo.Domain.Geometry;
-using ZenriZo.Domain.Mep;
-using ZenriZo.Domain.Materials;
 using ZenriZo.Domain.Units;
 
 namespace ZenriZo.Domain.Model;

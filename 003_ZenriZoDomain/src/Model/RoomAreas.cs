@@ -26,7 +26,7 @@ public static class RoomAreas
 	/// living space.
 	/// </summary>
 	public static bool IsLiving(RoomType type)
-		=> type is RoomType.LivingRoom or RoomType.Bedroom;
+		=> type is RoomType.Living or RoomType.Bedroom;
 
 	/// <summary>
 	/// Balconies and loggias are exactly the types given a reduced factor in TotalAreaFactors.

@@ -62,7 +62,7 @@ public sealed record RoomClimate
     public decimal Exponent { get; init; } = 1.3m;
 
     public RadiatorDeltaMethod DeltaMethod { get; init; } =
-        RadiatorDeltaMethod.EquivalentToLmtd;
+        RadiatorDeltaMethod.Logarithmic;
 
     public string RadiatorSource { get; init; } = "";
 

@@ -17,13 +17,3 @@ public sealed record ScheduleIssue(
     Guid Element,
     string Name,
     DateOnly? RequiredDate = null);
-
-/// <summary>The schedule register's two kinds of thing nothing prices.</summary>
-public enum ScheduleIssueKind
-{
-    /// <summary>A fixture mark naming no model piece it can pass through.</summary>
-    UnhostedFixture,
-
-    /// <summary>A linked-model task read and deliberately unpriced.</summary>
-    LinkedCheck
-}

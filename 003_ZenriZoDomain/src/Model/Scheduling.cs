@@ -99,29 +99,29 @@ public static class Scheduling
                     dependencies.Max(item => item.Ready));
             }
 
-            // Once a task has left NotStarted, every dependency must be Complete and carry an
+            // Once a task has left Planned, every dependency must be Complete and carry an
             // actual finish.
-            if (task.State is not RenovationTaskState.NotStarted
+            if (task.State is not RenovationTaskState.Planned
                 && dependencies.Any(item => item.State is not RenovationTaskState.Complete || item.ActualFinish is null))
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.TaskInconsistency, task.Id, task.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.CompletionUnconfirmed, task.Id, task.Name);
             }
 
             if (task.ActualStart is { } actual && dependencies.Any(item => item.ActualFinish is { } finish
                 && finish.AddDays(item.PauseDays + 1) > actual))
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.ExternalDependencyUnready, task.Id, task.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.ActualDependencyOrder, task.Id, task.Name);
             }
 
             if (task.State == RenovationTaskState.Complete
                 && (task.ActualStart is null || task.ActualFinish is null))
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.TaskInconsistency, task.Id, task.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.CompletionUnconfirmed, task.Id, task.Name);
             }
 
             if (task.PauseDays > 0 && string.IsNullOrWhiteSpace(task.Source))
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.SourceMissing, task.Id, task.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.PauseSourceMissing, task.Id, task.Name);
             }
         }
 
@@ -130,14 +130,14 @@ public static class Scheduling
             // A null MeetsTolerance is not reported as a failure. Only an explicit false is.
             if (check.MeetsTolerance == false)
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.AcceptanceFailed, check.Id, check.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.AcceptanceOutOfTolerance, check.Id, check.Name);
             }
 
             // A check with any bound needs both a measured value and a source.
             if ((check.Minimum is not null || check.Maximum is not null)
                 && (check.Measured is null || string.IsNullOrWhiteSpace(check.Source)))
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.MeasurementMissing, check.Id, check.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.AcceptanceInputMissing, check.Id, check.Name);
             }
         }
 
@@ -146,10 +146,10 @@ public static class Scheduling
             // Budget items with no linked expenses count as zero spent.
             if (spent.GetValueOrDefault(item.Id) > item.PlannedCost)
             {
-                yield return new ScheduleIssue(ScheduleIssueKind.BudgetExceeded, item.Id, item.Name);
+                yield return new ScheduleIssue(ScheduleIssueKind.ExpenseOverBudget, item.Id, item.Name);
             }
 
-            if (item.Category is CostCategory.Material or CostCategory.Equipment && item.Received < item.Quantity)
+            if (item.Category is CostCategory.Materials or CostCategory.Equipment && item.Received < item.Quantity)
             {
                 yield return new ScheduleIssue(ScheduleIssueKind.MaterialShortage, item.Id, item.Name, item.RequiredBy);
             }
@@ -157,7 +157,7 @@ public static class Scheduling
 
         foreach (var payment in control.Payments.Where(item => paid.GetValueOrDefault(item.Id) > item.Amount))
         {
-            yield return new ScheduleIssue(ScheduleIssueKind.PaymentExceeded, payment.Id, payment.Name);
+            yield return new ScheduleIssue(ScheduleIssueKind.PaymentOverpaid, payment.Id, payment.Name);
         }
     }
 }

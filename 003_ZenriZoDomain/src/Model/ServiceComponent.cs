@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using System.Linq;
-using CutPlanner.Domain.Model;
 
 namespace ZenriZo.Domain.Model;
 

@@ -18,4 +18,5 @@ public enum ServiceComponentKind
     Hatch,
     Fan,
     SupplyVent,
+    RadiatorSection,
 }

@@ -84,4 +84,5 @@ public enum TilingPattern
     /// offset at 0.
     /// </summary>
     Staggered,
+    Herringbone,
 }

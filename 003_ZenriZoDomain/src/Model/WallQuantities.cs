@@ -37,7 +37,7 @@ public static class WallQuantities
     {
         // Demolished walls are measured in the existing plan and all other statuses in the
         // proposed plan, so the geometry matches the walls being counted.
-        var view = status == ElementStatus.Demolished ? PlanView.Existing : PlanView.Proposed;
+        var view = status == ElementStatus.Demolished ? PlanView.AsIs : PlanView.ToBe;
         var geometry = WallGeometry.Build(graph, view, defaultHeight);
 
         var rows = graph.Walls.Values
@@ -48,7 +48,7 @@ public static class WallQuantities
                 // Average the two net face areas, e.g. faces of 10,000,000 and 9,000,000 mm² give
                 // 9,500,000 mm², which is 9.5 m².
                 var area = Area.FromComputed(
-                    (shape.Left.Net.SquareMillimetres + shape.Right.Net.SquareMillimetres) / 2.0);
+                    (double)(shape.Left.Net.SquareMillimetres + shape.Right.Net.SquareMillimetres) / 2.0);
                 // Volume in m³ is area times thickness in metres, e.g. 9.5 m² × 0.1 m = 0.95 m³.
                 var volume = area.SquareMetres * wall.Thickness.In(LengthUnit.Metre);
                 return (Material: wall.Material, Area: area, volume);

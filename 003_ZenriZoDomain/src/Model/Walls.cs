@@ -61,9 +61,9 @@ public sealed record Wall(
 /// <remarks>See <see cref="Wall"/>.</remarks>
 public sealed record WallSpec(
     Length Thickness,
-    WallAlignment Alignment,
-    WallMaterial Material,
-    ElementStatus Status,
+    WallAlignment Alignment = WallAlignment.Center,
+    WallMaterial Material = WallMaterial.Block,
+    ElementStatus Status = ElementStatus.Existing,
     Length? Height = null)
 {
     /// <summary>Builds a wall from this specification under an existing identity and connections.</summary>

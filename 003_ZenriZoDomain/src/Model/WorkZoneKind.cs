@@ -11,4 +11,7 @@ public enum WorkZoneKind
     Waterproofing,
     ThermalInsulation,
     AcousticInsulation,
+    Heating,
+    LevelingCompound,
+    Scan,
 }

@@ -12,4 +12,5 @@ internal sealed record FixtureDto(Guid Id, string Type, decimal X, decimal Y, de
     bool StandsOnLegs = false, decimal PurchasePrice = 0m, Guid? AttachedTo = null,
     decimal LuminousFluxLumens = 0m, bool IncludedInGeneralLighting = true,
     BathingSettings? Bathing = null, BathroomEquipment? BathroomEquipment = null,
-    List<FixtureOpening>? FurnitureOpenings = null);
+    List<FixtureOpening>? FurnitureOpenings = null,
+    ElectricalEquipmentSurfaceMaterial SurfaceMaterial = ElectricalEquipmentSurfaceMaterial.Unspecified);

@@ -58,22 +58,22 @@ internal static class WorkZoneMapping
             IsConfigured = dto.IsConfigured,
         };
         // An empty zone list keeps the empty array instead of building one from the sequence.
-        settings.Zones = dto.Zones.Count == 0
+        settings = settings with { Zones = dto.Zones.Count == 0
             ? ImmutableArray<WorkZone>.Empty
             : [.. dto.Zones.Select(zone =>
             {
                 var parsed = new WorkZone(zone.Id, zone.Name, zone.Kind, zone.Surface, zone.Code,
                     [.. zone.Outline.Select(point => PlanPoint.Mm(point.X, point.Y))]);
                 // Face and thickness are optional in the file and stay null when absent.
-                parsed.Face = zone.Face is { } face
+                parsed = parsed with { Face = zone.Face is { } face
                     ? new WallZoneFace(new WallId(face.Wall), face.Side, Length.Mm(face.Start),
                         Length.Mm(face.End), Length.Mm(face.Bottom), Length.Mm(face.Top))
-                    : null;
-                parsed.Thickness = zone.Thickness is { } thickness ? Length.Mm(thickness) : null;
-                parsed.WallUpturn = Length.Mm(zone.WallUpturn);
+                    : null };
+                parsed = parsed with { Thickness = zone.Thickness is { } thickness ? Length.Mm(thickness) : null };
+                parsed = parsed with { WallUpturn = Length.Mm(zone.WallUpturn) };
 
                 return parsed;
-            })];
+            })] };
 
         // Validation runs only on data read from a file; the null case above returns defaults
         // without it.

@@ -1,11 +1,5 @@
 namespace ZenriZo.Domain.Persistence;
 
-/// <summary>
-/// Stored form of the electrical plan, holding circuits, cable routes and lighting links as
-/// separate lists.
-/// </summary>
-internal sealed record ElectricalDto(List<CircuitDto> Circuits, List<CableRouteDto> Routes, List<LightingLinkDto> Links);
-
 internal sealed record CircuitDto(
     Guid Id,
     string Name,

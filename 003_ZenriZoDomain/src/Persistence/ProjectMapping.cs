@@ -328,7 +328,8 @@ internal static class ProjectMapping
                 fixture.IncludedInGeneralLighting,
                 fixture.Bathing,
                 fixture.BathroomEquipment,
-                [..fixture.Openings]))],
+                [..fixture.Openings],
+                fixture.SurfaceMaterial))],
         ElectricalMapping.ToDto(variant.Electrical),
         FurnitureAccessMapping.ToDto(variant.Passages),
         ServiceMapping.ToDto(variant.Services),
@@ -612,6 +613,7 @@ internal static class ProjectMapping
                         AttachedTo = fixture.AttachedTo is { } attachedTo
                             ? new FixtureId(attachedTo) : null,
                         Openings = FurnitureAccessMapping.Openings(fixture.FurnitureOpenings),
+                        SurfaceMaterial = fixture.SurfaceMaterial,
                     })).ToImmutableDictionary(),
             Electrical = ElectricalMapping.FromDto(dto.Electrical!),
             Services = ServiceMapping.FromDto(dto.Services!),
