@@ -21,17 +21,17 @@ public static partial class AlbumContent
     /// <summary>The localized title of one constructive-stage sheet.</summary>
     public static string NameOf(AlbumPart part) => part switch
     {
-        AlbumPart.Survey => Strings.AlbumSurveyPlan,
-        AlbumPart.Demolition => Strings.AlbumDemolitionPlan,
-        AlbumPart.Partitions => Strings.AlbumPartitionsPlan,
-        AlbumPart.Rooms => Strings.AlbumRoomsPlan,
-        AlbumPart.Flooring => Strings.AlbumFlooringPlan,
-        AlbumPart.WallFinish => Strings.AlbumWallFinishPlan,
-        AlbumPart.Ceilings => Strings.AlbumCeilingPlan,
-        AlbumPart.Furniture => Strings.AlbumFurniturePlan,
-        AlbumPart.Plumbing => Strings.AlbumPlumbingPlan,
-        AlbumPart.Electrics => Strings.AlbumElectricsPlan,
-        AlbumPart.Lighting => Strings.AlbumLightingPlan,
+        AlbumPart.SurveyPlan => Strings.AlbumSurveyPlan,
+        AlbumPart.DemolitionPlan => Strings.AlbumDemolitionPlan,
+        AlbumPart.PartitionsPlan => Strings.AlbumPartitionsPlan,
+        AlbumPart.RoomsPlan => Strings.AlbumRoomsPlan,
+        AlbumPart.FlooringPlan => Strings.AlbumFlooringPlan,
+        AlbumPart.WallFinishPlan => Strings.AlbumWallFinishPlan,
+        AlbumPart.CeilingPlan => Strings.AlbumCeilingPlan,
+        AlbumPart.FurniturePlan => Strings.AlbumFurniturePlan,
+        AlbumPart.PlumbingPlan => Strings.AlbumPlumbingPlan,
+        AlbumPart.ElectricsPlan => Strings.AlbumElectricsPlan,
+        AlbumPart.LightingPlan => Strings.AlbumLightingPlan,
         AlbumPart.ElectricalPoints => Strings.AlbumElectricalPoints,
         AlbumPart.ElectricalGroups => Strings.AlbumElectricalGroups,
         AlbumPart.CableRoutes => Strings.AlbumCableRoutes,
@@ -40,39 +40,39 @@ public static partial class AlbumContent
         AlbumPart.WallElevations => Strings.AlbumWallElevations,
         AlbumPart.WallAreas => Strings.AlbumWallAreas,
         AlbumPart.WallpaperCuts => Strings.AlbumWallpaperCuts,
-        AlbumPart.Coverings => Strings.AlbumCoverings,
+        AlbumPart.CoveringSchedule => Strings.AlbumCoverings,
         AlbumPart.CoveringCuts => Strings.AlbumCoveringCuts,
-        AlbumPart.Rough => Strings.SheetRough,
+        AlbumPart.RoughPlan => Strings.SheetRough,
         AlbumPart.RoughSchedule => Strings.AlbumRoughSchedule,
         AlbumPart.CeilingSchedule => Strings.AlbumCeilingSchedule,
-        AlbumPart.CableDesign => Strings.AlbumCableDesign,
+        AlbumPart.CableDesignSchedule => Strings.AlbumCableDesign,
         AlbumPart.LightingSchedule => Strings.AlbumLightingSchedule,
-        AlbumPart.Bathroom => Strings.AlbumBathroom,
-        AlbumPart.Access => Strings.AccessAlbum,
-        AlbumPart.Services => Strings.ServiceAlbum,
-        AlbumPart.ServiceParts => Strings.ServicePartsAlbum,
-        AlbumPart.Climate => Strings.ClimateAlbum,
-        AlbumPart.FloorHeating => Strings.HeatFloorAlbum,
-        AlbumPart.Budget => Strings.ControlBudget,
-        AlbumPart.Expenses => Strings.ControlExpenses,
-        AlbumPart.Payments => Strings.ControlPayments,
-        AlbumPart.Offers => Strings.ControlOffers,
-        AlbumPart.Tasks => Strings.ControlTasks,
-        AlbumPart.Acceptance => Strings.ControlAcceptance,
-        AlbumPart.Journal => Strings.ControlJournal,
-        AlbumPart.Photos => Strings.ControlPhotosAlbum,
-        AlbumPart.Comparison => Strings.ControlComparison,
-        AlbumPart.Versions => Strings.ControlVersions,
-        AlbumPart.Checks => Strings.RulesTitle,
-        AlbumPart.Makers => Strings.MakerTitle,
-        AlbumPart.Palette => Strings.PaletteTitle,
-        AlbumPart.Hydraulic => Strings.HydraulicHeading,
+        AlbumPart.BathroomSchedule => Strings.AlbumBathroom,
+        AlbumPart.FurnitureAccessSchedule => Strings.AccessAlbum,
+        AlbumPart.ServiceRoutesSchedule => Strings.ServiceAlbum,
+        AlbumPart.ServiceComponentsSchedule => Strings.ServicePartsAlbum,
+        AlbumPart.ClimateSchedule => Strings.ClimateAlbum,
+        AlbumPart.FloorHeatingSchedule => Strings.HeatFloorAlbum,
+        AlbumPart.BudgetSchedule => Strings.ControlBudget,
+        AlbumPart.ExpenseSchedule => Strings.ControlExpenses,
+        AlbumPart.PaymentSchedule => Strings.ControlPayments,
+        AlbumPart.ContractorOffers => Strings.ControlOffers,
+        AlbumPart.WorkSchedule => Strings.ControlTasks,
+        AlbumPart.AcceptanceSchedule => Strings.ControlAcceptance,
+        AlbumPart.RenovationJournal => Strings.ControlJournal,
+        AlbumPart.RenovationPhotos => Strings.ControlPhotosAlbum,
+        AlbumPart.VariantComparison => Strings.ControlComparison,
+        AlbumPart.ProjectVersions => Strings.ControlVersions,
+        AlbumPart.PlanChecksSchedule => Strings.RulesTitle,
+        AlbumPart.FurnitureMakerSchedule => Strings.MakerTitle,
+        AlbumPart.PaletteSchedule => Strings.PaletteTitle,
+        AlbumPart.HydraulicSchedule => Strings.HydraulicHeading,
         AlbumPart.Explication => Strings.AlbumExplication,
         AlbumPart.FloorSchedule => Strings.AlbumFloorSchedule,
         AlbumPart.FinishSchedule => Strings.AlbumFinishSchedule,
         AlbumPart.Equipment => Strings.AlbumEquipment,
-        AlbumPart.QuantitiesDemolition => Strings.QuantitiesDemolition,
-        AlbumPart.QuantitiesPartitions => Strings.QuantitiesPartitions,
+        AlbumPart.Demolition => Strings.QuantitiesDemolition,
+        AlbumPart.Partitions => Strings.QuantitiesPartitions,
         AlbumPart.Estimate => Strings.AlbumEstimate,
         AlbumPart.LinearCuts => Strings.AlbumLinearCuts,
         AlbumPart.Windows => Strings.AlbumWindows,
@@ -111,7 +111,7 @@ public static partial class AlbumContent
         // Pages follow the order of the selected parts. Each part appends all of its pages before
         // the next part starts, and a part selected twice prints twice.
         foreach (var part in options.Parts)
-            if (part == AlbumPart.Photos)
+            if (part == AlbumPart.RenovationPhotos)
             {
                 // Every recorded photo and every expense receipt printed whole
                 // — no plan, no tables.
@@ -128,7 +128,7 @@ public static partial class AlbumContent
                             new RenovationJournal(Guid.NewGuid(), expense.Date, JournalKind.Note, expense.Name,
                                 expense.Payee, expense.Note), content, 1));
             }
-            else if (part == AlbumPart.Tasks)
+            else if (part == AlbumPart.WorkSchedule)
             {
                 // The task table, then the chart in slices of 28 tasks by start
                 // date, so the bars stay readable.
@@ -244,18 +244,18 @@ public static partial class AlbumContent
     /// <summary>The plan sheet a part prints on its pages, when it IS a plan part.</summary>
     private static SheetKind? PlanSheetOf(AlbumPart part) => part switch
     {
-        AlbumPart.Survey => SheetKind.Survey,
-        AlbumPart.Demolition => SheetKind.Demolition,
-        AlbumPart.Partitions => SheetKind.Partitions,
-        AlbumPart.Rooms => SheetKind.Rooms,
-        AlbumPart.Flooring => SheetKind.Flooring,
-        AlbumPart.WallFinish => SheetKind.WallFinish,
-        AlbumPart.Ceilings => SheetKind.Ceilings,
-        AlbumPart.Furniture => SheetKind.Furniture,
-        AlbumPart.Plumbing => SheetKind.Plumbing,
-        AlbumPart.Electrics => SheetKind.Electrics,
-        AlbumPart.Lighting => SheetKind.Lighting,
-        AlbumPart.Rough => SheetKind.Rough,
+        AlbumPart.SurveyPlan => SheetKind.Survey,
+        AlbumPart.DemolitionPlan => SheetKind.Demolition,
+        AlbumPart.PartitionsPlan => SheetKind.Partitions,
+        AlbumPart.RoomsPlan => SheetKind.Rooms,
+        AlbumPart.FlooringPlan => SheetKind.Flooring,
+        AlbumPart.WallFinishPlan => SheetKind.WallFinish,
+        AlbumPart.CeilingPlan => SheetKind.Ceilings,
+        AlbumPart.FurniturePlan => SheetKind.Furniture,
+        AlbumPart.PlumbingPlan => SheetKind.Plumbing,
+        AlbumPart.ElectricsPlan => SheetKind.Electrics,
+        AlbumPart.LightingPlan => SheetKind.Lighting,
+        AlbumPart.RoughPlan => SheetKind.Rough,
         _ => null,
     };
 
@@ -266,8 +266,8 @@ public static partial class AlbumContent
         AlbumPart.Explication => ExplicationTable(project),
         AlbumPart.FloorSchedule => FloorScheduleTable(project),
         AlbumPart.FinishSchedule => FinishScheduleTable(project),
-        AlbumPart.QuantitiesDemolition => QuantityTable(project, ElementStatus.Existing, part, materials),
-        AlbumPart.QuantitiesPartitions => QuantityTable(project, ElementStatus.New, part, materials),
+        AlbumPart.Demolition => QuantityTable(project, ElementStatus.Existing, part, materials),
+        AlbumPart.Partitions => QuantityTable(project, ElementStatus.New, part, materials),
         AlbumPart.Estimate => EstimateTable(project, estimate.Value, withPrices),
         AlbumPart.Windows => WindowTable(project),
         AlbumPart.Doors => DoorTable(project),
@@ -279,28 +279,28 @@ public static partial class AlbumContent
         AlbumPart.FurnitureSchedule => FurnitureTable(project, withPrices),
         AlbumPart.WallAreas => WallAreasTable(project),
         AlbumPart.WallpaperCuts => WallpaperTable(estimate.Value),
-        AlbumPart.Coverings => CoveringTable(estimate.Value),
+        AlbumPart.CoveringSchedule => CoveringTable(estimate.Value),
         AlbumPart.CoveringCuts => CoveringCutsTable(estimate.Value),
         AlbumPart.RoughSchedule => RoughTable(project),
         AlbumPart.CeilingSchedule => CeilingTable(project),
-        AlbumPart.CableDesign => CableDesignTable(project),
+        AlbumPart.CableDesignSchedule => CableDesignTable(project),
         AlbumPart.LightingSchedule => LightingTable(project),
-        AlbumPart.Bathroom => BathroomTable(project),
-        AlbumPart.Access => FurnitureAccessTable(project),
-        AlbumPart.Services => ServicesTable(project),
-        AlbumPart.ServiceParts => ServiceComponentsTable(project, withPrices),
-        AlbumPart.Climate => ClimateTable(project),
-        AlbumPart.FloorHeating => FloorHeatingTable(project),
+        AlbumPart.BathroomSchedule => BathroomTable(project),
+        AlbumPart.FurnitureAccessSchedule => FurnitureAccessTable(project),
+        AlbumPart.ServiceRoutesSchedule => ServicesTable(project),
+        AlbumPart.ServiceComponentsSchedule => ServiceComponentsTable(project, withPrices),
+        AlbumPart.ClimateSchedule => ClimateTable(project),
+        AlbumPart.FloorHeatingSchedule => FloorHeatingTable(project),
         // The renovation control's bookkeeping and execution tables.
-        AlbumPart.Budget or AlbumPart.Expenses or AlbumPart.Payments or AlbumPart.Offers
-            or AlbumPart.Tasks or AlbumPart.Acceptance or AlbumPart.Journal
-            or AlbumPart.Comparison or AlbumPart.Versions
+        AlbumPart.BudgetSchedule or AlbumPart.ExpenseSchedule or AlbumPart.PaymentSchedule or AlbumPart.ContractorOffers
+            or AlbumPart.WorkSchedule or AlbumPart.AcceptanceSchedule or AlbumPart.RenovationJournal
+            or AlbumPart.VariantComparison or AlbumPart.ProjectVersions
             => RenovationReports.Table(project, part, withPrices),
         // The reports of the plan checks, furniture makers, palette and hydraulics.
-        AlbumPart.Checks => PlanChecksReport.Of(project),
-        AlbumPart.Makers => FurnitureMakerReport.Of(project),
-        AlbumPart.Palette => PaletteReport.Of(project),
-        AlbumPart.Hydraulic => HydraulicReport.Of(project),
+        AlbumPart.PlanChecksSchedule => PlanChecksReport.Of(project),
+        AlbumPart.FurnitureMakerSchedule => FurnitureMakerReport.Of(project),
+        AlbumPart.PaletteSchedule => PaletteReport.Of(project),
+        AlbumPart.HydraulicSchedule => HydraulicReport.Of(project),
         _ => MaterialTable(estimate.Value, withPrices),
     };
 }

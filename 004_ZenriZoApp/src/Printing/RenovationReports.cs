@@ -27,7 +27,7 @@ public static class RenovationReports
 
         switch (part)
         {
-            case AlbumPart.RenovationControl:
+            case AlbumPart.BudgetSchedule:
                 // The last figure counts budget lines that have a quantity but a zero unit price.
                 // Hiding prices does not hide this count.
                 rows.Add(ReportRow.Heading(Format(
@@ -44,7 +44,7 @@ public static class RenovationReports
                         [ViewModels.RenovationControlViewModel.CategoryName(item.Category),
                             item.Supplier, item.Link, Date(item.RequiredBy), TaskName(item.Task)])])));
                 break;
-            case AlbumPart.RenovationExpenses:
+            case AlbumPart.ExpenseSchedule:
                 rows.AddRange(control.Expenses.OrderBy(item => item.Date).Select(item =>
                     new ReportRow([item.Name, $"{Date(item.Date)} · " +
                         $"{ViewModels.RenovationControlViewModel.CategoryName(item.Category)} · {Price(item.Amount)}",
@@ -55,13 +55,13 @@ public static class RenovationReports
                             ?? Strings.ControlUnlinked,
                             Format(Strings.ControlPhotoCount, item.Receipt is null ? 0 : 1)])])));
                 break;
-            case AlbumPart.RenovationPayments:
+            case AlbumPart.PaymentSchedule:
                 rows.AddRange(control.Payments.OrderBy(item => item.Due).Select(item =>
                     new ReportRow([item.Name, Format(
                         Strings.ControlPaymentRow, Date(item.Due), Price(item.Amount),
                         Price(control.Paid(item.Id)), item.Payee), TaskName(item.Task)])));
                 break;
-            case AlbumPart.RenovationOffers:
+            case AlbumPart.ContractorOffers:
                 rows.Add(ReportRow.Heading(Strings.ControlOfferScope));
                 // Offers are grouped by scope, then labour-only before materials-included (false
                 // sorts first), then cheapest first. For example, two labour-only offers of 800
@@ -74,7 +74,7 @@ public static class RenovationReports
                             item.IncludesMaterials
                                 ? Strings.ControlMaterialsIncluded : Strings.ControlLabourOnly), item.Notes])));
                 break;
-            case AlbumPart.RenovationSchedule:
+            case AlbumPart.WorkSchedule:
                 rows.Add(ReportRow.Heading(Strings.ControlScheduleScope));
                 rows.AddRange(control.Tasks.OrderBy(item => item.Start).Select(item =>
                     new ReportRow([item.Name, Format(Strings.ControlTaskReport,
@@ -83,7 +83,7 @@ public static class RenovationReports
                         string.Join(System.Environment.NewLine,
                         [item.Assignee, item.Source, string.Join(", ", item.Dependencies.Select(id => TaskName(id)))])])));
                 break;
-            case AlbumPart.RenovationAcceptance:
+            case AlbumPart.AcceptanceSchedule:
                 rows.Add(ReportRow.Heading(Strings.ControlAcceptanceScope));
                 // Acceptance rows keep their stored order. A missing bound or measurement prints
                 // as an em dash, and an unknown tolerance result reads as not measured, not as a
@@ -108,7 +108,7 @@ public static class RenovationReports
                         Location(project, item)), string.Join(System.Environment.NewLine,
                         [TaskName(item.Task), item.Note])])));
                 break;
-            case AlbumPart.RenovationComparison:
+            case AlbumPart.VariantComparison:
                 rows.Add(ReportRow.Heading(Strings.ControlComparisonScope));
                 // Each floor gets its own heading, followed by the comparison rows for that
                 // floor's variants.
@@ -121,7 +121,7 @@ public static class RenovationReports
                 }
 
                 break;
-            case AlbumPart.RenovationVersions:
+            case AlbumPart.ProjectVersions:
                 rows.Add(ReportRow.Heading(Strings.ControlVersionScope));
                 // Versions are ordered by creation time but shown in local time with minutes, so
                 // two versions in the same minute print identical stamps.
@@ -136,15 +136,15 @@ public static class RenovationReports
         // list problems.
         rows.AddRange(Scheduling.Issues(control).Where(issue => part switch
         {
-            AlbumPart.RenovationControl => issue.Kind is ScheduleIssueKind.BudgetWithoutTask
+            AlbumPart.BudgetSchedule => issue.Kind is ScheduleIssueKind.BudgetWithoutTask
                 or ScheduleIssueKind.ExpenseWithoutBudget,
-            AlbumPart.RenovationExpenses => issue.Kind is ScheduleIssueKind.ExpenseWithoutBudget
+            AlbumPart.ExpenseSchedule => issue.Kind is ScheduleIssueKind.ExpenseWithoutBudget
                 or ScheduleIssueKind.PaymentWithoutExpense,
-            AlbumPart.RenovationPayments => issue.Kind is ScheduleIssueKind.PaymentWithoutExpense,
-            AlbumPart.RenovationSchedule => issue.Kind is ScheduleIssueKind.SingleDateTask
+            AlbumPart.PaymentSchedule => issue.Kind is ScheduleIssueKind.PaymentWithoutExpense,
+            AlbumPart.WorkSchedule => issue.Kind is ScheduleIssueKind.SingleDateTask
                 or ScheduleIssueKind.InvalidSchedule or ScheduleIssueKind.CircularDependency
                 or ScheduleIssueKind.SelfDependency,
-            AlbumPart.RenovationAcceptance => issue.Kind is ScheduleIssueKind.AcceptanceWithoutTask
+            AlbumPart.AcceptanceSchedule => issue.Kind is ScheduleIssueKind.AcceptanceWithoutTask
                 or ScheduleIssueKind.AcceptanceOutsideTolerance,
             _ => false,
         }).Select(issue =>

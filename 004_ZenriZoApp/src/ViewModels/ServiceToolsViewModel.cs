@@ -245,9 +245,9 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
     /// text ignores.
     /// </summary>
     public static string ServiceIssueText(ZenriZo.Domain.Checks.ServiceIssue issue)
-        => issue.Kind != ZenriZo.Domain.Checks.ProblemKind.ServiceSlopeUnmet
+        => issue.Kind != ZenriZo.Domain.Checks.ProblemKind.ServiceSlope
             ? ProblemsViewModel.Describe(new ZenriZo.Domain.Checks.Problem(issue.Kind,
-                ZenriZo.Domain.Checks.Severity.Info, "", default(Vec2)))
+                ZenriZo.Domain.Checks.Severity.Notice, "", default(Vec2)))
             : string.Format(CultureInfo.CurrentCulture, Resources.Strings.ServiceSlopeProblem,
                 issue.Segment, issue.RequiredDrop, issue.AvailableDrop);
 
