@@ -31,7 +31,7 @@ public static partial class AlbumContent
             rows.Add(ReportRow.Heading(floor.Name));
             var variant = floor.Active;
             // Outlines are detected once per floor and reused for every room on it.
-            var outlines = RoomDetection.Detect(variant.Walls, PlanView.Area);
+            var outlines = RoomDetection.Detect(variant.Walls, PlanView.ToBe);
             // Rooms are sorted by their display name in the current culture so the printed order
             // follows what the user reads, not the storage order.
             foreach (var room in variant.Rooms.Values.OrderBy(
@@ -233,7 +233,7 @@ public static partial class AlbumContent
 
             // Here rows follow the detected outlines, so a record with no outline is not listed,
             // and an outline with no matching record is skipped.
-            foreach (var outline in RoomDetection.Detect(floor.Active.Walls, PlanView.Area))
+            foreach (var outline in RoomDetection.Detect(floor.Active.Walls, PlanView.ToBe))
             {
                 var room = RoomDetection.RecordOf(outline, floor.Active.Rooms.Values);
                 if (room is null)

@@ -18,7 +18,7 @@ public static partial class AlbumContent
         FixtureCatalog catalog = FixtureCatalog.Of(project);
         var disciplines = new HashSet<FixtureDiscipline>(
         [
-            FixtureDiscipline.Electrical,
+            FixtureDiscipline.Electrics,
             FixtureDiscipline.Lighting,
         ]);
         var lines = FixtureSchedule.Of(project, catalog, disciplines);
@@ -182,7 +182,7 @@ public static partial class AlbumContent
         [
             FixtureDiscipline.Heating,
             FixtureDiscipline.Plumbing,
-            FixtureDiscipline.Fitting,
+            FixtureDiscipline.Appliance,
         ]);
         var lines = FixtureSchedule.Of(project, catalog, disciplines);
         // Equipment is merged by floor, room number, room, type and size, so identical items in
@@ -234,7 +234,7 @@ public static partial class AlbumContent
         var lines = FixtureSchedule.Of(
             project,
             FixtureCatalog.Of(project),
-            new HashSet<FixtureDiscipline>([FixtureDiscipline.Furniture, FixtureDiscipline.Fitting]));
+            new HashSet<FixtureDiscipline>([FixtureDiscipline.Furniture, FixtureDiscipline.Appliance]));
         // Furniture is listed one row per item, with a count of 1, and is not merged like
         // equipment.
         var rows = FixturesByFloor(project, lines, line => new ReportRow(

@@ -145,7 +145,7 @@ public static partial class AlbumContent
                 // One elevation page per wall of each detected room that has
                 // a room record.
                 foreach (var floor in project.Floors)
-                    foreach (var outline in RoomDetection.Detect(floor.Active.Walls, PlanView.Detected))
+                    foreach (var outline in RoomDetection.Detect(floor.Active.Walls, PlanView.ToBe))
                     {
                         // Detected outlines that match no room record are skipped. Such rooms get
                         // no elevation pages.

@@ -22,14 +22,13 @@ public static class FurnitureMakerReport
         {
             var plan = floor.Active;
             rows.Add(ReportRow.Heading($"{floor.Name} · {plan.Name}"));
-            var geometry = WallGeometry.Build(plan.Walls, PlanView.Plan, floor.CeilingHeight);
-            // Only joinery and client fixtures are listed; a fixture whose type is missing from
-            // the catalog is dropped, because the null discipline matches neither pattern. Sorting
+            var geometry = WallGeometry.Build(plan.Walls, PlanView.ToBe, floor.CeilingHeight);
+            // Only furniture is listed; a fixture whose type is missing from the catalog is
+            // dropped, because the null discipline does not match the pattern. Sorting
             // is ordinal by label or catalog name, so the order does not follow the current
             // culture.
             foreach (var fixture in plan.Fixtures.Values
-                .Where(item => catalog.Type(item.Type)?.Discipline is FixtureDiscipline.Joinery
-                    or FixtureDiscipline.Client)
+                .Where(item => catalog.Type(item.Type)?.Discipline is FixtureDiscipline.Furniture)
                 .OrderBy(item => item.Label ?? catalog.Type(item.Type)?.Name,
                     StringComparer.Ordinal))
             {

@@ -136,16 +136,16 @@ public static class RenovationReports
         // list problems.
         rows.AddRange(Scheduling.Issues(control).Where(issue => part switch
         {
-            AlbumPart.BudgetSchedule => issue.Kind is ScheduleIssueKind.BudgetWithoutTask
-                or ScheduleIssueKind.ExpenseWithoutBudget,
-            AlbumPart.ExpenseSchedule => issue.Kind is ScheduleIssueKind.ExpenseWithoutBudget
-                or ScheduleIssueKind.PaymentWithoutExpense,
-            AlbumPart.PaymentSchedule => issue.Kind is ScheduleIssueKind.PaymentWithoutExpense,
-            AlbumPart.WorkSchedule => issue.Kind is ScheduleIssueKind.SingleDateTask
-                or ScheduleIssueKind.InvalidSchedule or ScheduleIssueKind.CircularDependency
-                or ScheduleIssueKind.SelfDependency,
-            AlbumPart.AcceptanceSchedule => issue.Kind is ScheduleIssueKind.AcceptanceWithoutTask
-                or ScheduleIssueKind.AcceptanceOutsideTolerance,
+            AlbumPart.BudgetSchedule => issue.Kind is ScheduleIssueKind.ExpenseOverBudget
+                or ScheduleIssueKind.MaterialShortage,
+            AlbumPart.ExpenseSchedule => issue.Kind is ScheduleIssueKind.ExpenseOverBudget
+                or ScheduleIssueKind.PaymentOverpaid,
+            AlbumPart.PaymentSchedule => issue.Kind is ScheduleIssueKind.PaymentOverpaid,
+            AlbumPart.WorkSchedule => issue.Kind is ScheduleIssueKind.DependencyOrder
+                or ScheduleIssueKind.ActualDependencyOrder or ScheduleIssueKind.CompletionUnconfirmed
+                or ScheduleIssueKind.PauseSourceMissing,
+            AlbumPart.AcceptanceSchedule => issue.Kind is ScheduleIssueKind.AcceptanceOutOfTolerance
+                or ScheduleIssueKind.AcceptanceInputMissing,
             _ => false,
         }).Select(issue =>
             ReportRow.Heading(RenovationControlViewModel.DescribeIssue(issue))));

@@ -161,7 +161,7 @@ public sealed class WallElevationPage : IAlbumPage
             double lift = cut.Elevation.ToDouble();
             // A zero elevation on equipment is read as unset. The fixture is placed at the local
             // ceiling height, or at the sheet height when no ceiling region covers its point.
-            if (type is { Discipline: FixtureDiscipline.Equipment } && lift == 0)
+            if (type is { Discipline: FixtureDiscipline.Lighting } && lift == 0)
             {
                 // Без заданной отметки прибор поднимается к потолку
                 // помещения в своей точке.
@@ -171,7 +171,7 @@ public sealed class WallElevationPage : IAlbumPage
                 lift = ceilingRegion is null ? height : ceilingRegion.Height.ToDouble();
             }
 
-            if (type?.Discipline is FixtureDiscipline.Utility or FixtureDiscipline.Equipment)
+            if (type?.Discipline is FixtureDiscipline.Electrics or FixtureDiscipline.Lighting)
             {
                 // Point-like fixtures are drawn only when their anchor lies on the face and no
                 // higher than the sheet.

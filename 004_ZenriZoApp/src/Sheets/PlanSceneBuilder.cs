@@ -311,7 +311,7 @@ public sealed class PlanSceneBuilder
             {
             // Room outlines come from the master view of the wall graph, not from the sheet's
             // view.
-            var detectedRooms = RoomDetection.Detect(plan.Walls, PlanView.Master);
+            var detectedRooms = RoomDetection.Detect(plan.Walls, PlanView.ToBe);
             var labels = new RoomLabels(plan, detectedRooms, ceilingHeight, catalog);
             Rooms.AddRange(detectedRooms.Select(outline =>
             {
@@ -429,8 +429,8 @@ public sealed class PlanSceneBuilder
             ServiceRoutes.Clear();
             // Service routes are drawn only on engineering sheets that do not also show
             // architecture.
-            if (sheet.Fixtures.Contains(FixtureDiscipline.Engineering) &&
-                !sheet.Fixtures.Contains(FixtureDiscipline.Architecture))
+            if (sheet.Fixtures.Contains(FixtureDiscipline.Plumbing) &&
+                !sheet.Fixtures.Contains(FixtureDiscipline.Furniture))
             {
                 // Pressure routes come before gravity routes, so gravity lines are drawn on top.
                 // The original index is kept for label staggering.
@@ -536,14 +536,14 @@ public sealed class PlanSceneBuilder
             // Fixtures whose type is not in the catalog count as architecture when the sheet's
             // disciplines are checked.
             foreach (var fixture in plan.Fixtures.Values.Where(fixture =>
-                sheet.Fixtures.Contains(fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Architecture)))
+                sheet.Fixtures.Contains(fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Furniture)))
                 foreach (var opening in fixture.Openings)
                     ServiceZones.Add(new PolylineItem(
                         FurnitureAccessGeometry.Opening(fixture, opening)
                             .Select(WallItem.ToPoint).ToArray(), true,
                         accessStyle with { Color = SKColors.DarkOrange })
                     { IsSelectable = false });
-            if (sheet.Fixtures.Contains(FixtureDiscipline.Architecture))
+            if (sheet.Fixtures.Contains(FixtureDiscipline.Furniture))
                 foreach (var passage in plan.Passages)
                 {
                     ServiceZones.Add(new PolylineItem(
@@ -563,7 +563,7 @@ public sealed class PlanSceneBuilder
             // A service zone is drawn only for fixtures with a positive service depth.
             foreach (var fixture in plan.Fixtures.Values.Where(fixture =>
                 fixture.ServiceDepth.IsPositive && sheet.Fixtures.Contains(
-                    fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Architecture)))
+                    fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Furniture)))
                 ServiceZones.Add(new PolylineItem(fixture.ServiceZone()
                     .Select(point => WallItem.ToPoint(point)).ToArray(), true, accessStyle)
                 { IsSelectable = false });
@@ -571,7 +571,7 @@ public sealed class PlanSceneBuilder
             Fixtures.AddRange(plan.Fixtures.Values.Select(fixture =>
                     (fixture, type: fixtureTypes.Type(fixture.Type)))
                 .Select(entry => (entry.fixture, entry.type,
-                    discipline: entry.type?.Discipline ?? FixtureDiscipline.Architecture))
+                    discipline: entry.type?.Discipline ?? FixtureDiscipline.Furniture))
                 .Where(entry => sheet.Fixtures.Contains(entry.discipline) ||
                     sheet.BackgroundFixtures.Contains(entry.discipline))
                 .OrderBy(entry => sheet.Fixtures.Contains(entry.discipline))

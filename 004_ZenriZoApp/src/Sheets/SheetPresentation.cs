@@ -10,7 +10,7 @@ using ZenriZo.Domain.Model;
 public sealed record SheetPresentation(PlanView View, bool ShowRooms, bool ShowSurveyMarks, ElementStatus? Emphasised)
 {
     /// <summary>Demolition: existing only; Rooms and Survey Marks stay with the active plan.</summary>
-    public static readonly SheetPresentation Survey = new(PlanView.Demolition, ShowRooms: false, ShowSurveyMarks: true, Emphasised: null);
+    public static readonly SheetPresentation Survey = new(PlanView.AsIs, ShowRooms: false, ShowSurveyMarks: true, Emphasised: null);
 
     /// <summary>Finish plan: pale grey hatching behind rather than solid walls. Null means the standing plan.</summary>
     public FinishSurface? Finishes { get; init; }
@@ -34,7 +34,7 @@ public sealed record SheetPresentation(PlanView View, bool ShowRooms, bool ShowS
     public ImmutableHashSet<FixtureDiscipline> BackgroundFixtures { get; init; } = ImmutableHashSet.Create<FixtureDiscipline>();
 
     /// <summary>Whether either electrical fixture discipline is presented, so a device can be selected at all (Sheets only).</summary>
-    public bool ShowsElectrical => Fixtures.Contains(FixtureDiscipline.Electrical) || Fixtures.Contains(FixtureDiscipline.Communications);
+    public bool ShowsElectrical => Fixtures.Contains(FixtureDiscipline.Electrics) || Fixtures.Contains(FixtureDiscipline.Communications);
 
     /// <summary>A named Sheet's annotations and select-to-edit layer. Null models the standing plan and every untagged annotation.</summary>
     public CustomSheetId? CustomSheet { get; init; }
@@ -44,11 +44,11 @@ public sealed record SheetPresentation(PlanView View, bool ShowRooms, bool ShowS
     /// sets are chosen by the caller.
     /// </summary>
     private static SheetPresentation FixtureSheet(ImmutableHashSet<FixtureDiscipline> shown, ImmutableHashSet<FixtureDiscipline> background) =>
-        new(PlanView.Fixtures, ShowRooms: false, ShowSurveyMarks: false, Emphasised: null) { Fixtures = shown, BackgroundFixtures = background };
+        new(PlanView.ToBe, ShowRooms: false, ShowSurveyMarks: false, Emphasised: null) { Fixtures = shown, BackgroundFixtures = background };
 
     /// <summary>A named Sheet, presenting Rooms only when its chosen plan is the fixture plan.</summary>
     public static SheetPresentation ForCustom(CustomSheet sheet) =>
-        new(sheet.View, ShowRooms: sheet.View == PlanView.Fixtures, ShowSurveyMarks: false, Emphasised: null) { CustomSheet = sheet.Id };
+        new(sheet.View, ShowRooms: sheet.View == PlanView.ToBe, ShowSurveyMarks: false, Emphasised: null) { CustomSheet = sheet.Id };
 
     /// <summary>Whether a note belongs on this presentation: the Sheet's own group, or — on a presentation showing Survey Marks — the untagged one.</summary>
     public bool ShowsNote(PlanNote note) => CustomSheet is { } own

@@ -182,7 +182,7 @@ public sealed partial class CeilingZonesViewModel : ObservableObject
             || zone.Outline.Any(point => Math.Abs(point.X) > 1000000000m || Math.Abs(point.Y) > 1000000000m)
             || !RoughLayout.Polygon(zone.Outline).IsValid
             || RoughLayout.Polygon(zone.Outline).Area <= 0
-            || RoomDetection.OutlineOf(room, RoomDetection.Detect(request.Document.Walls, PlanView.Architectural)) is not { } footprint
+            || RoomDetection.OutlineOf(room, RoomDetection.Detect(request.Document.Walls, PlanView.ToBe)) is not { } footprint
             || RoughLayout.Polygon(zone.Outline).Intersection(SurfaceLayout.Footprint(footprint)).Area <= 0)
         {
             Error = Strings.CeilingInvalid;

@@ -236,12 +236,12 @@ public sealed partial class ElectricalViewModel : ObservableObject
     {
         if (SelectedCircuit is { } circuit)
         {
-            // Only fixtures still in the plan whose catalog type is Device, Power or Utilities are
+            // Only fixtures still in the plan whose catalog type is electrics, an appliance or communications are
             // assigned. Others, and unknown types, are dropped without an error.
             var selected = context.SelectedTags<FixtureId>()
                 .Where(id => context.Document.Plan.Fixtures.TryGetValue(id, out var fixture)
                     && FixtureCatalog.Of(context.Document.Project).Type(fixture.Type)?.Discipline
-                        is FixtureDiscipline.Device or FixtureDiscipline.Power or FixtureDiscipline.Utilities)
+                        is FixtureDiscipline.Electrics or FixtureDiscipline.Appliance or FixtureDiscipline.Communications)
                 .ToArray();
             Change(plan => plan.Assign(circuit.Value, selected));
         }

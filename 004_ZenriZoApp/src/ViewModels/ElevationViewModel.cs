@@ -40,7 +40,7 @@ public sealed partial class ElevationViewModel : ObservableObject
 		// Elevations come only from detected outlines that match a room record; an outline with no
 		// record adds nothing. Numbers restart at 1 for each room, following the order
 		// WallFinishLayout returns.
-		var elevations = RoomDetection.Detect(current.Walls, PlanView.Plan)
+		var elevations = RoomDetection.Detect(current.Walls, PlanView.ToBe)
 			.SelectMany(outline => RoomDetection.RecordOf(outline, current.Plan.Rooms.Values) is { } room
 				? WallFinishLayout.OfRoom(current.Plan, room, outline, floor.CeilingHeight, catalog)
 					.Select((elevation, index) => (Room: room, Outline: outline, Elevation: elevation, Number: index + 1))

@@ -80,7 +80,7 @@ public sealed partial class FixturePropertiesViewModel : ObservableObject
             // empty selection would get the heater caption.
             return fixtures.Length > 0
                 && fixtures.All(id => Catalog.Type(document().Plan.Fixtures[id].Type)?.Discipline
-                    == FixtureDiscipline.HeatingCooling)
+                    == FixtureDiscipline.Heating)
                 ? Strings.ClimateInstalledHeaterPower
                 : Strings.FixturePower;
         }
@@ -174,8 +174,8 @@ public sealed partial class FixturePropertiesViewModel : ObservableObject
         // Bathroom data is only shown for exactly one selected fixture. Otherwise it gets null.
         Bathroom.Show(chosen is [{ } single] ? single : null);
         Openings.Show(chosen.Length == 1 && Catalog.Type(chosen[0].Type)?.Discipline is
-            FixtureDiscipline.FixedInDevelopment or FixtureDiscipline.Appliances
-            or FixtureDiscipline.Sanitary
+            FixtureDiscipline.Furniture or FixtureDiscipline.Appliance
+            or FixtureDiscipline.Plumbing
             ? chosen[0]
             : null);
 
@@ -218,20 +218,20 @@ public sealed partial class FixturePropertiesViewModel : ObservableObject
                 .Select(item => Catalog.Type(item.Type)?.Discipline)
                 .ToHashSet();
             HasPower = disciplines.Overlaps(
-                [FixtureDiscipline.Lighting, FixtureDiscipline.HeatingCooling,
-                 FixtureDiscipline.Appliances, FixtureDiscipline.Ventilation])
+                [FixtureDiscipline.Lighting, FixtureDiscipline.Heating,
+                 FixtureDiscipline.Appliance, FixtureDiscipline.Ventilation])
                 || chosen.Any(item => item.PowerWatts > 0);
             HasSockets = disciplines.Overlaps(
-                    [FixtureDiscipline.Ventilation, FixtureDiscipline.ElectricalDistribution])
+                    [FixtureDiscipline.Ventilation, FixtureDiscipline.Electrics])
                 || chosen.Any(item => item.Places > 1);
-            HasBathroomSettings = disciplines.Contains(FixtureDiscipline.Sanitary)
+            HasBathroomSettings = disciplines.Contains(FixtureDiscipline.Plumbing)
                 || chosen.Any(item => InBathroom(document().Plan, item));
             // The count check keeps an empty selection from passing All, which is true on an empty
             // set. A null discipline fails the pattern, so a single unknown type turns the
             // footprint settings off.
             HasFootprintSettings = disciplines.Count > 0
                 && disciplines.All(discipline => discipline is
-                    FixtureDiscipline.FixedInDevelopment or FixtureDiscipline.Appliances);
+                    FixtureDiscipline.Furniture or FixtureDiscipline.Appliance);
             // Only lighting fixtures are read here, so an unlit fixture in a mixed selection does
             // not blank the shared lumen value.
             LumensText = Common(lighting, item => (decimal?)item.LuminousFluxLumens) is decimal lm
@@ -248,7 +248,7 @@ public sealed partial class FixturePropertiesViewModel : ObservableObject
             // limited to fixed furnishings and appliances.
             owners.AddRange(all.Values
                 .Where(item => !fixtures.Contains(item.Id) && Catalog.Type(item.Type)?.Discipline is
-                    FixtureDiscipline.FixedInDevelopment or FixtureDiscipline.Appliances)
+                    FixtureDiscipline.Furniture or FixtureDiscipline.Appliance)
                 .Select(item => new Choice<FixtureId?>(item.Id, item.Label ?? Catalog.Type(item.Type)?.Name
                     ?? item.Type)));
             Owners = owners;

@@ -320,7 +320,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
     public string FavoriteButtonText => SelectedType is { } type && context.Document.Project.FavoriteFixtures.Contains(type.Value.Code)
         ? Strings.FixtureUnfavorite : Strings.FixtureFavorite;
 
-    public bool CanBuildKitchen => trades.Contains(FixtureDiscipline.Cabinetry);
+    public bool CanBuildKitchen => trades.Contains(FixtureDiscipline.Furniture);
 
     /// <summary>
     /// A null group is the "all" entry. Group keys without a translation are shown as they are.

@@ -211,7 +211,7 @@ public sealed partial class FloorHeatingViewModel : ObservableObject
         // New zones are capped at 512 per room; replacing an existing zone is still allowed at the
         // cap.
         if (index < 0 && design.FloorHeating.Length >= 512) { Invalid(); return; }
-        var detected = RoomDetection.OutlineOf(room, RoomDetection.Detect(document().Walls, PlanView.Edit));
+        var detected = RoomDetection.OutlineOf(room, RoomDetection.Detect(document().Walls, PlanView.ToBe));
         // The outline must overlap the detected room footprint by at least one square unit; a room
         // whose outline cannot be detected rejects every zone.
         if (detected is null || RoughLayout.Polygon(zone.Outline).Intersection(SurfaceLayout.Footprint(detected)).Area < 1) { Invalid(); return; }

@@ -129,7 +129,7 @@ public sealed partial class FloorZonesViewModel : ObservableObject
         // room footprint; a zone lying wholly outside the room fails the last check.
         if (count < 3 || count > 10_000 || !RoughLayout.Polygon(zone.Outline).IsValid
             || RoughLayout.Polygon(zone.Outline).Area <= 0
-            || RoomDetection.OutlineOf(room, RoomDetection.Detect(owner.Walls, PlanView.Floor)) is not { } outline
+            || RoomDetection.OutlineOf(room, RoomDetection.Detect(owner.Walls, PlanView.ToBe)) is not { } outline
             || RoughLayout.Polygon(zone.Outline).Intersection(SurfaceLayout.Footprint(outline)).Area <= 0)
         {
             Error = Strings.FloorZoneInvalid;

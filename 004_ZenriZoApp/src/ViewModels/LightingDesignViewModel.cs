@@ -67,7 +67,7 @@ public sealed partial class LightingDesignViewModel : ObservableObject
 	{
 		if (room.Lighting is null) return Strings.LightDisabled;
 		var geometry = RoomDetection.OutlineOf(room,
-			RoomDetection.Detect(current.Walls, PlanView.Reflected));
+			RoomDetection.Detect(current.Walls, PlanView.ToBe));
 		// When the detected walls give no outline for this room, the check is reported as not run
 		// rather than computed.
 		if (geometry is null) return Strings.LightNotChecked;

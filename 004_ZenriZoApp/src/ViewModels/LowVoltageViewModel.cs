@@ -170,7 +170,7 @@ public sealed partial class LowVoltageViewModel : ObservableObject
         var selected = context.SelectedTags<FixtureId>().Where(id =>
             context.Document.Plan.Fixtures.TryGetValue(id, out var fixture)
             && catalog.Type(fixture.Type) is { } type
-            && type.Discipline == FixtureDiscipline.LowVoltage).ToArray();
+            && type.Discipline == FixtureDiscipline.Communications).ToArray();
         Change(plan => plan.AssignLowVoltage(line.Value, selected));
     }
 

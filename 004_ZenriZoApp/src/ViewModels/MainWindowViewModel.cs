@@ -635,7 +635,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
         // New custom sheets start in the exploded plan view. The sheet is added through
         // Document.Apply, so the addition can be undone.
-        var sheet = new CustomSheet(CustomSheetId.New(), title.Trim(), PlanView.Exploded);
+        var sheet = new CustomSheet(CustomSheetId.New(), title.Trim(), PlanView.ToBe);
         Document.Apply(Document.Project with { CustomSheets = Document.Project.CustomSheets.Add(sheet) }, Strings.UndoAddSheet);
         // Applying the change raises Changed, and ShowCurrent rebuilds Sheets. Only after that
         // does the new sheet exist in the list to be selected.

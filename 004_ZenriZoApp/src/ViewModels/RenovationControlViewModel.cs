@@ -545,14 +545,14 @@ public sealed partial class RenovationControlViewModel : ObservableObject
     {
         var text = issue.Kind switch
         {
-            ScheduleIssueKind.RequiredBefore => string.Format(CultureInfo.CurrentCulture, Strings.ControlDependencyWarning, issue.RequiredDate is { } date ? FormatDate(date) : "—"),
-            ScheduleIssueKind.ActualBefore => Strings.ControlActualDependencyWarning,
-            ScheduleIssueKind.CompletedIncomplete => Strings.ControlCompletionWarning,
-            ScheduleIssueKind.PauseOverdue => Strings.ControlPauseWarning,
-            ScheduleIssueKind.OutsideTolerance => Strings.ControlToleranceWarning,
-            ScheduleIssueKind.UnsignedAccepted => Strings.ControlAcceptanceWarning,
-            ScheduleIssueKind.ShortageWithoutDate => Strings.ControlMaterialWarning,
-            ScheduleIssueKind.ExpenseWithoutBudget => Strings.ControlExpenseWarning,
+            ScheduleIssueKind.DependencyOrder => string.Format(CultureInfo.CurrentCulture, Strings.ControlDependencyWarning, issue.RequiredDate is { } date ? FormatDate(date) : "—"),
+            ScheduleIssueKind.ActualDependencyOrder => Strings.ControlActualDependencyWarning,
+            ScheduleIssueKind.CompletionUnconfirmed => Strings.ControlCompletionWarning,
+            ScheduleIssueKind.PauseSourceMissing => Strings.ControlPauseWarning,
+            ScheduleIssueKind.AcceptanceOutOfTolerance => Strings.ControlToleranceWarning,
+            ScheduleIssueKind.AcceptanceInputMissing => Strings.ControlAcceptanceWarning,
+            ScheduleIssueKind.MaterialShortage => Strings.ControlMaterialWarning,
+            ScheduleIssueKind.ExpenseOverBudget => Strings.ControlExpenseWarning,
             _ => Strings.ControlPaymentWarning,
         };
         return issue.Name + ": " + text;

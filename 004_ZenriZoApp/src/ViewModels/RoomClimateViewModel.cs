@@ -274,7 +274,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
             // Single throws if the stored method has no entry in DeltaMethods, so every
             // RadiatorDeltaMethod value read from the document needs a choice here.
             DeltaMethod = DeltaMethods.Single(choice => choice.Value == design.DeltaMethod);
-            var detected = RoomDetection.Detect(document().Walls, PlanView.Floor);
+            var detected = RoomDetection.Detect(document().Walls, PlanView.ToBe);
             var outline = room is null ? null : RoomDetection.OutlineOf(room, detected);
             // The manual-area entry always comes first, and NewEnvelope and row selection fall
             // back to it through FirstOrDefault; rooms without a detected outline get only this
@@ -285,7 +285,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
             // for example "… 3 · 4.25 м".
             list.AddRange(outline is null
                 ? []
-                : RoomFaces.Of(document().Walls, WallGeometry.Build(document().Walls, PlanView.Floor, document().Project.Floor(document().Floor).CeilingHeight), outline)
+                : RoomFaces.Of(document().Walls, WallGeometry.Build(document().Walls, PlanView.ToBe, document().Project.Floor(document().Floor).CeilingHeight), outline)
                     .DistinctBy(entry => entry.Wall.Id)
                     .Select((entry, index) => new Choice<Guid?>(entry.Wall.Id.Value, $"{Strings.AlbumWallNumber} {index + 1} · {entry.Face.Length.In(LengthUnit.Metre):0.##} м")));
             Walls = [.. list];

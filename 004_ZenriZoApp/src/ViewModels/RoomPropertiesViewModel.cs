@@ -241,7 +241,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
     {
         // The outline comes from walls detected in the proposed view; a room the detection cannot
         // match gives null, and the panel shows nothing rather than zero figures.
-        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.Proposed));
+        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.ToBe));
         if (outline is null)
         {
             return "";
@@ -263,7 +263,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
     /// <summary>What the room's survey still lacks (task 271).</summary>
     private static string Gaps(ProjectDocument current, Room room)
     {
-        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.Proposed));
+        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.ToBe));
         if (outline is null)
         {
             return "";

@@ -140,7 +140,7 @@ public sealed partial class RoughViewModel : ObservableObject
             Catalog catalog = CatalogFile.Of(document.Project);
             WallFaceOption? selectedFace = Face;
             DetectedRoom? detected = room is null ? null : RoomDetection.OutlineOf(room,
-                RoomDetection.Detect(document.Walls, PlanView.Floor));
+                RoomDetection.Detect(document.Walls, PlanView.ToBe));
             RoughLayout? layout = detected is null || room is null ? null : RoughLayout.Of(document.Plan, room, detected,
                 document.Project.Floor(document.Floor).CeilingHeight, catalog);
             IReadOnlyList<WallElevation> elevations = detected is null || room is null ? [] : WallFinishLayout.OfRoom(document.Plan,
@@ -342,7 +342,7 @@ public sealed partial class RoughViewModel : ObservableObject
         Room current = document.Plan.Rooms[room];
         // Without a detected room outline no layout can be checked, so nothing is added and no
         // error is set.
-        DetectedRoom? detected = RoomDetection.OutlineOf(current, RoomDetection.Detect(document.Walls, PlanView.Floor));
+        DetectedRoom? detected = RoomDetection.OutlineOf(current, RoomDetection.Detect(document.Walls, PlanView.ToBe));
         if (detected is null) { return; }
         // Position of the zone being replaced, or -1 when there is none. A replacement whose
         // identity is no longer in the list is rejected instead of being appended.

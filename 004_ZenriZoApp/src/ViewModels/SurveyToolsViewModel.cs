@@ -309,7 +309,7 @@ public sealed partial class SurveyToolsViewModel : ObservableObject
         var selected = context.SelectedTags<WallId>().ToArray();
         // An empty selection means every wall.
         var walls = selected.Length > 0 ? selected : Document.Walls.Walls.Keys.ToArray();
-        var geometry = WallGeometry.Build(Document.Walls, PlanView.Layout,
+        var geometry = WallGeometry.Build(Document.Walls, PlanView.ToBe,
             Document.Project.Floor(Document.Floor).CeilingHeight);
         // The offset grows with the drawing scale. For example, scale 50 gives 400 mm.
         var offset = Length.Mm(8 * Document.Project.Settings.DrawingScale);

@@ -119,7 +119,7 @@ public sealed partial class TilingViewModel(
         var document = _document();
         var room = document.Plan.Rooms[id];
         var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(
-            document.Walls, PlanView.Floor));
+            document.Walls, PlanView.ToBe));
         if (outline is null)
             return;
         try
@@ -244,7 +244,7 @@ public sealed partial class TilingViewModel(
     {
         var document = _document();
         var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(
-            document.Walls, PlanView.Floor));
+            document.Walls, PlanView.ToBe));
         if (outline is null)
             return [];
         if (IsFloor)

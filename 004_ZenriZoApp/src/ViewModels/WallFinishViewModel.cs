@@ -90,7 +90,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
         // and quantities come out empty.
         IReadOnlyList<WallElevation> elevations = room is not null
             && RoomDetection.OutlineOf(room,
-                RoomDetection.Detect(document.Walls, PlanView.Model)) is { } outline
+                RoomDetection.Detect(document.Walls, PlanView.ToBe)) is { } outline
             ? WallFinishLayout.OfRoom(document.Plan, room, outline,
                 document.Project.Floor(document.Floor).CeilingHeight, catalog)
             : [];
