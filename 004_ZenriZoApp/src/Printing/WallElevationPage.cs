@@ -46,7 +46,7 @@ public sealed class WallElevationPage : IAlbumPage
             SurfaceLayout.Of(region.Surface, region.Settings, room.Id))];
         // Черновые зоны на этой стороне стены.
         roughZones = [.. RoughLayout.Of(floor.Active, room, outline, floor.CeilingHeight, catalog).Zones
-            .Where(zone => zone.Zone.Surface == FinishSurface.Wall
+            .Where(zone => zone.Zone.Surface == FinishSurface.Walls
                 && zone.Wall?.Wall.Id == elevation.Wall.Id
                 && zone.Wall.Face.Side == elevation.Face.Side)];
         // The sheet uses the taller of the two face heights, so a sloped wall still fits. For

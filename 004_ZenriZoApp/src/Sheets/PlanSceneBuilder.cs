@@ -382,7 +382,7 @@ public sealed class PlanSceneBuilder
                         region, catalog, settings.DrawingScale, RoomPropertiesViewModel.DisplayName(room))));
                 }
             }
-            if (sheet.Finishes == FinishSurface.Wall)
+            if (sheet.Finishes == FinishSurface.Walls)
             {
                 foreach (var outline in detectedRooms)
                 {

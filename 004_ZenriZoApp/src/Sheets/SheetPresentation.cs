@@ -1,6 +1,7 @@
 namespace ZenriZo.App.Sheets;
 
 using System.Collections.Immutable;
+using ZenriZo.App.ViewModels;
 using ZenriZo.Domain.Model;
 
 /// <summary>
@@ -45,6 +46,38 @@ public sealed record SheetPresentation(PlanView View, bool ShowRooms, bool ShowS
     /// </summary>
     private static SheetPresentation FixtureSheet(ImmutableHashSet<FixtureDiscipline> shown, ImmutableHashSet<FixtureDiscipline> background) =>
         new(PlanView.ToBe, ShowRooms: false, ShowSurveyMarks: false, Emphasised: null) { Fixtures = shown, BackgroundFixtures = background };
+
+    /// <summary>
+    /// A built-in sheet's presentation. <paramref name="face"/> turns the survey sheet from the plan
+    /// as it is to the plan to be; the other sheets always present the plan to be, the demolition
+    /// sheet the plan as it is.
+    /// </summary>
+    public static SheetPresentation For(SheetKind kind, bool face) => kind switch
+    {
+        SheetKind.Survey => face ? Survey with { View = PlanView.ToBe } : Survey,
+        SheetKind.Demolition => new(PlanView.AsIs, ShowRooms: false, ShowSurveyMarks: false, Emphasised: ElementStatus.Demolished),
+        SheetKind.Partitions => new(PlanView.ToBe, ShowRooms: false, ShowSurveyMarks: false, Emphasised: ElementStatus.New),
+        SheetKind.Rooms => new(PlanView.ToBe, ShowRooms: true, ShowSurveyMarks: false, Emphasised: null) { ShowHeatingZones = true },
+        SheetKind.Furniture => FixtureSheet(
+            [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance, FixtureDiscipline.Other],
+            [FixtureDiscipline.Plumbing, FixtureDiscipline.Heating]) with { ShowKitchenTriangles = true },
+        SheetKind.Plumbing => FixtureSheet(
+            [FixtureDiscipline.Plumbing, FixtureDiscipline.Heating, FixtureDiscipline.Ventilation],
+            [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance]) with { ShowBathroomZones = true },
+        SheetKind.Electrics => FixtureSheet(
+            [FixtureDiscipline.Electrics, FixtureDiscipline.Communications],
+            [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance, FixtureDiscipline.Plumbing, FixtureDiscipline.Heating])
+            with { ShowBathroomZones = true },
+        SheetKind.Lighting => FixtureSheet(
+            [FixtureDiscipline.Lighting],
+            [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance]),
+        SheetKind.Rough => new(PlanView.ToBe, ShowRooms: true, ShowSurveyMarks: false, Emphasised: null) { ShowWorkZones = true },
+        SheetKind.Flooring => new(PlanView.ToBe, ShowRooms: true, ShowSurveyMarks: false, Emphasised: null) { Finishes = FinishSurface.Floor },
+        SheetKind.WallFinish => new(PlanView.ToBe, ShowRooms: true, ShowSurveyMarks: false, Emphasised: null) { Finishes = FinishSurface.Walls },
+        SheetKind.Ceilings => new(PlanView.ToBe, ShowRooms: true, ShowSurveyMarks: false, Emphasised: null) { Finishes = FinishSurface.Ceiling },
+        // The estimate and the control journal draw no plan of their own.
+        _ => new(PlanView.ToBe, ShowRooms: false, ShowSurveyMarks: false, Emphasised: null),
+    };
 
     /// <summary>A named Sheet, presenting Rooms only when its chosen plan is the fixture plan.</summary>
     public static SheetPresentation ForCustom(CustomSheet sheet) =>

@@ -21,7 +21,7 @@ public sealed partial class PaletteViewModel : ObservableObject
         Surfaces = new[]
         {
             new Choice<FinishSurface>(FinishSurface.Floor, Strings.PaletteFloor),
-            new Choice<FinishSurface>(FinishSurface.Wall, Strings.PaletteWalls),
+            new Choice<FinishSurface>(FinishSurface.Walls, Strings.PaletteWalls),
             new Choice<FinishSurface>(FinishSurface.Ceiling, Strings.PaletteCeiling),
             new Choice<FinishSurface>(FinishSurface.Skirting, Strings.PaletteSkirting),
             new Choice<FinishSurface>(FinishSurface.Cornice, Strings.PaletteCornice)

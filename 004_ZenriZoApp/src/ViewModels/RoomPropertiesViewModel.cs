@@ -33,7 +33,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
         Lighting = new LightingDesignViewModel(this.document);
         Bathroom = new BathroomRoomViewModel(this.document);
         Climate = new RoomClimateViewModel(this.document);
-        Flooring = new TilingViewModel(this.document, FinishSurface.Flooring);
+        Flooring = new TilingViewModel(this.document, FinishSurface.Floor);
         WallTiles = new TilingViewModel(this.document, FinishSurface.Walls);
 
         var types = new List<Choice<RoomType>>();
@@ -354,7 +354,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
 
     private static string SurfaceName(FinishSurface surface) => surface switch
     {
-        FinishSurface.Flooring => Strings.RoomFinishFloor,
+        FinishSurface.Floor => Strings.RoomFinishFloor,
         FinishSurface.Walls => Strings.RoomFinishWalls,
         FinishSurface.Skirting => Strings.RoomFinishSkirting,
         FinishSurface.Ceiling => Strings.RoomFinishCeiling,

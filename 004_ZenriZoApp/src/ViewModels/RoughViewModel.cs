@@ -41,7 +41,7 @@ public sealed partial class RoughViewModel : ObservableObject
 
     public event EventHandler? DrawRequested;
 
-    public bool IsWall => Surface?.Value is FinishSurface.Wall;
+    public bool IsWall => Surface?.Value is FinishSurface.Walls;
 
     public IReadOnlyList<Choice<WorkZoneKind>> Kinds { get; } = Enum.GetValues<WorkZoneKind>()
             .Where(kind => kind != WorkZoneKind.None)
@@ -49,7 +49,7 @@ public sealed partial class RoughViewModel : ObservableObject
     public IReadOnlyList<Choice<FinishSurface>> Surfaces { get; } =
     [
         new(FinishSurface.Floor, Strings.RoomFinishFloor),
-        new(FinishSurface.Wall, Strings.RoomFinishWalls),
+        new(FinishSurface.Walls, Strings.RoomFinishWalls),
         new(FinishSurface.Ceiling, Strings.RoomFinishCeiling),
     ];
     public IReadOnlyList<Choice<string>> Works { get; private set; } = [];
@@ -281,7 +281,7 @@ public sealed partial class RoughViewModel : ObservableObject
     private void RedrawZone()
     {
         if (SelectedZone is not { } selected || roomId is not RoomId id || czm().Plan.Rooms[id].Rough.Zones
-            .FirstOrDefault(zone => zone.Id == selected.Id) is not { Surface: not FinishSurface.Wall } zone) { return; }
+            .FirstOrDefault(zone => zone.Id == selected.Id) is not { Surface: not FinishSurface.Walls } zone) { return; }
         drawing = (czm(), id, zone, zone.Id);
         DrawRequested?.Invoke(this, EventArgs.Empty);
     }
@@ -303,7 +303,7 @@ public sealed partial class RoughViewModel : ObservableObject
             || czm().Plan.Rooms[id].Rough.Zones.FirstOrDefault(zone => zone.Id == selected.Id) is not { } original
             || original.Kind != updated.Kind || original.Surface != updated.Surface) { Error = Strings.RoughInvalid; return; }
         WallZoneFace? changedFace = original.Face;
-        if (original.Surface == FinishSurface.Wall)
+        if (original.Surface == FinishSurface.Walls)
         {
             if (Face is not { } selectedFace || !Read(Start, out Length changedStart) || !Read(End, out Length changedEnd)
                 || !Read(Bottom, out Length changedBottom) || !Read(Top, out Length changedTop) || changedEnd <= changedStart

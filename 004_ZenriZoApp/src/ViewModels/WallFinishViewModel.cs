@@ -82,7 +82,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
         var catalog = CatalogFile.Of(document.Project);
         var choices = new List<FinishOption> { new(null, Strings.WallLowerNone) };
         choices.AddRange(catalog
-            .FinishesOf(FinishSurface.Wall)
+            .FinishesOf(FinishSurface.Walls)
             .Select(finish => new FinishOption(finish.Code, finish.Name)));
         Finishes = choices;
 
