@@ -41,7 +41,7 @@ public sealed class FixtureItem : CanvasItem
     public FixtureItem(Fixture fixture, FixtureType? type, int drawingScale, bool faded)
     {
         Fixture = fixture;
-        Symbol = type?.Symbol ?? FixtureSymbol.Custom;
+        Symbol = type?.Symbol ?? FixtureSymbol.Box;
         Tag = fixture.Id;
         IsSelectable = !faded;
         // Must be set before the bounds below, which read SignRadius.
@@ -71,8 +71,8 @@ public sealed class FixtureItem : CanvasItem
 
     /// <summary>The symbols drawn at a point rather than as a footprint outline.</summary>
     public static bool DrawsAsSign(FixtureSymbol symbol) => symbol
-        is FixtureSymbol.Socket or FixtureSymbol.HousePoint or FixtureSymbol.AntennaPoint
-        or FixtureSymbol.LightPoint or FixtureSymbol.WallLight or FixtureSymbol.SpotPlacement;
+        is FixtureSymbol.Socket or FixtureSymbol.HousePoint or FixtureSymbol.CableOutlet
+        or FixtureSymbol.CeilingLight or FixtureSymbol.WallLight or FixtureSymbol.SpotPlacement;
 
     private bool IsSign => DrawsAsSign(Symbol);
     /// <summary>
@@ -136,7 +136,7 @@ public sealed class FixtureItem : CanvasItem
                     light);
                 Circle(context, Local(0, -HalfDepth + (Fixture.Depth.ToDouble() * 0.12)), radius: 20, light);
                 break;
-            case FixtureSymbol.Stove:
+            case FixtureSymbol.Cooktop:
                 Line(context, Local(-HalfWidth, -HalfDepth), Local(HalfWidth, HalfDepth), light);
                 Line(context, Local(HalfWidth, -HalfDepth), Local(-HalfWidth, HalfDepth), light);
                 Circle(context, centre, radius: 30, light);
@@ -152,7 +152,7 @@ public sealed class FixtureItem : CanvasItem
                     light);
                 Text(context, Strings.FridgeLetter, centre);
                 break;
-            case FixtureSymbol.WasherDryer:
+            case FixtureSymbol.WashingMachine:
                 // Inside this loop along and across are the fractions, shadowing the axis fields.
                 foreach ((double along, double across) in new[]
                 {
@@ -171,7 +171,7 @@ public sealed class FixtureItem : CanvasItem
                 double radius = Math.Min(HalfWidth, HalfDepth) * 0.6;
                 Circle(context, centre, radius, light);
                 break;
-            case FixtureSymbol.Grid:
+            case FixtureSymbol.Radiator:
                 // Bays follow the width at 80 a bay, clamped to 1..256, and only the inner
                 // dividers are drawn: width 400 gives 5 bays and 4 lines; under 80 gives none.
                 int bays = (int)Math.Clamp(Fixture.Width.ToDouble() / 80.0, 1, 256);
@@ -182,7 +182,7 @@ public sealed class FixtureItem : CanvasItem
                 }
 
                 break;
-            case FixtureSymbol.GridV:
+            case FixtureSymbol.Convector:
                 // Same as the grid, at 50 a band across the depth.
                 int gridBands = (int)Math.Clamp(Fixture.Depth.ToDouble() / 50.0, 1, 256);
                 for (int k = 1; k < gridBands; k++)
@@ -203,7 +203,7 @@ public sealed class FixtureItem : CanvasItem
                     centre + (Turn(new Vec2(0.9, 2.2)) * SignRadius),
                     heavy);
                 break;
-            case FixtureSymbol.AntennaPoint:
+            case FixtureSymbol.CableOutlet:
                 Polygon(
                     context,
                     new[]
@@ -217,7 +217,7 @@ public sealed class FixtureItem : CanvasItem
                     fill: SKColors.White);
                 Circle(context, centre, SignRadius * 0.15, heavy);
                 break;
-            case FixtureSymbol.LightPoint:
+            case FixtureSymbol.CeilingLight:
                 DrawLamp(context, centre, heavy);
                 break;
             case FixtureSymbol.WallLight:

@@ -50,7 +50,7 @@ public sealed partial class BathroomFixtureViewModel : ObservableObject
     public BathroomFixtureViewModel(Func<ProjectDocument> document)
     {
         this.document = document;
-        Kinds = [new(BathingKind.Bath, Strings.BathKindBath), new(BathingKind.FreeStanding, Strings.BathKindTray), new(BathingKind.Alcove, Strings.BathKindNoTray)];
+        Kinds = [new(BathingKind.Bath, Strings.BathKindBath), new(BathingKind.ShowerTray, Strings.BathKindTray), new(BathingKind.ShowerWithoutTray, Strings.BathKindNoTray)];
         Roles = [new(BathroomEquipmentRole.Automatic, Strings.BathRoleAuto), new(BathroomEquipmentRole.Load, Strings.BathRoleLoad), new(BathroomEquipmentRole.Socket, Strings.BathRoleSocket), new(BathroomEquipmentRole.Control, Strings.BathRoleControl), new(BathroomEquipmentRole.Junction, Strings.BathRoleJunction), new(BathroomEquipmentRole.Razor, Strings.BathRoleRazor), new(BathroomEquipmentRole.Passive, Strings.BathRolePassive)];
     }
 
@@ -60,12 +60,12 @@ public sealed partial class BathroomFixtureViewModel : ObservableObject
         fixtureId = fixture?.Id;
         // With no stored bathing settings, the form is prefilled from the fixture's own width and
         // depth. With no fixture at all it uses 1600 by 700. A fixture whose catalog symbol is
-        // Tank starts as FreeStanding, and every other fixture starts as Bath.
+        // Shower starts as ShowerTray, and every other fixture starts as Bath.
         BathingSettings source = fixture?.Bathing ?? new()
         {
             BasinWidth = fixture?.Width.Millimetres ?? 1600,
             BasinDepth = fixture?.Depth.Millimetres ?? 700,
-            Kind = fixture is not null && FixtureCatalog.Of(document().Project).Type(fixture.Type)?.Symbol == FixtureSymbol.Tank ? BathingKind.FreeStanding : BathingKind.Bath
+            Kind = fixture is not null && FixtureCatalog.Of(document().Project).Type(fixture.Type)?.Symbol == FixtureSymbol.Shower ? BathingKind.ShowerTray : BathingKind.Bath
         };
         // The prefilled values are only suggestions. The section stays disabled unless settings
         // were actually stored, so applying without enabling it writes nothing.

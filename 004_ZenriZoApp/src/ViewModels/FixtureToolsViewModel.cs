@@ -177,7 +177,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         // The discipline comes from the selected tile, or else the first of the view's trades in
         // order. With no trades it falls back to the enum's default value.
         var type = new FixtureType("custom-" + Guid.NewGuid().ToString("N"), name.Trim(), SelectedType?.Value.Discipline
-            ?? trades.Order().FirstOrDefault(), FixtureSymbol.None, Length.Mm(width), Length.Mm(depth),
+            ?? trades.Order().FirstOrDefault(), FixtureSymbol.Box, Length.Mm(width), Length.Mm(depth),
             Length.Zero, Length.Zero, [])
         {
             Outline = [.. coordinates.Select(point => PlanPoint.Mm(point.X - center.X, point.Y - center.Y))]
@@ -219,7 +219,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         // Each dimension is taken from the selected copy, then the template, then 600 mm by 600
         // mm, with height and elevation zero.
         var type = new FixtureType("custom-" + Guid.NewGuid().ToString("N"), name.Trim(), template?.Discipline
-            ?? trades.Order().FirstOrDefault(), template?.Symbol ?? FixtureSymbol.None, selected?.Width ?? template?.Width ?? Length.Mm(600),
+            ?? trades.Order().FirstOrDefault(), template?.Symbol ?? FixtureSymbol.Box, selected?.Width ?? template?.Width ?? Length.Mm(600),
             selected?.Depth ?? template?.Depth ?? Length.Mm(600), selected?.Height ?? template?.Height ?? Length.Zero,
             selected?.Elevation ?? template?.Elevation ?? Length.Zero, []) { EstimateAs = template?.EstimateAs
                 ?? (template is not null && FixtureCatalog.BuiltIn().Type(template.Code) is not null ? template.Code : null) };
