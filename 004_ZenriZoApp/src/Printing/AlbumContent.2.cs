@@ -65,7 +65,7 @@ public static partial class AlbumContent
 
             // Door-constraint problems are listed again per floor on their own rows, with no
             // parameters cell, after the opening and passage rows.
-            rows.AddRange(problems.Where(problem => problem.Kind == ProblemKind.DoorConstraint).Select(problem =>
+            rows.AddRange(problems.Where(problem => problem.Kind == ProblemKind.DoorFurnitureBlocked).Select(problem =>
                 new ReportRow([AlbumDoors, null, ProblemsViewModel.Describe(problem)])));
         }
 
