@@ -59,6 +59,9 @@ public sealed record PlanObject(
     /// </summary>
     public bool IsRound => this.Kind is PlanObjectKind.Column or PlanObjectKind.VentDuct or PlanObjectKind.FloorOpening or PlanObjectKind.SewerRiser;
 
+    /// <summary>A panel hung on a wall: an electrical or a low-voltage one.</summary>
+    public bool IsWallHungPanel => this.Kind is PlanObjectKind.ElectricalPanel or PlanObjectKind.LowVoltagePanel;
+
     /// <summary>The corners of the footprint of the object.</summary>
     public IReadOnlyList<Vec2> Corners() => Footprint.Corners(this.Position.ToVec2(), Width.ToDouble(), Depth.ToDouble(), this.Rotation);
 
@@ -123,6 +126,16 @@ public sealed record PlanObject(
             {
                 ElectricalPanel = ElectricalPanelSettings.Default,
             },
+
+            PlanObjectKind.LowVoltagePanel => new(
+                Id: PlanObjectId.New(),
+                Kind: kind,
+                Position: position,
+                Width: Length.Mm(400),
+                Depth: Length.Mm(150),
+                Rotation: 0,
+                Label: null,
+                Status: ElementStatus.Existing),
 
             PlanObjectKind.FloorOpening => new(
                 Id: PlanObjectId.New(),

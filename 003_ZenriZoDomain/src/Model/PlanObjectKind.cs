@@ -15,4 +15,6 @@ public enum PlanObjectKind
     ElectricalPanel,
     FloorOpening,
     Stairs,
+    LowVoltagePanel,
+    Chimney,
 }

@@ -43,7 +43,7 @@ public sealed class PlanObjectItem : CanvasItem
         var line = context.Stroke(new StrokeStyle(Ink, LineWeight.PaperMillimetres(0.25)));
         switch (Object.Kind)
         {
-            case PlanObjectKind.Fixture:
+            case PlanObjectKind.Column:
                 using (var path = Footprint())
                 {
                     context.Canvas.DrawPath(path, context.Fill(new FillStyle(new SKColor(74, 74, 74))));
@@ -51,12 +51,12 @@ public sealed class PlanObjectItem : CanvasItem
                         SKColors.Black, LineWeight.PaperMillimetres(0.5))));
                 }
                 break;
-            case PlanObjectKind.BuiltInCabinetBase:
+            case PlanObjectKind.Beam:
                 using (var path = Footprint())
                     context.Canvas.DrawPath(path, context.Stroke(new StrokeStyle(
                         Ink, LineWeight.PaperMillimetres(0.25), new[] { 6.0, 1.5, 1.0, 1.5 })));
                 break;
-            case PlanObjectKind.Ventilation:
+            case PlanObjectKind.VentDuct:
                 using (var path = Footprint())
                     context.Canvas.DrawPath(path, line);
                 // The two diagonals cross the shaft. This assumes at least four corners, taken in
@@ -73,10 +73,11 @@ public sealed class PlanObjectItem : CanvasItem
                 // sets it apart from a ventilation shaft.
                 Line(context, Lerp(corners[0], corners[3], 0.5), Lerp(corners[1], corners[2], 0.5), line);
                 break;
-            case PlanObjectKind.StairRun:
+            case PlanObjectKind.Stairs:
                 DrawStairs(context, line);
                 break;
-            case PlanObjectKind.GasEquipment:
+            case PlanObjectKind.ElectricalPanel:
+            case PlanObjectKind.LowVoltagePanel:
                 using (var path = Footprint())
                 {
                     context.Canvas.DrawPath(path, context.Fill(new FillStyle(new SKColor(255, 242, 194))));
@@ -174,17 +175,17 @@ public sealed class PlanObjectItem : CanvasItem
 
     private static string RiserLetter(PlanObjectKind kind) => kind switch
     {
-        PlanObjectKind.Sewer => "К",
-        PlanObjectKind.Heating => "О",
-        PlanObjectKind.Gas => "Г",
+        PlanObjectKind.SewerRiser => "К",
+        PlanObjectKind.HeatingRiser => "О",
+        PlanObjectKind.GasRiser => "Г",
         _ => "В",
     };
 
     private static SKColor RiserColor(PlanObjectKind kind) => kind switch
     {
-        PlanObjectKind.Sewer => new SKColor(122, 74, 32),
-        PlanObjectKind.Heating => new SKColor(196, 43, 28),
-        PlanObjectKind.Gas => new SKColor(216, 138, 0),
+        PlanObjectKind.SewerRiser => new SKColor(122, 74, 32),
+        PlanObjectKind.HeatingRiser => new SKColor(196, 43, 28),
+        PlanObjectKind.GasRiser => new SKColor(216, 138, 0),
         _ => new SKColor(31, 95, 180),
     };
 

@@ -83,7 +83,7 @@ public sealed partial class ElectricalViewModel : ObservableObject
         var panels = new List<Choice<PlanObjectId?>> { new(null, Strings.ElectricalNoPanel) };
         // Panels are ordered by id, and index counts every panel, including labelled ones. An
         // unlabelled third panel therefore shows as "<panel> 3".
-        panels.AddRange(plan.Objects.Values.Where(item => item.Kind == PlanObjectKind.Panel).OrderBy(item => item.Id.Value).Select((item, index) =>
+        panels.AddRange(plan.Objects.Values.Where(item => item.Kind == PlanObjectKind.ElectricalPanel).OrderBy(item => item.Id.Value).Select((item, index) =>
             new Choice<PlanObjectId?>(item.Id, item.Label ?? $"{Strings.ElectricalPanel} {index + 1}")));
         Panels = panels;
         SelectedCircuit =
@@ -142,7 +142,7 @@ public sealed partial class ElectricalViewModel : ObservableObject
         // The panel assembly is added only while the id still refers to an object of kind Panel.
         if (circuit.Panel is { } panelId
             && plan.Objects.TryGetValue(panelId, out var panelObject)
-            && panelObject.Kind == PlanObjectKind.Panel)
+            && panelObject.Kind == PlanObjectKind.ElectricalPanel)
         {
             var panel = ElectricalSchedule.Panel(plan, panelId);
             Summary += $"{Environment.NewLine}{string.Format(
@@ -321,7 +321,7 @@ public sealed partial class ElectricalViewModel : ObservableObject
             circuit.Value,
             points,
             plan,
-            item => item.Kind == PlanObjectKind.Panel,
+            item => item.Kind == PlanObjectKind.ElectricalPanel,
             editingRoute);
         if (route is null)
         {

@@ -97,7 +97,7 @@ public sealed partial class SurveyToolsViewModel : ObservableObject
             new(PlanObjectKind.HeatingRiser, Strings.ObjectHeatingRiser),
             new(PlanObjectKind.GasRiser, Strings.ObjectGasRiser),
             new(PlanObjectKind.VentDuct, Strings.ObjectVentDuct),
-            new(PlanObjectKind.Panel, Strings.ObjectPanel),
+            new(PlanObjectKind.ElectricalPanel, Strings.ObjectPanel),
             new(PlanObjectKind.LowVoltagePanel, Strings.ObjectLowVoltagePanel),
             new(PlanObjectKind.FloorOpening, Strings.ObjectFloorOpening),
             new(PlanObjectKind.Stairs, Strings.ObjectStairs),
