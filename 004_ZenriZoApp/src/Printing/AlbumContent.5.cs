@@ -65,7 +65,7 @@ public static partial class AlbumContent
 									? Strings.RoughAverage
 									: Strings.RoughAssumed,
 							layout.FloorLevels.Samples);
-					else if (quantity.Kind == WorkZoneKind.Levelling
+					else if (quantity.Kind == WorkZoneKind.LevelingCompound
 						&& quantity.Basis == RoughBasis.Predefined)
 						basis = Strings.RoughNoWallSurvey;
 					else if (quantity.Basis == RoughBasis.Wall)

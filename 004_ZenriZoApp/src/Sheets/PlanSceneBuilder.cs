@@ -359,11 +359,11 @@ public sealed class PlanSceneBuilder
                     var room = RoomDetection.RecordOf(outline, plan.Rooms.Values);
                     if (room is null) continue;
                     var rough = RoughLayout.Of(plan, room, outline, ceilingHeight, catalog);
-                    // No-furniture zones are not drawn. A zone's number is its 1-based position in
+                    // Heating zones, where no furniture may stand, are not drawn. A zone's number is its 1-based position in
                     // the room's own rough zone list, so numbering stays stable when zones are
                     // filtered out.
                     WorkZones.AddRange(rough.Zones
-                        .Where(zone => zone.Zone.Kind != WorkZoneKind.NoFurniture)
+                        .Where(zone => zone.Zone.Kind != WorkZoneKind.Heating)
                         .Select(zone => new WorkZoneItem(zone, room.Rough.Zones.IndexOf(zone.Zone) + 1,
                             settings.DrawingScale)));
                 }

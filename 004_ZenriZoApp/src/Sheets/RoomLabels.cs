@@ -25,7 +25,7 @@ public sealed class RoomLabels(PlanVariant plan, IReadOnlyList<DetectedRoom> det
     public RoomLabel ByType(DetectedRoom outline, Room? room)
     {
         var name = ViewModels.RoomPropertiesViewModel.DisplayName(room);
-        return new RoomLabel(FillFor(room?.Type ?? RoomType.Undefined), [name, Area(outline.Area.SquareMetres)]);
+        return new RoomLabel(FillFor(room?.Type ?? RoomType.Unspecified), [name, Area(outline.Area.SquareMetres)]);
     }
 
     /// <summary>The numbered name and the finish, filled with the finish's colour, then its quantities.</summary>
@@ -43,14 +43,14 @@ public sealed class RoomLabels(PlanVariant plan, IReadOnlyList<DetectedRoom> det
             && room.Finish.FloorZones.Length > 0
             && !FloorFinishLayout.OfRoom(room, outline, catalog).Any(region => region.Zone is null))
         {
-            return new(FillFor(RoomType.Undefined), [name]);
+            return new(FillFor(RoomType.Unspecified), [name]);
         }
 
         // A null room also arrives here, because its finish is null; so past this point room is
         // never null.
         if (finish is null)
         {
-            return new(FillFor(RoomType.Undefined), [name, Strings.FinishNotChosen]);
+            return new(FillFor(RoomType.Unspecified), [name, Strings.FinishNotChosen]);
         }
 
         var quantities = Measures.OfRoom(plan, outline, room!, ceilingHeight, detected);
@@ -97,7 +97,7 @@ public sealed class RoomLabels(PlanVariant plan, IReadOnlyList<DetectedRoom> det
         }
 
         // A finish colour that does not parse falls back to the neutral undefined-room fill.
-        return new(SKColor.TryParse(finish.Color, out var colour) ? colour : FillFor(RoomType.Undefined), lines);
+        return new(SKColor.TryParse(finish.Color, out var colour) ? colour : FillFor(RoomType.Unspecified), lines);
     }
 
     private static string Area(decimal squareMetres) =>
@@ -105,10 +105,10 @@ public sealed class RoomLabels(PlanVariant plan, IReadOnlyList<DetectedRoom> det
 
     private static SKColor FillFor(RoomType type) => type switch
     {
-        RoomType.Living or RoomType.Sleep => new(0xFB, 0xF1, 0xE0),
-        RoomType.Work => new(0xFD, 0xEB, 0xD8),
-        RoomType.Wet or RoomType.Cloak => new(0xE2, 0xF0, 0xFA),
-        RoomType.Circulation or RoomType.Storage => new(0xE6, 0xF4, 0xE2),
+        RoomType.Living or RoomType.Bedroom => new(0xFB, 0xF1, 0xE0),
+        RoomType.Kitchen => new(0xFD, 0xEB, 0xD8),
+        RoomType.Bathroom or RoomType.Toilet => new(0xE2, 0xF0, 0xFA),
+        RoomType.Corridor or RoomType.Storage => new(0xE6, 0xF4, 0xE2),
         _ => new(0xF1, 0xF1, 0xF1),
     };
 }

@@ -102,13 +102,13 @@ internal static class ServiceColor
     /// </summary>
     public static SKColor Of(ServiceSystem system) => system switch
     {
-        ServiceSystem.Electrical => SKColors.RoyalBlue,
-        ServiceSystem.Gas => SKColors.Firebrick,
+        ServiceSystem.Refrigerant => SKColors.RoyalBlue,
+        ServiceSystem.HeatingReturn => SKColors.Firebrick,
         ServiceSystem.Ventilation => SKColors.SaddleBrown,
-        ServiceSystem.Heating => SKColors.DarkOrange,
+        ServiceSystem.HeatingSupply => SKColors.DarkOrange,
         ServiceSystem.HotWater => SKColors.DarkGoldenrod,
-        ServiceSystem.SoilWaste => SKColors.DarkViolet,
-        ServiceSystem.Rainwater => SKColors.Teal,
+        ServiceSystem.Sewer => SKColors.DarkViolet,
+        ServiceSystem.Condensate => SKColors.Teal,
         _ => SKColors.DarkGreen,
     };
 }

@@ -83,10 +83,10 @@ public sealed class WorkZoneItem : CanvasItem
     /// <summary>One colour per zone kind.</summary>
     public static SKColor ColorOf(WorkZoneKind kind) => kind switch
     {
-        WorkZoneKind.ScaffoldAccess => SKColors.DarkOrange,
-        WorkZoneKind.ScaffoldStanding => SKColors.SlateGray,
-        WorkZoneKind.HeightLimitation => SKColors.DodgerBlue,
-        WorkZoneKind.LiftRequired => SKColors.DarkRed,
+        WorkZoneKind.Plaster => SKColors.DarkOrange,
+        WorkZoneKind.Screed => SKColors.SlateGray,
+        WorkZoneKind.Waterproofing => SKColors.DodgerBlue,
+        WorkZoneKind.ThermalInsulation => SKColors.DarkRed,
         WorkZoneKind.FloorFinish => SKColors.DarkGreen,
         _ => SKColors.DarkViolet,
     };

@@ -52,7 +52,7 @@ public sealed partial class LightingDesignViewModel : ObservableObject
 		Maintenance = design.MaintenanceFactor is { } m ? Number(m) : "";
 		SampleLumens = Number(design.SampleLumens);
 		SampleWatts = Number(design.SampleWatts);
-		var reference = LightingReference.BuiltIn.Target(room?.Type ?? RoomType.Unknown);
+		var reference = LightingReference.BuiltIn.Target(room?.Type ?? RoomType.Unspecified);
 		ReferenceTarget = reference is null ? Strings.LightNoTarget
 			: string.Format(CultureInfo.CurrentCulture, Strings.LightReferenceTarget,
 				reference.Lux, reference.Row);

@@ -50,7 +50,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
     /// Must match the reference kind whose RequiresApartmentVolume is true in the domain, or the
     /// volume box and the check in UseVentilationReference disagree.
     /// </summary>
-    public bool RequiresApartmentVolume => VentilationReference?.Value == VentilationReferenceKind.NaturalLivingAreaMinimum;
+    public bool RequiresApartmentVolume => VentilationReference?.Value == VentilationReferenceKind.LivingNatural;
 
     public string VentilationReferenceHint => VentilationReference is null ? Strings.VentilationChoose : ReferenceHint(VentilationReference.Value);
 
@@ -66,22 +66,22 @@ public sealed partial class RoomClimateViewModel : ObservableObject
 
     public static string ReferenceName(VentilationReferenceKind kind) => kind switch
     {
-        VentilationReferenceKind.StorageExtract => Strings.VentilationStorage,
-        VentilationReferenceKind.ElectricKitchenExtract => Strings.VentilationElectricKitchen,
-        VentilationReferenceKind.GasKitchenExtract => Strings.VentilationGasKitchen,
-        VentilationReferenceKind.BathroomExtract => Strings.VentilationBathroom,
-        VentilationReferenceKind.ToiletExtract => Strings.VentilationToilet,
-        VentilationReferenceKind.LivingAreaMinimum => Strings.VentilationLivingArea,
-        VentilationReferenceKind.NaturalLivingAreaMinimum => Strings.VentilationLivingNatural,
+        VentilationReferenceKind.Storage => Strings.VentilationStorage,
+        VentilationReferenceKind.ElectricKitchen => Strings.VentilationElectricKitchen,
+        VentilationReferenceKind.GasKitchen => Strings.VentilationGasKitchen,
+        VentilationReferenceKind.Bathroom => Strings.VentilationBathroom,
+        VentilationReferenceKind.ToiletLaundry => Strings.VentilationToilet,
+        VentilationReferenceKind.LivingArea => Strings.VentilationLivingArea,
+        VentilationReferenceKind.LivingNatural => Strings.VentilationLivingNatural,
         _ => Strings.VentilationLivingMechanical,
     };
 
     public static string ReferenceHint(VentilationReferenceKind kind) => kind switch
     {
-        VentilationReferenceKind.LivingAreaMinimum => Strings.VentilationAreaCondition,
-        VentilationReferenceKind.NaturalLivingAreaMinimum => Strings.VentilationNaturalCondition,
-        VentilationReferenceKind.MechanicalLivingAreaMinimum => Strings.VentilationMechanicalCondition,
-        VentilationReferenceKind.GasKitchenExtract => Strings.VentilationGasCondition,
+        VentilationReferenceKind.LivingArea => Strings.VentilationAreaCondition,
+        VentilationReferenceKind.LivingNatural => Strings.VentilationNaturalCondition,
+        VentilationReferenceKind.LivingMechanical => Strings.VentilationMechanicalCondition,
+        VentilationReferenceKind.GasKitchen => Strings.VentilationGasCondition,
         _ => Strings.VentilationApartmentCondition,
     };
 

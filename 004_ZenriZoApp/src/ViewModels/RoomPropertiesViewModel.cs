@@ -158,7 +158,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
 
     public static string TypeName(RoomType type) => type switch
     {
-        RoomType.Room => Strings.RoomLiving,
+        RoomType.Living => Strings.RoomLiving,
         RoomType.Bedroom => Strings.RoomBedroom,
         RoomType.Kitchen => Strings.RoomKitchen,
         RoomType.Bathroom => Strings.RoomBathroom,

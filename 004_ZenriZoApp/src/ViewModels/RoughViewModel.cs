@@ -44,7 +44,7 @@ public sealed partial class RoughViewModel : ObservableObject
     public bool IsWall => Surface?.Value is FinishSurface.Walls;
 
     public IReadOnlyList<Choice<WorkZoneKind>> Kinds { get; } = Enum.GetValues<WorkZoneKind>()
-            .Where(kind => kind != WorkZoneKind.None)
+            .Where(kind => kind != WorkZoneKind.Scan)
             .Select(kind => new Choice<WorkZoneKind>(kind, KindName(kind))).ToList();
     public IReadOnlyList<Choice<FinishSurface>> Surfaces { get; } =
     [
@@ -154,7 +154,7 @@ public sealed partial class RoughViewModel : ObservableObject
             Face = Faces.FirstOrDefault(face => face.Wall == selectedFace?.Wall && face.Side == selectedFace.Side)
                 ?? Faces.FirstOrDefault();
             Guid? selectedZone = SelectedZone?.Id;
-            Zones = (room?.Rough.Zones ?? ImmutableArray<WorkZone>.Empty).Where(zone => zone.Kind != WorkZoneKind.None)
+            Zones = (room?.Rough.Zones ?? ImmutableArray<WorkZone>.Empty).Where(zone => zone.Kind != WorkZoneKind.Scan)
                 .Select(zone => new WorkZoneRow(zone.Id, zone.Name + " · " + Surfaces.First(surface => surface.Value == zone.Surface).Label +
                     " · " + KindName(zone.Kind) + " · " + (catalog.Works.FirstOrDefault(work => work.Code == zone.Code)?.Name ?? zone.Code))).ToList();
             OnPropertyChanged(nameof(Zones));

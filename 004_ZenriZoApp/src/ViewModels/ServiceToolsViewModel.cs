@@ -100,13 +100,13 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
 
     public static string SystemName(ServiceSystem system) => system switch
     {
-        ServiceSystem.Cold => Resources.Strings.ServiceCold,
-        ServiceSystem.Hot => Resources.Strings.ServiceHot,
+        ServiceSystem.ColdWater => Resources.Strings.ServiceCold,
+        ServiceSystem.HotWater => Resources.Strings.ServiceHot,
         ServiceSystem.Sewer => Resources.Strings.ServiceSewer,
         ServiceSystem.HeatingSupply => Resources.Strings.ServiceSupply,
         ServiceSystem.HeatingReturn => Resources.Strings.ServiceReturn,
         ServiceSystem.Refrigerant => Resources.Strings.ServiceRefrigerant,
-        ServiceSystem.Drainage => Resources.Strings.ServiceCondensate,
+        ServiceSystem.Condensate => Resources.Strings.ServiceCondensate,
         _ => Resources.Strings.ServiceVentilation
     };
 
@@ -315,7 +315,7 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
         // Editing keeps the selected route's id and its existing hydraulics. A new route gets a
         // fresh id. A missing system choice defaults to cold.
         var route = new ServiceRoute(SelectedRoute?.Value.Id ?? ServiceRouteId.New(), RouteName.Trim(),
-            System?.Value ?? ServiceSystem.Cold, diameter, points)
+            System?.Value ?? ServiceSystem.ColdWater, diameter, points)
         {
             Material = Material.Trim(), Hydraulics = SelectedRoute?.Value.Hydraulics,
             StartHeightSource = StartHeightSource.Trim(),
@@ -478,7 +478,7 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
             || !int.TryParse(ComponentCount, out var count))
         { Invalid(); return null; }
         var component = new ServiceComponent(SelectedComponent?.Value.Id ?? ServiceComponentId.New(), ComponentName.Trim(),
-            ComponentSystem?.Value ?? ServiceSystem.Cold, ComponentKind?.Value ?? ServiceComponentKind.Riser, position)
+            ComponentSystem?.Value ?? ServiceSystem.ColdWater, ComponentKind?.Value ?? ServiceComponentKind.Riser, position)
         {
             Diameter = diameter, Width = width, Depth = depth, Height = height, Count = count, Price = price,
             Product = ComponentProduct.Trim(), Accessible = Accessible
