@@ -78,7 +78,7 @@ public static partial class AlbumContent
 
     static string OpeningParameters(Fixture fixture, FixtureOpening opening)
     {
-        bool hinged = opening.Kind is FixtureOpeningKind.Hinged or FixtureOpeningKind.Double;
+        bool hinged = opening.Kind is FixtureOpeningKind.LeftHinge or FixtureOpeningKind.RightHinge;
         // A zero or negative opening height falls back to the fixture height. If that is also not
         // positive, the automatic-height text is shown in place of a number.
         decimal height = opening.Height > 0m ? opening.Height : fixture.Height.Millimetres;

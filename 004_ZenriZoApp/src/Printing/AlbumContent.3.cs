@@ -43,7 +43,7 @@ public static partial class AlbumContent
                     {
                         var kind = barrier.Kind switch
                         {
-                            BathroomBarrierKind.Door => Resources.Strings.BathBarrierDoor,
+                            BathroomBarrierKind.ProppedWatertightCurtainSystem => Resources.Strings.BathBarrierDoor,
                             BathroomBarrierKind.Curtain => Resources.Strings.BathBarrierCurtain,
                             _ => Resources.Strings.BathBarrierFixed
                         };
@@ -69,7 +69,7 @@ public static partial class AlbumContent
                 // optional values go through FormatOptional as null. The issues cell joins every
                 // finding this layout covers, not just those for one fixture.
                 rows.Add(new ReportRow([Resources.Strings.BathSettings, null, null,
-                    (layout.Room.Bathroom is { Basis: BathroomGeometryBasis.MeasuredFigures } ?
+                    (layout.Room.Bathroom is { Basis: BathroomGeometryBasis.FigureFootprint } ?
                         Resources.Strings.BathFigures : Resources.Strings.BathConservative)
                         + Environment.NewLine + layout.Room.Bathroom?.GeometryEvidence +
                         $"; {Resources.Strings.BathBondingVerified}: {BoolCell(layout.Room.Bathroom?.BondingVerified)}; " +

@@ -106,9 +106,9 @@ public static partial class AlbumContent
                 // unset design or an unlisted installation prints a dash.
                 var method = design?.Installation switch
                 {
-                    CableInstallation.InConduitInWall => "A2",
-                    CableInstallation.InCable => "B2",
-                    CableInstallation.FreeInAir => "C",
+                    CableInstallation.InsulatedWallA2 => "A2",
+                    CableInstallation.ConduitWallB2 => "B2",
+                    CableInstallation.DirectWallC => "C",
                     _ => "—",
                 };
                 // The design's configured values too: the report must not hide the

@@ -22,8 +22,8 @@ public sealed partial class BathroomBarrierViewModel(
 
     public IReadOnlyList<Choice<BathroomBarrierKind>> Kinds { get; } =
     [
-        new(BathroomBarrierKind.Fixed, Strings.BathBarrierFixed),
-        new(BathroomBarrierKind.Door, Strings.BathBarrierDoor),
+        new(BathroomBarrierKind.RigidBarrier, Strings.BathBarrierFixed),
+        new(BathroomBarrierKind.ProppedWatertightCurtainSystem, Strings.BathBarrierDoor),
         new(BathroomBarrierKind.Curtain, Strings.BathBarrierCurtain)
     ];
 
@@ -71,7 +71,7 @@ public sealed partial class BathroomBarrierViewModel(
     private void Load()
     {
         var barrier = loaded?.Barriers.FirstOrDefault(barrier => barrier.Id == Selected?.Value);
-        Kind = Kinds.First(kind => kind.Value == (barrier?.Kind ?? BathroomBarrierKind.Fixed));
+        Kind = Kinds.First(kind => kind.Value == (barrier?.Kind ?? BathroomBarrierKind.RigidBarrier));
         Name = barrier?.Name ?? Strings.BathBarrierFixed;
         var seed = roomId is { } id && document().Plan.Rooms.TryGetValue(id, out var room)
             ? room.Seed : PlanPoint.Mm(0, 0);
@@ -112,7 +112,7 @@ public sealed partial class BathroomBarrierViewModel(
             identifier, Name.Trim(), PlanPoint.Mm(startX, startY), PlanPoint.Mm(endX, endY),
             thickness, bottom, top)
         {
-            Kind = Kind?.Value ?? BathroomBarrierKind.Fixed,
+            Kind = Kind?.Value ?? BathroomBarrierKind.RigidBarrier,
             WatertightFixedVerified = WatertightFixedVerified,
             Evidence = Evidence.Trim()
         };

@@ -32,9 +32,9 @@ public sealed partial class BathroomRoomViewModel : ObservableObject
         Barriers = new BathroomBarrierViewModel(this.document);
         Bases =
         [
-            new Choice<BathroomGeometryBasis>(BathroomGeometryBasis.Conservative, ZenriZo.App.Resources.Strings.BathConservative),
+            new Choice<BathroomGeometryBasis>(BathroomGeometryBasis.UserStatedRule, ZenriZo.App.Resources.Strings.BathConservative),
             new Choice<BathroomGeometryBasis>(
-                BathroomGeometryBasis.Figures,
+                BathroomGeometryBasis.FigureFootprint,
                 ZenriZo.App.Resources.Strings.BathFigures)
         ];
     }
@@ -92,7 +92,7 @@ public sealed partial class BathroomRoomViewModel : ObservableObject
         BathroomSettings? settings = Enabled
             ? previous with
             {
-                Basis = Basis?.Value ?? BathroomGeometryBasis.Conservative,
+                Basis = Basis?.Value ?? BathroomGeometryBasis.UserStatedRule,
                 GeometryEvidence = Evidence.Trim(),
                 JetCleaning = JetCleaning,
                 BondingVerified = BondingVerified,

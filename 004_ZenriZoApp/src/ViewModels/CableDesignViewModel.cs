@@ -65,7 +65,7 @@ public sealed partial class CableDesignViewModel : ObservableObject
     public CableDesignViewModel(EditorContext context)
     {
         this.context = context;
-        Methods = [new Choice(CableInstallation.A2, ZenriZo.App.Resources.Strings.CableA2), new Choice(CableInstallation.B2, ZenriZo.App.Resources.Strings.CableB2), new Choice(CableInstallation.C, ZenriZo.App.Resources.Strings.CableC)];
+        Methods = [new Choice(CableInstallation.InsulatedWallA2, ZenriZo.App.Resources.Strings.CableA2), new Choice(CableInstallation.ConduitWallB2, ZenriZo.App.Resources.Strings.CableB2), new Choice(CableInstallation.DirectWallC, ZenriZo.App.Resources.Strings.CableC)];
     }
 
     public IReadOnlyList<Choice> Methods { get; }

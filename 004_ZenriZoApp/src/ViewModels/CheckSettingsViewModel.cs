@@ -63,7 +63,7 @@ public sealed partial class CheckSettingsViewModel(EditorContext context) : Obse
     [ObservableProperty] public partial Choice<SpatialMeasure>? Measure { get; set; }
 
     /// <summary>The draft measure's unit, for the Minimum and Maximum fields.</summary>
-    public string SpatialUnit => Measure?.Value == SpatialMeasure.FixturePower
+    public string SpatialUnit => Measure?.Value == SpatialMeasure.Power
         ? Strings.SpatialWatts
         : Strings.SpatialMillimetres;
 
@@ -109,12 +109,12 @@ public sealed partial class CheckSettingsViewModel(EditorContext context) : Obse
     {
         SpatialMeasure.CentreDistance => Strings.SpatialCentreDistance,
         SpatialMeasure.FrontDistance => Strings.SpatialFrontDistance,
-        SpatialMeasure.Clearance => Strings.SpatialClearance,
+        SpatialMeasure.PlanClearance => Strings.SpatialClearance,
         SpatialMeasure.MountingHeight => Strings.SpatialMountingHeight,
-        SpatialMeasure.FixtureWidth => Strings.FixtureWidth,
-        SpatialMeasure.FixtureDepth => Strings.FixtureDepth,
-        SpatialMeasure.FixtureHeight => Strings.FixtureHeight,
-        SpatialMeasure.FixturePower => Strings.FixturePower,
+        SpatialMeasure.Width => Strings.FixtureWidth,
+        SpatialMeasure.Depth => Strings.FixtureDepth,
+        SpatialMeasure.Height => Strings.FixtureHeight,
+        SpatialMeasure.Power => Strings.FixturePower,
         _ => Strings.SpatialVerticalClearance,
     };
 

@@ -22,12 +22,12 @@ public sealed partial class FixtureOpeningsViewModel(Func<ProjectDocument> docum
     [ObservableProperty] private string name = ""; [ObservableProperty] private string offset = "0"; [ObservableProperty] private string width = "600";
     [ObservableProperty] private string travel = "500"; [ObservableProperty] private string angle = "90"; [ObservableProperty] private string bottom = "0"; [ObservableProperty] private string height = "0";
     [ObservableProperty] public partial string? Error { get; private set; }
-    public bool IsHinged => Kind?.Value is FixtureOpeningKind.HingedLeft or FixtureOpeningKind.HingedRight;
+    public bool IsHinged => Kind?.Value is FixtureOpeningKind.LeftHinge or FixtureOpeningKind.RightHinge;
     public bool IsExtended => !IsHinged;
     public static string KindName(FixtureOpeningKind kind) => kind switch
     {
-        FixtureOpeningKind.HingedLeft => Strings.AccessLeftHinge,
-        FixtureOpeningKind.HingedRight => Strings.AccessRightHinge,
+        FixtureOpeningKind.LeftHinge => Strings.AccessLeftHinge,
+        FixtureOpeningKind.RightHinge => Strings.AccessRightHinge,
         FixtureOpeningKind.Drawer => Strings.AccessDrawer,
         _ => Strings.AccessFoldDown
     };
@@ -67,7 +67,7 @@ public sealed partial class FixtureOpeningsViewModel(Func<ProjectDocument> docum
             || FurnitureAccessInput.Parse(IsHinged ? Angle : "90") is not { } angle
             || FurnitureAccessInput.Parse(Bottom) is not { } bottom || FurnitureAccessInput.Parse(Height) is not { } height)
         { RejectDraft(); return; }
-        var opening = new FixtureOpening(Selected?.Value.Id ?? Guid.NewGuid(), Name.Trim(), Kind?.Value ?? FixtureOpeningKind.HingedLeft,
+        var opening = new FixtureOpening(Selected?.Value.Id ?? Guid.NewGuid(), Name.Trim(), Kind?.Value ?? FixtureOpeningKind.LeftHinge,
             offset, width, travel, (double)angle, bottom, height);
         Fixture storedFixture = currentDocument().Plan.Fixtures[id];
         // The cap of 64 applies only when adding; editing an existing opening is allowed even when

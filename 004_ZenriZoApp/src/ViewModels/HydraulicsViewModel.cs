@@ -201,8 +201,8 @@ public static string Describe(HydraulicPathResult result)=>result.IsComplete
 :result.Path.Name+": "+string.Join("; ",result.Issues.Select(IssueText));
 public static string IssueText(HydraulicIssue issue)=>issue switch{
 HydraulicIssue.MissingData=>Strings.HydraulicMissingData,HydraulicIssue.UnsupportedSystem=>Strings.HydraulicUnsupported,
-HydraulicIssue.MissingLength=>Strings.HydraulicMissingLength,HydraulicIssue.MissingRoute=>Strings.HydraulicMissingRoute,
-HydraulicIssue.Disconnected=>Strings.HydraulicDisconnected,HydraulicIssue.MixedSystem=>Strings.HydraulicMixed,
+HydraulicIssue.MissingCircuitLength=>Strings.HydraulicMissingLength,HydraulicIssue.MissingRoute=>Strings.HydraulicMissingRoute,
+HydraulicIssue.DisconnectedPath=>Strings.HydraulicDisconnected,HydraulicIssue.MixedSystems=>Strings.HydraulicMixed,
 HydraulicIssue.MixedDensity=>Strings.HydraulicMixedDensity,HydraulicIssue.MissingAnchor=>Strings.HydraulicMissingAnchor,_=>Strings.HydraulicInvalid};
 /// <summary>
 /// A blank value counts as missing here. A value that does not parse throws from Optional.

@@ -35,9 +35,9 @@ public sealed partial class OpeningPropertiesViewModel : ObservableObject
     /// <summary>The trim choices a door can be set to.</summary>
     public IReadOnlyList<Choice<DoorTrimSides>> TrimChoices { get; } =
     [
-        new(DoorTrimSides.BothFaces, Strings.TrimBoth),
-        new(DoorTrimSides.OneFace, Strings.TrimOne),
-        new(DoorTrimSides.NoFace, Strings.TrimNone),
+        new(DoorTrimSides.Both, Strings.TrimBoth),
+        new(DoorTrimSides.One, Strings.TrimOne),
+        new(DoorTrimSides.None, Strings.TrimNone),
     ];
 
     /// <summary>Whether there is a selection to show.</summary>
