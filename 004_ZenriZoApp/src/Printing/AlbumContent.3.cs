@@ -56,7 +56,7 @@ public static partial class AlbumContent
                         // marked for review only when it cannot limit zones.
                         rows.Add(new ReportRow([barrier.Name, null, null, geometry,
                             barrier.Kind == BathroomBarrierKind.Curtain ? Resources.Strings.BathBarrierCurtain :
-                            barrier.CanLimitZones ? null : Resources.Strings.BathBarrierReview], ReportRowKind.Data));
+                            barrier.CanLimitZones ? null : Resources.Strings.BathBarrierReview], ReportRowKind.Normal));
                     }
                     // A set slice height is printed as that value. Otherwise the heading states
                     // that zones come from projection.
@@ -75,7 +75,7 @@ public static partial class AlbumContent
                         $"; {Resources.Strings.BathBondingVerified}: {BoolCell(layout.Room.Bathroom?.BondingVerified)}; " +
                         $"{Resources.Strings.BathJets}: {BoolCell(layout.Room.Bathroom?.JetCleaning)}",
                     string.Join(Environment.NewLine,
-                        problems.Where(layout.Covers).Select(ProblemsViewModel.Describe).Distinct())], ReportRowKind.Data));
+                        problems.Where(layout.Covers).Select(ProblemsViewModel.Describe).Distinct())], ReportRowKind.Normal));
 
                 // A fixture without bathing data still gets a row, so the missing source shows in
                 // both the data and issues cells. A fixture with data but no outlets is flagged
@@ -93,7 +93,7 @@ public static partial class AlbumContent
                         null,
                         null,
                         source,
-                        bathing is null || bathing.Outlets.IsEmpty ? Resources.Strings.BathSourceMissing : null], ReportRowKind.Data));
+                        bathing is null || bathing.Outlets.IsEmpty ? Resources.Strings.BathSourceMissing : null], ReportRowKind.Normal));
                 }
 
                 // The same fixtures are walked a second time, so each one prints two rows: one for
@@ -110,7 +110,7 @@ public static partial class AlbumContent
                     var ids = problems.Where(problem => problem.Subject == Global.SubjectId(fixture.Id)
                         && problem.Rule.Id.StartsWith("RF-BAT-", StringComparison.Ordinal)).Select(ProblemsViewModel.Describe).Distinct();
                     rows.Add(new ReportRow([fixture.Label ?? catalog.Type(fixture.Type)?.Name ?? fixture.Type,
-                        string.Join(", ", layout.ZonesOf(fixture, catalog)), equipment?.IngressProtection, provenance, string.Join(Environment.NewLine, ids)], ReportRowKind.Data));
+                        string.Join(", ", layout.ZonesOf(fixture, catalog)), equipment?.IngressProtection, provenance, string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
                 }
 
                 // Routes are sorted by id before numbering, so the printed number (index + 1)
@@ -131,7 +131,7 @@ public static partial class AlbumContent
                     if (ids.Length is 0 && Enumerable.Range(0, 3).All(zone => route.route.ProtectionZones[zone] is 'A' or 'B' or 'C'))
                         continue;
                     rows.Add(new ReportRow([$"{Resources.Strings.AlbumCableRoutes} {route.index + 1} · {plan.Electrical.Circuits.GetValueOrDefault(route.route.Circuit)?.Name}",
-                        null, null, InstallationDescription(route.route.Installation), string.Join(Environment.NewLine, ids)], ReportRowKind.Data));
+                        null, null, InstallationDescription(route.route.Installation), string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
                 }
 
                 // Only circuits with safety data are listed, so safety is never null inside this
@@ -150,7 +150,7 @@ public static partial class AlbumContent
                         && problem.Rule.Id.StartsWith("RF-BAT-0", StringComparison.Ordinal)).Select(ProblemsViewModel.Describe).Distinct()];
                     rows.Add(new ReportRow([circuit.Name, null, null,
                         $"{measure}; {Resources.Strings.AlbumRcdMilliamps}: {circuit.RcdMilliamps:0.##}; {Resources.Strings.BathNeutralVerified}: {BoolCell(safety?.NeutralDisconnection)}; {Resources.Strings.BathEarthVerified}: {BoolCell(safety?.ProtectiveEarth)}; {Resources.Strings.BathSpecialVerified}: {BoolCell(safety?.SpecialMeasureVerified)}; {Resources.Strings.BathRcdCompatibleVerified}: {BoolCell(safety?.RcdCompatible)}. {safety?.Evidence}",
-                        string.Join(Environment.NewLine, ids)], ReportRowKind.Data));
+                        string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
                 }
             }
         }
@@ -165,7 +165,7 @@ public static partial class AlbumContent
                 .Where(problem => problem.Rule.Id is "RF-BAT-011" or "RF-BAT-012"))
             {
                 rows.Add(new ReportRow([floor.Name, null, null, null,
-                    ProblemsViewModel.Describe(problem)], ReportRowKind.Data));
+                    ProblemsViewModel.Describe(problem)], ReportRowKind.Normal));
             }
         }
 

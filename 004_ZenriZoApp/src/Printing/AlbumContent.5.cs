@@ -134,7 +134,7 @@ public static partial class AlbumContent
 				new ReportColumn(Strings.RoughZone, 2.2f),
 				new ReportColumn(Strings.RoomFinishes, 0.8f),
 				new ReportColumn(Strings.AlbumAreaColumn, 0.8f, CellKind.Number),
-				new ReportColumn(Strings.RoughVolume, 0.8f, CellKind.Figure),
+				new ReportColumn(Strings.RoughVolume, 0.8f, CellKind.Number),
 				new ReportColumn(Strings.RoughLayerRange, 1.8f),
 				new ReportColumn(Strings.RoughBasisLabel, 2.2f)
 			],

@@ -51,7 +51,7 @@ public static partial class AlbumContent
             Strings.AlbumElectricalPoints,
             [
                 new ReportColumn(Strings.AlbumRoom, 2.4f, CellKind.Text),
-                new ReportColumn(Strings.AlbumMark, 1.2f, CellKind.Centered),
+                new ReportColumn(Strings.AlbumMark, 1.2f, CellKind.Centred),
                 new ReportColumn(Strings.AlbumFixture, 2.4f, CellKind.Text),
                 new ReportColumn(Strings.AlbumPlaces, 0.9f, CellKind.Number),
                 new ReportColumn(Strings.AlbumMountingHeight, 1.3f, CellKind.Number),
@@ -214,7 +214,7 @@ public static partial class AlbumContent
             [
                 new ReportColumn(Strings.AlbumRoom, 2.6f, CellKind.Text),
                 new ReportColumn(Strings.AlbumFixture, 2.8f, CellKind.Text),
-                new ReportColumn(Strings.AlbumSize, 1.4f, CellKind.Centered),
+                new ReportColumn(Strings.AlbumSize, 1.4f, CellKind.Centred),
                 new ReportColumn(Strings.AlbumCount, 0.8f, CellKind.Number),
             ],
             rows);

@@ -40,10 +40,10 @@ public static partial class AlbumContent
         return new Report(Strings.AlbumWindows,
             new[]
             {
-                new ReportColumn(Strings.AlbumMark, 0.8f, CellKind.Centered), new ReportColumn(Strings.AlbumSize, 1.5f, CellKind.Centered),
+                new ReportColumn(Strings.AlbumMark, 0.8f, CellKind.Centred), new ReportColumn(Strings.AlbumSize, 1.5f, CellKind.Centred),
                 new ReportColumn(Strings.AlbumSillHeight, 1.1f, CellKind.Number), new ReportColumn(Strings.AlbumCount, 0.8f, CellKind.Number),
                 new ReportColumn(Strings.AlbumRooms, 2.6f), new ReportColumn(Strings.AlbumFacing, 1.6f),
-                new ReportColumn(Strings.WindowSillBoard, 1.1f, CellKind.Centered), new ReportColumn(Strings.AlbumDrip, 0.9f, CellKind.Centered)
+                new ReportColumn(Strings.WindowSillBoard, 1.1f, CellKind.Centred), new ReportColumn(Strings.AlbumDrip, 0.9f, CellKind.Centred)
             }, rows);
     }
 
@@ -64,8 +64,8 @@ public static partial class AlbumContent
         return new Report(Strings.AlbumDoors,
             new[]
             {
-                new ReportColumn(Strings.AlbumMark, 0.8f, CellKind.Centered), new ReportColumn(Strings.OpeningKind, 1.1f),
-                new ReportColumn(Strings.AlbumSize, 1.5f, CellKind.Centered), new ReportColumn(Strings.AlbumCount, 0.8f, CellKind.Number), new ReportColumn(Strings.AlbumRooms, 2.8f),
+                new ReportColumn(Strings.AlbumMark, 0.8f, CellKind.Centred), new ReportColumn(Strings.OpeningKind, 1.1f),
+                new ReportColumn(Strings.AlbumSize, 1.5f, CellKind.Centred), new ReportColumn(Strings.AlbumCount, 0.8f, CellKind.Number), new ReportColumn(Strings.AlbumRooms, 2.8f),
                 new ReportColumn(Strings.DoorTrim, 1.5f), new ReportColumn(Strings.AlbumExtension, 1.0f, CellKind.Number)
             }, rows);
     }
@@ -98,7 +98,7 @@ public static partial class AlbumContent
             // one sheet, A1 only when A1 is chosen and A3 for any other value.
             return options.TileScale is int scale
                 ? PlanTilePages.Pages(project, floor, presentation, title, scale)
-                : new[] { (IAlbumPage)new PlanAlbumPage(project, floor, presentation, title, options.PlanPaper == AlbumPaper.A1 ? PaperSize.A1 : PaperSize.A3) };
+                : new[] { (IAlbumPage)new PlanAlbumPage(project, floor, presentation, title, options.PlanPaper == AlbumPaper.A4 ? PaperSize.A4 : PaperSize.A3) };
         });
 
     /// <summary>
@@ -126,15 +126,15 @@ public static partial class AlbumContent
             total += explication.Total.SquareMetres;
             totalWithOutdoor += explication.TotalWithOutdoor.SquareMetres;
         }
-        rows.Add(new ReportRow(new object?[] { null, Strings.AlbumLivingArea, living, null, null }, ReportRowKind.Footer));
-        rows.Add(new ReportRow(new object?[] { null, Strings.AlbumTotalArea, total, null, null }, ReportRowKind.Footer));
+        rows.Add(new ReportRow(new object?[] { null, Strings.AlbumLivingArea, living, null, null }, ReportRowKind.Total));
+        rows.Add(new ReportRow(new object?[] { null, Strings.AlbumTotalArea, total, null, null }, ReportRowKind.Total));
         // The total with outdoor areas goes in the counted-area column, not the area column,
         // because it includes factored outdoor space.
-        rows.Add(new ReportRow(new object?[] { null, Strings.AlbumTotalWithOutdoor, null, null, totalWithOutdoor }, ReportRowKind.Footer));
+        rows.Add(new ReportRow(new object?[] { null, Strings.AlbumTotalWithOutdoor, null, null, totalWithOutdoor }, ReportRowKind.Total));
         return new Report(Strings.AlbumExplication,
             new[]
             {
-                new ReportColumn(Strings.AlbumNumber, 0.6f, CellKind.Centered), new ReportColumn(Strings.AlbumRoom, 4f),
+                new ReportColumn(Strings.AlbumNumber, 0.6f, CellKind.Centred), new ReportColumn(Strings.AlbumRoom, 4f),
                 new ReportColumn(Strings.AlbumAreaColumn, 1.4f, CellKind.Number), new ReportColumn(Strings.AlbumFactor, 0.9f, CellKind.Number),
                 new ReportColumn(Strings.AlbumCountedArea, 1.6f, CellKind.Number)
             }, rows);
@@ -175,16 +175,16 @@ public static partial class AlbumContent
             .GroupBy(region => catalog.Finish(region.Finish)?.Name ?? region.Finish ?? Strings.FinishNotChosen)
             .Select(group => new ReportRow(new object?[]
                 { null, string.Format(CultureInfo.CurrentCulture, Strings.AlbumTotalOf, group.Key), null, group.Sum(region => region.SquareMetres), null, null },
-                ReportRowKind.Footer)));
+                ReportRowKind.Total)));
         // The skirting total sums lengths across all floors once per room line, matching the
         // single skirting cell per room above.
         rows.Add(new ReportRow(new object?[]
             { null, Strings.AlbumSkirtingTotal, null, null, null, schedule.Where(line => line.HasSkirting).Sum(line => line.SkirtingLength) },
-            ReportRowKind.Footer));
+            ReportRowKind.Total));
         return new Report(Strings.AlbumFloorSchedule,
             new[]
             {
-                new ReportColumn(Strings.AlbumNumber, 0.6f, CellKind.Centered), new ReportColumn(Strings.AlbumRoom, 2.6f),
+                new ReportColumn(Strings.AlbumNumber, 0.6f, CellKind.Centred), new ReportColumn(Strings.AlbumRoom, 2.6f),
                 new ReportColumn(Strings.AlbumFloorCovering, 2.2f), new ReportColumn(Strings.AlbumAreaColumn, 1.2f, CellKind.Number),
                 new ReportColumn(Strings.AlbumSkirting, 1.8f), new ReportColumn(Strings.AlbumSkirtingLength, 1.2f, CellKind.Number)
             }, rows);
@@ -206,11 +206,11 @@ public static partial class AlbumContent
         // into one not-chosen group.
         rows.AddRange(lines.GroupBy(line => line.WallFinish?.Name ?? Strings.FinishNotChosen).Select(group => new ReportRow(
             new object?[] { null, string.Format(CultureInfo.CurrentCulture, Strings.AlbumTotalOf, group.Key), null, null, null, group.Sum(line => line.WallArea), null, null },
-            ReportRowKind.Footer)));
+            ReportRowKind.Total)));
         return new Report(Strings.AlbumFinishSchedule,
             new[]
             {
-                new ReportColumn(Strings.AlbumNumber, 0.5f, CellKind.Centered), new ReportColumn(Strings.AlbumRoom, 2f),
+                new ReportColumn(Strings.AlbumNumber, 0.5f, CellKind.Centred), new ReportColumn(Strings.AlbumRoom, 2f),
                 new ReportColumn(Strings.AlbumCeiling, 2f), new ReportColumn(Strings.AlbumAreaColumn, 1f, CellKind.Number), new ReportColumn(Strings.AlbumWallFinish, 1.8f),
                 new ReportColumn(Strings.AlbumAreaColumn, 1f, CellKind.Number), new ReportColumn(Strings.AlbumWallBottom, 1.6f),
                 new ReportColumn(Strings.AlbumSkirtingLength, 1f, CellKind.Number)

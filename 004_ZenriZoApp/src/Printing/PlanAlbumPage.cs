@@ -181,7 +181,7 @@ public static class PlanChecksReport
                         ProblemsViewModel.MessageOf(kind),
                         variant.CheckSettings.SourceNotes.GetValueOrDefault(kind) ?? ""
                     ],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             foreach (var pair in variant.CheckSettings.SourceNotes.OrderBy(pair => pair.Key))
@@ -192,7 +192,7 @@ public static class PlanChecksReport
                         Strings.RulesSourceNote,
                         pair.Value
                     ],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             foreach (var criterion in variant.CheckSettings.Kitchens)
@@ -204,7 +204,7 @@ public static class PlanChecksReport
                             criterion.MinimumLeg, criterion.MaximumLeg, criterion.MaximumPerimeter, criterion.AllowedIntrusion,
                             criterion.ClearHeight, criterion.Enabled ? Strings.RulesEnabled : Strings.RulesDisabled),
                         criterion.Source],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             foreach (var rule in variant.CheckSettings.SpatialRules)
@@ -218,7 +218,7 @@ public static class PlanChecksReport
                             measured?.ToString("0.##", CultureInfo.CurrentCulture) ?? "—",
                             rule.Enabled ? Strings.RulesEnabled : Strings.RulesDisabled),
                         rule.Source],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             var problems = PlanChecks.Run(variant, fixtures, CatalogFile.Of(project), floor.CeilingHeight);
@@ -230,7 +230,7 @@ public static class PlanChecksReport
                         $"{problem.Where.X:0.##};{problem.Where.Y:0.##}",
                         Reference(variant.CheckSettings.SourceNotes.GetValueOrDefault(problem.Kind) ?? CheckSettingsViewModel.DefaultBasis(problem.Kind), sources)
                     ],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             // A floor with no problems still gets a closing line; when checks are disabled it
@@ -248,7 +248,7 @@ public static class PlanChecksReport
         // source text.
         foreach (var source in sources)
         {
-            rows.Add(new ReportRow([source.Value, source.Key, ""], ReportRowKind.Notice));
+            rows.Add(new ReportRow([source.Value, source.Key, ""], ReportRowKind.Normal));
         }
 
         return new Report(Strings.RulesTitle, [
