@@ -289,7 +289,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
         Drag(
             phase,
             texts.MoveCorner,
-            phase == EditPhase.Released
+            phase == EditPhase.Commit
                 ? graph => graph.MoveNode(node, target).SettleNode(node, tolerance)
                 : graph => graph.MoveNode(node, target));
     }
@@ -386,7 +386,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
                 // not add up.
                 showPreview(FixtureAttachments.Reconcile(current, change(current)));
                 break;
-            case EditPhase.Released:
+            case EditPhase.Commit:
                 AppLog.Information(
                     "Commit canvas drag {Description}",
                     description);

@@ -66,9 +66,9 @@ public static partial class AlbumContent
 									: Strings.RoughAssumed,
 							layout.FloorLevels.Samples);
 					else if (quantity.Kind == WorkZoneKind.LevelingCompound
-						&& quantity.Basis == RoughBasis.Predefined)
+						&& quantity.Basis == RoughBasis.Assumed)
 						basis = Strings.RoughNoWallSurvey;
-					else if (quantity.Basis == RoughBasis.Wall)
+					else if (quantity.Basis == RoughBasis.WallSurvey)
 						basis = Strings.RoughFromWallSurvey;
 					else
 						basis = "";

@@ -266,7 +266,7 @@ public static partial class AlbumContent
         AlbumPart.Explication => ExplicationTable(project),
         AlbumPart.FloorSchedule => FloorScheduleTable(project),
         AlbumPart.FinishSchedule => FinishScheduleTable(project),
-        AlbumPart.Demolition => QuantityTable(project, ElementStatus.Existing, part, materials),
+        AlbumPart.Demolition => QuantityTable(project, ElementStatus.Demolished, part, materials),
         AlbumPart.Partitions => QuantityTable(project, ElementStatus.New, part, materials),
         AlbumPart.Estimate => EstimateTable(project, estimate.Value, withPrices),
         AlbumPart.Windows => WindowTable(project),

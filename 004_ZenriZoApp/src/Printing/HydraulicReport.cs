@@ -37,7 +37,7 @@ public static class HydraulicReport
                 // Rooms without climate data or floor heating give an empty sequence, not an
                 // error.
                 foreach (var zone in (room.Climate?.FloorHeating ?? [])
-                             .Where(zone => zone.Kind == FloorHeatingKind.WaterPipe ||
+                             .Where(zone => zone.Kind == FloorHeatingKind.Water ||
                                             zone.Hydraulics is not null))
                 {
                     AppendRoute($"{floor.Name} / {RoomPropertiesViewModel.DisplayName(room)} / {zone.Name}",

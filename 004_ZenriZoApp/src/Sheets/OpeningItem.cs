@@ -95,7 +95,7 @@ public sealed class OpeningItem : CanvasItem
             // A niche draws nothing, yet it can still be selected through its quad.
             case OpeningKind.Niche:
                 break;
-            case OpeningKind.PassageArch:
+            case OpeningKind.Doorway:
             default:
                 // No door leaf: a dashed lintel line on both edges.
                 var lintel = context.Stroke(Lintel);

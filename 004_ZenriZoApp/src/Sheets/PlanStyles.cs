@@ -21,8 +21,8 @@ public static class PlanStyles
     {
         WallMaterial.Concrete => new FillStyle(new SKColor(0xB8, 0xB8, 0xB0)),
         WallMaterial.Brick => new FillStyle(new SKColor(0xC9, 0x8B, 0x6B)),
-        WallMaterial.Stone => new FillStyle(new SKColor(0x8C, 0x8C, 0x8C)),
-        WallMaterial.Drywall => new FillStyle(new SKColor(0xE6, 0xE2, 0xD6)),
+        WallMaterial.Block => new FillStyle(new SKColor(0x8C, 0x8C, 0x8C)),
+        WallMaterial.Plasterboard => new FillStyle(new SKColor(0xE6, 0xE2, 0xD6)),
         WallMaterial.Wood => new FillStyle(new SKColor(0xD8, 0xB9, 0x8A)),
         WallMaterial.Glass => new FillStyle(new SKColor(0xCF, 0xE6, 0xF2)),
         _ => new FillStyle(new SKColor(0xC8, 0xC8, 0xC8)),

@@ -58,7 +58,7 @@ public sealed class ServiceComponentItem : CanvasItem, IEditableItem
         context.Canvas.DrawRect(Rectangle, context.Stroke(highlight));
 
     public override IEnumerable<Grip> GetGrips() =>
-        [new Grip(0, new Point((double)Component.Position.X, (double)Component.Position.Y), GripKind.EndPoint)];
+        [new Grip(0, new Point((double)Component.Position.X, (double)Component.Position.Y), GripKind.Endpoint)];
 
     public override void CollectSnapTargets(SnapTargets targets) =>
         targets.AddPoint(new Point((double)Component.Position.X, (double)Component.Position.Y));

@@ -51,7 +51,7 @@ public sealed partial class BathroomFixtureViewModel : ObservableObject
     {
         this.document = document;
         Kinds = [new(BathingKind.Bath, Strings.BathKindBath), new(BathingKind.ShowerTray, Strings.BathKindTray), new(BathingKind.ShowerWithoutTray, Strings.BathKindNoTray)];
-        Roles = [new(BathroomEquipmentRole.Automatic, Strings.BathRoleAuto), new(BathroomEquipmentRole.Load, Strings.BathRoleLoad), new(BathroomEquipmentRole.Socket, Strings.BathRoleSocket), new(BathroomEquipmentRole.Control, Strings.BathRoleControl), new(BathroomEquipmentRole.Junction, Strings.BathRoleJunction), new(BathroomEquipmentRole.Razor, Strings.BathRoleRazor), new(BathroomEquipmentRole.Passive, Strings.BathRolePassive)];
+        Roles = [new(BathroomEquipmentRole.Automatic, Strings.BathRoleAuto), new(BathroomEquipmentRole.Load, Strings.BathRoleLoad), new(BathroomEquipmentRole.Socket, Strings.BathRoleSocket), new(BathroomEquipmentRole.Control, Strings.BathRoleControl), new(BathroomEquipmentRole.Junction, Strings.BathRoleJunction), new(BathroomEquipmentRole.RazorSupply, Strings.BathRoleRazor), new(BathroomEquipmentRole.Passive, Strings.BathRolePassive)];
     }
 
     /// <summary>Loads one fixture.</summary>

@@ -19,7 +19,7 @@ public sealed partial class ElectricalSafetyViewModel : ObservableObject {
   public ElectricalSafetyViewModel(EditorContext context) {
     this.context = context;
     Measures = [
-        new(ElectricalProtectiveMeasure.Automatic, Strings.BathAutomatic),
+        new(ElectricalProtectiveMeasure.AutomaticDisconnection, Strings.BathAutomatic),
         new(ElectricalProtectiveMeasure.Selv, Strings.BathSelv),
         new(ElectricalProtectiveMeasure.Separation, Strings.BathSeparation),
     ];
@@ -67,7 +67,7 @@ public sealed partial class ElectricalSafetyViewModel : ObservableObject {
     }
     ElectricalSafety? safety = Enabled
         ? new ElectricalSafety {
-            Measure = Measure?.Value ?? ElectricalProtectiveMeasure.Automatic,
+            Measure = Measure?.Value ?? ElectricalProtectiveMeasure.AutomaticDisconnection,
             NeutralDisconnection = NeutralDisconnection,
             ProtectiveEarth = ProtectiveEarth,
             SpecialMeasureVerified = SpecialMeasureVerified,

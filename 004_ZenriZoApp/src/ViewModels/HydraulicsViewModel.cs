@@ -75,7 +75,7 @@ try
 var items=new List<Choice<HydraulicTarget>>();
 items.AddRange(Plan.Services.Routes.Where(route=>HydraulicCalculation.Supports(route.System)||route.Hydraulics is not null)
 .Select(route=>new Choice<HydraulicTarget>(new HydraulicTarget(route.Id.Value,null),route.Name)));
-items.AddRange(Plan.Rooms.Values.SelectMany(room=>(room.Climate?.FloorHeating??[]).Where(zone=>zone.Kind==FloorHeatingKind.Proportional||zone.Hydraulics is not null)
+items.AddRange(Plan.Rooms.Values.SelectMany(room=>(room.Climate?.FloorHeating??[]).Where(zone=>zone.Kind==FloorHeatingKind.Water||zone.Hydraulics is not null)
 .Select(zone=>new Choice<HydraulicTarget>(new HydraulicTarget(zone.Id,room.Id),RoomPropertiesViewModel.DisplayName(room)+" / "+zone.Name))));
 Targets=new ItemList<Choice<HydraulicTarget>>(items);
 Target=Targets.FirstOrDefault(item=>item.Value==selected)??Targets.FirstOrDefault();
@@ -190,13 +190,13 @@ void Guard(Action action){try{Error=null;action();}catch(Exception exception) wh
 {ZenriZo.App.Services.AppLog.Warning(exception,"Hydraulic input rejected");Error=Strings.HydraulicInvalid;}}
 public static string Describe(HydraulicEvaluation evaluation)=>evaluation.Result is not{}result?IssueText(evaluation.Issue??HydraulicIssue.InvalidData)
 :string.Format(System.Globalization.CultureInfo.CurrentCulture,Strings.HydraulicResult,result.LengthMetres,result.Velocity,result.Reynolds,result.FrictionFactor,result.PipeLossKPa,result.LocalLossKPa,result.Design.ExtraLossKPa,result.StaticPressureKPa,result.OutletPressureKPa?.ToString("0.###",System.Globalization.CultureInfo.CurrentCulture)??"—")
-+(result.Regime==HydraulicRegime.Transition?" "+Strings.HydraulicTransition:"")+(result.VelocityExceeded||result.LossExceeded||result.PressureInsufficient?" "+Strings.HydraulicExceeded:"")
++(result.Regime==HydraulicRegime.Transitional?" "+Strings.HydraulicTransition:"")+(result.VelocityExceeded||result.LossExceeded||result.PressureInsufficient?" "+Strings.HydraulicExceeded:"")
 +(result.Design.AvailablePressureKPa is null!=(result.Design.RequiredOutletPressureKPa is null)?" "+Strings.HydraulicPressureNotChecked:"")
 +(result.Design.HasCriteria?"":" "+Strings.HydraulicNoCriteria);
 public static string Describe(HydraulicPathResult result)=>result.IsComplete
 ?string.Format(System.Globalization.CultureInfo.CurrentCulture,Strings.HydraulicPathResult,result.Path.Name,result.PressureDemandKPa,result.OutletPressureKPa,result.Path.RequiredOutletPressureKPa)
 +(result.PressureInsufficient||result.Sections.Any(section=>section.VelocityExceeded||section.LossExceeded)?" "+Strings.HydraulicExceeded:"")
-+(result.Sections.Any(section=>section.Regime==HydraulicRegime.Transition)?" "+Strings.HydraulicTransition:"")+" "
++(result.Sections.Any(section=>section.Regime==HydraulicRegime.Transitional)?" "+Strings.HydraulicTransition:"")+" "
 +string.Format(System.Globalization.CultureInfo.CurrentCulture,Strings.HydraulicKineticChange,result.KineticPressureChangeKPa)
 :result.Path.Name+": "+string.Join("; ",result.Issues.Select(IssueText));
 public static string IssueText(HydraulicIssue issue)=>issue switch{

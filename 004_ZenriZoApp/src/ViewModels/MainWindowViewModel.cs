@@ -1302,8 +1302,8 @@ public sealed partial class MainWindowViewModel : ObservableObject
             // Demolition counts demolished elements. The partitions sheet, the only other
             // remodelling sheet, counts new construction.
             Quantities.Refresh(SelectedSheet.Kind == SheetKind.Demolition
-                ? ElementStatus.Demolition
-                : ElementStatus.Construction);
+                ? ElementStatus.Demolished
+                : ElementStatus.New);
         }
 
         OnPropertyChanged(nameof(Title));

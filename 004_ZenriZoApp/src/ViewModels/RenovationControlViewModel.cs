@@ -33,7 +33,7 @@ public sealed partial class RenovationControlViewModel : ObservableObject
         this.context = context;
         Kinds = [.. Enum.GetValues<ControlEntryKind>().Select(kind => new Choice<ControlEntryKind>(kind, KindName(kind)))];
         Categories = [.. Enum.GetValues<CostCategory>().Select(kind => new Choice<CostCategory>(kind, CategoryName(kind)))];
-        States = [new Choice<RenovationTaskState>(RenovationTaskState.Planned, Strings.ControlPlanned), new Choice<RenovationTaskState>(RenovationTaskState.InProgress, Strings.ControlInProgress), new Choice<RenovationTaskState>(RenovationTaskState.Completed, Strings.ControlCompleted)];
+        States = [new Choice<RenovationTaskState>(RenovationTaskState.Planned, Strings.ControlPlanned), new Choice<RenovationTaskState>(RenovationTaskState.InProgress, Strings.ControlInProgress), new Choice<RenovationTaskState>(RenovationTaskState.Complete, Strings.ControlCompleted)];
         JournalKinds = [new Choice<JournalKind>(JournalKind.Note, Strings.ControlNote), new Choice<JournalKind>(JournalKind.Before, Strings.ControlBefore), new Choice<JournalKind>(JournalKind.Hidden, Strings.ControlHidden), new Choice<JournalKind>(JournalKind.Acceptance, Strings.ControlAcceptance)];
     }
 
@@ -569,7 +569,7 @@ public sealed partial class RenovationControlViewModel : ObservableObject
             task.Name,
             FormatDate(task.Start) + " — " + FormatDate(task.Finish),
             new Thickness((task.Start.DayNumber - first.DayNumber) * scale, 0, 0, 0),
-            Math.Max(2, task.Days * scale), task.PauseDays * scale, task.State == RenovationTaskState.Completed))];
+            Math.Max(2, task.Days * scale), task.PauseDays * scale, task.State == RenovationTaskState.Complete))];
     }
     private void BuildComparison() => Comparisons = [.. VariantComparison.Of(Document.Project, Document.Floor).Select(
         item => new VariantComparisonRow(item.Name, item.Area, item.Fixtures, item.Cost, item.Problems))];

@@ -113,7 +113,7 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
     public static string KindName(ServiceComponentKind kind) => kind switch
     {
         ServiceComponentKind.Riser => Resources.Strings.ServiceRiser,
-        ServiceComponentKind.Manifold => Resources.Strings.ServiceCollector,
+        ServiceComponentKind.Collector => Resources.Strings.ServiceCollector,
         ServiceComponentKind.Valve => Resources.Strings.ServiceValve,
         ServiceComponentKind.Filter => Resources.Strings.ServiceFilter,
         ServiceComponentKind.Meter => Resources.Strings.ServiceMeter,

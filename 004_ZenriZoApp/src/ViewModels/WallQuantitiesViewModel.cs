@@ -41,11 +41,11 @@ public sealed class WallQuantitiesViewModel : ObservableObject
             current.Project.Floor(current.Floor).CeilingHeight);
         var culture = CultureInfo.CurrentCulture;
 
-        Title = status == ElementStatus.Demolition
+        Title = status == ElementStatus.Demolished
             ? Strings.QuantitiesDemolition : Strings.QuantitiesPartitions;
         // An empty plan gets a single explanatory line instead of an empty list.
         Lines = quantities.Count == 0
-            ? [status == ElementStatus.Demolition
+            ? [status == ElementStatus.Demolished
                 ? Strings.QuantitiesNoDemolition : Strings.QuantitiesNoPartitions]
             : [.. quantities.Select(quantity => string.Format(culture,
                 Strings.QuantityLine,
