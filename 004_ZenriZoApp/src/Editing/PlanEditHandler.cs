@@ -72,7 +72,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
                     var position = current.PositionOf(node);
                     return current.MoveNode(
                         node,
-                        PlanPoint.FromComputed(new(position.X + offset.X, position.Y + offset.Y)));
+                        PlanPoint.FromComputed(new((double)position.X + offset.X, (double)position.Y + offset.Y)));
                 }),
             Rooms = MoveRoomSeeds(plan, nodes, offset)
         });
@@ -135,8 +135,8 @@ public sealed class PlanEditHandler : ICanvasEditHandler
                 [],
                 [componentId],
                 position - new CanvasPoint(
-                    ((ServiceComponentItem)item).Component.Position.X,
-                    ((ServiceComponentItem)item).Component.Position.Y)));
+                    (double)((ServiceComponentItem)item).Component.Position.X,
+                    (double)((ServiceComponentItem)item).Component.Position.Y)));
             return;
         }
         if (item.Tag is CableRouteId routeId)
@@ -201,7 +201,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
                 {
                     Fixtures = plan.Fixtures.SetItem(
                         id,
-                        grip.Id == 1
+                        grip.Id == FixtureItem.MoveGrip
                             ? current with { Position = moved }
                             : current with { Rotation = rotation })
                 }
@@ -502,7 +502,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
     /// <summary>The near face of a wall dimension's wall, the line its offset is measured from.</summary>
     private static (Vec2 From, Vec2 To)? FaceOf(WallGraph graph, WallDimension dimension)
     {
-        var geometry = WallGeometry.Build(graph);
+        var geometry = WallGeometry.Build(graph, PlanView.ToBe, Length.Zero);
         if (DimensionGeometry.Resolve(dimension, geometry) is not { } resolved)
             return null;
         return (resolved.From, resolved.To);
@@ -523,7 +523,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
     }
 
     private static PlanPoint Shift(PlanPoint point, CanvasVector offset) =>
-        PlanPoint.FromComputed(new(point.X + offset.X, point.Y + offset.Y));
+        PlanPoint.FromComputed(new((double)point.X + offset.X, (double)point.Y + offset.Y));
 
     /// <summary>Moves routes by translating their resolved points and detaching them from the
     /// fixtures and panel they were attached to, so a moved route does not snap back.</summary>
@@ -600,9 +600,9 @@ public sealed class PlanEditHandler : ICanvasEditHandler
         if (nodes.Length == 0 || plan.Rooms.Count == 0)
             return plan.Rooms;
         var moving = nodes.ToHashSet();
-        var geometry = WallGeometry.Build(plan.Walls);
+        var geometry = WallGeometry.Build(plan.Walls, PlanView.ToBe, Length.Zero);
         var rooms = plan.Rooms;
-        foreach (var detected in RoomDetection.Detect(plan.Walls))
+        foreach (var detected in RoomDetection.Detect(plan.Walls, PlanView.ToBe))
         {
             var faces = RoomFaces.Of(plan.Walls, geometry, detected);
             // A room is moved only when every wall of every one of its faces has both ends moving.

@@ -269,6 +269,13 @@ public sealed class FixtureItem : CanvasItem
         return edge <= tolerance || (IsSign && Geometry2D.Distance(world, Center) <= SignRadius + tolerance);
     }
 
+    /// <summary>
+    /// The turn, in degrees, that puts the rotate handle on the line from the centre towards
+    /// <paramref name="target"/>.
+    /// </summary>
+    public double RotationTowards(Point target) =>
+        Math.Atan2(-(target.X - centre.X), target.Y - centre.Y) * 180.0 / Math.PI;
+
     public override IEnumerable<Grip> GetGrips()
     {
         return new[]
