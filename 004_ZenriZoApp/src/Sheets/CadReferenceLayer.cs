@@ -68,8 +68,8 @@ public sealed class CadReferenceLayer(CanvasLayer layer)
             // turned into radians.
             layer.Add(new TextItem(WallItem.ToPoint(reference.Point(label.Point).ToVec2()),
                 label.Text, new TextStyle(colour,
-                    label.Height * reference.MillimetresPerUnit),
-                anchor: HorizontalAnchor.Left, baseline: VerticalAnchor.Middle,
+                    label.Height * (double)reference.MillimetresPerUnit),
+                horizontal: HorizontalAnchor.Left, vertical: VerticalAnchor.Middle,
                 rotation: -label.Rotation * Math.PI / 180)
             {
                 IsSelectable = false,

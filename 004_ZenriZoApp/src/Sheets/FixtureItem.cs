@@ -454,7 +454,7 @@ public sealed class FixtureItem : CanvasItem
 
     private void Text(RenderContext context, string text, Vec2 at)
     {
-        var style = new TextStyle(ink, height: 2.2 * scale);
+        var style = new TextStyle(ink, Height: 2.2 * scale);
         SKFont font = context.Font(style);
         context.Canvas.DrawText(
             text,

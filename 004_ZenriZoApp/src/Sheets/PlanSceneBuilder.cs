@@ -213,13 +213,13 @@ public sealed class PlanSceneBuilder
                     BathroomLabels.Add(new TextItem(
                         new Point(notesX, notesY), RoomPropertiesViewModel.DisplayName(bathroom.Room),
                         new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateGray, 2.5 * settings.DrawingScale),
-                        anchorY: VerticalAnchor.Top)
+                        vertical: VerticalAnchor.Top)
                     { IsSelectable = false });
                     notesY += 5 * settings.DrawingScale;
                     BathroomLabels.Add(new TextItem(
                         new Point(notesX, notesY), ZenriZo.App.Resources.Strings.BathPlanLegend,
                         new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateGray, 2.5 * settings.DrawingScale),
-                        anchorY: VerticalAnchor.Top)
+                        vertical: VerticalAnchor.Top)
                     { IsSelectable = false });
                     // The slice line is written only when the bathroom configuration sets a slice
                     // height; otherwise the block keeps its shorter layout.
@@ -231,7 +231,7 @@ public sealed class PlanSceneBuilder
                             string.Format(CultureInfo.CurrentCulture,
                                 ZenriZo.App.Resources.Strings.BathZoneSliceLabel, sliceMillimetres),
                             new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateGray, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top)
+                            vertical: VerticalAnchor.Top)
                         { IsSelectable = false });
                     }
                     var allZones = bathroom.DisplayZones();
@@ -301,7 +301,7 @@ public sealed class PlanSceneBuilder
                         BathroomLabels.Add(new TextItem(
                             new Point(notesX, notesY), text,
                             new ForgeCanvas.Rendering.TextStyle(color, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top)
+                            vertical: VerticalAnchor.Top)
                         { IsSelectable = false });
                     }
                     notesY += 8 * settings.DrawingScale;
@@ -414,7 +414,7 @@ public sealed class PlanSceneBuilder
                         anchor += normal * 2 * settings.DrawingScale;
                         WallFinishMarks.Add(new TextItem(WallItem.ToPoint(anchor), (number + 1).ToString(System.Globalization.CultureInfo.CurrentCulture),
                             new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateBlue, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top)
+                            vertical: VerticalAnchor.Top)
                         { IsSelectable = false });
                     }
                 }
@@ -462,7 +462,7 @@ public sealed class PlanSceneBuilder
                     var anchor = (first + second) / 2 + normal * ((index % 4 + 1) * 3 * drawingScale);
                     ServiceRoutes.Add(new TextItem(WallItem.ToPoint(anchor), label,
                         new ForgeCanvas.Rendering.TextStyle(color, 2.5 * drawingScale),
-                        anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                        vertical: VerticalAnchor.Top) { IsSelectable = false });
                 }
                 ServiceRoutes.AddRange(plan.Services.Components.Select(component => new ServiceComponentItem(component, drawingScale)));
             }
@@ -485,7 +485,7 @@ public sealed class PlanSceneBuilder
                         // is index 2.
                         CableRoutes.Add(new TextItem(points[points.Length / 2], label,
                             new ForgeCanvas.Rendering.TextStyle(stroke.Color, 2 * drawingScale),
-                            anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                            vertical: VerticalAnchor.Top) { IsSelectable = false });
                     }
                 }
                 foreach (var (source, targets) in plan.Electrical.LightingLinks)
@@ -519,7 +519,7 @@ public sealed class PlanSceneBuilder
                             WallItem.ToPoint((leg.From.Front + leg.To.Front) / 2 + normal),
                             leg.Millimetres.ToString("0", CultureInfo.CurrentCulture),
                             new ForgeCanvas.Rendering.TextStyle(path, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                            vertical: VerticalAnchor.Top) { IsSelectable = false });
                     }
             if (sheet.ShowHeatingZones)
                 foreach (var room in plan.Rooms.Values.Where(room => room.Climate is not null))
@@ -558,7 +558,7 @@ public sealed class PlanSceneBuilder
                         (passage.Name.Length > 24 ? passage.Name[..24] + "…" : passage.Name) +
                         " · " + passage.Width.ToString("0.##", CultureInfo.CurrentCulture) + " мм",
                         new ForgeCanvas.Rendering.TextStyle(SKColors.Teal, 3 * drawingScale),
-                        anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                        vertical: VerticalAnchor.Top) { IsSelectable = false });
                 }
             // A service zone is drawn only for fixtures with a positive service depth.
             foreach (var fixture in plan.Fixtures.Values.Where(fixture =>

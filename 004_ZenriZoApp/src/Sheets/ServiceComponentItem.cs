@@ -61,7 +61,7 @@ public sealed class ServiceComponentItem : CanvasItem, IEditableItem
         [new Grip(0, new Point((double)Component.Position.X, (double)Component.Position.Y), GripKind.Endpoint)];
 
     public override void CollectSnapTargets(SnapTargets targets) =>
-        targets.AddPoint(new Point((double)Component.Position.X, (double)Component.Position.Y));
+        targets.AddPoint(new Point((double)Component.Position.X, (double)Component.Position.Y), SnapKind.Node);
 
     /// <summary>
     /// The component is a record that is replaced on every change and never mutated, so the current

@@ -105,7 +105,7 @@ public sealed class WorkZoneItem : CanvasItem
         var span = zone.Shape.EnvelopeInternal;
         var factory = new NetTopologySuite.Geometries.GeometryFactory();
         return NetTopologySuite.Operation.Union.UnaryUnionOp.Union(
-            wall.Face.Segments().Where(segment => segment.End > span.MinX && segment.Start < span.MaxX)
+            wall.Face.Segments().Where(segment => segment.DistanceEnd > span.MinX && segment.DistanceStart < span.MaxX)
                 .Select(segment =>
                 {
                     var direction = (segment.B - segment.A).Normalized();
@@ -113,8 +113,8 @@ public sealed class WorkZoneItem : CanvasItem
                     // Each piece is clamped to the zone's span within the segment, moved 10
                     // outward off the face, and extended 100 further out; pieces are unioned so a
                     // span across a corner becomes one shape.
-                    var from = segment.A + direction * Math.Max(0, span.MinX - segment.Start) + outward * 10;
-                    var to = segment.A + direction * (Math.Min(segment.End, span.MaxX) - segment.Start) + outward * 10;
+                    var from = segment.A + direction * Math.Max(0, span.MinX - segment.DistanceStart) + outward * 10;
+                    var to = segment.A + direction * (Math.Min(segment.DistanceEnd, span.MaxX) - segment.DistanceStart) + outward * 10;
                     return (NetTopologySuite.Geometries.Geometry)factory.CreatePolygon([new(from.X, from.Y), new(to.X, to.Y), new(to.X + outward.X * 100, to.Y + outward.Y * 100), new(from.X + outward.X * 100, from.Y + outward.Y * 100), new(from.X, from.Y)]);
                 }).ToArray());
     }

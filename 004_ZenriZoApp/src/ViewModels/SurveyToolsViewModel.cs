@@ -45,7 +45,7 @@ public sealed partial class SurveyToolsViewModel : ObservableObject
                 System.Globalization.CultureInfo.CurrentCulture, Strings.InvalidInput, text),
             MissingBasePointMessage = Strings.InputNeedsStartPoint,
         };
-        wallTool.WallPlaced += (_, segment) => AddWall(segment.From, segment.To);
+        wallTool.WallPlaced += (_, segment) => AddWall(segment.Start, segment.End);
 
         windowTool = OpeningToolFor(OpeningKind.Window);
         doorTool = OpeningToolFor(OpeningKind.Door);
@@ -69,7 +69,7 @@ public sealed partial class SurveyToolsViewModel : ObservableObject
             PlacePointTool.DrawPointGhost(canvas, at, 6 * Document.Project.Settings.DrawingScale);
 
         noteTool = new(Strings.PromptNoteTarget, Strings.PromptNoteShelf);
-        noteTool.Placed += async (_, points) => await AddNote(points.From, points.To);
+        noteTool.Placed += async (_, points) => await AddNote(points.First, points.Second);
 
         List<ThicknessOption> thicknesses = [];
         // Values are in millimetres and labels in centimetres, and "0.#" drops a trailing zero: 50
@@ -341,7 +341,7 @@ public sealed partial class SurveyToolsViewModel : ObservableObject
 
     public void AddHeightMark(Avalonia.Point at)
     {
-        var mark = new HeightMark(HeightMarkId.New(), PlanPoint.FromComputed(new Vec2(at.X, at.Y)));
+        var mark = new HeightMark(HeightMarkId.New(), PlanPoint.FromComputed(new Vec2(at.X, at.Y)), null, null);
         Document.EditPlan(plan => plan with
         {
             HeightMarks = plan.HeightMarks.Add(mark.Id, mark),
