@@ -122,7 +122,7 @@ public static partial class AlbumContent
                 .Select(group => new ReportRow([
                     $"{ServiceToolsViewModel.SystemName(group.Key.System)} · DN{group.Key.Diameter} · {group.Key.Material}",
                     $"{group.Sum(route => route.LengthMetres(floor.Active)):0.##} / {group.Sum(route => route.PurchaseMetres(floor.Active)):0.##}",
-                    null, null], kind: ZenriZo.Export.ReportRowKind.Total)));
+                    null, null], Kind: ZenriZo.Export.ReportRowKind.Total)));
         }
 
         return new Report(ServiceAlbum, [

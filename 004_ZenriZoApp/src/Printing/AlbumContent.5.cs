@@ -28,7 +28,7 @@ public static partial class AlbumContent
 		foreach (Floor floor in project.Floors)
 		{
 			rows.Add(ReportRow.Heading(floor.Name));
-			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls))
+			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls, PlanView.ToBe))
 			{
 				Room? room = RoomDetection.RecordOf(region, floor.Active.Rooms.Values);
 				// Detected regions without a room record are skipped, so they add no rows.
@@ -148,7 +148,7 @@ public static partial class AlbumContent
 		foreach (Floor floor in project.Floors)
 		{
 			rows.Add(ReportRow.Heading(floor.Name));
-			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls))
+			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls, PlanView.ToBe))
 			{
 				Room? room = RoomDetection.RecordOf(region, floor.Active.Rooms.Values);
 				if (room is null) continue;

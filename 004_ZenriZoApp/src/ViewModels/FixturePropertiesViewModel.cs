@@ -299,7 +299,7 @@ public sealed partial class FixturePropertiesViewModel : ObservableObject
     }
 
     /// <summary>Formats an optional length; empty when absent.</summary>
-    private static string Format(Length? length) => length?.Format() ?? "";
+    private static string Format(Length? length) => length?.Format(LengthUnit.Millimetre) ?? "";
 
     /// <summary>Applies a length field: a positive one must be above zero, any other must not
     /// be negative.</summary>
@@ -360,7 +360,7 @@ public sealed partial class FixturePropertiesViewModel : ObservableObject
     {
         // Rooms are detected from the walls on each call. The fixture counts as in a bathroom if
         // any detected area containing its position has a bathroom record.
-        foreach (DetectedRoom area in RoomDetection.Detect(plan.Walls))
+        foreach (DetectedRoom area in RoomDetection.Detect(plan.Walls, PlanView.ToBe))
         {
             if (area.Contains(fixture.Position.ToVec2()))
             {
