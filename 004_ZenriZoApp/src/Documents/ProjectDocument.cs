@@ -25,6 +25,12 @@ public sealed class ProjectDocument
     {
     }
 
+    /// <summary>A new, untitled project: nothing to save until it is edited.</summary>
+    public ProjectDocument(Project project)
+        : this(project, null!, isSaved: true, readOnly: false)
+    {
+    }
+
     private ProjectDocument(Project project, string filePath, bool isSaved, bool readOnly)
     {
         // Projects stored before rooms existed, or edited in an older version, may lack rooms.

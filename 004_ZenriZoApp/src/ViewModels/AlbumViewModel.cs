@@ -37,6 +37,28 @@ public sealed partial class AlbumViewModel : ObservableObject
     /// <summary>The pages exactly as last rendered for the preview — what the PDF job prints.</summary>
     private IReadOnlyList<IAlbumPage> pages = [];
 
+    public AlbumViewModel(EditorContext context, IReadOnlyList<MaterialOption> materials)
+    {
+        this.context = context;
+        this.materials = materials;
+        var project = context.Document.Project;
+        var album = project.Album;
+        // The saved parts come first in their saved order, then every other part, left out.
+        Parts = new ObservableCollection<AlbumPartRow>(album.Parts
+            .Concat(Enum.GetValues<AlbumPart>().Except(album.Parts))
+            .Select(part => new AlbumPartRow(part, album.Parts.Contains(part), Rebuild)));
+        Scales = [.. PlanAlbumPage.StandardScales.Select(scale => new Choice<int>(scale, $"1:{scale}"))];
+        // The fields are set directly, so the page set is laid out once, below.
+        titleText = album.Title ?? project.Name;
+        subtitleText = album.Subtitle;
+        authorText = album.Author;
+        planOnA3 = album.PlanPaper == AlbumPaper.A3;
+        withPrices = album.WithPrices;
+        tileScale = Scales.FirstOrDefault(choice => choice.Value == album.TileScale);
+        logo = album.LogoAttachment is { } key && project.Attachments.TryGetValue(key, out var bytes) ? [.. bytes] : null;
+        Rebuild();
+    }
+
     public ObservableCollection<AlbumPartRow> Parts { get; }
 
     /// <summary>The page navigator rows, in page order: the title page first, then every part's page.</summary>

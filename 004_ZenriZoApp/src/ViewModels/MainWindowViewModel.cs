@@ -572,14 +572,14 @@ public sealed partial class MainWindowViewModel : ObservableObject
     private async Task SaveSheetImage()
     {
         var project = Document.ViewProject;
-        var size = project.Settings.Sheet.PaperSize.Dimensions;
+        var size = PaperFormat.A4Portrait;
         // The sheet is fitted into a 3500 px wide square less 500 px margins on each side. For an
         // A4 portrait sheet, 210 × 297 mm: factor = min(2500/210, 2500/297) ≈ 8.418, and height =
         // round(297 × 8.418 + 1000) = 3500 px.
         var factor = Math.Min(
-            (SheetImageWidth - SheetImageMargin * 2) / size.WidthMm,
-            (SheetImageWidth - SheetImageMargin * 2) / size.HeightMm);
-        var height = (int)Math.Round(size.HeightMm * factor + SheetImageMargin * 2);
+            (SheetImageWidth - SheetImageMargin * 2) / size.Width,
+            (SheetImageWidth - SheetImageMargin * 2) / size.Height);
+        var height = (int)Math.Round(size.Height * factor + SheetImageMargin * 2);
         // With no floor id the default PixelSize is passed on to PlanExport.RenderPng.
         var pixel = Document.Floor == default ? default : new PixelSize(SheetImageWidth, height);
         var result = PlanExport.RenderPng(project, Document.Floor, Document.Variant, pixel);
