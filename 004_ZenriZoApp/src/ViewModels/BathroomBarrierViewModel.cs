@@ -18,6 +18,8 @@ public sealed partial class BathroomBarrierViewModel(
 {
     private readonly Func<ProjectDocument> document = document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private BathroomSettings? loaded;
 
     public IReadOnlyList<Choice<BathroomBarrierKind>> Kinds { get; } =

@@ -19,6 +19,8 @@ public sealed partial class CeilingZonesViewModel : ObservableObject
 {
     private Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private bool refreshing;
     /// <summary>
     /// Captures the document, room and zone at the moment drawing starts; Select is true for a

@@ -18,6 +18,8 @@ public sealed partial class FloorHeatingViewModel : ObservableObject
 {
     private readonly Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private (ProjectDocument Document, FloorId Floor, VariantId Variant, RoomId Room, FloorHeatingZone Zone)? drawing;
 
     /// <summary>Creates floor heating input.</summary>

@@ -16,6 +16,8 @@ public sealed partial class FloorZonesViewModel : ObservableObject
 {
     private readonly Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private bool refreshing;
 
     public FloorZonesViewModel(Func<ProjectDocument> document)
@@ -72,7 +74,7 @@ public sealed partial class FloorZonesViewModel : ObservableObject
                 Finish = Finishes.FirstOrDefault(finish => finish.Value == zone.Finish);
             }
             Tiling.Show(room);
-            OnPropertyChanged("IsAvailable");
+            OnPropertyChanged(nameof(IsAvailable));
             OnPropertyChanged(nameof(HasSelected));
         }
         finally

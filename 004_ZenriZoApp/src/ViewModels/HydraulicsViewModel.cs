@@ -50,6 +50,8 @@ var match=Targets.FirstOrDefault(target=>target.Value.Room is null&&target.Value
 if(match is not null)Target=match;}
 public void ShowFloorCircuit(Guid id)
 {var match=Targets.FirstOrDefault(target=>target.Value.Room is not null&&target.Value.Id==id);if(match is not null)Target=match;}
+/// <summary>Whether the target is a floor-heating circuit, which stands in a room.</summary>
+public bool IsFloor=>Target?.Value.Room is not null;
 public string FlowLabel=>IsFloor?Strings.HydraulicCircuitFlow:Strings.HydraulicFlow;
 PlanVariant Plan=>context.Document.Plan;
 /// <summary>
@@ -113,11 +115,11 @@ Required(ExtraLoss),Source.Trim()){MaximumVelocity=Optional(MaximumVelocity),Max
 RequiredOutletPressureKPa=Optional(RequiredPressure),CriteriaSource=CriteriaSource.Trim()};
 // Candidate diameters are separated by semicolons. Empty entries are skipped, and each remaining
 // entry must parse.
-data.CandidateDiameters=ImmutableCollectionsMarshal.AsImmutableArray(Candidates.Split(';',StringSplitOptions.RemoveEmptyEntries|StringSplitOptions.TrimEntries).Take(129).Select(Required).ToArray());
-data.CircuitLengthMetres=IsFloor?Optional(CircuitLength):null;
+data=data with{CandidateDiameters=ImmutableCollectionsMarshal.AsImmutableArray(Candidates.Split(';',StringSplitOptions.RemoveEmptyEntries|StringSplitOptions.TrimEntries).Take(129).Select(Required).ToArray())};
+data=data with{CircuitLengthMetres=IsFloor?Optional(CircuitLength):null};
 // Text that does not parse falls back to 1 here, but the check below still rejects it for floor
 // circuits. It is not silently accepted.
-data.ParallelCircuits=IsFloor&&int.TryParse(ParallelCircuits,out var circuits)?circuits:1;
+data=data with{ParallelCircuits=IsFloor&&int.TryParse(ParallelCircuits,out var circuits)?circuits:1};
 // A floor circuit also needs a circuit length. Suggest relies on this when it dereferences
 // CircuitLengthMetres.
 var result=data;if(!result.IsValid||(IsFloor&&(result.CircuitLengthMetres is null||!int.TryParse(ParallelCircuits,out _))))throw new InvalidDataException("Invalid hydraulic design.");

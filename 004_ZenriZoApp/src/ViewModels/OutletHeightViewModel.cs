@@ -3,6 +3,7 @@ using System.Globalization;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ZenriZo.App.Resources;
+using ZenriZo.Domain.Geometry;
 using ZenriZo.Domain.Model;
 
 namespace ZenriZo.App.ViewModels;
@@ -50,6 +51,38 @@ public sealed partial class OutletHeightViewModel : ObservableObject
     private void UseStart() => Use(true);
     [RelayCommand]
     private void UseEnd() => Use(false);
+
+    /// <summary>
+    /// Gives the route draft's start or end the height its endpoint needs for the outlet's axis
+    /// under the draft's system, with the outlet's source; an axis or diameter that does not
+    /// parse or fit the system is reported instead.
+    /// </summary>
+    private void Use(bool start)
+    {
+        var inner = string.IsNullOrWhiteSpace(InnerDiameter) ? null : FurnitureAccessInput.Parse(InnerDiameter);
+        try
+        {
+            if (FurnitureAccessInput.Parse(AxisHeight) is not { } axis
+                || (!string.IsNullOrWhiteSpace(InnerDiameter) && inner is null))
+                throw new ArgumentOutOfRangeException(nameof(AxisHeight));
+            var height = Number(OutletHeight.FromAxis(_routes.System?.Value ?? ServiceSystem.ColdWater, axis, inner));
+            if (start)
+            {
+                _routes.StartHeight = height;
+                _routes.StartHeightSource = Source.Trim();
+            }
+            else
+            {
+                _routes.EndHeight = height;
+                _routes.EndHeightSource = Source.Trim();
+            }
+            Error = null;
+        }
+        catch (ArgumentOutOfRangeException)
+        {
+            Error = Strings.OutletInvalid;
+        }
+    }
 
     /// <summary>
     /// The format keeps up to 28 fractional digits and drops trailing zeros, so 1.500m shows as

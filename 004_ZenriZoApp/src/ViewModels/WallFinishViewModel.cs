@@ -21,6 +21,8 @@ public sealed partial class WallFinishViewModel : ObservableObject
 {
     private readonly Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private bool refreshing;
 
     public WallFinishViewModel(Func<ProjectDocument> document)
