@@ -40,10 +40,10 @@ public sealed partial class ProblemReportViewModel : ObservableObject {
     }
 
     [RelayCommand]
-    private void WriteInMax() => shell.OpenLink(new Uri(ProductIdentity.Support.Max));
+    private void WriteInMax() => shell.OpenLink(ProductIdentity.Support);
 
     [RelayCommand]
-    private void WriteInTelegram() => shell.OpenLink(new Uri(ProductIdentity.Support.Telegram));
+    private void WriteInTelegram() => shell.OpenLink(ProductIdentity.Support);
 }
 
 public sealed record ProblemLine(Problem Problem, string Mark, string Message);

@@ -34,7 +34,7 @@ public sealed partial class RenovationControlViewModel : ObservableObject
         Kinds = [.. Enum.GetValues<ControlEntryKind>().Select(kind => new Choice<ControlEntryKind>(kind, KindName(kind)))];
         Categories = [.. Enum.GetValues<CostCategory>().Select(kind => new Choice<CostCategory>(kind, CategoryName(kind)))];
         States = [new Choice<RenovationTaskState>(RenovationTaskState.Planned, Strings.ControlPlanned), new Choice<RenovationTaskState>(RenovationTaskState.InProgress, Strings.ControlInProgress), new Choice<RenovationTaskState>(RenovationTaskState.Complete, Strings.ControlCompleted)];
-        JournalKinds = [new Choice<JournalKind>(JournalKind.Note, Strings.ControlNote), new Choice<JournalKind>(JournalKind.Before, Strings.ControlBefore), new Choice<JournalKind>(JournalKind.Hidden, Strings.ControlHidden), new Choice<JournalKind>(JournalKind.Acceptance, Strings.ControlAcceptance)];
+        JournalKinds = [new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.Note, Strings.ControlNote), new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.Before, Strings.ControlBefore), new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.HiddenWork, Strings.ControlHidden), new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.Acceptance, Strings.ControlAcceptance)];
     }
 
     private ProjectDocument Document => context.Document;
