@@ -75,12 +75,12 @@ public static partial class AlbumContent
                         $"; {Resources.Strings.BathBondingVerified}: {BoolCell(layout.Room.Bathroom?.BondingVerified)}; " +
                         $"{Resources.Strings.BathJets}: {BoolCell(layout.Room.Bathroom?.JetCleaning)}",
                     string.Join(Environment.NewLine,
-                        problems.Where(layout.Covers).Select(ProblemsViewModel.Describe).Distinct())], ReportRowKind.Normal));
+                        problems.Where(problem => problem.Room == layout.Room.Id).Select(ProblemsViewModel.Describe).Distinct())], ReportRowKind.Normal));
 
                 // A fixture without bathing data still gets a row, so the missing source shows in
                 // both the data and issues cells. A fixture with data but no outlets is flagged
                 // only in the issues cell.
-                foreach (var fixture in plan.Fixtures.Values.Where(layout.Covers))
+                foreach (var fixture in plan.Fixtures.Values.Where(fixture => layout.Contains(fixture, catalog)))
                 {
                     var bathing = fixture.Bathing;
                     string source = bathing is null ? Resources.Strings.BathSourceMissing :
@@ -98,17 +98,15 @@ public static partial class AlbumContent
 
                 // The same fixtures are walked a second time, so each one prints two rows: one for
                 // its water data above and one for its electrical data here.
-                foreach (var fixture in plan.Fixtures.Values.Where(layout.Covers))
+                foreach (var fixture in plan.Fixtures.Values.Where(fixture => layout.Contains(fixture, catalog)))
                 {
                     var equipment = fixture.BathroomEquipment;
                     string provenance = equipment is null ?
                         Resources.Strings.BathEquipmentMissing :
                         $"{equipment.SupplyVoltage:0.##} В {(equipment.DirectCurrent ? "DC" : "AC")}; {Resources.Strings.BathFixed}: {BoolCell(equipment.Fixed)}; {Resources.Strings.BathPermanent}: {BoolCell(equipment.PermanentConnection)}. {Resources.Strings.BathApproved0}: {BoolCell(equipment.ApprovedZone0)}; {Resources.Strings.BathApproved1}: {BoolCell(equipment.ApprovedZone1)}. {Resources.Strings.BathPowerOutside}: {BoolCell(equipment.PowerSourceOutside01)}; {Resources.Strings.BathBasicVerified}: {BoolCell(equipment.BasicProtectionVerified)}; {Resources.Strings.BathRazorVerified}: {BoolCell(equipment.RazorStandardVerified)}; {Resources.Strings.BathSplashPossible}: {BoolCell(equipment.DirectSplashPossible)}. {equipment.Evidence}";
-                    // Only findings whose subject is this fixture and whose rule id starts with
-                    // "RF-BAT-" are listed. Distinct drops repeated descriptions when one rule
-                    // reports the same fixture more than once.
-                    var ids = problems.Where(problem => problem.Subject == Global.SubjectId(fixture.Id)
-                        && problem.Rule.Id.StartsWith("RF-BAT-", StringComparison.Ordinal)).Select(ProblemsViewModel.Describe).Distinct();
+                    // Only the bathroom findings about this fixture are listed. Distinct drops
+                    // repeated descriptions when one check reports the same fixture more than once.
+                    var ids = problems.Where(problem => Equals(problem.Element, fixture.Id)).Select(ProblemsViewModel.Describe).Distinct();
                     rows.Add(new ReportRow([fixture.Label ?? catalog.Type(fixture.Type)?.Name ?? fixture.Type,
                         string.Join(", ", layout.ZonesOf(fixture, catalog)), equipment?.IngressProtection, provenance, string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
                 }
@@ -120,15 +118,10 @@ public static partial class AlbumContent
                     .OrderBy(route => route.Id.Value)
                     .Select((route, index) => (route, index)))
                 {
-                    // Only rules whose id starts with "RF-BAT-0" count here, a narrower filter
-                    // than the fixture rows' "RF-BAT-", so a problem reported against a route is
-                    // listed only when its rule id carries that prefix.
-                    string[] ids = [.. problems.Where(problem => problem.Subject == Global.SubjectId(route.route.Id)
-                        && problem.Rule.Id.StartsWith("RF-BAT-0", StringComparison.Ordinal)).Select(ProblemsViewModel.Describe).Distinct()];
-                    // A route with nothing to report is skipped only when the protection letters
-                    // at indexes 0 to 2 are all A, B or C. This assumes ProtectionZones holds at
-                    // least three entries.
-                    if (ids.Length is 0 && Enumerable.Range(0, 3).All(zone => route.route.ProtectionZones[zone] is 'A' or 'B' or 'C'))
+                    string[] ids = [.. problems.Where(problem => Equals(problem.Element, route.route.Id)).Select(ProblemsViewModel.Describe).Distinct()];
+                    // A route with nothing to report is skipped when it enters none of the zones 0
+                    // to 2.
+                    if (ids.Length is 0 && Enumerable.Range(0, 3).All(zone => !layout.RouteIntersects(plan, route.route, zone)))
                         continue;
                     rows.Add(new ReportRow([$"{Resources.Strings.AlbumCableRoutes} {route.index + 1} · {plan.Electrical.Circuits.GetValueOrDefault(route.route.Circuit)?.Name}",
                         null, null, InstallationDescription(route.route.Installation), string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
@@ -146,8 +139,7 @@ public static partial class AlbumContent
                         ElectricalProtectiveMeasure.Separation => Resources.Strings.BathSeparation,
                         _ => Resources.Strings.BathAutomatic
                     };
-                    string[] ids = [.. problems.Where(problem => problem.Subject == Global.SubjectId(circuit.Id)
-                        && problem.Rule.Id.StartsWith("RF-BAT-0", StringComparison.Ordinal)).Select(ProblemsViewModel.Describe).Distinct()];
+                    string[] ids = [.. problems.Where(problem => Equals(problem.Element, circuit.Id)).Select(ProblemsViewModel.Describe).Distinct()];
                     rows.Add(new ReportRow([circuit.Name, null, null,
                         $"{measure}; {Resources.Strings.AlbumRcdMilliamps}: {circuit.RcdMilliamps:0.##}; {Resources.Strings.BathNeutralVerified}: {BoolCell(safety?.NeutralDisconnection)}; {Resources.Strings.BathEarthVerified}: {BoolCell(safety?.ProtectiveEarth)}; {Resources.Strings.BathSpecialVerified}: {BoolCell(safety?.SpecialMeasureVerified)}; {Resources.Strings.BathRcdCompatibleVerified}: {BoolCell(safety?.RcdCompatible)}. {safety?.Evidence}",
                         string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
@@ -155,14 +147,14 @@ public static partial class AlbumContent
             }
         }
 
-        // This second pass runs the checks again and collects only RF-BAT-011 and RF-BAT-012,
-        // which are listed once per floor after all rooms and not under any room. Appending them
-        // here keeps them out of the per-room blocks.
+        // This second pass runs the checks again and collects only the findings that belong to no
+        // bathroom, listed once per floor after all rooms. Appending them here keeps them out of
+        // the per-room blocks.
         foreach (var floor in project.Floors)
         {
             foreach (var problem in BathroomChecks
                 .Run(floor.Active, catalog, floor.CeilingHeight)
-                .Where(problem => problem.Rule.Id is "RF-BAT-011" or "RF-BAT-012"))
+                .Where(problem => problem.Room is null))
             {
                 rows.Add(new ReportRow([floor.Name, null, null, null,
                     ProblemsViewModel.Describe(problem)], ReportRowKind.Normal));
