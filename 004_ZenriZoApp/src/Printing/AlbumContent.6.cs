@@ -22,18 +22,17 @@ public static partial class AlbumContent
             FixtureDiscipline.Lighting,
         ]);
         var lines = FixtureSchedule.Of(project, catalog, disciplines);
-        // Lighting accounting is printed as true unless the type is explicitly excluded. A fixture
-        // with no catalog type also gets true, because a null type never equals the excluded
-        // value.
+        // Lighting accounting is printed as true unless the type is an accent light, which the
+        // lighting summary leaves out. A fixture with no catalog type also gets true.
         var rows = FixturesByFloor(project, lines, line => new ReportRow(
         [
             RoomOf(line),
             line.Fixture.Label,
             line.Type?.Name ?? line.Fixture.Type,
             (decimal)line.Fixture.Places,
-            line.Type?.MountingHeight.Millimetres ?? 0,
+            line.Type?.Elevation.Millimetres ?? 0,
             line.Type?.LuminousFluxLumens ?? 0,
-            line.Type?.LightingAccounting != FixtureLightingAccounting.ExcludedFromLightingSummary,
+            line.Type?.AccentLight != true,
         ]));
         // A total of places per fixture type, after the per-floor groups.
         rows.AddRange(from line in lines

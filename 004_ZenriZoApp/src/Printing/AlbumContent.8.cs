@@ -165,7 +165,7 @@ public static partial class AlbumContent
                 var bars = bar.Repetitions == 1 ? number.ToString(System.Globalization.CultureInfo.CurrentCulture)
                     : $"{number}–{number + bar.Repetitions - 1}";
                 var pieces = string.Join("; ", bar.Pieces.Select(piece =>
-                    piece.Source != Guid.Empty && rooms.TryGetValue(new RoomId(piece.Source), out var room)
+                    piece.Room is { } pieceRoom && rooms.TryGetValue(pieceRoom, out var room)
                         ? $"{piece.Label} ({numbers.GetValueOrDefault(room.Id)}. {RoomPropertiesViewModel.DisplayName(room)})"
                         : piece.Label));
 
