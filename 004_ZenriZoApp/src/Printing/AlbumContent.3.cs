@@ -86,9 +86,7 @@ public static partial class AlbumContent
                     string source = bathing is null ? Resources.Strings.BathSourceMissing :
                         $"{bathing.BasinWidth:0.##}×{bathing.BasinDepth:0.##} мм; {bathing.BasinBottom:0.##}–{bathing.BasinTop:0.##} мм" +
                         Environment.NewLine + string.Join(Environment.NewLine, bathing.Outlets.Select(outlet =>
-                            $"{outlet.Name}: ⌀{outlet.DiameterMillimetres:0.##} мм; "
-                            + $"{outlet.HorizontalOffsetFromBasinMillimetres:0.##}/{outlet.DepthFromBasinMillimetres:0.##} мм; "
-                            + $"{outlet.PositionEvidence}"));
+                            $"{outlet.Along:0.##}/{outlet.Across:0.##} мм; {outlet.Height:0.##} мм"));
                     rows.Add(new ReportRow([fixture.Label ?? catalog.Type(fixture.Type)?.Name ?? fixture.Type,
                         null,
                         null,
