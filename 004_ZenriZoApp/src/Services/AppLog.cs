@@ -47,10 +47,10 @@ public static class AppLog
         }.Distinct(StringComparer.OrdinalIgnoreCase)
         : new[] { paths.Reports };
 
-    public static TalneTra.Platform.Diagnostics.ProgramFacts Facts => new(
+    public static PkUtils.Platform.Diagnostics.ProgramFacts Facts => new(
         "ZenriZo",
         Version,
-        global::TalneTra.Platform.Updates.InstalledProgram.Current("zenrizo").Flavour);
+        global::PkUtils.Platform.Updates.InstalledProgram.Current("zenrizo").Flavour);
 
     public static string Version =>
         Assembly.GetExecutingAssembly().GetCustomAttribute<AssemblyInformationalVersionAttribute>()
@@ -166,7 +166,7 @@ public static class AppLog
             try
             {
                 var now = DateTimeOffset.Now;
-                TalneTra.Platform.Diagnostics.ProblemReport.Save(folder, TalneTra.Platform.Diagnostics.ProblemReport.Compose(Facts, exception, Directory, now), now, atomically: true);
+                PkUtils.Platform.Diagnostics.ProblemReport.Save(folder, PkUtils.Platform.Diagnostics.ProblemReport.Compose(Facts, exception, Directory, now), now, atomically: true);
                 return;
             }
             catch (Exception failure) { Write(() => Log.Warning(failure, "Cannot save the crash report")); }

@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using TalneTra.Platform.Licensing;
+using PkUtils.Platform.Licensing;
 using ZenriZo.App.Resources;
 using ZenriZo.App.Services;
 
@@ -38,25 +38,25 @@ public sealed partial class LicenseViewModel : ObservableObject
     public event EventHandler? Licensed;
 
     /// <summary>
-    /// Only Ok counts as licensed; Overdue still falls under CanRenew instead.
+    /// Only Licensed counts as licensed; Expired still falls under CanRenew instead.
     /// </summary>
-    public bool IsLicensed => boz.Status is LicenseStatus.Ok;
+    public bool IsLicensed => boz.Status is LicenseStatus.Licensed;
 
-    public bool IsCheckOverdue => boz.Status is LicenseStatus.Overdue;
+    public bool IsCheckOverdue => boz.Status is LicenseStatus.Expired;
 
-    public bool CanRenew => boz.Status is LicenseStatus.Overdue or LicenseStatus.NotCovered;
+    public bool CanRenew => boz.Status is LicenseStatus.Expired or LicenseStatus.NotCovered;
 
     /// <summary>
-    /// The Ok and NotCovered arms need a token; without one they drop to the default text. Missing
+    /// The Licensed and NotCovered arms need a token; without one they drop to the default text. Absent
     /// maps to the invalid text, so the default covers every other status.
     /// </summary>
     public string StatusText => boz.Status switch
     {
-        LicenseStatus.Ok when boz.Token is { } token => string.Format(CultureInfo.CurrentCulture, Strings.LicenseValid, Masked(token.Key), token.UpdatesUntil.ToString("d", CultureInfo.CurrentCulture)),
-        LicenseStatus.Overdue => string.Format(CultureInfo.CurrentCulture, Strings.LicenseOverdue, 30),
+        LicenseStatus.Licensed when boz.Token is { } token => string.Format(CultureInfo.CurrentCulture, Strings.LicenseValid, Masked(token.Key), token.UpdatesUntil.ToString("d", CultureInfo.CurrentCulture)),
+        LicenseStatus.Expired => string.Format(CultureInfo.CurrentCulture, Strings.LicenseOverdue, 30),
         LicenseStatus.OtherComputer => Strings.LicenseOtherComputer,
         LicenseStatus.NotCovered when boz.Token is { } older => string.Format(CultureInfo.CurrentCulture, Strings.LicenseReleaseNotCovered, ProductIdentity.ReleasedAt.ToString("d", CultureInfo.CurrentCulture), older.UpdatesUntil.ToString("d", CultureInfo.CurrentCulture)),
-        LicenseStatus.Invalid or LicenseStatus.Missing => Strings.LicenseInvalid,
+        LicenseStatus.Invalid or LicenseStatus.Absent => Strings.LicenseInvalid,
         _ => Strings.LicenseMissing,
     };
 
@@ -99,8 +99,8 @@ public sealed partial class LicenseViewModel : ObservableObject
         {
             // Asked for by hand, so checked even when not yet due.
             await boz.RenewIfDue(force: true);
-            // A forced renewal that leaves the status Overdue is reported as a connection problem.
-            Error = boz.Status is LicenseStatus.Overdue ? Strings.LicenseNoConnection : null;
+            // A forced renewal that leaves the status Expired is reported as a connection problem.
+            Error = boz.Status is LicenseStatus.Expired ? Strings.LicenseNoConnection : null;
             Refresh();
         }
         finally
@@ -137,8 +137,8 @@ public sealed partial class LicenseViewModel : ObservableObject
         try
         {
             boz.Keep(boz.Client.Import(await File.ReadAllTextAsync(path)));
-            // An import that parses but yields a non-Ok status shows that status as the error.
-            Error = boz.Status is LicenseStatus.Ok ? null : StatusText;
+            // An import that parses but yields a non-Licensed status shows that status as the error.
+            Error = boz.Status is LicenseStatus.Licensed ? null : StatusText;
             Refresh();
         }
         catch (ActivationException failure)
