@@ -213,21 +213,19 @@ public static class DxfReader
                         ColumnCount = Integer(fields, 70, 1), RowCount = Integer(fields, 71, 1)
                     };
                     // Group 66 = 1: ATTRIB records follow, closed by SEQEND.
-                    if (Integer(fields, 66, 0) == 1)
-                        while (index < pairs.Count && Peek is not ("SEQEND" or "ENDSEC" or "ENDBLK" or "EOF"))
+                    while (Integer(fields, 66, 0) == 1 && Peek == "ATTRIB")
+                    {
+                        var (attributeType, attribute) = Next();
+                        insert.Attributes.Add(new AttributeEntity
                         {
-                            var (attributeType, attribute) = Next();
-                            if (attributeType != "ATTRIB") { Skip(attributeType + " records inside an insertion"); continue; }
-                            insert.Attributes.Add(new AttributeEntity
-                            {
-                                ObjectName = attributeType, Layer = Layer(Text(attribute, 8)?.Trim() is { Length: > 0 } attributeLayer ? attributeLayer : "0"),
-                                // Attribute flag 1: an invisible attribute.
-                                IsInvisible = Integer(attribute, 60, 0) == 1 || (Integer(attribute, 70, 0) & 1) != 0,
-                                InsertPoint = Point(attribute, 10), Value = Text(attribute, 1) ?? "", Tag = Text(attribute, 2) ?? "",
-                                Height = Real(attribute, 40, 0), Rotation = Radians(Real(attribute, 50, 0)), Normal = Normal(attribute)
-                            });
-                        }
-                    if (Peek == "SEQEND") Next();
+                            ObjectName = attributeType, Layer = Layer(Text(attribute, 8)?.Trim() is { Length: > 0 } attributeLayer ? attributeLayer : "0"),
+                            // Attribute flag 1: an invisible attribute.
+                            IsInvisible = Integer(attribute, 60, 0) == 1 || (Integer(attribute, 70, 0) & 1) != 0,
+                            InsertPoint = Point(attribute, 10), Value = Text(attribute, 1) ?? "", Tag = Text(attribute, 2) ?? "",
+                            Height = Real(attribute, 40, 0), Rotation = Radians(Real(attribute, 50, 0)), Normal = Normal(attribute)
+                        });
+                    }
+                    if (Integer(fields, 66, 0) == 1 && Peek == "SEQEND") Next();
                     var dictionary = fields.FindIndex(field => field is (102, "{ACAD_XDICTIONARY"));
                     inserts.Add((insert, Text(fields, 2)?.Trim() ?? "", dictionary < 0 ? null : fields.Skip(dictionary).FirstOrDefault(field => field.Code == 360).Value, owner));
                     return insert;
@@ -242,11 +240,11 @@ public static class DxfReader
         {
             var flags = Integer(fields, 70, 0);
             var vertices = new List<Vertex>();
-            while (index < pairs.Count && Peek is not ("SEQEND" or "ENDSEC" or "ENDBLK" or "EOF"))
+            while (Peek == "VERTEX")
             {
-                var (vertexType, vertex) = Next();
+                var (_, vertex) = Next();
                 // Vertex flag 16: a spline frame control point, not on the drawn line.
-                if (vertexType == "VERTEX" && (Integer(vertex, 70, 0) & 16) == 0)
+                if ((Integer(vertex, 70, 0) & 16) == 0)
                     vertices.Add(new Vertex { Location = Point(vertex, 10), Bulge = Real(vertex, 42, 0) });
             }
             if (Peek == "SEQEND") Next();
