@@ -60,8 +60,9 @@ public static class ReMappNativeReader
     {
         var skipped = new SortedDictionary<string, int>(StringComparer.Ordinal);
         void Skip(string code, int count = 1) => skipped[code] = skipped.GetValueOrDefault(code) + count;
-        foreach (var (key, value) in plan.Other ?? [])
-            Skip(key, value.ValueKind == JsonValueKind.Array ? value.GetArrayLength() : 1);
+        if (plan.Other is { } other)
+            foreach (var (key, value) in other)
+                Skip(key, value.ValueKind == JsonValueKind.Array ? value.GetArrayLength() : 1);
 
         var name = string.IsNullOrWhiteSpace(plan.Name) ? "Remplanner" : plan.Name.Trim();
         var project = Project.Create(name, "1", "Remplanner", Length.Mm(plan.CeilingHeight ?? 2700m));

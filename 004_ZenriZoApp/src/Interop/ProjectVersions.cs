@@ -32,7 +32,7 @@ public static class ProjectVersions
         var path = Path.Combine(Path.GetTempPath(), $"zenrizo-revision-{Guid.NewGuid():N}{ProjectFile.Extension}");
         try
         {
-            File.WriteAllBytes(path, [.. project.Attachments[revision.Attachment]]);
+            File.WriteAllBytes(path, project.Attachments[revision.Attachment].ToArray());
             var restored = ProjectFile.Load(path);
             return restored with
             {

@@ -74,7 +74,7 @@ public static class PriceList
     /// <summary>Reads "1 234,50", "1234.5" or "1,234.50": the last of ',' and '.' is the decimal mark.</summary>
     private static decimal? ParsePrice(string text)
     {
-        var digits = new string([.. text.Where(character => !char.IsWhiteSpace(character) && character != '\u00A0')]);
+        var digits = new string(text.Where(character => !char.IsWhiteSpace(character) && character != '\u00A0').ToArray());
         var mark = digits.LastIndexOfAny([',', '.']);
         if (mark >= 0)
             digits = digits[..mark].Replace(",", "", StringComparison.Ordinal).Replace(".", "", StringComparison.Ordinal) + "." + digits[(mark + 1)..];
