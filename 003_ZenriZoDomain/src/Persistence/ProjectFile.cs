@@ -206,8 +206,11 @@ public static class ProjectFile
 
                 return project;
             }
+            // The mappers read required sections without null checks, so a file missing one fails
+            // with NullReferenceException; like the other failures of a bad file, it is corrupted.
             catch (Exception exception) when (exception is JsonException or InvalidDataException
-                or ArgumentException or InvalidOperationException or FormatException or OverflowException)
+                or ArgumentException or InvalidOperationException or FormatException or OverflowException
+                or NullReferenceException)
             {
                 throw new ProjectFileException(ProjectFileError.Corrupted, "The project data is corrupted.", exception);
             }

@@ -5,6 +5,7 @@ using ZenriZo.Domain.Estimating;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Persistence;
 using ZenriZo.Domain.Units;
+using Xunit;
 
 namespace ZenriZo.Tests.Persistence;
 
@@ -59,7 +60,7 @@ public sealed class ProjectFileTests : IDisposable
     }
 
     [Fact]
-    public void SavedProjectLoadsBackEqual()
+    public void A_saved_project_loads_back_equal()
     {
         var project = Sample();
         var path = PathOf("flat");
@@ -73,9 +74,9 @@ public sealed class ProjectFileTests : IDisposable
 
         Assert.Equal(ProjectJson(project), ProjectJson(loaded));
         var plan = loaded.Floors[0].Active;
-        Assert.Equal(6, plan.Walls.Walls.Count);
+        Assert.Equal(project.Floors[0].Active.Walls.Walls.Keys.Select(id => id.Value).Order(), plan.Walls.Walls.Keys.Select(id => id.Value).Order());
         Assert.Equal(Length.Mm(1200), Assert.Single(plan.Walls.Openings.Values).Width);
-        Assert.Equal("Living", Assert.Single(plan.Rooms.Values).Name);
+        Assert.Equal(RoomType.Living, Assert.Single(plan.Rooms.Values, room => room.Name == "Living").Type);
         var fixture = Assert.Single(plan.Fixtures.Values);
         Assert.Equal(("sink", 90.0, Length.Mm(850)), (fixture.Type, fixture.Rotation, fixture.Height));
         var line = Assert.Single(plan.Electrical.LowVoltageLines.Values);
@@ -92,7 +93,7 @@ public sealed class ProjectFileTests : IDisposable
     [InlineData("project.json", """{"name":"broken",""", ProjectFileError.Corrupted)]
     [InlineData("project.json", """{"name":"x","settings":null,"floors":null}""", ProjectFileError.Corrupted)]
     [InlineData(null, "plain text", ProjectFileError.NotAFile)]
-    public void UnreadableFilesGiveTheirError(string? entry, string content, ProjectFileError error)
+    public void Unreadable_files_give_their_error(string? entry, string content, ProjectFileError error)
     {
         var path = PathOf("bad");
         if (entry is null)
@@ -112,7 +113,7 @@ public sealed class ProjectFileTests : IDisposable
     }
 
     [Fact]
-    public void AttachmentsAreCheckedBeforeSaving()
+    public void Attachments_are_checked_before_saving()
     {
         var project = Sample();
         var floor = project.Floors[0].Id;
@@ -127,7 +128,7 @@ public sealed class ProjectFileTests : IDisposable
     }
 
     [Fact]
-    public void SavingKeepsTheNewestBackups()
+    public void Saving_keeps_the_newest_backups()
     {
         var path = PathOf("flat");
         var backups = Path.Combine(folder, "elsewhere", "backups");
@@ -143,7 +144,7 @@ public sealed class ProjectFileTests : IDisposable
     }
 
     [Fact]
-    public void RecoveryStoreRestoresItsSnapshot()
+    public void The_recovery_store_restores_its_snapshot()
     {
         var store = new RecoveryStore(Path.Combine(folder, "recovery"));
         store.Save("flat", Sample() with { Name = "Unsaved" });
