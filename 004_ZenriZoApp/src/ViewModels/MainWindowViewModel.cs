@@ -8,7 +8,6 @@ using ForgeCanvas.Scene;
 using ForgeCanvas.Editing;
 using ForgeCanvas.Geometry;
 using Avalonia;
-using PkUtils.UI.Dialogs;
 using PkUtils.Platform.Updates;
 using PkUtils.Platform.Diagnostics;
 using PkUtils.Platform.Licensing;
