@@ -119,6 +119,8 @@ public sealed record Fixture(
         new(FixtureId.New(), type.Code, position, type.Width, type.Depth, 0)
         {
             Height = type.Height,
-            Elevation = type.Elevation
+            Elevation = type.Elevation,
+            PowerWatts = type.PowerWatts,
+            LuminousFluxLumens = type.LuminousFluxLumens
         };
 }
