@@ -16,7 +16,7 @@ namespace ZenriZo.App.ViewModels;
 /// <summary>
 /// Список проблем проекта с описанием каждой и переходом к элементу-источнику.
 /// </summary>
-public sealed class ProblemsViewModel : ObservableObject
+public sealed partial class ProblemsViewModel : ObservableObject
 {
     private EditorContext _context;
     private System.Func<IEnumerable<CanvasItem>> _selectableItems;
@@ -68,7 +68,7 @@ public sealed class ProblemsViewModel : ObservableObject
         {
             return circuit + zone + access + HydraulicsViewModel.IssueText(hydraulic);
         }
-        if (problem.Kind == ProblemKind.AccessPassageBlocked)
+        if (problem.Kind == ProblemKind.PassageBlocked)
         {
             // The available width is rounded down before display, for example 79.6 is shown as 79,
             // so the shown width is never larger than the real one. A missing width is shown as 0.
@@ -79,7 +79,7 @@ public sealed class ProblemsViewModel : ObservableObject
         }
         // Slope problems with segment and drop values use the detailed template; MessageOf maps
         // the same kind to a generic text for callers that only have the kind.
-        if (problem.Kind == ProblemKind.ServiceSlopeProblem)
+        if (problem.Kind == ProblemKind.ServiceSlope)
         {
             return circuit + zone + access + string.Format(
                 System.Globalization.CultureInfo.CurrentCulture,
@@ -88,7 +88,7 @@ public sealed class ProblemsViewModel : ObservableObject
         }
         // The detailed cover template is used here, while MessageOf maps the same kind straight to
         // the same resource without its arguments.
-        if (problem.Kind == ProblemKind.CableCoverInsufficient)
+        if (problem.Kind == ProblemKind.BathroomRouteCover)
         {
             return circuit + zone + access + string.Format(
                 System.Globalization.CultureInfo.CurrentCulture,
@@ -106,70 +106,70 @@ public sealed class ProblemsViewModel : ObservableObject
     /// </summary>
     public static string MessageOf(ProblemKind kind) => kind switch
     {
-        ProblemKind.HydraulicMissingData => Strings.HydraulicMissingData,
+        ProblemKind.HydraulicUnavailable => Strings.HydraulicMissingData,
         ProblemKind.HydraulicTransition => Strings.HydraulicTransition,
-        ProblemKind.HydraulicNoCriteria => Strings.HydraulicNoCriteria,
+        ProblemKind.HydraulicCriteriaMissing => Strings.HydraulicNoCriteria,
         ProblemKind.HydraulicPressureNotChecked => Strings.HydraulicPressureNotChecked,
-        ProblemKind.HydraulicVelocityExceeded => Strings.HydraulicVelocityExceeded,
-        ProblemKind.HydraulicLossExceeded => Strings.HydraulicLossExceeded,
-        ProblemKind.HydraulicPressureExceeded => Strings.HydraulicPressureExceeded,
+        ProblemKind.HydraulicVelocity => Strings.HydraulicVelocityExceeded,
+        ProblemKind.HydraulicLoss => Strings.HydraulicLossExceeded,
+        ProblemKind.HydraulicPressure => Strings.HydraulicPressureExceeded,
         ProblemKind.OpenWallEnd => Strings.ProblemOpenWallEnd,
         ProblemKind.ShortWall => Strings.ProblemShortWall,
         ProblemKind.OpeningBeyondWall => Strings.ProblemOpeningBeyondWall,
         ProblemKind.OpeningOverJunction => Strings.ProblemOpeningOverJunction,
         ProblemKind.OpeningsOverlap => Strings.ProblemOpeningsOverlap,
         ProblemKind.LoadBearingDemolished => Strings.ProblemLoadBearingDemolished,
-        ProblemKind.ElectricalFixtureWithoutCircuit => Strings.ProblemElectricalWithoutCircuit,
-        ProblemKind.ElectricalCircuitWithoutPower => Strings.ProblemElectricalWithoutPower,
-        ProblemKind.ElectricalCircuitOverloaded => Strings.ProblemElectricalOverload,
-        ProblemKind.ElectricalCircuitIncomplete => Strings.ProblemElectricalIncompleteProtection,
-        ProblemKind.ElectricalFixtureWithoutPanel => Strings.ProblemElectricalWithoutPanel,
+        ProblemKind.ElectricalWithoutCircuit => Strings.ProblemElectricalWithoutCircuit,
+        ProblemKind.ElectricalWithoutPower => Strings.ProblemElectricalWithoutPower,
+        ProblemKind.ElectricalOverload => Strings.ProblemElectricalOverload,
+        ProblemKind.ElectricalIncompleteProtection => Strings.ProblemElectricalIncompleteProtection,
+        ProblemKind.ElectricalWithoutPanel => Strings.ProblemElectricalWithoutPanel,
         ProblemKind.ElectricalRouteWithoutCircuit => Strings.ProblemElectricalRouteWithoutCircuit,
-        ProblemKind.CableNotConfigured => Strings.CableNotConfigured,
-        ProblemKind.CableUnsupported => Strings.CableUnsupported,
-        ProblemKind.CableUndersized => Strings.CableUndersized,
-        ProblemKind.CableDropExceeded => Strings.CableDropExceeded,
-        ProblemKind.CableDropNotChecked => Strings.CableDropNotChecked,
-        ProblemKind.CableFaultTripFailed => Strings.CableFaultTripFailed,
-        ProblemKind.CableBreakingFailed => Strings.CableBreakingFailed,
-        ProblemKind.CableFaultNotChecked => Strings.CableFaultNotChecked,
-        ProblemKind.CableLabelMismatch => Strings.CableLabelMismatch,
-        ProblemKind.LightNotChecked => Strings.LightNotChecked,
-        ProblemKind.LightBelowTarget => Strings.LightBelowTarget,
-        ProblemKind.LightOutsideRoom => Strings.LightOutsideRoom,
-        ProblemKind.BathGeometryReview => Strings.BathGeometryReview,
-        ProblemKind.BathSourceMissing => Strings.BathSourceMissing,
-        ProblemKind.BathSourceOutside => Strings.BathSourceOutside,
-        ProblemKind.BathBonding => Strings.BathBonding,
-        ProblemKind.BathRouteZero => Strings.BathRouteZero,
-        ProblemKind.CableInstallationMissing => Strings.CableInstallationMissing,
-        ProblemKind.CableCoverInsufficient => Strings.CableCoverInsufficient,
-        ProblemKind.CableEntryNotVerified => Strings.CableEntryNotVerified,
-        ProblemKind.CableProtectivePathNotVerified => Strings.CableProtectivePathNotVerified,
-        ProblemKind.BathBarrierReview => Strings.BathBarrierReview,
-        ProblemKind.BathSafetyMissing => Strings.BathSafetyMissing,
-        ProblemKind.BathNeutral => Strings.BathNeutral,
-        ProblemKind.BathSpecialProtection => Strings.BathSpecialProtection,
-        ProblemKind.BathSeparationMultiple => Strings.BathSeparationMultiple,
-        ProblemKind.BathRcd => Strings.BathRcd,
-        ProblemKind.BathEarth => Strings.BathEarth,
-        ProblemKind.BathRcdCompatibility => Strings.BathRcdCompatibility,
-        ProblemKind.BathCircuitMissing => Strings.BathCircuitMissing,
-        ProblemKind.BathEquipmentMissing => Strings.BathEquipmentMissing,
-        ProblemKind.BathDeviceNotVerified => Strings.BathDeviceNotVerified,
-        ProblemKind.BathBasicProtection => Strings.BathBasicProtection,
-        ProblemKind.BathIngressProtection => Strings.BathIngressProtection,
-        ProblemKind.BathSelvVoltage => Strings.BathSelvVoltage,
+        ProblemKind.ElectricalDesignMissing => Strings.CableNotConfigured,
+        ProblemKind.ElectricalDesignUnsupported => Strings.CableUnsupported,
+        ProblemKind.ElectricalCableUndersized => Strings.CableUndersized,
+        ProblemKind.ElectricalVoltageDrop => Strings.CableDropExceeded,
+        ProblemKind.ElectricalDropNotChecked => Strings.CableDropNotChecked,
+        ProblemKind.ElectricalFaultTrip => Strings.CableFaultTripFailed,
+        ProblemKind.ElectricalBreakingCapacity => Strings.CableBreakingFailed,
+        ProblemKind.ElectricalFaultNotChecked => Strings.CableFaultNotChecked,
+        ProblemKind.ElectricalCableLabelMismatch => Strings.CableLabelMismatch,
+        ProblemKind.LightingNotChecked => Strings.LightNotChecked,
+        ProblemKind.LightingBelowTarget => Strings.LightBelowTarget,
+        ProblemKind.LightingOutsideRoom => Strings.LightOutsideRoom,
+        ProblemKind.BathroomGeometryReview => Strings.BathGeometryReview,
+        ProblemKind.BathroomSourceMissing => Strings.BathSourceMissing,
+        ProblemKind.BathroomSourceOutside => Strings.BathSourceOutside,
+        ProblemKind.BathroomBonding => Strings.BathBonding,
+        ProblemKind.BathroomRouteZero => Strings.BathRouteZero,
+        ProblemKind.BathroomRouteInstallationMissing => Strings.CableInstallationMissing,
+        ProblemKind.BathroomRouteCover => Strings.CableCoverInsufficient,
+        ProblemKind.BathroomRouteEntry => Strings.CableEntryNotVerified,
+        ProblemKind.BathroomRouteProtectivePath => Strings.CableProtectivePathNotVerified,
+        ProblemKind.BathroomBarrierReview => Strings.BathBarrierReview,
+        ProblemKind.BathroomSafetyMissing => Strings.BathSafetyMissing,
+        ProblemKind.BathroomNeutral => Strings.BathNeutral,
+        ProblemKind.BathroomSpecialProtection => Strings.BathSpecialProtection,
+        ProblemKind.BathroomSeparationMultiple => Strings.BathSeparationMultiple,
+        ProblemKind.BathroomRcd => Strings.BathRcd,
+        ProblemKind.BathroomEarth => Strings.BathEarth,
+        ProblemKind.BathroomRcdCompatibility => Strings.BathRcdCompatibility,
+        ProblemKind.BathroomCircuitMissing => Strings.BathCircuitMissing,
+        ProblemKind.BathroomEquipmentMissing => Strings.BathEquipmentMissing,
+        ProblemKind.BathroomDeviceNotVerified => Strings.BathDeviceNotVerified,
+        ProblemKind.BathroomBasicProtection => Strings.BathBasicProtection,
+        ProblemKind.BathroomIngressProtection => Strings.BathIngressProtection,
+        ProblemKind.BathroomSelvVoltage => Strings.BathSelvVoltage,
         ProblemKind.FixturesOverlap => Strings.ProblemFixturesOverlap,
         ProblemKind.FixtureServiceBlocked => Strings.ProblemFixtureServiceBlocked,
-        ProblemKind.AccessOpeningBlocked => Strings.AccessOpeningBlocked,
-        ProblemKind.AccessOpeningsConflict => Strings.AccessOpeningsConflict,
-        ProblemKind.AccessDoorBlocked => Strings.AccessDoorBlocked,
-        ProblemKind.AccessLowHeight => Strings.AccessLowHeight,
+        ProblemKind.FixtureOpeningBlocked => Strings.AccessOpeningBlocked,
+        ProblemKind.FixtureOpeningsConflict => Strings.AccessOpeningsConflict,
+        ProblemKind.DoorFurnitureBlocked => Strings.AccessDoorBlocked,
+        ProblemKind.PassageHeightBlocked => Strings.AccessLowHeight,
         ProblemKind.ServiceMissingAnchor => Strings.ServiceMissingAnchor,
         ProblemKind.ServiceCollapsed => Strings.ServiceCollapsed,
         ProblemKind.ServiceUphill => Strings.ServiceUphill,
-        ProblemKind.ServiceSlopeProblem => Strings.ServiceSlopeGeneric,
+        ProblemKind.ServiceSlope => Strings.ServiceSlopeGeneric,
         ProblemKind.ServiceCriterionMissing => Strings.ServiceCriterionMissing,
         ProblemKind.ServiceLongRun => Strings.ServiceLongRun,
         ProblemKind.ServiceNoDrainTarget => Strings.ServiceNoDrainTarget,
@@ -180,16 +180,16 @@ public sealed class ProblemsViewModel : ObservableObject
         ProblemKind.ClimateAirflowInsufficient => Strings.ClimateAirflowInsufficient,
         ProblemKind.ClimateHeaterRatingMissing => Strings.ClimateHeaterRatingMissing,
         ProblemKind.ClimateHeatingInsufficient => Strings.ClimateHeatingInsufficient,
-        ProblemKind.HeatFloorEmpty => Strings.HeatFloorEmpty,
-        ProblemKind.HeatFloorInputsMissing => Strings.HeatFloorInputsMissing,
-        ProblemKind.HeatFloorControlMissing => Strings.HeatFloorControlMissing,
-        ProblemKind.HeatFloorOverlap => Strings.HeatFloorOverlap,
-        ProblemKind.RoughMissingWork => Strings.RoughMissingWork,
+        ProblemKind.FloorHeatingEmpty => Strings.HeatFloorEmpty,
+        ProblemKind.FloorHeatingInputsMissing => Strings.HeatFloorInputsMissing,
+        ProblemKind.FloorHeatingControlMissing => Strings.HeatFloorControlMissing,
+        ProblemKind.FloorHeatingOverlap => Strings.HeatFloorOverlap,
+        ProblemKind.RoughUnknownWork => Strings.RoughMissingWork,
         ProblemKind.RoughMissingWall => Strings.RoughMissingWall,
         ProblemKind.RoughEmptyZone => Strings.RoughEmptyZone,
-        ProblemKind.RoughInsufficient => Strings.RoughInsufficient,
-        ProblemKind.RoughFloorApproximation => Strings.RoughFloorApproximation,
-        ProblemKind.RoughNoWallSurvey => Strings.RoughNoWallSurvey,
+        ProblemKind.RoughInsufficientHeight => Strings.RoughInsufficient,
+        ProblemKind.RoughFloorAssumed => Strings.RoughFloorApproximation,
+        ProblemKind.RoughWallAssumed => Strings.RoughNoWallSurvey,
         ProblemKind.FloorZoneUnknownFinish => Strings.FloorZoneUnknownFinish,
         ProblemKind.FloorZoneEmpty => Strings.FloorZoneEmpty,
         ProblemKind.CeilingUnknownFinish => Strings.CeilingUnknownFinish,
@@ -205,10 +205,10 @@ public sealed class ProblemsViewModel : ObservableObject
         ProblemKind.KitchenPassageThrough => Strings.KitchenPassageThrough,
         ProblemKind.SpatialRuleIncomplete => Strings.SpatialRuleIncomplete,
         ProblemKind.SpatialRuleOutside => Strings.SpatialRuleOutside,
-        ProblemKind.FaultDisconnectUnknown => Strings.FaultDisconnectUnknown,
-        ProblemKind.FaultDisconnectExceeded => Strings.FaultDisconnectExceeded,
-        ProblemKind.FaultThermalUnknown => Strings.FaultThermalUnknown,
-        ProblemKind.FaultThermalExceeded => Strings.FaultThermalExceeded,
+        ProblemKind.ElectricalDisconnectionUnknown => Strings.FaultDisconnectUnknown,
+        ProblemKind.ElectricalDisconnectionExceeded => Strings.FaultDisconnectExceeded,
+        ProblemKind.ElectricalThermalUnknown => Strings.FaultThermalUnknown,
+        ProblemKind.ElectricalThermalExceeded => Strings.FaultThermalExceeded,
         _ => Strings.ProblemMaybeLoadBearing,
     };
 

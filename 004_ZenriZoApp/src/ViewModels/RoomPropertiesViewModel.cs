@@ -33,12 +33,12 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
         Lighting = new LightingDesignViewModel(this.document);
         Bathroom = new BathroomRoomViewModel(this.document);
         Climate = new RoomClimateViewModel(this.document);
-        Flooring = new TilingViewModel(this.document, FinishSurface.Flooring);
+        Flooring = new TilingViewModel(this.document, FinishSurface.Floor);
         WallTiles = new TilingViewModel(this.document, FinishSurface.Walls);
 
         var types = new List<Choice<RoomType>>();
         types.AddRange(Enum.GetValues<RoomType>().Select(type => new Choice<RoomType>(type, TypeName(type))));
-        Types = new Choices<Choice<RoomType>>(types);
+        Types = new ItemList<Choice<RoomType>>(types);
         Measurements = "";
         Finishes = [];
         Works = [];
@@ -241,7 +241,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
     {
         // The outline comes from walls detected in the proposed view; a room the detection cannot
         // match gives null, and the panel shows nothing rather than zero figures.
-        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.Proposed));
+        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.ToBe));
         if (outline is null)
         {
             return "";
@@ -263,7 +263,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
     /// <summary>What the room's survey still lacks (task 271).</summary>
     private static string Gaps(ProjectDocument current, Room room)
     {
-        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.Proposed));
+        var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.ToBe));
         if (outline is null)
         {
             return "";
@@ -349,12 +349,12 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
                         Strings.UndoRoomFinish);
                 return new RoomFinishPicker(surface, SurfaceName(surface), options, choice, changed);
             }));
-        return new Choices<RoomFinishPicker>(pickers);
+        return new ItemList<RoomFinishPicker>(pickers);
     }
 
     private static string SurfaceName(FinishSurface surface) => surface switch
     {
-        FinishSurface.Flooring => Strings.RoomFinishFloor,
+        FinishSurface.Floor => Strings.RoomFinishFloor,
         FinishSurface.Walls => Strings.RoomFinishWalls,
         FinishSurface.Skirting => Strings.RoomFinishSkirting,
         FinishSurface.Ceiling => Strings.RoomFinishCeiling,
@@ -388,7 +388,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
                     Strings.UndoRoomWorks);
             });
         }));
-        return new Choices<RoomWorkChoice>(works);
+        return new ItemList<RoomWorkChoice>(works);
     }
 
     /// <summary>Edits the selected rooms through the document, so undo and the rest of the
