@@ -370,4 +370,12 @@ public partial class MainWindow : Window, IShell
 
     private void OnZoomExtentsClick(object? sender, RoutedEventArgs e)
         => Canvas.ZoomToExtents();
+
+    /// <summary>Edit → Delete does what the Delete key does on the canvas.</summary>
+    private void OnDeleteClick(object? sender, RoutedEventArgs e)
+    {
+        if (Canvas.Selection.Count == 0 || Canvas.EditHandler is not { } handler) return;
+        handler.DeleteItems(Canvas.Selection.Items.ToArray());
+        Canvas.Selection.Clear();
+    }
 }
