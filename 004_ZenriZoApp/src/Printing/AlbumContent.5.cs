@@ -28,7 +28,7 @@ public static partial class AlbumContent
 		foreach (Floor floor in project.Floors)
 		{
 			rows.Add(ReportRow.Heading(floor.Name));
-			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls))
+			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls, PlanView.ToBe))
 			{
 				Room? room = RoomDetection.RecordOf(region, floor.Active.Rooms.Values);
 				// Detected regions without a room record are skipped, so they add no rows.
@@ -65,10 +65,10 @@ public static partial class AlbumContent
 									? Strings.RoughAverage
 									: Strings.RoughAssumed,
 							layout.FloorLevels.Samples);
-					else if (quantity.Kind == WorkZoneKind.Levelling
-						&& quantity.Basis == RoughBasis.Predefined)
+					else if (quantity.Kind == WorkZoneKind.LevelingCompound
+						&& quantity.Basis == RoughBasis.Assumed)
 						basis = Strings.RoughNoWallSurvey;
-					else if (quantity.Basis == RoughBasis.Wall)
+					else if (quantity.Basis == RoughBasis.WallSurvey)
 						basis = Strings.RoughFromWallSurvey;
 					else
 						basis = "";
@@ -134,7 +134,7 @@ public static partial class AlbumContent
 				new ReportColumn(Strings.RoughZone, 2.2f),
 				new ReportColumn(Strings.RoomFinishes, 0.8f),
 				new ReportColumn(Strings.AlbumAreaColumn, 0.8f, CellKind.Number),
-				new ReportColumn(Strings.RoughVolume, 0.8f, CellKind.Figure),
+				new ReportColumn(Strings.RoughVolume, 0.8f, CellKind.Number),
 				new ReportColumn(Strings.RoughLayerRange, 1.8f),
 				new ReportColumn(Strings.RoughBasisLabel, 2.2f)
 			],
@@ -148,7 +148,7 @@ public static partial class AlbumContent
 		foreach (Floor floor in project.Floors)
 		{
 			rows.Add(ReportRow.Heading(floor.Name));
-			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls))
+			foreach (DetectedRoom region in RoomDetection.Detect(floor.Active.Walls, PlanView.ToBe))
 			{
 				Room? room = RoomDetection.RecordOf(region, floor.Active.Rooms.Values);
 				if (room is null) continue;

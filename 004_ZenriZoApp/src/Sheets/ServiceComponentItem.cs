@@ -58,10 +58,10 @@ public sealed class ServiceComponentItem : CanvasItem, IEditableItem
         context.Canvas.DrawRect(Rectangle, context.Stroke(highlight));
 
     public override IEnumerable<Grip> GetGrips() =>
-        [new Grip(0, new Point((double)Component.Position.X, (double)Component.Position.Y), GripKind.EndPoint)];
+        [new Grip(0, new Point((double)Component.Position.X, (double)Component.Position.Y), GripKind.Endpoint)];
 
     public override void CollectSnapTargets(SnapTargets targets) =>
-        targets.AddPoint(new Point((double)Component.Position.X, (double)Component.Position.Y));
+        targets.AddPoint(new Point((double)Component.Position.X, (double)Component.Position.Y), SnapKind.Node);
 
     /// <summary>
     /// The component is a record that is replaced on every change and never mutated, so the current
@@ -102,13 +102,13 @@ internal static class ServiceColor
     /// </summary>
     public static SKColor Of(ServiceSystem system) => system switch
     {
-        ServiceSystem.Electrical => SKColors.RoyalBlue,
-        ServiceSystem.Gas => SKColors.Firebrick,
+        ServiceSystem.Refrigerant => SKColors.RoyalBlue,
+        ServiceSystem.HeatingReturn => SKColors.Firebrick,
         ServiceSystem.Ventilation => SKColors.SaddleBrown,
-        ServiceSystem.Heating => SKColors.DarkOrange,
+        ServiceSystem.HeatingSupply => SKColors.DarkOrange,
         ServiceSystem.HotWater => SKColors.DarkGoldenrod,
-        ServiceSystem.SoilWaste => SKColors.DarkViolet,
-        ServiceSystem.Rainwater => SKColors.Teal,
+        ServiceSystem.Sewer => SKColors.DarkViolet,
+        ServiceSystem.Condensate => SKColors.Teal,
         _ => SKColors.DarkGreen,
     };
 }

@@ -50,6 +50,8 @@ var match=Targets.FirstOrDefault(target=>target.Value.Room is null&&target.Value
 if(match is not null)Target=match;}
 public void ShowFloorCircuit(Guid id)
 {var match=Targets.FirstOrDefault(target=>target.Value.Room is not null&&target.Value.Id==id);if(match is not null)Target=match;}
+/// <summary>Whether the target is a floor-heating circuit, which stands in a room.</summary>
+public bool IsFloor=>Target?.Value.Room is not null;
 public string FlowLabel=>IsFloor?Strings.HydraulicCircuitFlow:Strings.HydraulicFlow;
 PlanVariant Plan=>context.Document.Plan;
 /// <summary>
@@ -75,7 +77,7 @@ try
 var items=new List<Choice<HydraulicTarget>>();
 items.AddRange(Plan.Services.Routes.Where(route=>HydraulicCalculation.Supports(route.System)||route.Hydraulics is not null)
 .Select(route=>new Choice<HydraulicTarget>(new HydraulicTarget(route.Id.Value,null),route.Name)));
-items.AddRange(Plan.Rooms.Values.SelectMany(room=>(room.Climate?.FloorHeating??[]).Where(zone=>zone.Kind==FloorHeatingKind.Proportional||zone.Hydraulics is not null)
+items.AddRange(Plan.Rooms.Values.SelectMany(room=>(room.Climate?.FloorHeating??[]).Where(zone=>zone.Kind==FloorHeatingKind.Water||zone.Hydraulics is not null)
 .Select(zone=>new Choice<HydraulicTarget>(new HydraulicTarget(zone.Id,room.Id),RoomPropertiesViewModel.DisplayName(room)+" / "+zone.Name))));
 Targets=new ItemList<Choice<HydraulicTarget>>(items);
 Target=Targets.FirstOrDefault(item=>item.Value==selected)??Targets.FirstOrDefault();
@@ -113,11 +115,11 @@ Required(ExtraLoss),Source.Trim()){MaximumVelocity=Optional(MaximumVelocity),Max
 RequiredOutletPressureKPa=Optional(RequiredPressure),CriteriaSource=CriteriaSource.Trim()};
 // Candidate diameters are separated by semicolons. Empty entries are skipped, and each remaining
 // entry must parse.
-data.CandidateDiameters=ImmutableCollectionsMarshal.AsImmutableArray(Candidates.Split(';',StringSplitOptions.RemoveEmptyEntries|StringSplitOptions.TrimEntries).Take(129).Select(Required).ToArray());
-data.CircuitLengthMetres=IsFloor?Optional(CircuitLength):null;
+data=data with{CandidateDiameters=ImmutableCollectionsMarshal.AsImmutableArray(Candidates.Split(';',StringSplitOptions.RemoveEmptyEntries|StringSplitOptions.TrimEntries).Take(129).Select(Required).ToArray())};
+data=data with{CircuitLengthMetres=IsFloor?Optional(CircuitLength):null};
 // Text that does not parse falls back to 1 here, but the check below still rejects it for floor
 // circuits. It is not silently accepted.
-data.ParallelCircuits=IsFloor&&int.TryParse(ParallelCircuits,out var circuits)?circuits:1;
+data=data with{ParallelCircuits=IsFloor&&int.TryParse(ParallelCircuits,out var circuits)?circuits:1};
 // A floor circuit also needs a circuit length. Suggest relies on this when it dereferences
 // CircuitLengthMetres.
 var result=data;if(!result.IsValid||(IsFloor&&(result.CircuitLengthMetres is null||!int.TryParse(ParallelCircuits,out _))))throw new InvalidDataException("Invalid hydraulic design.");
@@ -190,19 +192,19 @@ void Guard(Action action){try{Error=null;action();}catch(Exception exception) wh
 {ZenriZo.App.Services.AppLog.Warning(exception,"Hydraulic input rejected");Error=Strings.HydraulicInvalid;}}
 public static string Describe(HydraulicEvaluation evaluation)=>evaluation.Result is not{}result?IssueText(evaluation.Issue??HydraulicIssue.InvalidData)
 :string.Format(System.Globalization.CultureInfo.CurrentCulture,Strings.HydraulicResult,result.LengthMetres,result.Velocity,result.Reynolds,result.FrictionFactor,result.PipeLossKPa,result.LocalLossKPa,result.Design.ExtraLossKPa,result.StaticPressureKPa,result.OutletPressureKPa?.ToString("0.###",System.Globalization.CultureInfo.CurrentCulture)??"—")
-+(result.Regime==HydraulicRegime.Transition?" "+Strings.HydraulicTransition:"")+(result.VelocityExceeded||result.LossExceeded||result.PressureInsufficient?" "+Strings.HydraulicExceeded:"")
++(result.Regime==HydraulicRegime.Transitional?" "+Strings.HydraulicTransition:"")+(result.VelocityExceeded||result.LossExceeded||result.PressureInsufficient?" "+Strings.HydraulicExceeded:"")
 +(result.Design.AvailablePressureKPa is null!=(result.Design.RequiredOutletPressureKPa is null)?" "+Strings.HydraulicPressureNotChecked:"")
 +(result.Design.HasCriteria?"":" "+Strings.HydraulicNoCriteria);
 public static string Describe(HydraulicPathResult result)=>result.IsComplete
 ?string.Format(System.Globalization.CultureInfo.CurrentCulture,Strings.HydraulicPathResult,result.Path.Name,result.PressureDemandKPa,result.OutletPressureKPa,result.Path.RequiredOutletPressureKPa)
 +(result.PressureInsufficient||result.Sections.Any(section=>section.VelocityExceeded||section.LossExceeded)?" "+Strings.HydraulicExceeded:"")
-+(result.Sections.Any(section=>section.Regime==HydraulicRegime.Transition)?" "+Strings.HydraulicTransition:"")+" "
++(result.Sections.Any(section=>section.Regime==HydraulicRegime.Transitional)?" "+Strings.HydraulicTransition:"")+" "
 +string.Format(System.Globalization.CultureInfo.CurrentCulture,Strings.HydraulicKineticChange,result.KineticPressureChangeKPa)
 :result.Path.Name+": "+string.Join("; ",result.Issues.Select(IssueText));
 public static string IssueText(HydraulicIssue issue)=>issue switch{
 HydraulicIssue.MissingData=>Strings.HydraulicMissingData,HydraulicIssue.UnsupportedSystem=>Strings.HydraulicUnsupported,
-HydraulicIssue.MissingLength=>Strings.HydraulicMissingLength,HydraulicIssue.MissingRoute=>Strings.HydraulicMissingRoute,
-HydraulicIssue.Disconnected=>Strings.HydraulicDisconnected,HydraulicIssue.MixedSystem=>Strings.HydraulicMixed,
+HydraulicIssue.MissingCircuitLength=>Strings.HydraulicMissingLength,HydraulicIssue.MissingRoute=>Strings.HydraulicMissingRoute,
+HydraulicIssue.DisconnectedPath=>Strings.HydraulicDisconnected,HydraulicIssue.MixedSystems=>Strings.HydraulicMixed,
 HydraulicIssue.MixedDensity=>Strings.HydraulicMixedDensity,HydraulicIssue.MissingAnchor=>Strings.HydraulicMissingAnchor,_=>Strings.HydraulicInvalid};
 /// <summary>
 /// A blank value counts as missing here. A value that does not parse throws from Optional.
