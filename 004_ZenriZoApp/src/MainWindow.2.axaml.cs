@@ -13,6 +13,7 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Input;
+using Avalonia.Input.Platform;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
 using Avalonia.Styling;
@@ -341,7 +342,7 @@ public partial class MainWindow : Window, IShell
 
     private void OnToolsChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(ToolPaletteViewModel.ActiveTool))
+        if (e.PropertyName == nameof(SurveyToolsViewModel.ActiveTool))
         {
             Canvas.Tool = viewModel.IsElevationView || !viewModel.CanEdit
                 ? null
@@ -369,4 +370,12 @@ public partial class MainWindow : Window, IShell
 
     private void OnZoomExtentsClick(object? sender, RoutedEventArgs e)
         => Canvas.ZoomToExtents();
+
+    /// <summary>Edit → Delete does what the Delete key does on the canvas.</summary>
+    private void OnDeleteClick(object? sender, RoutedEventArgs e)
+    {
+        if (Canvas.Selection.Count == 0 || Canvas.EditHandler is not { } handler) return;
+        handler.DeleteItems(Canvas.Selection.Items.ToArray());
+        Canvas.Selection.Clear();
+    }
 }

@@ -65,7 +65,7 @@ public static partial class AlbumContent
 
             // Door-constraint problems are listed again per floor on their own rows, with no
             // parameters cell, after the opening and passage rows.
-            rows.AddRange(problems.Where(problem => problem.Kind == ProblemKind.DoorConstraint).Select(problem =>
+            rows.AddRange(problems.Where(problem => problem.Kind == ProblemKind.DoorFurnitureBlocked).Select(problem =>
                 new ReportRow([AlbumDoors, null, ProblemsViewModel.Describe(problem)])));
         }
 
@@ -78,7 +78,7 @@ public static partial class AlbumContent
 
     static string OpeningParameters(Fixture fixture, FixtureOpening opening)
     {
-        bool hinged = opening.Kind is FixtureOpeningKind.Hinged or FixtureOpeningKind.Double;
+        bool hinged = opening.Kind is FixtureOpeningKind.LeftHinge or FixtureOpeningKind.RightHinge;
         // A zero or negative opening height falls back to the fixture height. If that is also not
         // positive, the automatic-height text is shown in place of a number.
         decimal height = opening.Height > 0m ? opening.Height : fixture.Height.Millimetres;
@@ -122,7 +122,7 @@ public static partial class AlbumContent
                 .Select(group => new ReportRow([
                     $"{ServiceToolsViewModel.SystemName(group.Key.System)} · DN{group.Key.Diameter} · {group.Key.Material}",
                     $"{group.Sum(route => route.LengthMetres(floor.Active)):0.##} / {group.Sum(route => route.PurchaseMetres(floor.Active)):0.##}",
-                    null, null], kind: ZenriZo.Export.ReportRowKind.Unit)));
+                    null, null], Kind: ZenriZo.Export.ReportRowKind.Total)));
         }
 
         return new Report(ServiceAlbum, [

@@ -1,5 +1,6 @@
 using System.Globalization;
 using ForgeCanvas.Geometry;
+using ForgeCanvas.Rendering;
 using SkiaSharp;
 using ZenriZo.App.Resources;
 using ZenriZo.App.Sheets;
@@ -112,6 +113,19 @@ public sealed class PlanAlbumPage : IAlbumPage
     /// <summary>The album scale, rendered as the line of the title block.</summary>
     public string Scale => $"1:{ScaleDenominator.ToString(CultureInfo.InvariantCulture)}";
 
+    /// <summary>
+    /// The plan at its scale from the top left of the content area; the drawing-north mark stands
+    /// in the notes strip beside it.
+    /// </summary>
+    public void Draw(SKCanvas canvas, SKRect area)
+    {
+        // The same strip as Fits holds back for notes.
+        const float notes = 24;
+        var plan = SKRect.Create(area.Left, area.Top, area.Width - notes, area.Height);
+        CanvasExport.RenderToPaper(canvas, builder.Scene, extents, plan, ScaleDenominator);
+        DrawNorthArrow(canvas, new SKPoint(plan.Right + notes / 2, area.Top + NorthArrowSize), floor.NorthAngle);
+    }
+
     /// <summary>Draws the drawing-north mark — a small compass rose turned by the plan's north angle.</summary>
     private static void DrawNorthArrow(SKCanvas canvas, SKPoint centre, double northAngle)
     {
@@ -167,7 +181,7 @@ public static class PlanChecksReport
                         ProblemsViewModel.MessageOf(kind),
                         variant.CheckSettings.SourceNotes.GetValueOrDefault(kind) ?? ""
                     ],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             foreach (var pair in variant.CheckSettings.SourceNotes.OrderBy(pair => pair.Key))
@@ -178,7 +192,7 @@ public static class PlanChecksReport
                         Strings.RulesSourceNote,
                         pair.Value
                     ],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             foreach (var criterion in variant.CheckSettings.Kitchens)
@@ -190,7 +204,7 @@ public static class PlanChecksReport
                             criterion.MinimumLeg, criterion.MaximumLeg, criterion.MaximumPerimeter, criterion.AllowedIntrusion,
                             criterion.ClearHeight, criterion.Enabled ? Strings.RulesEnabled : Strings.RulesDisabled),
                         criterion.Source],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             foreach (var rule in variant.CheckSettings.SpatialRules)
@@ -204,7 +218,7 @@ public static class PlanChecksReport
                             measured?.ToString("0.##", CultureInfo.CurrentCulture) ?? "—",
                             rule.Enabled ? Strings.RulesEnabled : Strings.RulesDisabled),
                         rule.Source],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             var problems = PlanChecks.Run(variant, fixtures, CatalogFile.Of(project), floor.CeilingHeight);
@@ -216,7 +230,7 @@ public static class PlanChecksReport
                         $"{problem.Where.X:0.##};{problem.Where.Y:0.##}",
                         Reference(variant.CheckSettings.SourceNotes.GetValueOrDefault(problem.Kind) ?? CheckSettingsViewModel.DefaultBasis(problem.Kind), sources)
                     ],
-                    ReportRowKind.Notice));
+                    ReportRowKind.Normal));
             }
 
             // A floor with no problems still gets a closing line; when checks are disabled it
@@ -234,7 +248,7 @@ public static class PlanChecksReport
         // source text.
         foreach (var source in sources)
         {
-            rows.Add(new ReportRow([source.Value, source.Key, ""], ReportRowKind.Notice));
+            rows.Add(new ReportRow([source.Value, source.Key, ""], ReportRowKind.Normal));
         }
 
         return new Report(Strings.RulesTitle, [

@@ -213,13 +213,13 @@ public sealed class PlanSceneBuilder
                     BathroomLabels.Add(new TextItem(
                         new Point(notesX, notesY), RoomPropertiesViewModel.DisplayName(bathroom.Room),
                         new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateGray, 2.5 * settings.DrawingScale),
-                        anchorY: VerticalAnchor.Top)
+                        vertical: VerticalAnchor.Top)
                     { IsSelectable = false });
                     notesY += 5 * settings.DrawingScale;
                     BathroomLabels.Add(new TextItem(
                         new Point(notesX, notesY), ZenriZo.App.Resources.Strings.BathPlanLegend,
                         new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateGray, 2.5 * settings.DrawingScale),
-                        anchorY: VerticalAnchor.Top)
+                        vertical: VerticalAnchor.Top)
                     { IsSelectable = false });
                     // The slice line is written only when the bathroom configuration sets a slice
                     // height; otherwise the block keeps its shorter layout.
@@ -231,7 +231,7 @@ public sealed class PlanSceneBuilder
                             string.Format(CultureInfo.CurrentCulture,
                                 ZenriZo.App.Resources.Strings.BathZoneSliceLabel, sliceMillimetres),
                             new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateGray, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top)
+                            vertical: VerticalAnchor.Top)
                         { IsSelectable = false });
                     }
                     var allZones = bathroom.DisplayZones();
@@ -301,7 +301,7 @@ public sealed class PlanSceneBuilder
                         BathroomLabels.Add(new TextItem(
                             new Point(notesX, notesY), text,
                             new ForgeCanvas.Rendering.TextStyle(color, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top)
+                            vertical: VerticalAnchor.Top)
                         { IsSelectable = false });
                     }
                     notesY += 8 * settings.DrawingScale;
@@ -311,7 +311,7 @@ public sealed class PlanSceneBuilder
             {
             // Room outlines come from the master view of the wall graph, not from the sheet's
             // view.
-            var detectedRooms = RoomDetection.Detect(plan.Walls, PlanView.Master);
+            var detectedRooms = RoomDetection.Detect(plan.Walls, PlanView.ToBe);
             var labels = new RoomLabels(plan, detectedRooms, ceilingHeight, catalog);
             Rooms.AddRange(detectedRooms.Select(outline =>
             {
@@ -359,11 +359,11 @@ public sealed class PlanSceneBuilder
                     var room = RoomDetection.RecordOf(outline, plan.Rooms.Values);
                     if (room is null) continue;
                     var rough = RoughLayout.Of(plan, room, outline, ceilingHeight, catalog);
-                    // No-furniture zones are not drawn. A zone's number is its 1-based position in
+                    // Heating zones, where no furniture may stand, are not drawn. A zone's number is its 1-based position in
                     // the room's own rough zone list, so numbering stays stable when zones are
                     // filtered out.
                     WorkZones.AddRange(rough.Zones
-                        .Where(zone => zone.Zone.Kind != WorkZoneKind.NoFurniture)
+                        .Where(zone => zone.Zone.Kind != WorkZoneKind.Heating)
                         .Select(zone => new WorkZoneItem(zone, room.Rough.Zones.IndexOf(zone.Zone) + 1,
                             settings.DrawingScale)));
                 }
@@ -382,7 +382,7 @@ public sealed class PlanSceneBuilder
                         region, catalog, settings.DrawingScale, RoomPropertiesViewModel.DisplayName(room))));
                 }
             }
-            if (sheet.Finishes == FinishSurface.Wall)
+            if (sheet.Finishes == FinishSurface.Walls)
             {
                 foreach (var outline in detectedRooms)
                 {
@@ -414,7 +414,7 @@ public sealed class PlanSceneBuilder
                         anchor += normal * 2 * settings.DrawingScale;
                         WallFinishMarks.Add(new TextItem(WallItem.ToPoint(anchor), (number + 1).ToString(System.Globalization.CultureInfo.CurrentCulture),
                             new ForgeCanvas.Rendering.TextStyle(SKColors.DarkSlateBlue, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top)
+                            vertical: VerticalAnchor.Top)
                         { IsSelectable = false });
                     }
                 }
@@ -429,8 +429,8 @@ public sealed class PlanSceneBuilder
             ServiceRoutes.Clear();
             // Service routes are drawn only on engineering sheets that do not also show
             // architecture.
-            if (sheet.Fixtures.Contains(FixtureDiscipline.Engineering) &&
-                !sheet.Fixtures.Contains(FixtureDiscipline.Architecture))
+            if (sheet.Fixtures.Contains(FixtureDiscipline.Plumbing) &&
+                !sheet.Fixtures.Contains(FixtureDiscipline.Furniture))
             {
                 // Pressure routes come before gravity routes, so gravity lines are drawn on top.
                 // The original index is kept for label staggering.
@@ -462,7 +462,7 @@ public sealed class PlanSceneBuilder
                     var anchor = (first + second) / 2 + normal * ((index % 4 + 1) * 3 * drawingScale);
                     ServiceRoutes.Add(new TextItem(WallItem.ToPoint(anchor), label,
                         new ForgeCanvas.Rendering.TextStyle(color, 2.5 * drawingScale),
-                        anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                        vertical: VerticalAnchor.Top) { IsSelectable = false });
                 }
                 ServiceRoutes.AddRange(plan.Services.Components.Select(component => new ServiceComponentItem(component, drawingScale)));
             }
@@ -485,7 +485,7 @@ public sealed class PlanSceneBuilder
                         // is index 2.
                         CableRoutes.Add(new TextItem(points[points.Length / 2], label,
                             new ForgeCanvas.Rendering.TextStyle(stroke.Color, 2 * drawingScale),
-                            anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                            vertical: VerticalAnchor.Top) { IsSelectable = false });
                     }
                 }
                 foreach (var (source, targets) in plan.Electrical.LightingLinks)
@@ -519,7 +519,7 @@ public sealed class PlanSceneBuilder
                             WallItem.ToPoint((leg.From.Front + leg.To.Front) / 2 + normal),
                             leg.Millimetres.ToString("0", CultureInfo.CurrentCulture),
                             new ForgeCanvas.Rendering.TextStyle(path, 2.5 * settings.DrawingScale),
-                            anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                            vertical: VerticalAnchor.Top) { IsSelectable = false });
                     }
             if (sheet.ShowHeatingZones)
                 foreach (var room in plan.Rooms.Values.Where(room => room.Climate is not null))
@@ -536,14 +536,14 @@ public sealed class PlanSceneBuilder
             // Fixtures whose type is not in the catalog count as architecture when the sheet's
             // disciplines are checked.
             foreach (var fixture in plan.Fixtures.Values.Where(fixture =>
-                sheet.Fixtures.Contains(fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Architecture)))
+                sheet.Fixtures.Contains(fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Furniture)))
                 foreach (var opening in fixture.Openings)
                     ServiceZones.Add(new PolylineItem(
                         FurnitureAccessGeometry.Opening(fixture, opening)
                             .Select(WallItem.ToPoint).ToArray(), true,
                         accessStyle with { Color = SKColors.DarkOrange })
                     { IsSelectable = false });
-            if (sheet.Fixtures.Contains(FixtureDiscipline.Architecture))
+            if (sheet.Fixtures.Contains(FixtureDiscipline.Furniture))
                 foreach (var passage in plan.Passages)
                 {
                     ServiceZones.Add(new PolylineItem(
@@ -558,12 +558,12 @@ public sealed class PlanSceneBuilder
                         (passage.Name.Length > 24 ? passage.Name[..24] + "…" : passage.Name) +
                         " · " + passage.Width.ToString("0.##", CultureInfo.CurrentCulture) + " мм",
                         new ForgeCanvas.Rendering.TextStyle(SKColors.Teal, 3 * drawingScale),
-                        anchorY: VerticalAnchor.Top) { IsSelectable = false });
+                        vertical: VerticalAnchor.Top) { IsSelectable = false });
                 }
             // A service zone is drawn only for fixtures with a positive service depth.
             foreach (var fixture in plan.Fixtures.Values.Where(fixture =>
                 fixture.ServiceDepth.IsPositive && sheet.Fixtures.Contains(
-                    fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Architecture)))
+                    fixtureTypes.Type(fixture.Type)?.Discipline ?? FixtureDiscipline.Furniture)))
                 ServiceZones.Add(new PolylineItem(fixture.ServiceZone()
                     .Select(point => WallItem.ToPoint(point)).ToArray(), true, accessStyle)
                 { IsSelectable = false });
@@ -571,7 +571,7 @@ public sealed class PlanSceneBuilder
             Fixtures.AddRange(plan.Fixtures.Values.Select(fixture =>
                     (fixture, type: fixtureTypes.Type(fixture.Type)))
                 .Select(entry => (entry.fixture, entry.type,
-                    discipline: entry.type?.Discipline ?? FixtureDiscipline.Architecture))
+                    discipline: entry.type?.Discipline ?? FixtureDiscipline.Furniture))
                 .Where(entry => sheet.Fixtures.Contains(entry.discipline) ||
                     sheet.BackgroundFixtures.Contains(entry.discipline))
                 .OrderBy(entry => sheet.Fixtures.Contains(entry.discipline))

@@ -61,13 +61,32 @@ public sealed class WorkZoneItem : CanvasItem
     public WorkZone Zone { get; }
     public override Aabb Bounds { get; }
 
+    /// <summary>The zone's shape, translucent in its kind's colour and outlined, with its label.</summary>
+    public override void Render(RenderContext context)
+    {
+        var fill = context.Fill(new FillStyle(color.WithAlpha(64)));
+        var outline = context.Stroke(new StrokeStyle(color, LineWeight.PaperMillimetres(0.25)));
+        foreach (var ring in rings)
+        {
+            using var path = new SKPath();
+            path.AddPoly(ring);
+            context.Canvas.DrawPath(path, fill);
+            context.Canvas.DrawPath(path, outline);
+        }
+        // A label moved off the shape is tied back to it by a thin leader.
+        if (centre != anchor)
+            context.Canvas.DrawLine((float)anchor.X, (float)anchor.Y, (float)centre.X, (float)centre.Y,
+                context.Stroke(new StrokeStyle(color, LineWeight.PaperMillimetres(0.1))));
+        new TextItem(centre, label, new TextStyle(color, 3 * scale), HorizontalAnchor.Center).Render(context);
+    }
+
     /// <summary>One colour per zone kind.</summary>
     public static SKColor ColorOf(WorkZoneKind kind) => kind switch
     {
-        WorkZoneKind.ScaffoldAccess => SKColors.DarkOrange,
-        WorkZoneKind.ScaffoldStanding => SKColors.SlateGray,
-        WorkZoneKind.HeightLimitation => SKColors.DodgerBlue,
-        WorkZoneKind.LiftRequired => SKColors.DarkRed,
+        WorkZoneKind.Plaster => SKColors.DarkOrange,
+        WorkZoneKind.Screed => SKColors.SlateGray,
+        WorkZoneKind.Waterproofing => SKColors.DodgerBlue,
+        WorkZoneKind.ThermalInsulation => SKColors.DarkRed,
         WorkZoneKind.FloorFinish => SKColors.DarkGreen,
         _ => SKColors.DarkViolet,
     };
@@ -86,7 +105,7 @@ public sealed class WorkZoneItem : CanvasItem
         var span = zone.Shape.EnvelopeInternal;
         var factory = new NetTopologySuite.Geometries.GeometryFactory();
         return NetTopologySuite.Operation.Union.UnaryUnionOp.Union(
-            wall.Face.Segments().Where(segment => segment.End > span.MinX && segment.Start < span.MaxX)
+            wall.Face.Segments().Where(segment => segment.DistanceEnd > span.MinX && segment.DistanceStart < span.MaxX)
                 .Select(segment =>
                 {
                     var direction = (segment.B - segment.A).Normalized();
@@ -94,8 +113,8 @@ public sealed class WorkZoneItem : CanvasItem
                     // Each piece is clamped to the zone's span within the segment, moved 10
                     // outward off the face, and extended 100 further out; pieces are unioned so a
                     // span across a corner becomes one shape.
-                    var from = segment.A + direction * Math.Max(0, span.MinX - segment.Start) + outward * 10;
-                    var to = segment.A + direction * (Math.Min(segment.End, span.MaxX) - segment.Start) + outward * 10;
+                    var from = segment.A + direction * Math.Max(0, span.MinX - segment.DistanceStart) + outward * 10;
+                    var to = segment.A + direction * (Math.Min(segment.DistanceEnd, span.MaxX) - segment.DistanceStart) + outward * 10;
                     return (NetTopologySuite.Geometries.Geometry)factory.CreatePolygon([new(from.X, from.Y), new(to.X, to.Y), new(to.X + outward.X * 100, to.Y + outward.Y * 100), new(from.X + outward.X * 100, from.Y + outward.Y * 100), new(from.X, from.Y)]);
                 }).ToArray());
     }

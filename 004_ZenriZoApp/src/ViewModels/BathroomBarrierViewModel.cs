@@ -18,12 +18,14 @@ public sealed partial class BathroomBarrierViewModel(
 {
     private readonly Func<ProjectDocument> document = document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private BathroomSettings? loaded;
 
     public IReadOnlyList<Choice<BathroomBarrierKind>> Kinds { get; } =
     [
-        new(BathroomBarrierKind.Fixed, Strings.BathBarrierFixed),
-        new(BathroomBarrierKind.Door, Strings.BathBarrierDoor),
+        new(BathroomBarrierKind.RigidBarrier, Strings.BathBarrierFixed),
+        new(BathroomBarrierKind.ProppedWatertightCurtainSystem, Strings.BathBarrierDoor),
         new(BathroomBarrierKind.Curtain, Strings.BathBarrierCurtain)
     ];
 
@@ -71,7 +73,7 @@ public sealed partial class BathroomBarrierViewModel(
     private void Load()
     {
         var barrier = loaded?.Barriers.FirstOrDefault(barrier => barrier.Id == Selected?.Value);
-        Kind = Kinds.First(kind => kind.Value == (barrier?.Kind ?? BathroomBarrierKind.Fixed));
+        Kind = Kinds.First(kind => kind.Value == (barrier?.Kind ?? BathroomBarrierKind.RigidBarrier));
         Name = barrier?.Name ?? Strings.BathBarrierFixed;
         var seed = roomId is { } id && document().Plan.Rooms.TryGetValue(id, out var room)
             ? room.Seed : PlanPoint.Mm(0, 0);
@@ -112,7 +114,7 @@ public sealed partial class BathroomBarrierViewModel(
             identifier, Name.Trim(), PlanPoint.Mm(startX, startY), PlanPoint.Mm(endX, endY),
             thickness, bottom, top)
         {
-            Kind = Kind?.Value ?? BathroomBarrierKind.Fixed,
+            Kind = Kind?.Value ?? BathroomBarrierKind.RigidBarrier,
             WatertightFixedVerified = WatertightFixedVerified,
             Evidence = Evidence.Trim()
         };

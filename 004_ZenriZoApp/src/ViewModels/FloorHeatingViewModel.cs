@@ -18,6 +18,8 @@ public sealed partial class FloorHeatingViewModel : ObservableObject
 {
     private readonly Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private (ProjectDocument Document, FloorId Floor, VariantId Variant, RoomId Room, FloorHeatingZone Zone)? drawing;
 
     /// <summary>Creates floor heating input.</summary>
@@ -211,7 +213,7 @@ public sealed partial class FloorHeatingViewModel : ObservableObject
         // New zones are capped at 512 per room; replacing an existing zone is still allowed at the
         // cap.
         if (index < 0 && design.FloorHeating.Length >= 512) { Invalid(); return; }
-        var detected = RoomDetection.OutlineOf(room, RoomDetection.Detect(document().Walls, PlanView.Edit));
+        var detected = RoomDetection.OutlineOf(room, RoomDetection.Detect(document().Walls, PlanView.ToBe));
         // The outline must overlap the detected room footprint by at least one square unit; a room
         // whose outline cannot be detected rejects every zone.
         if (detected is null || RoughLayout.Polygon(zone.Outline).Intersection(SurfaceLayout.Footprint(detected)).Area < 1) { Invalid(); return; }

@@ -6,8 +6,8 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ForgeCanvas.Scene;
 using ForgeCanvas.Editing;
+using ForgeCanvas.Geometry;
 using Avalonia;
-using PkUtils.UI.Dialogs;
 using PkUtils.Platform.Updates;
 using PkUtils.Platform.Diagnostics;
 using PkUtils.Platform.Licensing;
@@ -50,6 +50,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
     {
         this.paths = paths;
         Preferences = new PreferencesViewModel(paths);
+        IsInspectorOpen = Preferences.Configuration.InspectorOpen;
         context = new EditorContext(shell);
         recovery = new RecoveryStore(paths.Recovery);
         recent = new RecentProjects(paths.RecentProjects);
@@ -81,7 +82,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
         var hydraulicFloorSelection = default(Guid?);
         RoomProperties.Climate.FloorHeating.PropertyChanged += (_, args) =>
         {
-            if (args.PropertyName == nameof(FloorHeatingSectionViewModel.Selected)
+            if (args.PropertyName == nameof(FloorHeatingViewModel.Selected)
                 && RoomProperties.Climate.FloorHeating.Selected?.Value.Id is { } floorId
                 && hydraulicFloorSelection != floorId)
             {
@@ -283,6 +284,38 @@ public sealed partial class MainWindowViewModel : ObservableObject
     [ObservableProperty, NotifyPropertyChangedFor(nameof(ShowsInspector))]
     public partial bool IsInspectorOpen { get; set; } = true;
 
+    /// <summary>True while the window's width fit opens or closes the inspector.</summary>
+    private bool fittingInspector;
+
+    /// <summary>
+    /// Opens or closes the inspector for the window's width; unlike the user's own choice, this
+    /// is not kept in the preferences.
+    /// </summary>
+    public void SetInspectorOpenFromFit(bool open)
+    {
+        fittingInspector = true;
+        try
+        {
+            IsInspectorOpen = open;
+        }
+        finally
+        {
+            fittingInspector = false;
+        }
+    }
+
+    partial void OnIsInspectorOpenChanged(bool value)
+    {
+        if (!fittingInspector)
+            Preferences.SetInspectorOpen(value);
+    }
+
+    /// <summary>Asks the view to bring a selection's extent into view.</summary>
+    public event EventHandler<Aabb>? SelectionFocusRequested;
+
+    /// <summary>Set by the view: commits a field that is still being edited, before saving.</summary>
+    public Action? CommitFocusedField { get; set; }
+
     /// <summary>Left navigation may be hidden.</summary>
     [ObservableProperty, NotifyPropertyChangedFor(nameof(ShowsNavigation))]
     public partial bool IsNavigationOpen { get; set; } = true;
@@ -316,6 +349,9 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
     /// <summary>Whether the wall finish sheet is selected.</summary>
     public bool IsWallFinishSheet => SelectedSheet.Kind == SheetKind.WallFinish;
+
+    /// <summary>Whether a named custom sheet is selected.</summary>
+    public bool IsCustomSheet => SelectedSheet.Custom is not null;
 
     public bool IsElevationView => IsWallFinishSheet && Elevations.IsActive;
 
@@ -394,8 +430,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
             OnPropertyChanged(nameof(IsArchitectureSheet));
             OnPropertyChanged(nameof(IsElectricalSheet));
             OnPropertyChanged(nameof(ShowsSurveyTools));
-            // This is raised by string because no IsCustomSheet member is declared in this class.
-            OnPropertyChanged("IsCustomSheet");
+            OnPropertyChanged(nameof(IsCustomSheet));
             OnPropertyChanged(nameof(IsWallFinishSheet));
             Tools.ActiveCustomSheet = value.Custom;
             FixtureTools.ShowTrades(PresentationOf(value).Fixtures);
@@ -536,23 +571,21 @@ public sealed partial class MainWindowViewModel : ObservableObject
     private async Task SaveSheetImage()
     {
         var project = Document.ViewProject;
-        var size = project.Settings.Sheet.PaperSize.Dimensions;
+        var size = PaperFormat.A4Portrait;
         // The sheet is fitted into a 3500 px wide square less 500 px margins on each side. For an
         // A4 portrait sheet, 210 × 297 mm: factor = min(2500/210, 2500/297) ≈ 8.418, and height =
         // round(297 × 8.418 + 1000) = 3500 px.
         var factor = Math.Min(
-            (SheetImageWidth - SheetImageMargin * 2) / size.WidthMm,
-            (SheetImageWidth - SheetImageMargin * 2) / size.HeightMm);
-        var height = (int)Math.Round(size.HeightMm * factor + SheetImageMargin * 2);
+            (SheetImageWidth - SheetImageMargin * 2) / size.Width,
+            (SheetImageWidth - SheetImageMargin * 2) / size.Height);
+        var height = (int)Math.Round(size.Height * factor + SheetImageMargin * 2);
         // With no floor id the default PixelSize is passed on to PlanExport.RenderPng.
         var pixel = Document.Floor == default ? default : new PixelSize(SheetImageWidth, height);
         var result = PlanExport.RenderPng(project, Document.Floor, Document.Variant, pixel);
         // The image is rendered before the save dialog opens, so cancelling the dialog discards
         // work that is already done.
-        var path = await context.Shell.PickImageToSave(
-            Strings.ExportPicture,
-            Document.DisplayName + " — " + Sheets.First(sheet => sheet.Kind == SheetKind.Survey).Title,
-            "PNG|*.png");
+        var path = await context.Shell.PickPngToSave(
+            Document.DisplayName + " — " + Sheets.First(sheet => sheet.Kind == SheetKind.Survey).Name);
         if (path is null) return;
         await System.IO.File.WriteAllBytesAsync(path, result.Bytes);
     }
@@ -601,7 +634,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
         // New custom sheets start in the exploded plan view. The sheet is added through
         // Document.Apply, so the addition can be undone.
-        var sheet = new CustomSheet(CustomSheetId.New(), title.Trim(), PlanView.Exploded);
+        var sheet = new CustomSheet(CustomSheetId.New(), title.Trim(), PlanView.ToBe);
         Document.Apply(Document.Project with { CustomSheets = Document.Project.CustomSheets.Add(sheet) }, Strings.UndoAddSheet);
         // Applying the change raises Changed, and ShowCurrent rebuilds Sheets. Only after that
         // does the new sheet exist in the list to be selected.
@@ -859,7 +892,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
             return;
         }
 
-        var path = await context.Shell.PickArchiveToOpen();
+        var path = await context.Shell.PickPlanToImport();
         if (path is null)
         {
             return;
@@ -878,7 +911,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
                 IsStartVisible = false;
             }
         }
-        catch (Exception exception) when (exception is ZenriZoException or IOException or UnauthorizedAccessException)
+        catch (Exception exception) when (exception is RemplannerImportException or IOException or UnauthorizedAccessException)
         {
             AppLog.Warning(exception, "Cannot import {Path}", path);
             await context.Shell.ShowError(string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.ImportFailed, exception.Message));
@@ -1268,8 +1301,8 @@ public sealed partial class MainWindowViewModel : ObservableObject
             // Demolition counts demolished elements. The partitions sheet, the only other
             // remodelling sheet, counts new construction.
             Quantities.Refresh(SelectedSheet.Kind == SheetKind.Demolition
-                ? ElementStatus.Demolition
-                : ElementStatus.Construction);
+                ? ElementStatus.Demolished
+                : ElementStatus.New);
         }
 
         OnPropertyChanged(nameof(Title));
@@ -1351,6 +1384,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
     private async Task<bool> SaveTo(string path)
     {
+        CommitFocusedField?.Invoke();
         try
         {
             Document.Save(path, new ProjectFileOptions

@@ -33,8 +33,8 @@ public sealed partial class RenovationControlViewModel : ObservableObject
         this.context = context;
         Kinds = [.. Enum.GetValues<ControlEntryKind>().Select(kind => new Choice<ControlEntryKind>(kind, KindName(kind)))];
         Categories = [.. Enum.GetValues<CostCategory>().Select(kind => new Choice<CostCategory>(kind, CategoryName(kind)))];
-        States = [new Choice<RenovationTaskState>(RenovationTaskState.Planned, Strings.ControlPlanned), new Choice<RenovationTaskState>(RenovationTaskState.InProgress, Strings.ControlInProgress), new Choice<RenovationTaskState>(RenovationTaskState.Completed, Strings.ControlCompleted)];
-        JournalKinds = [new Choice<JournalKind>(JournalKind.Note, Strings.ControlNote), new Choice<JournalKind>(JournalKind.Before, Strings.ControlBefore), new Choice<JournalKind>(JournalKind.Hidden, Strings.ControlHidden), new Choice<JournalKind>(JournalKind.Acceptance, Strings.ControlAcceptance)];
+        States = [new Choice<RenovationTaskState>(RenovationTaskState.Planned, Strings.ControlPlanned), new Choice<RenovationTaskState>(RenovationTaskState.InProgress, Strings.ControlInProgress), new Choice<RenovationTaskState>(RenovationTaskState.Complete, Strings.ControlCompleted)];
+        JournalKinds = [new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.Note, Strings.ControlNote), new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.Before, Strings.ControlBefore), new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.HiddenWork, Strings.ControlHidden), new Choice<JournalKind>(ZenriZo.Domain.Model.JournalKind.Acceptance, Strings.ControlAcceptance)];
     }
 
     private ProjectDocument Document => context.Document;
@@ -545,14 +545,14 @@ public sealed partial class RenovationControlViewModel : ObservableObject
     {
         var text = issue.Kind switch
         {
-            ScheduleIssueKind.RequiredBefore => string.Format(CultureInfo.CurrentCulture, Strings.ControlDependencyWarning, issue.RequiredDate is { } date ? FormatDate(date) : "—"),
-            ScheduleIssueKind.ActualBefore => Strings.ControlActualDependencyWarning,
-            ScheduleIssueKind.CompletedIncomplete => Strings.ControlCompletionWarning,
-            ScheduleIssueKind.PauseOverdue => Strings.ControlPauseWarning,
-            ScheduleIssueKind.OutsideTolerance => Strings.ControlToleranceWarning,
-            ScheduleIssueKind.UnsignedAccepted => Strings.ControlAcceptanceWarning,
-            ScheduleIssueKind.ShortageWithoutDate => Strings.ControlMaterialWarning,
-            ScheduleIssueKind.ExpenseWithoutBudget => Strings.ControlExpenseWarning,
+            ScheduleIssueKind.DependencyOrder => string.Format(CultureInfo.CurrentCulture, Strings.ControlDependencyWarning, issue.RequiredDate is { } date ? FormatDate(date) : "—"),
+            ScheduleIssueKind.ActualDependencyOrder => Strings.ControlActualDependencyWarning,
+            ScheduleIssueKind.CompletionUnconfirmed => Strings.ControlCompletionWarning,
+            ScheduleIssueKind.PauseSourceMissing => Strings.ControlPauseWarning,
+            ScheduleIssueKind.AcceptanceOutOfTolerance => Strings.ControlToleranceWarning,
+            ScheduleIssueKind.AcceptanceInputMissing => Strings.ControlAcceptanceWarning,
+            ScheduleIssueKind.MaterialShortage => Strings.ControlMaterialWarning,
+            ScheduleIssueKind.ExpenseOverBudget => Strings.ControlExpenseWarning,
             _ => Strings.ControlPaymentWarning,
         };
         return issue.Name + ": " + text;
@@ -569,7 +569,7 @@ public sealed partial class RenovationControlViewModel : ObservableObject
             task.Name,
             FormatDate(task.Start) + " — " + FormatDate(task.Finish),
             new Thickness((task.Start.DayNumber - first.DayNumber) * scale, 0, 0, 0),
-            Math.Max(2, task.Days * scale), task.PauseDays * scale, task.State == RenovationTaskState.Completed))];
+            Math.Max(2, task.Days * scale), task.PauseDays * scale, task.State == RenovationTaskState.Complete))];
     }
     private void BuildComparison() => Comparisons = [.. VariantComparison.Of(Document.Project, Document.Floor).Select(
         item => new VariantComparisonRow(item.Name, item.Area, item.Fixtures, item.Cost, item.Problems))];

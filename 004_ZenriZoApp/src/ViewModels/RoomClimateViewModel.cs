@@ -50,7 +50,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
     /// Must match the reference kind whose RequiresApartmentVolume is true in the domain, or the
     /// volume box and the check in UseVentilationReference disagree.
     /// </summary>
-    public bool RequiresApartmentVolume => VentilationReference?.Value == VentilationReferenceKind.NaturalLivingAreaMinimum;
+    public bool RequiresApartmentVolume => VentilationReference?.Value == VentilationReferenceKind.LivingNatural;
 
     public string VentilationReferenceHint => VentilationReference is null ? Strings.VentilationChoose : ReferenceHint(VentilationReference.Value);
 
@@ -66,22 +66,22 @@ public sealed partial class RoomClimateViewModel : ObservableObject
 
     public static string ReferenceName(VentilationReferenceKind kind) => kind switch
     {
-        VentilationReferenceKind.StorageExtract => Strings.VentilationStorage,
-        VentilationReferenceKind.ElectricKitchenExtract => Strings.VentilationElectricKitchen,
-        VentilationReferenceKind.GasKitchenExtract => Strings.VentilationGasKitchen,
-        VentilationReferenceKind.BathroomExtract => Strings.VentilationBathroom,
-        VentilationReferenceKind.ToiletExtract => Strings.VentilationToilet,
-        VentilationReferenceKind.LivingAreaMinimum => Strings.VentilationLivingArea,
-        VentilationReferenceKind.NaturalLivingAreaMinimum => Strings.VentilationLivingNatural,
+        VentilationReferenceKind.Storage => Strings.VentilationStorage,
+        VentilationReferenceKind.ElectricKitchen => Strings.VentilationElectricKitchen,
+        VentilationReferenceKind.GasKitchen => Strings.VentilationGasKitchen,
+        VentilationReferenceKind.Bathroom => Strings.VentilationBathroom,
+        VentilationReferenceKind.ToiletLaundry => Strings.VentilationToilet,
+        VentilationReferenceKind.LivingArea => Strings.VentilationLivingArea,
+        VentilationReferenceKind.LivingNatural => Strings.VentilationLivingNatural,
         _ => Strings.VentilationLivingMechanical,
     };
 
     public static string ReferenceHint(VentilationReferenceKind kind) => kind switch
     {
-        VentilationReferenceKind.LivingAreaMinimum => Strings.VentilationAreaCondition,
-        VentilationReferenceKind.NaturalLivingAreaMinimum => Strings.VentilationNaturalCondition,
-        VentilationReferenceKind.MechanicalLivingAreaMinimum => Strings.VentilationMechanicalCondition,
-        VentilationReferenceKind.GasKitchenExtract => Strings.VentilationGasCondition,
+        VentilationReferenceKind.LivingArea => Strings.VentilationAreaCondition,
+        VentilationReferenceKind.LivingNatural => Strings.VentilationNaturalCondition,
+        VentilationReferenceKind.LivingMechanical => Strings.VentilationMechanicalCondition,
+        VentilationReferenceKind.GasKitchen => Strings.VentilationGasCondition,
         _ => Strings.VentilationApartmentCondition,
     };
 
@@ -274,7 +274,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
             // Single throws if the stored method has no entry in DeltaMethods, so every
             // RadiatorDeltaMethod value read from the document needs a choice here.
             DeltaMethod = DeltaMethods.Single(choice => choice.Value == design.DeltaMethod);
-            var detected = RoomDetection.Detect(document().Walls, PlanView.Floor);
+            var detected = RoomDetection.Detect(document().Walls, PlanView.ToBe);
             var outline = room is null ? null : RoomDetection.OutlineOf(room, detected);
             // The manual-area entry always comes first, and NewEnvelope and row selection fall
             // back to it through FirstOrDefault; rooms without a detected outline get only this
@@ -285,7 +285,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
             // for example "… 3 · 4.25 м".
             list.AddRange(outline is null
                 ? []
-                : RoomFaces.Of(document().Walls, WallGeometry.Build(document().Walls, PlanView.Floor, document().Project.Floor(document().Floor).CeilingHeight), outline)
+                : RoomFaces.Of(document().Walls, WallGeometry.Build(document().Walls, PlanView.ToBe, document().Project.Floor(document().Floor).CeilingHeight), outline)
                     .DistinctBy(entry => entry.Wall.Id)
                     .Select((entry, index) => new Choice<Guid?>(entry.Wall.Id.Value, $"{Strings.AlbumWallNumber} {index + 1} · {entry.Face.Length.In(LengthUnit.Metre):0.##} м")));
             Walls = [.. list];

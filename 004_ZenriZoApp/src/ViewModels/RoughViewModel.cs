@@ -41,15 +41,15 @@ public sealed partial class RoughViewModel : ObservableObject
 
     public event EventHandler? DrawRequested;
 
-    public bool IsWall => Surface?.Value is FinishSurface.Wall;
+    public bool IsWall => Surface?.Value is FinishSurface.Walls;
 
     public IReadOnlyList<Choice<WorkZoneKind>> Kinds { get; } = Enum.GetValues<WorkZoneKind>()
-            .Where(kind => kind != WorkZoneKind.None)
+            .Where(kind => kind != WorkZoneKind.Scan)
             .Select(kind => new Choice<WorkZoneKind>(kind, KindName(kind))).ToList();
     public IReadOnlyList<Choice<FinishSurface>> Surfaces { get; } =
     [
         new(FinishSurface.Floor, Strings.RoomFinishFloor),
-        new(FinishSurface.Wall, Strings.RoomFinishWalls),
+        new(FinishSurface.Walls, Strings.RoomFinishWalls),
         new(FinishSurface.Ceiling, Strings.RoomFinishCeiling),
     ];
     public IReadOnlyList<Choice<string>> Works { get; private set; } = [];
@@ -140,7 +140,7 @@ public sealed partial class RoughViewModel : ObservableObject
             Catalog catalog = CatalogFile.Of(document.Project);
             WallFaceOption? selectedFace = Face;
             DetectedRoom? detected = room is null ? null : RoomDetection.OutlineOf(room,
-                RoomDetection.Detect(document.Walls, PlanView.Floor));
+                RoomDetection.Detect(document.Walls, PlanView.ToBe));
             RoughLayout? layout = detected is null || room is null ? null : RoughLayout.Of(document.Plan, room, detected,
                 document.Project.Floor(document.Floor).CeilingHeight, catalog);
             IReadOnlyList<WallElevation> elevations = detected is null || room is null ? [] : WallFinishLayout.OfRoom(document.Plan,
@@ -154,7 +154,7 @@ public sealed partial class RoughViewModel : ObservableObject
             Face = Faces.FirstOrDefault(face => face.Wall == selectedFace?.Wall && face.Side == selectedFace.Side)
                 ?? Faces.FirstOrDefault();
             Guid? selectedZone = SelectedZone?.Id;
-            Zones = (room?.Rough.Zones ?? ImmutableArray<WorkZone>.Empty).Where(zone => zone.Kind != WorkZoneKind.None)
+            Zones = (room?.Rough.Zones ?? ImmutableArray<WorkZone>.Empty).Where(zone => zone.Kind != WorkZoneKind.Scan)
                 .Select(zone => new WorkZoneRow(zone.Id, zone.Name + " · " + Surfaces.First(surface => surface.Value == zone.Surface).Label +
                     " · " + KindName(zone.Kind) + " · " + (catalog.Works.FirstOrDefault(work => work.Code == zone.Code)?.Name ?? zone.Code))).ToList();
             OnPropertyChanged(nameof(Zones));
@@ -281,7 +281,7 @@ public sealed partial class RoughViewModel : ObservableObject
     private void RedrawZone()
     {
         if (SelectedZone is not { } selected || roomId is not RoomId id || czm().Plan.Rooms[id].Rough.Zones
-            .FirstOrDefault(zone => zone.Id == selected.Id) is not { Surface: not FinishSurface.Wall } zone) { return; }
+            .FirstOrDefault(zone => zone.Id == selected.Id) is not { Surface: not FinishSurface.Walls } zone) { return; }
         drawing = (czm(), id, zone, zone.Id);
         DrawRequested?.Invoke(this, EventArgs.Empty);
     }
@@ -303,7 +303,7 @@ public sealed partial class RoughViewModel : ObservableObject
             || czm().Plan.Rooms[id].Rough.Zones.FirstOrDefault(zone => zone.Id == selected.Id) is not { } original
             || original.Kind != updated.Kind || original.Surface != updated.Surface) { Error = Strings.RoughInvalid; return; }
         WallZoneFace? changedFace = original.Face;
-        if (original.Surface == FinishSurface.Wall)
+        if (original.Surface == FinishSurface.Walls)
         {
             if (Face is not { } selectedFace || !Read(Start, out Length changedStart) || !Read(End, out Length changedEnd)
                 || !Read(Bottom, out Length changedBottom) || !Read(Top, out Length changedTop) || changedEnd <= changedStart
@@ -331,7 +331,7 @@ public sealed partial class RoughViewModel : ObservableObject
         return new WorkZone(Guid.NewGuid(), string.IsNullOrWhiteSpace(Name) ? Kind.Label : Name.Trim(), Kind.Value, Surface.Value, Work.Value,
             ImmutableArray<PlanPoint>.Empty)
         {
-            Thickness = string.IsNullOrWhiteSpace(Thickness) || !Length.TryParse(Thickness, LengthUnit.Millimetres, out Length thick) ? null : thick,
+            Thickness = string.IsNullOrWhiteSpace(Thickness) || !Length.TryParse(Thickness, LengthUnit.Millimetre, out Length thick) ? null : thick,
             WallUpturn = Surface.Value == FinishSurface.Floor && Kind.Value == WorkZoneKind.Waterproofing ? upturn : Length.Zero,
         };
     }
@@ -342,7 +342,7 @@ public sealed partial class RoughViewModel : ObservableObject
         Room current = document.Plan.Rooms[room];
         // Without a detected room outline no layout can be checked, so nothing is added and no
         // error is set.
-        DetectedRoom? detected = RoomDetection.OutlineOf(current, RoomDetection.Detect(document.Walls, PlanView.Floor));
+        DetectedRoom? detected = RoomDetection.OutlineOf(current, RoomDetection.Detect(document.Walls, PlanView.ToBe));
         if (detected is null) { return; }
         // Position of the zone being replaced, or -1 when there is none. A replacement whose
         // identity is no longer in the list is rejected instead of being appended.
@@ -375,12 +375,12 @@ public sealed partial class RoughViewModel : ObservableObject
     /// </summary>
     private bool Read(string text, out Length length, bool positive = false, bool signed = false)
     {
-        if (Length.TryParse(text, LengthUnit.Millimetres, out length) && (signed || (positive ? length.IsPositive : length >= Length.Zero))) { return true; }
+        if (Length.TryParse(text, LengthUnit.Millimetre, out length) && (signed || (positive ? length.IsPositive : length >= Length.Zero))) { return true; }
         Error = Strings.RoughInvalid;
         return false;
     }
 
-    private static string Number(Length length) => length.Format(LengthUnit.Millimetres, null);
+    private static string Number(Length length) => length.Format(LengthUnit.Millimetre, null);
     private static string Describe(RoughLayout layout, Catalog catalog)
     {
         // Sums area and volume per work code across all zones, so several zones with the same work

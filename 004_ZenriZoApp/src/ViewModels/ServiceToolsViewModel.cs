@@ -100,20 +100,20 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
 
     public static string SystemName(ServiceSystem system) => system switch
     {
-        ServiceSystem.Cold => Resources.Strings.ServiceCold,
-        ServiceSystem.Hot => Resources.Strings.ServiceHot,
+        ServiceSystem.ColdWater => Resources.Strings.ServiceCold,
+        ServiceSystem.HotWater => Resources.Strings.ServiceHot,
         ServiceSystem.Sewer => Resources.Strings.ServiceSewer,
         ServiceSystem.HeatingSupply => Resources.Strings.ServiceSupply,
         ServiceSystem.HeatingReturn => Resources.Strings.ServiceReturn,
         ServiceSystem.Refrigerant => Resources.Strings.ServiceRefrigerant,
-        ServiceSystem.Drainage => Resources.Strings.ServiceCondensate,
+        ServiceSystem.Condensate => Resources.Strings.ServiceCondensate,
         _ => Resources.Strings.ServiceVentilation
     };
 
     public static string KindName(ServiceComponentKind kind) => kind switch
     {
         ServiceComponentKind.Riser => Resources.Strings.ServiceRiser,
-        ServiceComponentKind.Manifold => Resources.Strings.ServiceCollector,
+        ServiceComponentKind.Collector => Resources.Strings.ServiceCollector,
         ServiceComponentKind.Valve => Resources.Strings.ServiceValve,
         ServiceComponentKind.Filter => Resources.Strings.ServiceFilter,
         ServiceComponentKind.Meter => Resources.Strings.ServiceMeter,
@@ -245,9 +245,9 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
     /// text ignores.
     /// </summary>
     public static string ServiceIssueText(ZenriZo.Domain.Checks.ServiceIssue issue)
-        => issue.Kind != ZenriZo.Domain.Checks.ProblemKind.ServiceSlopeUnmet
+        => issue.Kind != ZenriZo.Domain.Checks.ProblemKind.ServiceSlope
             ? ProblemsViewModel.Describe(new ZenriZo.Domain.Checks.Problem(issue.Kind,
-                ZenriZo.Domain.Checks.Severity.Info, "", default(Vec2)))
+                ZenriZo.Domain.Checks.Severity.Notice, "", default(Vec2)))
             : string.Format(CultureInfo.CurrentCulture, Resources.Strings.ServiceSlopeProblem,
                 issue.Segment, issue.RequiredDrop, issue.AvailableDrop);
 
@@ -315,7 +315,7 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
         // Editing keeps the selected route's id and its existing hydraulics. A new route gets a
         // fresh id. A missing system choice defaults to cold.
         var route = new ServiceRoute(SelectedRoute?.Value.Id ?? ServiceRouteId.New(), RouteName.Trim(),
-            System?.Value ?? ServiceSystem.Cold, diameter, points)
+            System?.Value ?? ServiceSystem.ColdWater, diameter, points)
         {
             Material = Material.Trim(), Hydraulics = SelectedRoute?.Value.Hydraulics,
             StartHeightSource = StartHeightSource.Trim(),
@@ -478,7 +478,7 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
             || !int.TryParse(ComponentCount, out var count))
         { Invalid(); return null; }
         var component = new ServiceComponent(SelectedComponent?.Value.Id ?? ServiceComponentId.New(), ComponentName.Trim(),
-            ComponentSystem?.Value ?? ServiceSystem.Cold, ComponentKind?.Value ?? ServiceComponentKind.Riser, position)
+            ComponentSystem?.Value ?? ServiceSystem.ColdWater, ComponentKind?.Value ?? ServiceComponentKind.Riser, position)
         {
             Diameter = diameter, Width = width, Depth = depth, Height = height, Count = count, Price = price,
             Product = ComponentProduct.Trim(), Accessible = Accessible

@@ -21,6 +21,8 @@ public sealed partial class WallFinishViewModel : ObservableObject
 {
     private readonly Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     private bool refreshing;
 
     public WallFinishViewModel(Func<ProjectDocument> document)
@@ -82,7 +84,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
         var catalog = CatalogFile.Of(document.Project);
         var choices = new List<FinishOption> { new(null, Strings.WallLowerNone) };
         choices.AddRange(catalog
-            .FinishesOf(FinishSurface.Wall)
+            .FinishesOf(FinishSurface.Walls)
             .Select(finish => new FinishOption(finish.Code, finish.Name)));
         Finishes = choices;
 
@@ -90,7 +92,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
         // and quantities come out empty.
         IReadOnlyList<WallElevation> elevations = room is not null
             && RoomDetection.OutlineOf(room,
-                RoomDetection.Detect(document.Walls, PlanView.Model)) is { } outline
+                RoomDetection.Detect(document.Walls, PlanView.ToBe)) is { } outline
             ? WallFinishLayout.OfRoom(document.Plan, room, outline,
                 document.Project.Floor(document.Floor).CeilingHeight, catalog)
             : [];
@@ -289,7 +291,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
     {
         // Negative lengths are rejected here for every field; zero is accepted, so a zero lower
         // height or zero repeat passes.
-        if (LengthParser.TryParse(text, out length) && length.Millimetres >= 0m)
+        if (Length.TryParse(text, LengthUnit.Millimetre, out length) && length.Millimetres >= 0m)
         {
             return true;
         }
@@ -314,7 +316,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
             : plan, Strings.UndoRoomFinish);
     }
 
-    private static string Number(Length length) => length.Format(LengthUnit.Millimetres);
+    private static string Number(Length length) => length.Format(LengthUnit.Millimetre);
 
     /// <summary>A newly chosen face makes its full length the default end of a section.</summary>
     partial void OnFaceChanged(WallFaceOption? value)

@@ -3,7 +3,7 @@ using System.Reflection;
 using Xunit;
 using AppStrings = ZenriZo.App.Resources.Strings;
 
-namespace ZenriZo.Tests.Strings;
+namespace ZenriZo.Tests.Resources;
 
 /// <summary>The app's texts come out of the embedded Strings.resx, and every formatted text fits its callers.</summary>
 public sealed class StringsResourceTests
