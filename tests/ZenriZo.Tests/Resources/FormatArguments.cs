@@ -1,4 +1,4 @@
-namespace ZenriZo.Tests.Strings;
+namespace ZenriZo.Tests.Resources;
 
 /// <summary>
 /// The texts the app formats, with the number of arguments its callers pass (string.Format, the
