@@ -25,6 +25,14 @@ public sealed partial class LayoutViewModel : ObservableObject
 
     private ProjectDocument Document => boh.Document;
 
+    /// <summary>
+    /// True while Refresh raises the choices: a list control re-selecting its old item in a new list
+    /// must not switch the shown floor or variant back. The shown ones are raised before the lists,
+    /// so the control already holds them when its items change, and again after them for one that
+    /// is new in its list.
+    /// </summary>
+    private bool refreshing;
+
     public IReadOnlyList<Choice<FloorId>> Floors =>
         [.. Document.Project.Floors.Select(floor => new Choice<FloorId>(floor.Id, floor.Name))];
 
@@ -39,7 +47,7 @@ public sealed partial class LayoutViewModel : ObservableObject
         get => Floors.FirstOrDefault(choice => choice.Value == Document.Floor);
         set
         {
-            if (value is not null)
+            if (value is not null && !refreshing)
                 Document.ShowFloor(value.Value);
         }
     }
@@ -51,7 +59,7 @@ public sealed partial class LayoutViewModel : ObservableObject
         {
             // Picking the already shown alternative is ignored, so rebinding the list after a
             // refresh never re-applies the same variant.
-            if (value is not null && value.Value != Document.Variant)
+            if (value is not null && !refreshing && value.Value != Document.Variant)
                 Document.ShowVariant(value.Value);
         }
     }
@@ -70,10 +78,14 @@ public sealed partial class LayoutViewModel : ObservableObject
     /// </summary>
     public void Refresh()
     {
+        refreshing = true;
+        OnPropertyChanged(nameof(SelectedFloor));
+        OnPropertyChanged(nameof(SelectedVariant));
         OnPropertyChanged(nameof(Floors));
         OnPropertyChanged(nameof(Variants));
         OnPropertyChanged(nameof(SelectedFloor));
         OnPropertyChanged(nameof(SelectedVariant));
+        refreshing = false;
         OnPropertyChanged(nameof(CanRemoveVariant));
         OnPropertyChanged(nameof(NorthAngle));
     }
