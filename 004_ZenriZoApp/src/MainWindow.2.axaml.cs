@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ForgeCanvas.Editing;
+using ForgeCanvas.Tools;
 using ZenriZo.App.Dialogs;
 using ZenriZo.App.Resources;
 using ZenriZo.App.Services;
@@ -280,7 +281,7 @@ public partial class MainWindow : Window, IShell
                 : viewModel.EditHandler;
             Canvas.Tool = viewModel.IsElevationView || !viewModel.CanEdit
                 ? null
-                : viewModel.Tools.ActiveTool;
+                : viewModel.Tools.ActiveTool ?? Canvas.Tool as SelectTool ?? new SelectTool();
         }
         else if (e.PropertyName == nameof(MainWindowViewModel.Document))
             Canvas.ZoomToExtents();
@@ -346,7 +347,7 @@ public partial class MainWindow : Window, IShell
         {
             Canvas.Tool = viewModel.IsElevationView || !viewModel.CanEdit
                 ? null
-                : viewModel.Tools.ActiveTool;
+                : viewModel.Tools.ActiveTool ?? Canvas.Tool as SelectTool ?? new SelectTool();
             // The check for a non-null tool stops the cleared selection from being cleared again.
             if (viewModel.IsElevationView && viewModel.Tools.ActiveTool is not null)
                 viewModel.Tools.Use(null); // wall tools live in the plan only

@@ -83,6 +83,8 @@ public partial class MainWindow : Window, IShell
         // Read once here, so a document that cannot be edited at construction gives the canvas no
         // edit handler at all.
         Canvas.EditHandler = viewModel.CanEdit ? viewModel.EditHandler : null;
+        // With no drawing tool in use, a tap selects.
+        Canvas.Tool = viewModel.CanEdit ? new SelectTool() : null;
         Canvas.Snapping.PolarTracking = true;
         viewModel.AttachSelection(Canvas.Selection);
         viewModel.PropertyChanged += OnViewModelChanged;

@@ -39,6 +39,8 @@ public sealed class Canvas : Control, ICanvasToolHost
     private bool sceneDirty = true;
     /// <summary>Where the middle-button pan last was, or null when not panning.</summary>
     private Point? panFrom;
+    /// <summary>Coordinates or a length typed for a tool that takes them; Enter hands them to the tool.</summary>
+    private string typed = "";
 
     public Canvas()
     {
@@ -76,6 +78,7 @@ public sealed class Canvas : Control, ICanvasToolHost
             if (ReferenceEquals(tool, value)) return;
             var previous = tool;
             tool = value;
+            typed = "";
             previous?.Deactivate();
             value?.Activate(this);
             InvalidateVisual();
@@ -158,6 +161,13 @@ public sealed class Canvas : Control, ICanvasToolHost
         tool?.DrawOverlay(over, Viewport);
         foreach (var overlay in Overlays)
             overlay.Draw(over, Viewport);
+        // The tool's step hint and what has been typed for it, at the foot of the canvas.
+        if (tool is not null && (Prompt + " " + typed).Trim() is { Length: > 0 } line)
+        {
+            using var font = new SKFont(CanvasFonts.Resolve(null), 13);
+            using var text = new SKPaint { Color = guides.RulerText, IsAntialias = true };
+            over.DrawText(line, (float)guides.RulerThickness + 6, (float)size.Height - 8, SKTextAlign.Left, font, text);
+        }
         var foreground = overRecorder.EndRecording();
 
         context.Custom(new DrawOperation(new Rect(size), background, scenePicture?.Acquire(), ToSkMatrix(Viewport.WorldToScreen),
@@ -251,7 +261,28 @@ public sealed class Canvas : Control, ICanvasToolHost
     {
         base.OnKeyDown(e);
         if (e.Handled || tool is not { } active) return;
+        // While something is typed, Enter commits it to the tool, Backspace takes back a character
+        // and Escape drops it; the tool sees these keys only when nothing is typed.
+        if (typed.Length > 0 && e.Key is Key.Enter or Key.Back or Key.Escape)
+        {
+            var text = typed;
+            typed = e.Key == Key.Back ? typed[..^1] : "";
+            if (e.Key == Key.Enter)
+                Guard("Canvas keyboard input", () => active.TypedInputCommitted(text));
+            InvalidateVisual();
+            e.Handled = true;
+            return;
+        }
         Guard("Canvas keyboard input", () => e.Handled = active.KeyDown(e.Key, e.KeyModifiers));
+    }
+
+    protected override void OnTextInput(TextInputEventArgs e)
+    {
+        base.OnTextInput(e);
+        if (e.Handled || tool is not { AcceptsTypedInput: true } || string.IsNullOrEmpty(e.Text)) return;
+        typed += e.Text;
+        InvalidateVisual();
+        e.Handled = true;
     }
 
     private void OnSceneChanged(object? sender, SceneChangedEventArgs e)
