@@ -313,6 +313,14 @@ public sealed partial class MainWindowViewModel : ObservableObject
     /// <summary>Asks the view to bring a selection's extent into view.</summary>
     public event EventHandler<Aabb>? SelectionFocusRequested;
 
+    /// <summary>Brings what was just selected for the user into view.</summary>
+    private void FocusSelection()
+    {
+        var bounds = context.Selection?.Items.Aggregate(Aabb.Empty, (box, item) => box.Union(item.Bounds)) ?? Aabb.Empty;
+        if (!bounds.IsEmpty)
+            SelectionFocusRequested?.Invoke(this, bounds);
+    }
+
     /// <summary>Set by the view: commits a field that is still being edited, before saving.</summary>
     public Action? CommitFocusedField { get; set; }
 
@@ -1349,6 +1357,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
         else if (showingElevation && Elevations.Selected is { } elevation)
         {
             context.Selection?.Replace(Plan.Rooms.Items.Where(item => Equals(item.Tag, elevation.Room)));
+            FocusSelection();
         }
 
         // The flag is reset after one plan rebuild, so returning to the elevation room happens
@@ -1752,6 +1761,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
                 if (Plan.Rooms.Items.FirstOrDefault() is { } room)
                 {
                     context.Selection?.Replace([room]);
+                    FocusSelection();
                 }
 
                 break;
