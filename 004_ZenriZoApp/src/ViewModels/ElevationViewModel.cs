@@ -59,7 +59,9 @@ public sealed partial class ElevationViewModel : ObservableObject
 				entry.Elevation.Face.Side,
 				entry.Number,
 				$"{RoomPropertiesViewModel.DisplayName(entry.Room)} · {Strings.AlbumWallNumber} {entry.Number}")));
-		Walls = [.. walls];
+		// An unchanged list is kept, so a list showing it is not reset while a wall is picked from it.
+		if (!walls.SequenceEqual(Walls))
+			Walls = [.. walls];
 		// Fallback order: the same wall and side in the chosen room, then the first wall of the
 		// chosen room, then the previous wall and side in any room, then the first wall overall.
 		// On an empty list Selected becomes null.
