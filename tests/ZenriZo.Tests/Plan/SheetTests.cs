@@ -187,7 +187,7 @@ public sealed class SheetTests
     }
 
     [AvaloniaFact]
-    public void TheViewFitsThePlanAProblemAndEscapeReturnsToSelecting()
+    public void TheViewFitsThePlanAndAProblemEscapeReturnsToSelectingAndTouchFollowsThePreference()
     {
         var plan = new PlanWindow();
         plan.Model.Tools.AddWall(new Point(20000, 0), new Point(23000, 0));
@@ -204,6 +204,10 @@ public sealed class SheetTests
         plan.Window.KeyPress(Key.Escape, RawInputModifiers.None, PhysicalKey.Escape, null);
         Assert.True(plan.Model.Tools.IsSelectToolActive);
         Assert.IsType<SelectTool>(plan.Canvas.Tool);
+
+        // Touch navigation follows the preference.
+        plan.Model.Preferences.TouchNavigation = !plan.Canvas.TouchNavigationEnabled;
+        Assert.Equal(plan.Model.Preferences.TouchNavigation, plan.Canvas.TouchNavigationEnabled);
     }
 
     [AvaloniaFact]
