@@ -53,14 +53,14 @@ public partial class RenovationControlPanel : UserControl
 		{
 			TextWrapping = TextWrapping.Wrap
 		};
-		header.Bind(TextBlock.TextProperty, new Binding("HeaderText"));
+		header.Bind(TextBlock.TextProperty, new Binding("Name"));
 		textPanel.Children.Add(header);
 
 		var summary = new TextBlock
 		{
 			FontSize = 11
 		};
-		summary.Bind(TextBlock.TextProperty, new Binding("SummaryText"));
+		summary.Bind(TextBlock.TextProperty, new Binding("Dates"));
 		summary.Classes.Add("muted");
 		textPanel.Children.Add(summary);
 
@@ -73,14 +73,14 @@ public partial class RenovationControlPanel : UserControl
 			HorizontalAlignment = HorizontalAlignment.Left
 		};
 		Grid.SetColumn(sliderPanel, 1);
-		sliderPanel.Bind(Layoutable.MarginProperty, new Binding("SliderMargin"));
+		sliderPanel.Bind(Layoutable.MarginProperty, new Binding("Offset"));
 		grid.Children.Add(sliderPanel);
 
 		var track = new Border
 		{
 			Height = 18
 		};
-		track.Bind(Layoutable.WidthProperty, new Binding("SelectedTrackWidth"));
+		track.Bind(Layoutable.WidthProperty, new Binding("WorkWidth"));
 		// The brush comes from a resource observable rather than a one-off lookup, so the bar
 		// picks up a new brush when that resource changes.
 		track.Bind(Border.BackgroundProperty, track.GetResourceObservable("UiPartBorderBrush"));
@@ -92,7 +92,7 @@ public partial class RenovationControlPanel : UserControl
 		{
 			Height = 18
 		};
-		thumb.Bind(Layoutable.WidthProperty, new Binding("SelectedThumbWidth"));
+		thumb.Bind(Layoutable.WidthProperty, new Binding("PauseWidth"));
 		thumb.Bind(Border.BackgroundProperty, thumb.GetResourceObservable("UiSoftBrush"));
 		sliderPanel.Children.Add(thumb);
 

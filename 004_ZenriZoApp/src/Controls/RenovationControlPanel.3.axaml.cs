@@ -38,21 +38,21 @@ namespace ZenriZo.App.Controls
 
                 var countText = new TextBlock();
                 Grid.SetColumn(countText, 2);
-                countText.Bind(TextBlock.TextProperty, new Binding("Count") { StringFormat = "{0} шт" });
+                countText.Bind(TextBlock.TextProperty, new Binding("Fixtures") { StringFormat = "{0} шт" });
                 grid.Children.Add(countText);
 
                 var rateText = new TextBlock();
                 Grid.SetColumn(rateText, 3);
                 // N2 always shows two decimals with culture group separators, e.g. 1500 shows
                 // "1,500.00 ₽" in an invariant culture.
-                rateText.Bind(TextBlock.TextProperty, new Binding("Rate") { StringFormat = "{0:N2} ₽" });
+                rateText.Bind(TextBlock.TextProperty, new Binding("Cost") { StringFormat = "{0:N2} ₽" });
                 grid.Children.Add(rateText);
 
                 var totalText = new TextBlock();
                 Grid.SetColumn(totalText, 4);
                 // No StringFormat, so the total shows the source value's own string form, unlike
                 // the rate column.
-                totalText.Bind(TextBlock.TextProperty, new Binding("TotalSum"));
+                totalText.Bind(TextBlock.TextProperty, new Binding("Problems"));
                 grid.Children.Add(totalText);
 
                 return grid;

@@ -1,7 +1,9 @@
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 using Avalonia.Layout;
 using Avalonia.Media;
+using ZenriZo.App.ViewModels;
 using ZenriZo.Domain;
 
 namespace ZenriZo.App.Controls;
@@ -15,5 +17,7 @@ public partial class RenovationControlPanel : UserControl
     {
         // Call first so markup-defined child controls exist before use.
         InitializeComponent();
+        GanttList.ItemTemplate = new FuncDataTemplate<GanttRow>((_, _) => BuildSliderRowTemplate());
+        ComparisonList.ItemTemplate = new FuncDataTemplate<VariantComparisonRow>((_, _) => (Control)XamlClosure_3.Build_3(null!));
     }
 }

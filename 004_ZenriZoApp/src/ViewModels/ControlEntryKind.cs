@@ -3,11 +3,11 @@ namespace ZenriZo.App.ViewModels;
 /// <summary>The lists of the renovation control sheet, one entry kind each.</summary>
 public enum ControlEntryKind
 {
-    Task,
     Budget,
     Expense,
     Payment,
     Offer,
+    Task,
     Acceptance,
     Journal,
     Revision,
