@@ -17,6 +17,7 @@ public class AnsweringShell : ShellStandIn
 {
     public Dictionary<string, string> Paths { get; } = [];
     public List<object> Shown { get; } = [];
+    public List<string> Suggested { get; } = [];
 
     public static (MainWindowViewModel ViewModel, AnsweringShell Shell) Program()
     {
@@ -28,6 +29,7 @@ public class AnsweringShell : ShellStandIn
 
     protected override object? Invoke(MethodInfo? method, object?[]? args)
     {
+        if (args is [string suggested]) Suggested.Add(suggested);
         if (Paths.TryGetValue(method!.Name, out var path)) return Task.FromResult<string?>(path);
         if (method.Name == nameof(IShell.ShowAlbum)) Shown.Add(args![0]!);
         return base.Invoke(method, args);
@@ -52,9 +54,12 @@ internal static class ControlSheet
         root.GetLogicalDescendants().OfType<T>().Single(match);
 
     /// <summary>The text box under the caption a user reads.</summary>
-    public static TextBox Field(this ILogical root, string caption) =>
-        root.Find<StackPanel>(panel => panel.IsEffectivelyVisible && panel.Children.Count == 2
-            && panel.Children[0] is TextBlock { Text: var text } && text == caption).Children.OfType<TextBox>().Single();
+    public static TextBox Field(this ILogical root, string caption)
+    {
+        var label = root.Find<TextBlock>(text => text.IsEffectivelyVisible && text.Text == caption);
+        var panel = (Panel)label.Parent!;
+        return (TextBox)panel.Children[panel.Children.IndexOf(label) + 1];
+    }
 
     public static void Type(this ILogical root, string caption, string text) => root.Field(caption).Text = text;
 

@@ -14,6 +14,7 @@ using ZenriZo.App.Services;
 using ZenriZo.App.ViewModels;
 using ZenriZo.Domain.Estimating;
 using ZenriZo.Domain.Model;
+using ForgeCanvas.Scene;
 using SkiaSharp;
 using CanvasControl = ForgeCanvas.Controls.Canvas;
 
@@ -142,6 +143,9 @@ public sealed class RenovationControlTests
         Assert.Equal(world.X, (double)entry.Point!.Value.X, 0.01);
         Assert.Equal(world.Y, (double)entry.Point.Value.Y, 0.01);
         Assert.Equal(window.ViewModel.Document.Floor, entry.Floor);
+        var mark = Assert.IsType<LeaderItem>(Assert.Single(canvas.Scene!.Layers.Single(layer => layer.Name == "renovation journal").Items));
+        Assert.Equal(entry.Name, mark.Text);
+        Assert.Equal(entry.Point.Value.ToVec2(), new(mark.Points[0].X, mark.Points[0].Y));
 
         window.ViewModel.SelectedSheet = window.ViewModel.Sheets.Single(sheet => sheet.Kind == SheetKind.Control);
         canvas.Viewport.Fit(new ForgeCanvas.Geometry.Aabb(50000, 50000, 60000, 60000), 0);
