@@ -424,7 +424,7 @@ public sealed class RoomFinishPicker
         Surface = surface;
         Name = name;
         Options = options;
-        Choice = choice;
+        this.choice = choice;
         this.changed = changed;
     }
 
@@ -436,8 +436,19 @@ public sealed class RoomFinishPicker
     /// <summary>Following the type first, then each finish of the catalogue.</summary>
     public IReadOnlyList<FinishOption> Options { get; }
 
-    /// <summary>The choice it shows, or null where the selected rooms differ.</summary>
-    public FinishOption? Choice { get; }
+    /// <summary>The choice it shows, or null where the selected rooms differ; choosing one sets
+    /// it on the rooms.</summary>
+    public FinishOption? Choice
+    {
+        get => choice;
+        set
+        {
+            choice = value;
+            if (value is not null) Set(Surface, value.Code);
+        }
+    }
+
+    private FinishOption? choice;
 
     private readonly Action<FinishSurface, string?> changed;
 
