@@ -51,10 +51,10 @@ public partial class MainWindow : Window, IShell
         return textBlock;
     });
 
-    private static readonly ITemplate<Panel?> WideWrapPanelTemplate =
+    public static readonly ITemplate<Panel?> WideWrapPanelTemplate =
         new FuncTemplate<Panel?>(() => new WrapPanel { ItemSpacing = 6, LineSpacing = 6 });
 
-    private static readonly IDataTemplate TileItemTemplate = new FuncDataTemplate<object>((_, _) =>
+    public static readonly IDataTemplate TileItemTemplate = new FuncDataTemplate<object>((_, _) =>
     {
         var panel = new StackPanel
         {

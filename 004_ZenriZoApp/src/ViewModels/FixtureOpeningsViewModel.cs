@@ -22,6 +22,8 @@ public sealed partial class FixtureOpeningsViewModel(Func<ProjectDocument> docum
     [ObservableProperty] private string name = ""; [ObservableProperty] private string offset = "0"; [ObservableProperty] private string width = "600";
     [ObservableProperty] private string travel = "500"; [ObservableProperty] private string angle = "90"; [ObservableProperty] private string bottom = "0"; [ObservableProperty] private string height = "0";
     [ObservableProperty] public partial string? Error { get; private set; }
+    /// <summary>Whether a fixture whose openings can be edited is shown.</summary>
+    public bool IsAvailable => fixtureId is not null;
     public bool IsHinged => Kind?.Value is FixtureOpeningKind.LeftHinge or FixtureOpeningKind.RightHinge;
     public bool IsExtended => !IsHinged;
     public static string KindName(FixtureOpeningKind kind) => kind switch

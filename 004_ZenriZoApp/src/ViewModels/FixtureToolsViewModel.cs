@@ -353,6 +353,8 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         try
         {
             var chosen = SelectedType?.Value.Code;
+            // Read before Groups is replaced: a list showing the groups lets go of its choice then.
+            var group = SelectedGroup?.Value;
             var scale = context.Document.Project.Settings.DrawingScale;
             var fitting = Catalog.Types.Where(Fits).ToList();
             var groups = fitting.Select(type => type.Group).OfType<string>().Distinct(StringComparer.Ordinal)
@@ -360,7 +362,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
                 .ThenBy(group => group, StringComparer.Ordinal);
             // The first entry, with no group, shows every group.
             Groups = [new Choice<string>(null!, GroupName(null!)), .. groups.Select(group => new Choice<string>(group, GroupName(group)))];
-            SelectedGroup = Groups.FirstOrDefault(choice => choice.Value == SelectedGroup?.Value) ?? Groups[0];
+            SelectedGroup = Groups.FirstOrDefault(choice => choice.Value == group) ?? Groups[0];
             Types = [.. fitting.Where(type => (SelectedGroup.Value is null || type.Group == SelectedGroup.Value)
                     && (string.IsNullOrWhiteSpace(SearchText)
                         || type.Name.Contains(SearchText, StringComparison.CurrentCultureIgnoreCase)

@@ -35,8 +35,8 @@ public sealed partial class PassagesViewModel : ObservableObject
     /// <summary>Returns the source-backed demonstration choices.</summary>
     public IReadOnlyList<Choice<decimal>> Examples { get; } =
     [
-        new(.9144M, Strings.PassageWalkwayExample), new(1.0668M, Strings.PassageOneCookExample), new(1.2192M, Strings.PassageMultipleCooksExample),
-        new(.8128M, Strings.PassageSeatingExample),
+        new(914.4M, Strings.PassageWalkwayExample), new(1066.8M, Strings.PassageOneCookExample), new(1219.2M, Strings.PassageMultipleCooksExample),
+        new(812.8M, Strings.PassageSeatingExample),
     ];
 
     /// <summary>Gets or sets the selected demonstration passage source.</summary>
@@ -122,8 +122,8 @@ public sealed partial class PassagesViewModel : ObservableObject
     private void UseExample()
     {
         if (Example is null) return;
-        // Example values are stored as they stand, e.g. 1.0668 becomes the text "1.07" in a
-        // culture with a point separator.
+        // Example values are millimetres, e.g. 1066.8 becomes the text "1066.8" in a culture with a
+        // point separator.
         Width = FurnitureAccessInput.Format(Example.Value);
         Source = Strings.PassageExampleSource;
         Error = null;
