@@ -1,6 +1,7 @@
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Units;
 using ZenriZo.Export;
+using Xunit;
 
 namespace ZenriZo.Tests.AppServices;
 
@@ -35,7 +36,7 @@ public sealed class CadExportTests
             Assert.Equal(100, walls.Max(point => point.Y), 3);
             // Two rooms of 2.8 × 3.8 m between the faces, and the door's swing.
             Assert.Equal(2, drawing.Strokes.Count(stroke => stroke.Layer == CadExport.Rooms && stroke.Closed));
-            Assert.All(drawing.Labels.Where(label => label.Layer == CadExport.Rooms), label => Assert.StartsWith("10.64 m", label.Text));
+            Assert.Equal(["10.64 m²", "10.64 m²"], drawing.Labels.Where(label => label.Layer == CadExport.Rooms).Select(label => label.Text));
             Assert.Contains(drawing.Strokes, stroke => stroke.Layer == CadExport.Openings && stroke.Curved);
         }
         finally { Directory.Delete(Path.GetDirectoryName(path)!, recursive: true); }

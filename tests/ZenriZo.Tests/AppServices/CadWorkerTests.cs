@@ -2,6 +2,7 @@ using System.Text.Json;
 using ZenriZo.App.Services;
 using ZenriZo.Domain.Model;
 using ZenriZo.Export;
+using Xunit;
 
 namespace ZenriZo.Tests.AppServices;
 

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using ZenriZo.App.Services;
+using Xunit;
 
 namespace ZenriZo.Tests.AppServices;
 

@@ -1,6 +1,7 @@
 using System.Text;
 using ZenriZo.App.Services;
 using ZenriZo.Domain.Estimating;
+using Xunit;
 
 namespace ZenriZo.Tests.AppServices;
 

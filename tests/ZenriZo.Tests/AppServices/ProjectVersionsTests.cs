@@ -1,6 +1,7 @@
 using ZenriZo.App.Interop;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Units;
+using Xunit;
 
 namespace ZenriZo.Tests.AppServices;
 

@@ -2,6 +2,7 @@ using System.IO.Compression;
 using System.Text;
 using ZenriZo.Domain.Import;
 using ZenriZo.Domain.Model;
+using Xunit;
 
 namespace ZenriZo.Tests.AppServices;
 
