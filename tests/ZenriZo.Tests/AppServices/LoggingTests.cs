@@ -19,12 +19,14 @@ public sealed class LoggingTests : IDisposable
     [Fact]
     public void AppLogWritesToTheNextFolderWhenTheFirstIsNotWritable()
     {
+        Assert.SkipUnless(OperatingSystem.IsLinux(), "The fallback folder is moved through XDG_DATA_HOME.");
         // A file standing where the logs folder's parent should be makes the first folder unusable;
         // the next fallback (local application data) is pointed into the test's folder.
         var blocked = Path.Combine(root, "blocked");
         File.WriteAllText(blocked, "");
         var data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
+        // GetFolderPath names only a folder that exists.
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateDirectory(Path.Combine(root, "data")).FullName);
         try
         {
             AppLog.Initialize(Path.Combine(blocked, "logs"), Path.Combine(root, "reports"));
@@ -33,7 +35,7 @@ public sealed class LoggingTests : IDisposable
         }
         finally { Environment.SetEnvironmentVariable("XDG_DATA_HOME", data); }
 
-        Assert.NotEqual(Path.Combine(blocked, "logs"), AppLog.Directory);
+        Assert.Equal(Path.Combine(root, "data", "ZenriZo", "logs"), AppLog.Directory);
         var text = string.Concat(Directory.GetFiles(AppLog.Directory, "*.log").Select(File.ReadAllText));
         Assert.Contains("[WRN] marker 42", text);
     }
