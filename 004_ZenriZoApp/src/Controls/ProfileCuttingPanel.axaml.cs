@@ -16,7 +16,7 @@ public partial class ProfileCuttingPanel : UserControl
 {
     public ProfileCuttingPanel()
     {
-        // Loads the markup, whose bindings all expect a MainWindowViewModel as data context;
+        // Loads the markup, whose bindings all expect a ProfileCuttingViewModel as data context;
         // without this call the panel stays empty.
         InitializeComponent();
     }
