@@ -62,7 +62,7 @@ public sealed class ReferenceDataTests
             Rooms = plan.Rooms.Add(room.Id, room),
         });
 
-        var estimate = Estimate.Of(project, CatalogFile.BuiltIn(), EstimateSettings.Empty);
+        var estimate = ZenriZo.Domain.Estimating.Estimate.Of(project, CatalogFile.BuiltIn(), EstimateSettings.Empty);
 
         Assert.Equal(12m, Assert.Single(estimate.Works, line => line.Work.Code == "floor-laminate").Quantity);
         Assert.Equal(14m, Assert.Single(estimate.Works, line => line.Work.Code == "skirting").Quantity);
