@@ -102,7 +102,7 @@ public sealed class RenovationControlTests
         var window = ControlSheet.Open(SheetKind.Control);
         DrawRoom(window.ViewModel.Tools);
         var project = window.ViewModel.Document.Project;
-        var estimate = Estimate.Of(project, CatalogFile.BuiltIn(), project.Estimate);
+        var estimate = ZenriZo.Domain.Estimating.Estimate.Of(project, CatalogFile.BuiltIn(), project.Estimate);
         var panel = window.Find<RenovationControlPanel>(_ => true);
 
         panel.Click(Strings.ControlImportEstimate);
