@@ -5,7 +5,7 @@ namespace ZenriZo.App.Controls;
 public partial class OutletHeightPanel : UserControl
 {
     /// <summary>
-    /// DataContext must be a StudioViewModel, usually inherited from the parent.
+    /// DataContext must be an OutletHeightViewModel, usually inherited from the parent.
     /// </summary>
     public OutletHeightPanel()
     {

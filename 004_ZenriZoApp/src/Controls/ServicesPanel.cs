@@ -8,7 +8,7 @@ namespace ZenriZo.App.Controls;
 public partial class ServicesPanel : UserControl
 {
     /// <summary>
-    /// Code-behind only loads the XAML; state and commands come from ServicesViewModel.
+    /// Code-behind only loads the XAML; state and commands come from ServiceToolsViewModel.
     /// </summary>
     public ServicesPanel()
     {

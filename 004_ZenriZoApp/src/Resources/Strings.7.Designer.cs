@@ -157,6 +157,12 @@ namespace ZenriZo.App.Resources {
             }
         }
         
+        public static string LowVoltageAssign {
+            get {
+                return ResourceManager.GetString("LowVoltageAssign", resourceCulture);
+            }
+        }
+        
         public static string LowVoltageCableNetwork {
             get {
                 return ResourceManager.GetString("LowVoltageCableNetwork", resourceCulture);
@@ -247,6 +253,12 @@ namespace ZenriZo.App.Resources {
             }
         }
         
+        public static string LowVoltageUnassign {
+            get {
+                return ResourceManager.GetString("LowVoltageUnassign", resourceCulture);
+            }
+        }
+        
         public static string LowVoltageVideo {
             get {
                 return ResourceManager.GetString("LowVoltageVideo", resourceCulture);
@@ -268,6 +280,12 @@ namespace ZenriZo.App.Resources {
         public static string UnitCentimetreSymbol {
             get {
                 return ResourceManager.GetString("UnitCentimetreSymbol", resourceCulture);
+            }
+        }
+        
+        public static string VentilationUseReference {
+            get {
+                return ResourceManager.GetString("VentilationUseReference", resourceCulture);
             }
         }
     }

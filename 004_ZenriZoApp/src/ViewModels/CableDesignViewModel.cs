@@ -70,6 +70,9 @@ public sealed partial class CableDesignViewModel : ObservableObject
 
     public IReadOnlyList<Choice> Methods { get; }
 
+    /// <summary>Whether a circuit is loaded to design.</summary>
+    public bool IsAvailable => circuitId is not null;
+
     [ObservableProperty]
     public partial string? Summary { get; private set; }
 
@@ -113,8 +116,7 @@ public sealed partial class CableDesignViewModel : ObservableObject
         // design rather than the form.
         Summary = circuit?.Design is null ? ZenriZo.App.Resources.Strings.CableNotConfigured : Describe(context.Document.Plan, circuit);
         Error = null;
-        // Raised by name because IsAvailable has no generated notifier here; the name must match
-        // the bound property.
+        // Raised by name because IsAvailable has no generated notifier here.
         OnPropertyChanged("IsAvailable");
     }
     public static string Describe(PlanVariant plan, ElectricalCircuit circuit)

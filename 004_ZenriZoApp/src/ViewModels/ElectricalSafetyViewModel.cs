@@ -27,6 +27,9 @@ public sealed partial class ElectricalSafetyViewModel : ObservableObject {
 
   public IReadOnlyList<Choice<ElectricalProtectiveMeasure>> Measures { get; }
 
+  /// <summary>Whether a circuit is loaded to declare.</summary>
+  public bool IsAvailable => circuitId is not null;
+
   [ObservableProperty] private bool enabled;
   [ObservableProperty] private Choice<ElectricalProtectiveMeasure>? measure;
   [ObservableProperty] private bool? neutralDisconnection;

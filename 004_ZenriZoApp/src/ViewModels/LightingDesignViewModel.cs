@@ -16,6 +16,8 @@ public sealed partial class LightingDesignViewModel : ObservableObject
 {
 	private readonly Func<ProjectDocument> document;
 	private RoomId? roomId;
+	/// <summary>Whether a room is loaded to edit.</summary>
+	public bool IsAvailable => roomId is not null;
 	[ObservableProperty] private bool enabled;
 	[ObservableProperty] private bool useReferenceTarget = true;
 	[ObservableProperty] private string target = "200";

@@ -17,6 +17,15 @@ public sealed partial class LowVoltageViewModel : ObservableObject
     private bool refreshing;
     private CableRouteId? editingRoute;
 
+    public LowVoltageViewModel(EditorContext context, SurveyToolsViewModel tools)
+    {
+        this.context = context;
+        this.tools = tools;
+        Route = new();
+        routeTool = new(Strings.PromptCableRoute);
+        routeTool.Completed += OnRouteCompleted;
+    }
+
     public IReadOnlyList<Choice<LowVoltageSystem>> Systems { get; } =
         Enum.GetValues<LowVoltageSystem>().Select(system => new Choice<LowVoltageSystem>(system, NameOf(system))).ToArray();
     public IReadOnlyList<Choice<CircuitId>> Lines { get; private set; } = [];

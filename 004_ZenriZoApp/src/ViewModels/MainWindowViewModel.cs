@@ -71,6 +71,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
         FixtureTools = new FixtureToolsViewModel(context, Tools);
         FixtureProperties = new FixturePropertiesViewModel(() => Document);
         Electrical = new ElectricalViewModel(context, Tools);
+        LowVoltage = new LowVoltageViewModel(context, Tools);
         Services = new ServiceToolsViewModel(context, Tools);
         Hydraulics = new HydraulicsViewModel(context);
         HeightMarkProperties = new HeightMarkPropertiesViewModel(() => Document);
@@ -236,6 +237,9 @@ public sealed partial class MainWindowViewModel : ObservableObject
 
     /// <summary>Библиотека и свойства электрических сетей.</summary>
     public ElectricalViewModel Electrical { get; }
+
+    /// <summary>Low-voltage lines, shown with the electrical work.</summary>
+    public LowVoltageViewModel LowVoltage { get; }
 
     public ServiceToolsViewModel Services { get; }
     public HydraulicsViewModel Hydraulics { get; }
@@ -1272,6 +1276,7 @@ public sealed partial class MainWindowViewModel : ObservableObject
         }
         AppLog.Run("Refresh layout properties", Layout.Refresh);
         AppLog.Run("Refresh electrical properties", Electrical.Refresh);
+        AppLog.Run("Refresh low-voltage lines", LowVoltage.Refresh);
         AppLog.Run("Refresh building services", Services.Refresh);
         AppLog.Run("Refresh hydraulics", Hydraulics.Refresh);
         AppLog.Run("Refresh underlay properties", Underlay.Refresh);
@@ -1365,6 +1370,8 @@ public sealed partial class MainWindowViewModel : ObservableObject
         ObjectProperties.Show(selected.OfType<PlanObjectId>());
         FixtureProperties.Show(selected.OfType<FixtureId>());
         Services.ShowSelection(selected);
+        Electrical.ShowSelection(selected);
+        LowVoltage.ShowSelection(selected);
         HeightMarkProperties.Show(selected.OfType<HeightMarkId>());
         NoteProperties.Show(selected.OfType<PlanNoteId>());
         // On the elevation page the room comes from the shown elevation, not from the canvas

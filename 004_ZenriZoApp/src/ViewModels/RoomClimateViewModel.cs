@@ -18,6 +18,9 @@ public sealed partial class RoomClimateViewModel : ObservableObject
     private RoomId? roomId;
     private bool refreshing;
 
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
+
     public RoomClimateViewModel(System.Func<ProjectDocument> document)
     {
         this.document = document;
@@ -310,8 +313,6 @@ public sealed partial class RoomClimateViewModel : ObservableObject
                 FixtureCatalog.Of(document().Project),
                 document().Project.Floor(document().Floor).NorthAngle));
             Error = null;
-            // Notifies a property that has no member here by its literal name, so a rename of that
-            // property elsewhere must keep this string in step.
             OnPropertyChanged("IsAvailable");
         }
         finally { refreshing = false; }

@@ -390,7 +390,7 @@ public sealed partial class ServiceToolsViewModel : ObservableObject
         var end = draft.Route.Points[^1].Z;
         // Only the clicked X/Y come from the drawing. Heights are spread linearly by distance
         // between the draft's start and end Z. For example, start 500, end 400 and clicks at 0,
-        // 1000 and 4000 mm along give 500, 480 and 400. When every click lands on one spot the
+        // 1000 and 4000 mm along give 500, 475 and 400. When every click lands on one spot the
         // total is 0, so every point keeps the start height.
         var route = draft.Route with
         {
