@@ -17,6 +17,7 @@ using ZenriZo.App.ViewModels;
 using ZenriZo.App.Views;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Persistence;
+using ZenriZo.Domain.Units;
 using AppWindow = ZenriZo.App.MainWindow;
 using CanvasControl = ForgeCanvas.Controls.Canvas;
 
@@ -134,6 +135,16 @@ public sealed class EngineeringTests
         Assert.Equal(Format(Strings.ElectricalRouteSummary, 1, route.LengthMetres(plan), route.PurchaseMetres(plan)),
             Assert.Single(electrical.RouteList).Label);
         Assert.Contains(window.GetControl<CanvasControl>("Canvas").Scene!.Layers.SelectMany(layer => layer.Items), item => Equals(item.Tag, route.Id));
+
+        // A 7 kW hob selected on the plan joins the circuit: one point, 7000 W at 230 V.
+        var hob = Fixture.Create(FixtureCatalog.BuiltIn().Type("cooktop")!, PlanPoint.Mm(1000, 1000)) with { PowerWatts = 7000m };
+        window.ViewModel.Document.EditPlan(edited => edited with { Fixtures = edited.Fixtures.Add(hob.Id, hob) }, "Hob");
+        Select(window, hob.Id);
+        Press(panel, Strings.ElectricalAssign);
+        var line = Assert.Single(ElectricalSchedule.Of(window.ViewModel.Document.Plan));
+        Assert.Equal((1, 7000m, 7000m / 230), (line.Points, line.PowerWatts, line.CurrentAmps));
+        Assert.StartsWith(Format(Strings.ElectricalSummary, line.Points, line.PowerWatts, line.CurrentAmps, line.CableMetres,
+            line.PurchaseMetres, line.Modules), electrical.Summary);
     }
 
     [AvaloniaFact]
