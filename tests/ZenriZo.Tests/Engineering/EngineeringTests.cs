@@ -245,17 +245,18 @@ public sealed class EngineeringTests
         var window = Open(SheetKind.Rooms);
         var (room, area) = Room(window);
         var lighting = window.ViewModel.RoomProperties.Lighting;
+        var view = View<LightingDesignPanel>(window, lighting);
         lighting.Enabled = true;
         (lighting.UseReferenceTarget, lighting.TargetSource) = (false, "Design brief");
         (lighting.Target, lighting.Maintenance, lighting.SampleLumens, lighting.SampleWatts) = ("300", "0.8", "1000", "10");
 
         lighting.Utilization = "half";
-        lighting.ApplyCommand.Execute(null);
+        Press(view, Strings.LightApply);
         Assert.Equal(Strings.LightInvalid, lighting.Error);
         Assert.Null(window.ViewModel.Document.Plan.Rooms[room].Lighting);
 
         lighting.Utilization = "0.5";
-        lighting.ApplyCommand.Execute(null);
+        Press(view, Strings.LightApply);
 
         // 300 lx × area / (0.5 × 0.8) lumens, in 1000 lm lights of 10 W each.
         var count = Math.Ceiling(300 * area / 0.4m / 1000);
@@ -269,18 +270,19 @@ public sealed class EngineeringTests
         var window = Open(SheetKind.Rooms);
         var (room, area) = Room(window);
         var climate = window.ViewModel.RoomProperties.Climate;
+        var view = View<RoomClimateView>(window, climate);
         (climate.EnvelopeName, climate.EnvelopeArea, climate.EnvelopeSource) = ("Outer wall", "10", "Wall passport");
 
         climate.Transmittance = "low";
-        climate.SaveEnvelopeCommand.Execute(null);
+        Press(view, Strings.ClimateEnvelopeSave);
         Assert.Equal(Strings.ClimateInvalid, climate.Error);
         Assert.Null(window.ViewModel.Document.Plan.Rooms[room].Climate);
 
         climate.Transmittance = "0.5";
-        climate.SaveEnvelopeCommand.Execute(null);
+        Press(view, Strings.ClimateEnvelopeSave);
         climate.HeatingEnabled = true;
         (climate.HeatingSource, climate.AirChanges) = ("Survey", "0.5");
-        climate.ApplyCommand.Execute(null);
+        Press(view, Strings.WallApply);
 
         // 10 m² × 0.5 W/(m²·K) × 40 K, plus 1.2 kg/m³ × 1005 J/(kg·K) × volume × 0.5 1/h × 40 K / 3600 s.
         var heat = 10 * 0.5m * 40 + 1.2m * 1005 * area * 2.7m * 0.5m * 40 / 3600;
@@ -297,7 +299,7 @@ public sealed class EngineeringTests
         heating.Kind = heating.Kinds.Single(kind => kind.Value == FloorHeatingKind.Water);
         (heating.WattsPerSquareMetre, heating.Spacing, heating.Leads) = ("100", "200", "2");
 
-        heating.DrawCommand.Execute(null);
+        Press(View<FloorHeatingView>(window, heating), "Draw a zone");
         Draw(window, "500;500", "2500;500", "2500;2500", "500;2500");
 
         // 2 × 2 m at 100 W/m²; the pipe at 200 mm spacing is 4 m² / 0.2 m + 2 m of leads.
