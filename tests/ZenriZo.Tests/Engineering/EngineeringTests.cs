@@ -135,6 +135,10 @@ public sealed class EngineeringTests
         Assert.Equal(Format(Strings.ElectricalRouteSummary, 1, route.LengthMetres(plan), route.PurchaseMetres(plan)),
             Assert.Single(electrical.RouteList).Label);
         Assert.Contains(window.GetControl<CanvasControl>("Canvas").Scene!.Layers.SelectMany(layer => layer.Items), item => Equals(item.Tag, route.Id));
+        // Choosing the route on the plan opens it in the panel.
+        Assert.Null(electrical.SelectedRoute);
+        Select(window, route.Id);
+        Assert.Equal(route.Id, electrical.SelectedRoute!.Value);
 
         // A 7 kW hob selected on the plan joins the circuit: one point, 7000 W at 230 V.
         var hob = Fixture.Create(FixtureCatalog.BuiltIn().Type("cooktop")!, PlanPoint.Mm(1000, 1000)) with { PowerWatts = 7000m };
