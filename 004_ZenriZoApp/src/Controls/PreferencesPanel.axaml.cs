@@ -5,8 +5,7 @@ namespace ZenriZo.App.Controls
     public partial class PreferencesPanel : UserControl
     {
         /// <summary>
-        /// Bindings resolve at runtime against the inherited DataContext, since compiled bindings
-        /// are off.
+        /// Bindings resolve against the PreferencesViewModel the window sets as DataContext.
         /// </summary>
         public PreferencesPanel()
         {

@@ -27,7 +27,7 @@ public static class ThirdPartyNotices
         new("NetTopologySuite", "NetTopologySuite", "BSD-3-Clause", "https://github.com/NetTopologySuite/NetTopologySuite"),
         new("Open XML SDK (DocumentFormat.OpenXml)", ".NET Foundation", "MIT", "https://github.com/dotnet/Open-XML-SDK"),
         new("ACadSharp", "Albert Domenech", "MIT", "https://github.com/DomCR/ACadSharp"),
-        new("PT Sans, PT Sans Narrow", "ParaType Ltd.", "SIL Open Font License 1.1", "https://www.paratype.com/public"),
+        new("PT Sans, PT Sans Narrow", "ParaType Ltd.", "ParaType Free Font License", "https://www.paratype.com/public"),
         new("Inter", "The Inter Project Authors", "SIL Open Font License 1.1", "https://github.com/rsms/inter"),
     ];
 
