@@ -37,7 +37,8 @@ public sealed class ProgramTests : IDisposable
         start.Environment.Remove("WAYLAND_DISPLAY");
         using (var program = Process.Start(start)!)
         {
-            await program.WaitForExitAsync(TestContext.Current.CancellationToken);
+            try { await program.WaitForExitAsync(TestContext.Current.CancellationToken).WaitAsync(TimeSpan.FromMinutes(2)); }
+            finally { if (!program.HasExited) program.Kill(entireProcessTree: true); }
             Assert.Equal(1, program.ExitCode);
         }
 

@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Text.Json.Nodes;
 using Avalonia;
 using Avalonia.Headless.XUnit;
 using Xunit;
@@ -40,6 +41,34 @@ public sealed class StartTests : IDisposable
         script.Calls.Clear();
         await new MainWindowViewModel(shell, paths).OfferRecovery();
         Assert.DoesNotContain(script.Calls, call => call.Name == nameof(IShell.AskRestore));
+    }
+
+    [AvaloniaFact]
+    public async Task AnActivationRequestCarriesTheKeyAndALicenceFileNotSignedByTheServiceIsRefused()
+    {
+        var window = new MainWindowViewModel(shell, paths);
+        await window.ShowLicenseCommand.ExecuteAsync(null);
+        var licence = Assert.IsType<LicenseViewModel>(script.Last(nameof(IShell.ShowLicense))[0]);
+        await licence.SaveRequestCommand.ExecuteAsync(null);
+        Assert.Equal(Strings.LicenseEnterKey, licence.Error);
+
+        var request = Path.Combine(paths.Root, "request.json");
+        script.Answers[nameof(IShell.PickLicenseRequestToSave)] = request;
+        licence.KeyText = " ZRZ-1234 ";
+        await licence.SaveRequestCommand.ExecuteAsync(null);
+        if (LicenseKeeper.ForThisComputer(paths).Machine.CanTellApart)
+        {
+            Assert.Equal("ZRZ-1234", JsonNode.Parse(File.ReadAllText(request))!["key"]!.GetValue<string>());
+            Assert.Equal(Strings.LicenseRequestSaved, script.Last(nameof(IShell.ShowInfo))[0]);
+        }
+        else Assert.Equal(Strings.LicenseUnknownComputer, licence.Error);
+
+        var foreign = Path.Combine(paths.Root, "foreign.lic");
+        File.WriteAllText(foreign, """{"token":"e30=","signature":"AAAA"}""");
+        script.Answers[nameof(IShell.PickLicenseFileToOpen)] = foreign;
+        await licence.ImportLicenseCommand.ExecuteAsync(null);
+        Assert.Equal((Strings.LicenseBadFile, false), (licence.Error, licence.IsLicensed));
+        Assert.False(File.Exists(paths.License));
     }
 
     [AvaloniaFact]
