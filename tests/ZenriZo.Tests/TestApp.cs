@@ -12,3 +12,7 @@ public sealed class TestApp : Application
         .UseSkia()
         .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
 }
+
+/// <summary>AppLog is one logger for the whole process, so the tests that start and stop it run alone.</summary>
+[Xunit.CollectionDefinition("AppLog", DisableParallelization = true)]
+public sealed class AppLogCollection;

@@ -42,7 +42,7 @@ public static class AppLog
         ? new[]
         {
             paths.Reports,
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZenriZo", "reports"),
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "ZenriZo", "reports"),
             Path.Combine(Path.GetTempPath(), "ZenriZo", "reports"),
         }.Distinct(StringComparer.OrdinalIgnoreCase)
         : new[] { paths.Reports };
@@ -66,7 +66,7 @@ public static class AppLog
         // fallbacks.
         sink = new([
             directory,
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZenriZo", "logs"),
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "ZenriZo", "logs"),
             Path.Combine(Path.GetTempPath(), "ZenriZo", "logs")]);
         // Serilog's own internal errors go to the same sink, so a broken pipeline still leaves a
         // trace.

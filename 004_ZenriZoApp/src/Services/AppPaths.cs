@@ -6,7 +6,7 @@ public sealed record AppPaths(string Root)
     /// All per-user files live under roaming application data; logs and reports get other fallbacks
     /// in AppLog.
     /// </summary>
-    public static AppPaths Default { get; } = new(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ZenriZo"));
+    public static AppPaths Default { get; } = new(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create), "ZenriZo"));
 
     public string Logs => Path.Combine(Root, "logs");
     public string Recovery => Path.Combine(Root, "recovery");

@@ -12,7 +12,6 @@ using AppWindow = ZenriZo.App.MainWindow;
 namespace ZenriZo.Tests.Estimate;
 
 // The Control test namespace would hide the Avalonia type of that name.
-using Control = Avalonia.Controls.Control;
 
 /// <summary>The main window or its view-model as the program opens them, with a flat to draw.</summary>
 internal static class EstimateDesk

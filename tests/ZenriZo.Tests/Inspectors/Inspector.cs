@@ -11,7 +11,6 @@ using CanvasControl = ForgeCanvas.Controls.Canvas;
 namespace ZenriZo.Tests.Inspectors;
 
 // The Control test namespace would hide the Avalonia type of that name.
-using Control = Avalonia.Controls.Control;
 
 /// <summary>The main window as the program opens it behind the licence check, with the program's theme,
 /// so that its panes build their views.</summary>

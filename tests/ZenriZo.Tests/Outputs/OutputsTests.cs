@@ -16,7 +16,7 @@ using ZenriZo.App.ViewModels;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Persistence;
 using ZenriZo.Export;
-using ZenriZo.Tests.Control;
+using ZenriZo.Tests.Renovation;
 
 namespace ZenriZo.Tests.Outputs;
 

@@ -18,7 +18,7 @@ using ForgeCanvas.Scene;
 using SkiaSharp;
 using CanvasControl = ForgeCanvas.Controls.Canvas;
 
-namespace ZenriZo.Tests.Control;
+namespace ZenriZo.Tests.Renovation;
 
 /// <summary>The Control sheet: the register, the schedule, the estimate import, journal points and photos, revisions.</summary>
 public sealed class RenovationControlTests

@@ -10,7 +10,7 @@ using Xunit;
 using ZenriZo.Tests.Platform;
 using AppWindow = ZenriZo.App.MainWindow;
 
-namespace ZenriZo.Tests.Control;
+namespace ZenriZo.Tests.Renovation;
 
 /// <summary>A shell that answers the file pickers with the paths a test hands it, by method name.</summary>
 public class AnsweringShell : ShellStandIn
