@@ -20,60 +20,60 @@ public partial class MainWindow : Window, IShell
     private static StackPanel BuildTilingSection()
     {
         var panel = new StackPanel { Spacing = 6 };
-        panel.Bind(IsVisibleProperty, new Binding("IsTilingVisible"));
+        panel.Bind(IsVisibleProperty, new Binding("IsAvailable"));
 
         panel.Children.Add(new TextBlock { Text = Strings.TilingDimensions });
-        panel.Children.Add(TwoColumnRow("TileWidth", "TileHeight"));
+        panel.Children.Add(TwoColumnRow("PieceLength", "PieceWidth"));
 
         var patterns = new ComboBox { HorizontalAlignment = HorizontalAlignment.Stretch };
-        patterns.Bind(ItemsControl.ItemsSourceProperty, new Binding("TilingPatterns"));
-        patterns.Bind(ComboBox.SelectedItemProperty, new Binding("SelectedTilingPattern"));
+        patterns.Bind(ItemsControl.ItemsSourceProperty, new Binding("Patterns"));
+        patterns.Bind(ComboBox.SelectedItemProperty, new Binding("Pattern"));
         panel.Children.Add(patterns);
 
         panel.Children.Add(new TextBlock { Text = Strings.TilingGapAngle });
-        panel.Children.Add(TwoColumnRow("TileGap", "TileAngle"));
+        panel.Children.Add(TwoColumnRow("Gap", "Angle"));
 
         panel.Children.Add(new TextBlock { Text = Strings.TilingRowOffset });
-        panel.Children.Add(BoundTextBox("TileRowOffset"));
+        panel.Children.Add(BoundTextBox("RowOffset"));
 
         panel.Children.Add(new TextBlock { Text = Strings.TilingOrigin, TextWrapping = TextWrapping.Wrap });
-        panel.Children.Add(TwoColumnRow("TileOriginX", "TileOriginY"));
+        panel.Children.Add(TwoColumnRow("OriginX", "OriginY"));
 
         panel.Children.Add(new TextBlock { Text = Strings.TilingMinimumCut });
-        panel.Children.Add(BoundTextBox("TileMinimumCut"));
+        panel.Children.Add(BoundTextBox("MinimumCut"));
 
         var reuse = new CheckBox { Content = Strings.TilingReuse };
         reuse.Bind(CheckBox.IsCheckedProperty, new Binding("ReuseOffcuts"));
         panel.Children.Add(reuse);
 
         var apply = new Button { Content = Strings.WallApply };
-        apply.Bind(Button.CommandProperty, new Binding("ApplyTilingCommand"));
+        apply.Bind(Button.CommandProperty, new Binding("ApplyCommand"));
         panel.Children.Add(apply);
 
         var optimize = new Button { Content = Strings.TilingOptimize };
-        optimize.Bind(Button.CommandProperty, new Binding("OptimizeTilingCommand"));
-        // Hidden rather than disabled while CanOptimizeTiling is false.
-        optimize.Bind(IsVisibleProperty, new Binding("CanOptimizeTiling"));
+        optimize.Bind(Button.CommandProperty, new Binding("OptimizeCommand"));
+        // Hidden rather than disabled on walls: only a floor's origin is optimised.
+        optimize.Bind(IsVisibleProperty, new Binding("IsFloor"));
         panel.Children.Add(optimize);
 
         var clear = new Button { Content = Strings.TilingClear };
-        clear.Bind(Button.CommandProperty, new Binding("ClearTilingCommand"));
+        clear.Bind(Button.CommandProperty, new Binding("ClearCommand"));
         panel.Children.Add(clear);
 
         var summary = new TextBlock();
-        summary.Bind(TextBlock.TextProperty, new Binding("TilingSummary"));
+        summary.Bind(TextBlock.TextProperty, new Binding("Summary"));
         summary.TextWrapping = TextWrapping.Wrap;
         panel.Children.Add(summary);
 
         var error = new TextBlock();
-        error.Bind(TextBlock.TextProperty, new Binding("TilingError"));
+        error.Bind(TextBlock.TextProperty, new Binding("Error"));
         // A resource observable re-reads UiDangerBrush when resources change, so the colour
         // follows a theme switch instead of being fixed at build time.
         error.Bind(TextBlock.ForegroundProperty, error.GetResourceObservable("UiDangerBrush"));
         error.TextWrapping = TextWrapping.Wrap;
-        // Hidden only while TilingError is null; any string value, even an empty one, keeps the
+        // Hidden only while Error is null; any string value, even an empty one, keeps the
         // block shown.
-        error.Bind(IsVisibleProperty, new Binding("TilingError") { Converter = ObjectConverters.IsNotNull });
+        error.Bind(IsVisibleProperty, new Binding("Error") { Converter = ObjectConverters.IsNotNull });
         panel.Children.Add(error);
 
         return panel;

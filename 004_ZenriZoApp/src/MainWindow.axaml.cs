@@ -47,6 +47,8 @@ public partial class MainWindow : Window, IShell
     internal MainWindow(AppPaths paths, bool initializeSession)
     {
         InitializeComponent();
+        // The covering layout of a floor, a floor zone or the walls is built in code (MainWindow.3).
+        DataTemplates.Add(new Avalonia.Controls.Templates.FuncDataTemplate<TilingViewModel>((_, _) => BuildTilingSection()));
         // A window built without a session starts with closing already confirmed.
         closeConfirmed = !initializeSession;
 

@@ -256,7 +256,9 @@ public sealed class Canvas : Control, ICanvasToolHost
 
     private void OnSceneChanged(object? sender, SceneChangedEventArgs e)
     {
-        Selection.RemoveDetached();
+        // Deleted items leave the selection once the change is over: whoever rebuilt the scene has
+        // then selected the new copies of the selected items, so a rebuild never empties it.
+        Dispatcher.UIThread.Post(Selection.RemoveDetached);
         sceneDirty = true;
         InvalidateVisual();
     }

@@ -7,7 +7,7 @@ public partial class PalettePanel : UserControl
 {
     public PalettePanel()
     {
-        // Loads the XAML; its compiled bindings expect a MainWindowViewModel DataContext.
+        // Loads the XAML; its compiled bindings expect a PaletteViewModel DataContext.
         InitializeComponent();
     }
 }

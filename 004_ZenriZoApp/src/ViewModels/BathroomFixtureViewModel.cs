@@ -16,6 +16,8 @@ public sealed partial class BathroomFixtureViewModel : ObservableObject
 {
     private readonly Func<ProjectDocument> document;
     private FixtureId? fixtureId;
+    /// <summary>Whether a fixture is loaded to edit.</summary>
+    public bool IsAvailable => fixtureId is not null;
 
     [ObservableProperty] private bool sourceEnabled;
     public IReadOnlyList<Choice<BathingKind>> Kinds { get; }
@@ -96,7 +98,7 @@ public sealed partial class BathroomFixtureViewModel : ObservableObject
         Evidence = equipment.Evidence;
         // Clears any error left over from a previously shown fixture.
         Error = null;
-        OnPropertyChanged("IsAvailable");
+        OnPropertyChanged(nameof(IsAvailable));
     }
 
     /// <summary>Writes only valid facts; disabled sections stay vacant.</summary>

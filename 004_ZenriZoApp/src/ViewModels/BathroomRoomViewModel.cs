@@ -12,6 +12,8 @@ public sealed partial class BathroomRoomViewModel : ObservableObject
 {
     private Func<ProjectDocument> document;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     [ObservableProperty]
     private bool enabled;
     [ObservableProperty]
@@ -57,7 +59,7 @@ public sealed partial class BathroomRoomViewModel : ObservableObject
             : "";
         Error = null;
         // Tells the view to re-read IsAvailable after each room change.
-        OnPropertyChanged("IsAvailable");
+        OnPropertyChanged(nameof(IsAvailable));
     }
     [RelayCommand]
     private void Apply()

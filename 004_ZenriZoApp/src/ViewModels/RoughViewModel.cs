@@ -29,6 +29,8 @@ public sealed partial class RoughViewModel : ObservableObject
 
     private readonly Func<ProjectDocument> czm;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
     /// <summary>
     /// Captured when a polygon draw starts: the document and room it belongs to, the zone template,
     /// and the identity of the zone being redrawn (null for a new zone). CompletePolygon rejects
@@ -171,7 +173,7 @@ public sealed partial class RoughViewModel : ObservableObject
             ScreedThickness = Number(settings.ScreedThickness); FinishedLevel = Number(settings.FinishedFloorLevel);
             CoveringThickness = Number(settings.CoveringThickness); AdditionalLayers = Number(settings.AdditionalLayers);
             BaseLevel = Number(settings.AssumedBaseLevel); Summary = layout is null ? "" : Describe(layout, catalog); Error = null;
-            OnPropertyChanged("IsAvailable"); OnPropertyChanged(nameof(IsWall));
+            OnPropertyChanged(nameof(IsAvailable)); OnPropertyChanged(nameof(IsWall));
         }
         finally { refreshing = false; }
     }

@@ -22,6 +22,8 @@ public sealed partial class TilingViewModel(
     private readonly FinishSurface _surface = surface;
     private readonly Func<Guid?>? _zoneTarget = zoneTarget;
     private RoomId? roomId;
+    /// <summary>Whether a room is loaded to edit.</summary>
+    public bool IsAvailable => roomId is not null;
 
     /// <summary>
     /// Walls always default to tiles; a floor zone defaults to tiles only when its catalog finish
@@ -72,9 +74,8 @@ public sealed partial class TilingViewModel(
             ? Describe(Layouts(room, settings))
             : Strings.TilingDisabled;
         Error = null;
-        // IsAvailable is raised by name because it is not declared in this class and depends on
-        // the room just selected.
-        OnPropertyChanged("IsAvailable");
+        // IsAvailable depends on the room just selected.
+        OnPropertyChanged(nameof(IsAvailable));
     }
 
     private void Fill(TilingSettings settings)
