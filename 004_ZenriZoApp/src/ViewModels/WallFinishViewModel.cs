@@ -76,6 +76,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
     {
         var document = this.document();
         var retained = Face;
+        var retainedSection = SelectedSection?.Id;
         roomId = room?.Id;
         // The flag stays set until every bound property has been reassigned, so OnFaceChanged does
         // not overwrite the End loaded or typed for a section while the face list is rebuilt.
@@ -87,6 +88,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
             .FinishesOf(FinishSurface.Walls)
             .Select(finish => new FinishOption(finish.Code, finish.Name)));
         Finishes = choices;
+        OnPropertyChanged(nameof(Finishes));
 
         // Without a selected room or a detectable closed outline there are no elevations, so faces
         // and quantities come out empty.
@@ -104,6 +106,7 @@ public sealed partial class WallFinishViewModel : ObservableObject
                 index + 1, elevation.Face.Length.Millimetres),
             elevation.Face.Length)));
         Faces = faces;
+        OnPropertyChanged(nameof(Faces));
         // The face set follows the geometry, so re-select by wall + side rather
         // than trusting the previously selected object across rebuilds.
         Face = Faces.FirstOrDefault(face => face.Wall == retained?.Wall && face.Side == retained.Side)
@@ -139,9 +142,10 @@ public sealed partial class WallFinishViewModel : ObservableObject
                 return new WallSectionRow(section.Id, limits + tiles);
             }));
         Sections = sections;
+        OnPropertyChanged(nameof(Sections));
         // Selection is re-matched by id; if the selected section was removed, the selection
         // becomes null.
-        SelectedSection = Sections.FirstOrDefault(section => section.Id == SelectedSection?.Id);
+        SelectedSection = Sections.FirstOrDefault(section => section.Id == retainedSection);
 
         var settings = room?.Finish.Wallpaper ?? WallpaperSettings.Default;
         PaperWidth = Number(settings.Width);
@@ -160,14 +164,11 @@ public sealed partial class WallFinishViewModel : ObservableObject
                     catalog.Finish(group.Key)?.Name ?? Strings.FinishNotChosen,
                     group.Sum(region => region.SquareMetres))));
 
-        // The flag is cleared only after all assignments, and the list properties are announced
-        // last because they have no generated change notification of their own.
+        // The flag is cleared only after all assignments. The lists have no generated change
+        // notification of their own, so each is announced by hand before its choice is made from it.
         Error = null;
         refreshing = false;
         OnPropertyChanged(nameof(IsAvailable));
-        OnPropertyChanged(nameof(Finishes));
-        OnPropertyChanged(nameof(Faces));
-        OnPropertyChanged(nameof(Sections));
         OnPropertyChanged(nameof(Quantities));
     }
 

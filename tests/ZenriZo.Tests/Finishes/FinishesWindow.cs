@@ -2,20 +2,22 @@ using System.Windows.Input;
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
+using Avalonia.Controls.Presenters;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using ForgeCanvas.Tools;
 using Xunit;
-using ZenriZo.App.Services;
 using ZenriZo.App.Sheets;
 using ZenriZo.App.ViewModels;
 using ZenriZo.Domain.Model;
+using InspectorWindow = ZenriZo.Tests.Inspectors.Inspector;
 using AppWindow = ZenriZo.App.MainWindow;
 using CanvasControl = ForgeCanvas.Controls.Canvas;
 
 namespace ZenriZo.Tests.Finishes;
 
-/// <summary>The main window behind the licence check with one room drawn by its four walls
-/// (0…4000 × 0…3000 mm on the wall lines) and selected on a sheet, as a user reaches its finishes.</summary>
+/// <summary>The main window behind the licence check, with the program's theme, and one room drawn by its
+/// four walls (0…4000 × 0…3000 mm on the wall lines) and selected on a sheet, as a user reaches its finishes.</summary>
 internal sealed class FinishesWindow
 {
     public AppWindow Window { get; }
@@ -25,12 +27,8 @@ internal sealed class FinishesWindow
 
     public FinishesWindow(SheetKind sheet = SheetKind.Rooms)
     {
-        Window = new AppWindow(new AppPaths(Directory.CreateTempSubdirectory("zenrizo-finishes-").FullName),
-            initializeSession: false);
-        Window.Show();
-        Point[] corners = [new(0, 0), new(4000, 0), new(4000, 3000), new(0, 3000)];
-        for (var i = 0; i < corners.Length; i++)
-            Model.Tools.AddWall(corners[i], corners[(i + 1) % corners.Length]);
+        Window = InspectorWindow.Open();
+        InspectorWindow.DrawRoom(Window, 4000, 3000);
         Sheet(sheet);
         SelectRoom();
     }
@@ -47,7 +45,7 @@ internal sealed class FinishesWindow
         }
     }
 
-    public void SelectRoom() => Canvas.Selection.Replace(Model.Plan.Rooms.Items);
+    public void SelectRoom() => InspectorWindow.Select(Window, Room.Id);
 
     public void Sheet(SheetKind kind)
     {
@@ -55,14 +53,12 @@ internal sealed class FinishesWindow
         tabs.SelectedItem = tabs.Items.OfType<SheetInfo>().Single(sheet => sheet.Kind == kind);
     }
 
-    /// <summary>The view the main window's templates give a view-model, shown in a window of its own.</summary>
-    public Window View(object model)
+    /// <summary>The view the main window shows for a view-model, where its template put it.</summary>
+    public Control View(object model)
     {
-        var host = new Window { Width = 360, Height = 1400, Content = model };
-        host.DataTemplates.AddRange(Window.DataTemplates);
-        host.Styles.Add(new PkUtils.UI.Themes.DesktopTheme());
-        host.Show();
-        return host;
+        Window.UpdateLayout();
+        return Window.GetVisualDescendants().OfType<ContentPresenter>()
+            .Single(presenter => presenter.Content == model && presenter.IsEffectivelyVisible).Child!;
     }
 
     /// <summary>Types the corners into the drawing tool the canvas holds and finishes with Enter.</summary>
@@ -81,7 +77,7 @@ internal static class ViewInput
     public static T Shown<T>(this Control view) where T : Control
     {
         view.UpdateLayout();
-        return view.GetLogicalDescendants().OfType<T>().Single(control => control.IsEffectivelyVisible);
+        return view.GetVisualDescendants().OfType<T>().Single(control => control.IsEffectivelyVisible);
     }
 
     /// <summary>Presses the view's button bound to the command.</summary>

@@ -2,6 +2,7 @@ using System.Globalization;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
+using Avalonia.VisualTree;
 using Xunit;
 using ZenriZo.App.Resources;
 using ZenriZo.App.Sheets;
@@ -47,7 +48,9 @@ public sealed class RoomFinishesTests
             Quantity(catalog.Finish("wall-tile")!.Name, 0.8m),
             Quantity(catalog.Finish("wallpaper")!.Name, perimeter * (height - 1.2m) - 0.8m),
         }.Order(), walls.Quantities.Split(Environment.NewLine).Order());
-        Assert.EndsWith(" · 600 × 300 мм", Assert.Single(walls.Sections).Label);
+        Assert.EndsWith(" · 600 × 300 мм", walls.SelectedSection?.Label);
+        // Shown again after the edits, each list shows the choice the room gives it.
+        Assert.All(view.GetVisualDescendants().OfType<ComboBox>(), combo => Assert.NotNull(combo.SelectedItem));
         Assert.Equal(Length.Mm(600), Assert.Single(window.Room.Finish.WallSections).Tiles!.Length);
     }
 
