@@ -54,7 +54,7 @@ internal sealed class FinishesWindow
     }
 
     /// <summary>The view the main window shows for a view-model, where its template put it.</summary>
-    public Avalonia.Controls.Control View(object model)
+    public Control View(object model)
     {
         Window.UpdateLayout();
         return Window.GetVisualDescendants().OfType<ContentPresenter>()
@@ -74,14 +74,14 @@ internal sealed class FinishesWindow
 internal static class ViewInput
 {
     /// <summary>The one control of a type the view shows, once it is laid out.</summary>
-    public static T Shown<T>(this Avalonia.Controls.Control view) where T : Avalonia.Controls.Control
+    public static T Shown<T>(this Control view) where T : Control
     {
         view.UpdateLayout();
         return view.GetVisualDescendants().OfType<T>().Single(control => control.IsEffectivelyVisible);
     }
 
     /// <summary>Presses the view's button bound to the command.</summary>
-    public static void Press(this Avalonia.Controls.Control view, ICommand command)
+    public static void Press(this Control view, ICommand command)
     {
         var button = view.GetLogicalDescendants().OfType<Button>().Single(button => button.Command == command);
         Assert.True(button.IsEffectivelyEnabled);
