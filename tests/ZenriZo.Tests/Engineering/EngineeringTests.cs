@@ -23,8 +23,6 @@ using CanvasControl = ForgeCanvas.Controls.Canvas;
 
 namespace ZenriZo.Tests.Engineering;
 
-// The Control test namespace would hide the Avalonia type of that name.
-
 /// <summary>The electrical design jobs (J64–J69) and the climate, heating, pipework and hydraulics jobs
 /// (J62, J63, J70–J72), driven through the main window as the program opens it behind the licence check.</summary>
 public sealed class EngineeringTests

@@ -4,14 +4,11 @@ using Avalonia.Controls;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
-using PkUtils.UI.Themes;
 using ZenriZo.App.Services;
 using ZenriZo.App.ViewModels;
 using AppWindow = ZenriZo.App.MainWindow;
 
 namespace ZenriZo.Tests.Estimate;
-
-// The Control test namespace would hide the Avalonia type of that name.
 
 /// <summary>The main window or its view-model as the program opens them, with a flat to draw.</summary>
 internal static class EstimateDesk
@@ -21,7 +18,6 @@ internal static class EstimateDesk
     public static AppWindow Open(AppPaths? paths = null)
     {
         // The program's theme, which gives the controls their templates.
-        if (!Application.Current!.Styles.OfType<DesktopTheme>().Any()) Application.Current.Styles.Add(new DesktopTheme());
         var window = new AppWindow(paths ?? Paths(), initializeSession: false);
         window.Show();
         return window;

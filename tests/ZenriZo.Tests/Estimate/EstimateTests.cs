@@ -18,8 +18,6 @@ using AppWindow = ZenriZo.App.MainWindow;
 
 namespace ZenriZo.Tests.Estimate;
 
-// The Control test namespace would hide the Avalonia type of that name.
-
 /// <summary>The estimate sheet: works and materials, the catalogue update, the price list and profile cutting (J77–J80).</summary>
 public sealed class EstimateTests
 {

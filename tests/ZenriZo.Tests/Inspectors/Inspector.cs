@@ -3,14 +3,11 @@ using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.VisualTree;
 using ZenriZo.App.Dialogs;
-using PkUtils.UI.Themes;
 using ZenriZo.App.Services;
 using AppWindow = ZenriZo.App.MainWindow;
 using CanvasControl = ForgeCanvas.Controls.Canvas;
 
 namespace ZenriZo.Tests.Inspectors;
-
-// The Control test namespace would hide the Avalonia type of that name.
 
 /// <summary>The main window as the program opens it behind the licence check, with the program's theme,
 /// so that its panes build their views.</summary>
@@ -18,8 +15,6 @@ internal static class Inspector
 {
     public static AppWindow Open()
     {
-        if (!Application.Current!.Styles.OfType<DesktopTheme>().Any())
-            Application.Current.Styles.Add(new DesktopTheme());
         var window = new AppWindow(new AppPaths(Directory.CreateTempSubdirectory("zenrizo-inspector-").FullName),
             initializeSession: false);
         window.Show();

@@ -196,7 +196,6 @@ public sealed class OutputsTests : IDisposable
         var (program, shell) = AnsweringShell.Program();
         shell.Paths[nameof(IShell.PickCadToOpen)] = Drawing();
         var host = new Window();
-        host.Styles.Add(new PkUtils.UI.Themes.DesktopTheme());
         host.Content = new CadPanel { DataContext = program.Cad };
         host.Show();
 

@@ -42,7 +42,6 @@ internal static class ControlSheet
     public static AppWindow Open(SheetKind sheet)
     {
         var window = new AppWindow(new AppPaths(Directory.CreateTempSubdirectory("zenrizo-window-").FullName), initializeSession: false);
-        window.Styles.Add(new PkUtils.UI.Themes.DesktopTheme());
         window.Show();
         var tabs = window.GetControl<ListBox>("SheetTabs");
         tabs.SelectedItem = tabs.Items.OfType<SheetInfo>().Single(item => item.Kind == sheet);
