@@ -252,8 +252,7 @@ public sealed class DocumentTests : IDisposable
     [AvaloniaFact]
     public async Task TheProjectCardRenamesTheProjectInOneStepAndRefusesAYearThatIsNoNumber()
     {
-        var window = new AppWindow(paths, initializeSession: false);
-        window.Show();
+        var window = TestWindow.Open(paths);
         var shown = window.ViewModel.OpenProjectCardCommand.ExecuteAsync(null);
         var card = WindowTests.Dialog<ProjectCardWindow>(window);
         var boxes = WindowTests.All<TextBox>(card).ToArray();

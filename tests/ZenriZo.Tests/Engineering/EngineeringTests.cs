@@ -27,20 +27,7 @@ namespace ZenriZo.Tests.Engineering;
 /// (J62, J63, J70–J72), driven through the main window as the program opens it behind the licence check.</summary>
 public sealed class EngineeringTests
 {
-    private static AppWindow Open(SheetKind sheet)
-    {
-        var window = new AppWindow(new AppPaths(Directory.CreateTempSubdirectory("zenrizo-mep-").FullName), initializeSession: false);
-        window.Show();
-        Choose(window, sheet);
-        return window;
-    }
-
-    private static void Choose(AppWindow window, SheetKind sheet)
-    {
-        var tabs = window.GetControl<ListBox>("SheetTabs");
-        tabs.SelectedItem = tabs.Items.OfType<SheetInfo>().Single(item => item.Kind == sheet);
-        Dispatcher.UIThread.RunJobs();
-    }
+    private static AppWindow Open(SheetKind sheet) => TestWindow.Open(sheet);
 
     /// <summary>The view the window shows for a sub-view-model.</summary>
     private static T View<T>(AppWindow window, object model) where T : Control
@@ -103,7 +90,7 @@ public sealed class EngineeringTests
         Point[] corners = [new(0, 0), new(4000, 0), new(4000, 3000), new(0, 3000)];
         for (var i = 0; i < corners.Length; i++)
             window.ViewModel.Tools.AddWall(corners[i], corners[(i + 1) % corners.Length]);
-        Choose(window, SheetKind.Rooms);
+        TestWindow.Choose(window, SheetKind.Rooms);
         var room = Assert.Single(window.ViewModel.Document.Plan.Rooms.Keys);
         Select(window, room);
         var thickness = window.ViewModel.Tools.SelectedThickness.Thickness.Millimetres;

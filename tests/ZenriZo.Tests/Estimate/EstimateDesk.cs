@@ -15,13 +15,7 @@ internal static class EstimateDesk
 {
     public static AppPaths Paths() => new(Directory.CreateTempSubdirectory("zenrizo-estimate-").FullName);
 
-    public static AppWindow Open(AppPaths? paths = null)
-    {
-        // The program's theme, which gives the controls their templates.
-        var window = new AppWindow(paths ?? Paths(), initializeSession: false);
-        window.Show();
-        return window;
-    }
+    public static AppWindow Open(AppPaths? paths = null) => TestWindow.Open(paths ?? Paths());
 
     /// <summary>A closed room of four walls, <paramref name="width"/> by <paramref name="depth"/> mm.</summary>
     public static void DrawRoom(MainWindowViewModel viewModel, double width, double depth)

@@ -9,17 +9,10 @@ using CanvasControl = ForgeCanvas.Controls.Canvas;
 
 namespace ZenriZo.Tests.Inspectors;
 
-/// <summary>The main window as the program opens it behind the licence check, with the program's theme,
-/// so that its panes build their views.</summary>
+/// <summary>The main window as the program opens it behind the licence check, with selection on its canvas.</summary>
 internal static class Inspector
 {
-    public static AppWindow Open()
-    {
-        var window = new AppWindow(new AppPaths(Directory.CreateTempSubdirectory("zenrizo-inspector-").FullName),
-            initializeSession: false);
-        window.Show();
-        return window;
-    }
+    public static AppWindow Open() => TestWindow.Open();
 
     /// <summary>Selects on the canvas what the plan draws for the given tags, as a click would.</summary>
     public static void Select(AppWindow window, params object[] tags)

@@ -19,13 +19,7 @@ namespace ZenriZo.Tests.MainWindow;
 /// <summary>The main window as the program builds it behind the licence check: a window without a session.</summary>
 public sealed class MainWindowTests
 {
-    private static AppWindow Open()
-    {
-        var paths = new AppPaths(Directory.CreateTempSubdirectory("zenrizo-window-").FullName);
-        var window = new AppWindow(paths, initializeSession: false);
-        window.Show();
-        return window;
-    }
+    private static AppWindow Open() => TestWindow.Open();
 
     [AvaloniaFact]
     public void TheWindowOpensWithItsMenusSheetTabsAndCanvas()

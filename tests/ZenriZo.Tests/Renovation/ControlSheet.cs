@@ -39,15 +39,7 @@ public class AnsweringShell : ShellStandIn
 /// <summary>The main window with the program's theme, and the controls of a sheet found as a user finds them.</summary>
 internal static class ControlSheet
 {
-    public static AppWindow Open(SheetKind sheet)
-    {
-        var window = new AppWindow(new AppPaths(Directory.CreateTempSubdirectory("zenrizo-window-").FullName), initializeSession: false);
-        window.Show();
-        var tabs = window.GetControl<ListBox>("SheetTabs");
-        tabs.SelectedItem = tabs.Items.OfType<SheetInfo>().Single(item => item.Kind == sheet);
-        Dispatcher.UIThread.RunJobs();
-        return window;
-    }
+    public static AppWindow Open(SheetKind sheet) => TestWindow.Open(sheet);
 
     public static T Find<T>(this ILogical root, Func<T, bool> match) where T : ILogical =>
         root.GetLogicalDescendants().OfType<T>().Single(match);

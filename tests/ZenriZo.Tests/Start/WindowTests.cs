@@ -26,12 +26,7 @@ public sealed class WindowTests : IDisposable
 
     public void Dispose() => Directory.Delete(paths.Root, recursive: true);
 
-    private AppWindow Open()
-    {
-        var window = new AppWindow(paths, initializeSession: false);
-        window.Show();
-        return window;
-    }
+    private AppWindow Open() => TestWindow.Open(paths);
 
     /// <summary>The dialog of type <typeparamref name="T"/> the window shows last.</summary>
     internal static T Dialog<T>(Window owner) where T : Window => owner.OwnedWindows.OfType<T>().Last();
