@@ -3,7 +3,9 @@ using System.IO.Compression;
 using System.Text;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Xunit;
 using ZenriZo.App.Dialogs;
 using ZenriZo.App.Resources;
@@ -292,5 +294,17 @@ public sealed class DocumentTests : IDisposable
         window.Tools.AddWall(new(0, 1500), new(4000, 1500));
         Assert.DoesNotContain(F(Strings.RedoneNotice, Strings.UndoAddWall), window.StatusText);
         Assert.False(window.RedoCommand.CanExecute(null));
+    }
+
+    [AvaloniaFact]
+    public void CtrlZAndCtrlYUndoAndRedoWithoutOpeningTheEditMenu()
+    {
+        var window = TestWindow.Open(paths);
+        Draw(window.ViewModel, Room);
+
+        window.KeyPress(Key.Z, RawInputModifiers.Control, PhysicalKey.Z, "z");
+        Assert.Equal(3, window.ViewModel.Document.Walls.Walls.Count);
+        window.KeyPress(Key.Y, RawInputModifiers.Control, PhysicalKey.Y, "y");
+        Assert.Equal(4, window.ViewModel.Document.Walls.Walls.Count);
     }
 }
