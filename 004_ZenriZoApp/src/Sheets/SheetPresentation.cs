@@ -66,7 +66,8 @@ public sealed record SheetPresentation(PlanView View, bool ShowRooms, bool ShowS
             [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance]) with { ShowBathroomZones = true },
         SheetKind.Electrics => FixtureSheet(
             [FixtureDiscipline.Electrics, FixtureDiscipline.Communications],
-            [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance, FixtureDiscipline.Plumbing, FixtureDiscipline.Heating])
+            [FixtureDiscipline.Furniture, FixtureDiscipline.Appliance, FixtureDiscipline.Plumbing, FixtureDiscipline.Heating,
+                FixtureDiscipline.Lighting])
             with { ShowBathroomZones = true },
         SheetKind.Lighting => FixtureSheet(
             [FixtureDiscipline.Lighting],

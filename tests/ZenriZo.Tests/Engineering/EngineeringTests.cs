@@ -139,6 +139,24 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
+    public void J64_ASwitchIsLinkedToTheLightsSelectedWithItOnTheElectricsSheet()
+    {
+        var window = Open(SheetKind.Electrics);
+        var catalog = FixtureCatalog.BuiltIn();
+        Fixture[] placed = [Fixture.Create(catalog.Type("switch")!, PlanPoint.Mm(0, 1000)),
+            Fixture.Create(catalog.Type("ceiling-light")!, PlanPoint.Mm(1000, 1000)),
+            Fixture.Create(catalog.Type("ceiling-light")!, PlanPoint.Mm(2000, 1000))];
+        window.ViewModel.Document.EditPlan(plan => plan with { Fixtures = plan.Fixtures.AddRange(placed.Select(f => KeyValuePair.Create(f.Id, f))) }, "Fixtures");
+        Dispatcher.UIThread.RunJobs();
+        var canvas = window.GetControl<CanvasControl>("Canvas");
+        canvas.Selection.Replace(canvas.Scene!.Layers.SelectMany(layer => layer.Items).Where(item => placed.Any(f => Equals(item.Tag, f.Id))));
+        Dispatcher.UIThread.RunJobs();
+
+        Press(View<ElectricalPanel>(window, window.ViewModel.Electrical), Strings.ElectricalLinkLights);
+        Assert.True(window.ViewModel.Document.Plan.Electrical.LightingLinks[placed[0].Id].SetEquals([placed[1].Id, placed[2].Id]));
+    }
+
+    [AvaloniaFact]
     public void J65_CableSizingStoresTheDesignAndComputesTheFaultCurrent()
     {
         var window = Open(SheetKind.Electrics);
