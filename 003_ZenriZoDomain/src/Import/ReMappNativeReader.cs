@@ -53,6 +53,8 @@ public static class ReMappNativeReader
         catch (JsonException error) { throw new RemplannerImportException("The plan does not follow the Remplanner schema: " + error.Message, error); }
         if (plan.Version != SupportedVersion)
             throw new RemplannerImportException($"Remplanner plan version {plan.Version} is not supported; version {SupportedVersion} is.");
+        if (new IEnumerable<object?>?[] { plan.Walls, plan.Openings, plan.Rooms, plan.Items, plan.Panels }.Any(list => list?.Contains(null) == true))
+            throw new RemplannerImportException("The plan does not follow the Remplanner schema: a list holds an empty entry.");
         return Map(plan);
     }
 

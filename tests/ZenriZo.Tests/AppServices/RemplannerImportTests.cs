@@ -57,5 +57,6 @@ public sealed class RemplannerImportTests
         Assert.Throws<RemplannerImportException>(() => ReMappNativeReader.Read(new MemoryStream("not an archive"u8.ToArray())));
         Assert.Throws<RemplannerImportException>(() => ReMappNativeReader.Read(Archive("""{ "version": 2 }""")));
         Assert.Throws<RemplannerImportException>(() => ReMappNativeReader.Read(Archive("""{ "version": 1, "walls": [ { "id": "a" } ] }""")));
+        Assert.Throws<RemplannerImportException>(() => ReMappNativeReader.Read(Archive("""{ "version": 1, "walls": [ null ] }""")));
     }
 }
