@@ -74,16 +74,14 @@ public sealed class ProgramTests : IDisposable
     }
 
     [AvaloniaFact]
-    public async Task AboutListsTheFontLicenceShippedBesideTheProgramAndLogsTheMissingLicenceAgreement()
+    public async Task AboutListsTheFontLicenceAndTheLicenceAgreementShippedBesideTheProgram()
     {
-        Assert.SkipWhen(OperatingSystem.IsMacOS() || (Environment.GetEnvironmentVariable("PATH") ?? "").Split(':')
-            .Any(folder => File.Exists(Path.Combine(folder, "xdg-open"))), "A file opener here takes any path without a word.");
-        AppLog.Initialize(Path.Combine(root, "logs"), Path.Combine(root, "reports"));
         var window = new App.MainWindow(new AppPaths(root), initializeSession: false);
         window.Show();
         var shown = window.ViewModel.ShowAboutCommand.ExecuteAsync(null);
         var about = WindowTests.Dialog<AboutWindow>(window);
-        WindowTests.Press(about, Strings.AboutEula);
+        Assert.Contains(Strings.AboutEula, about.GetLogicalDescendants().OfType<Avalonia.Controls.Button>().Select(button => button.Content));
+        Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "LICENSE.md")));
         var font = ThirdPartyNotices.Components.Single(component => component.Name.StartsWith("PT Sans", StringComparison.Ordinal));
         Assert.Contains(font.License, File.ReadAllText(ThirdPartyNotices.FontLicenceFile));
         // The test application has no theme to lay out the list with, so a row is built from its template.
@@ -95,9 +93,5 @@ public sealed class ProgramTests : IDisposable
         Assert.Equal([font.Name, font.Author, font.License], row.GetLogicalDescendants().OfType<Avalonia.Controls.TextBlock>().Select(block => block.Text));
         about.Close();
         await shown;
-        AppLog.Shutdown();
-
-        Assert.Contains($"Cannot open \"{Path.Combine(AppContext.BaseDirectory, "LICENSE.md")}\"",
-            File.ReadAllText(Directory.GetFiles(Path.Combine(root, "logs")).Single()));
     }
 }
