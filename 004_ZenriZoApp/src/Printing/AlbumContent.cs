@@ -228,9 +228,10 @@ public static partial class AlbumContent
         // and they share one result.
         var estimate = new Lazy<Estimate>(() => EstimateOf(project));
         var tables = new List<Report>();
-        // The tables come back in the order of TableParts, one report per part, even when a report
-        // has no rows.
-        tables.AddRange(TableParts.Select(part => TableOf(project, part, estimate, withPrices, materials)));
+        // The tables come back in the order of TableParts, then the estimate and its materials, one
+        // report per part, even when a report has no rows.
+        tables.AddRange(TableParts.Append(AlbumPart.Estimate).Append(AlbumPart.Materials)
+            .Select(part => TableOf(project, part, estimate, withPrices, materials)));
         return tables.AsReadOnly();
     }
 

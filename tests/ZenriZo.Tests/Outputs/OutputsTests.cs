@@ -13,6 +13,7 @@ using ZenriZo.App.Dialogs;
 using ZenriZo.App.Resources;
 using ZenriZo.App.Services;
 using ZenriZo.App.ViewModels;
+using ZenriZo.Domain.Estimating;
 using ZenriZo.Domain.Model;
 using ZenriZo.Domain.Persistence;
 using ZenriZo.Export;
@@ -103,21 +104,32 @@ public sealed class OutputsTests : IDisposable
     }
 
     [AvaloniaFact]
-    public async Task TheWorkbooksHoldTheRoomScheduleOfTheDrawnRoom()
+    public async Task TheWorkbooksHoldTheRoomScheduleAndTheEstimateWithPricesOnlyInTheFullOne()
     {
         var (program, shell) = WithRoom();
-        var area = ((4000 - Thickness(program)) * (3000 - Thickness(program)) / 1_000_000m).ToString(CultureInfo.InvariantCulture);
-        foreach (var (command, name) in new[] { (program.ExportWorkbookCommand, "full.xlsx"), (program.ExportCrewWorkbookCommand, "crew.xlsx") })
+        var floor = (4000 - Thickness(program)) * (3000 - Thickness(program)) / 1_000_000m;
+        program.SelectedSheet = program.Sheets.Single(sheet => sheet.Kind == SheetKind.Estimate);
+        program.Estimate.SelectedTemplate = program.Estimate.Templates.Single(template => template.Code == "cosmetic");
+        program.Estimate.ApplyTemplateCommand.Execute(null);
+        program.Estimate.Works.Single(row => row.Line?.Work.Code == "floor-laminate").PriceText = "500";
+        var laminate = CatalogFile.BuiltIn().Works.Single(work => work.Code == "floor-laminate").Name;
+        foreach (var (command, name, priced) in new[] { (program.ExportWorkbookCommand, "full.xlsx", true), (program.ExportCrewWorkbookCommand, "crew.xlsx", false) })
         {
             shell.Paths[nameof(IShell.PickWorkbookToSave)] = Path.Combine(folder, name);
             await command.ExecuteAsync(null);
             using var document = SpreadsheetDocument.Open(Path.Combine(folder, name), false);
             var book = document.WorkbookPart!;
             var sheets = book.Workbook.Descendants<Sheet>().ToArray();
+            string?[][] Rows(string sheet) => ((WorksheetPart)book.GetPartById(sheets.Single(item => item.Name!.Value == Spreadsheet.SafeName(sheet)).Id!))
+                .Worksheet.Descendants<Row>().Select(row => row.Elements<Cell>().Select(cell => cell.InlineString?.InnerText ?? cell.CellValue?.Text).ToArray()).ToArray();
             Assert.Equal(Spreadsheet.SafeName(Strings.AlbumExplication), sheets[0].Name!.Value);
-            Assert.Equal(6, sheets.Length);
-            var rooms = ((WorksheetPart)book.GetPartById(sheets[0].Id!)).Worksheet.Descendants<Row>().ElementAt(1);
-            Assert.Contains(rooms.Elements<Cell>(), cell => cell.CellValue?.Text == area);
+            Assert.Equal(8, sheets.Length);
+            Assert.Contains(floor.ToString(CultureInfo.InvariantCulture), Rows(Strings.AlbumExplication)[1]);
+            var works = Rows(Strings.AlbumEstimate);
+            var row = works.Single(cells => cells[0] == laminate);
+            Assert.Equal(priced, row.Contains("500"));
+            Assert.Equal(priced, row.Contains((floor * 500).ToString(CultureInfo.InvariantCulture)));
+            Assert.Equal(priced, works.Any(cells => cells[0] == Strings.AlbumWorksTotal));
         }
         Assert.Equal([program.Document.DisplayName, string.Format(CultureInfo.CurrentCulture, Strings.CrewWorkbookName, program.Document.DisplayName)],
             shell.Suggested);
