@@ -308,7 +308,7 @@ public sealed class EngineeringTests
         heating.Kind = heating.Kinds.Single(kind => kind.Value == FloorHeatingKind.Water);
         (heating.WattsPerSquareMetre, heating.Spacing, heating.Leads) = ("100", "200", "2");
 
-        Press(View<FloorHeatingView>(window, heating), "Draw a zone");
+        Press(View<FloorHeatingView>(window, heating), Strings.HeatFloorDraw);
         Draw(window, "500;500", "2500;500", "2500;2500", "500;2500");
 
         // 2 × 2 m at 100 W/m²; the pipe at 200 mm spacing is 4 m² / 0.2 m + 2 m of leads.
