@@ -14,16 +14,19 @@ public static class LanguageMenu
     public static MenuItem Create(string root, Func<Task> restart)
     {
         var current = CultureInfo.GetCultureInfo(LanguagePreference.Read(root) ?? CultureInfo.CurrentUICulture.Name);
+        var languages = ProgramLanguages.All().Select(CultureInfo.GetCultureInfo).ToArray();
+        // The language in use: the chosen or system one where the program has it, else English, its neutral texts.
+        var used = languages.FirstOrDefault(culture => current.Name == culture.Name || current.Parent.Name == culture.Name)?.Name ?? "en";
         var menu = new MenuItem { Header = Strings.Language };
-        foreach (var language in ProgramLanguages.All())
+        foreach (var culture in languages)
         {
-            var culture = CultureInfo.GetCultureInfo(language);
+            var language = culture.Name;
             var item = new MenuItem
             {
                 Header = culture.TextInfo.ToTitleCase(culture.NativeName),
                 ToggleType = MenuItemToggleType.Radio,
                 GroupName = "PkUtils.Language",
-                IsChecked = current.Name == culture.Name || current.Parent.Name == culture.Name,
+                IsChecked = culture.Name == used,
             };
             item.Click += async (_, _) =>
             {

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Reflection;
 using Xunit;
 using AppStrings = ZenriZo.App.Resources.Strings;
@@ -45,6 +47,22 @@ public sealed class StringsResourceTests
             }
         }
 
+        Assert.Empty(faults);
+    }
+
+    [Fact]
+    public void UnderTheRussianCultureEveryTextIsRussianWithTheNeutralTextsPlaceholders()
+    {
+        var before = CultureInfo.CurrentUICulture;
+        CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("ru-RU");
+        try { Assert.Equal("Файл", AppStrings.MenuFile); }
+        finally { CultureInfo.CurrentUICulture = before; }
+
+        static string Placeholders(string text) => string.Join("", Regex.Matches(text, @"\{[^{}]*\}").Select(match => match.Value));
+        var russian = AppStrings.ResourceManager.GetResourceSet(CultureInfo.GetCultureInfo("ru"), true, false)!;
+        var faults = AppStrings.ResourceManager.GetResourceSet(CultureInfo.InvariantCulture, true, false)!.Cast<DictionaryEntry>()
+            .Where(entry => russian.GetString((string)entry.Key) is not { } text || Placeholders(text) != Placeholders((string)entry.Value!))
+            .Select(entry => entry.Key).ToList();
         Assert.Empty(faults);
     }
 }
