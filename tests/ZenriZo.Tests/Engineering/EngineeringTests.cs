@@ -65,10 +65,10 @@ public sealed class EngineeringTests
         Dispatcher.UIThread.RunJobs();
     }
 
-    private static void Select(AppWindow window, object tag)
+    private static void Select(AppWindow window, params object[] tags)
     {
         var canvas = window.GetControl<CanvasControl>("Canvas");
-        canvas.Selection.Replace(canvas.Scene!.Layers.SelectMany(layer => layer.Items).Where(item => Equals(item.Tag, tag)));
+        canvas.Selection.Replace(canvas.Scene!.Layers.SelectMany(layer => layer.Items).Where(item => tags.Contains(item.Tag)));
         Dispatcher.UIThread.RunJobs();
     }
 
@@ -148,9 +148,7 @@ public sealed class EngineeringTests
             Fixture.Create(catalog.Type("ceiling-light")!, PlanPoint.Mm(2000, 1000))];
         window.ViewModel.Document.EditPlan(plan => plan with { Fixtures = plan.Fixtures.AddRange(placed.Select(f => KeyValuePair.Create(f.Id, f))) }, "Fixtures");
         Dispatcher.UIThread.RunJobs();
-        var canvas = window.GetControl<CanvasControl>("Canvas");
-        canvas.Selection.Replace(canvas.Scene!.Layers.SelectMany(layer => layer.Items).Where(item => placed.Any(f => Equals(item.Tag, f.Id))));
-        Dispatcher.UIThread.RunJobs();
+        Select(window, [.. placed.Select(fixture => (object)fixture.Id)]);
 
         Press(View<ElectricalPanel>(window, window.ViewModel.Electrical), Strings.ElectricalLinkLights);
         Assert.True(window.ViewModel.Document.Plan.Electrical.LightingLinks[placed[0].Id].SetEquals([placed[1].Id, placed[2].Id]));
