@@ -124,8 +124,7 @@ public sealed class PolygonItem : CanvasItem, IEditableItem
         path.Dispose();
         path = PathBuilder.FromRings(Rings, true);
         path.FillType = SKPathFillType.EvenOdd;
-        // Bounds cover only the first ring; points of later rings lying outside it are not
-        // included.
-        bounds = Rings.Count != 0 ? Aabb.FromPoints(Rings[0]) : Aabb.Empty;
+        // Bounds cover the points of every ring.
+        bounds = Rings.Count != 0 ? Aabb.FromPoints(Rings.SelectMany(ring => ring).ToArray()) : Aabb.Empty;
     }
 }
