@@ -41,7 +41,8 @@ public static class AlbumFonts {
       ?? throw new InvalidOperationException($"Font {resource} is missing.");
     // An embedded file that is not a readable font fails here with an exception, not later while
     // drawing.
-    return SKTypeface.FromStream(stream)
+    var data = SKData.Create(stream);
+    return SKTypeface.FromData(data)
       ?? throw new InvalidOperationException($"Font {resource} cannot be read.");
   }
 }
