@@ -128,6 +128,17 @@ public sealed class ReferenceDataTests
         Assert.True(one.Shape.Covers(factory.CreatePoint(new Coordinate(1000, 500))));
         Assert.True(two.Shape.Covers(factory.CreatePoint(new Coordinate(2350, 500))));
         Assert.False(two.Shape.Covers(factory.CreatePoint(new Coordinate(2450, 500))));
+
+        // A socket 300 mm up in zone 2 counts as supplied in the zones only from a separation
+        // circuit feeding it alone.
+        var catalog = FixtureCatalog.BuiltIn();
+        var socket = Fixture.Create(catalog.Type("socket")!, PlanPoint.Mm(2100, 500));
+        var withSocket = plan with { Fixtures = plan.Fixtures.Add(socket.Id, socket) };
+        var circuit = new ElectricalCircuit(CircuitId.New(), "Ванная") { Consumers = [socket.Id] };
+        var route = new CableRoute(CableRouteId.New(), circuit.Id, []) { StartFixture = socket.Id };
+        Assert.False(BathroomChecks.SuppliesZone(withSocket, layout, route, circuit, catalog, [0, 1, 2]));
+        var separated = circuit with { Safety = new ElectricalSafety { Measure = ElectricalProtectiveMeasure.Separation } };
+        Assert.True(BathroomChecks.SuppliesZone(withSocket, layout, route, separated, catalog, [0, 1, 2]));
     }
 
     [Fact]
