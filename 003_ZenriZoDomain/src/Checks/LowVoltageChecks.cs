@@ -68,12 +68,10 @@ public static class LowVoltageChecks
                 .CircuitDepth(line.Id, false)
                 .Keys
                 .ToHashSet();
-            foreach (Fixture fixture in consumers.Where(fixture => !reached.Contains(fixture.Id)))
-                yield return new Problem(
-                        ProblemKind.ConsumerUnreachable, Severity.Error, line, where)
-                {
-                    CircuitName = line.Name, Circuit = line.Id
-                };
+            foreach (Fixture fixture in consumers.Where(fixture =>
+                line.Consumers.Contains(fixture.Id) && !reached.Contains(fixture.Id)))
+                yield return Of(
+                        ProblemKind.ConsumerUnreachable, Severity.Error, fixture, fixture.Position);
 
             // The limit is strict: a route of exactly 90 m passes. An over-long route is a
             // warning, not an error.
