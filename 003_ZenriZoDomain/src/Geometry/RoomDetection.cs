@@ -105,7 +105,7 @@ public static class RoomDetection
             var islands = faces.Where(floor.Contains).ToArray();
             // Area comes from the space net of islands, while the stored perimeter is the hole's
             // outer length only.
-            var space = islands.Aggregate<Polygon, NtsGeometry>(floor, (current, island) => current.Difference(island));
+            var space = islands.Aggregate<Polygon, NtsGeometry>(floor, (current, island) => current.Difference(Factory.CreatePolygon(island.Shell)));
             if (space.Area < SmallestRoom)
             {
                 continue;

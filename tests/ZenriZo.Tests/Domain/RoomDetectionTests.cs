@@ -29,4 +29,21 @@ public sealed class RoomDetectionTests
 
         Assert.Equal([7.84m, 7.84m], rooms.Select(room => Math.Round(room.Area.SquareMetres, 3)));
     }
+
+    [Fact]
+    public void A_free_standing_walled_box_is_cut_out_whole_and_its_inside_is_a_room_of_its_own()
+    {
+        // A 2000 × 2000 mm box of 200 mm walls inside an 8000 × 6000 mm outline: its 2200 mm
+        // footprint leaves the room around it, and the 1800 mm space inside it is another room.
+        var graph = DomainPlan.Rectangle(8000, 6000, out _);
+        (int X, int Y)[] corners = [(3000, 2000), (5000, 2000), (5000, 4000), (3000, 4000)];
+        for (var index = 0; index < 4; index++)
+            graph = graph.AddWall(ZenriZo.Domain.Units.PlanPoint.Mm(corners[index].X, corners[index].Y),
+                ZenriZo.Domain.Units.PlanPoint.Mm(corners[(index + 1) % 4].X, corners[(index + 1) % 4].Y),
+                DomainPlan.Block, ZenriZo.Domain.Units.Length.Mm(20), out _);
+
+        var rooms = RoomDetection.Detect(graph, PlanView.ToBe);
+
+        Assert.Equal([3.24m, 40.4m], rooms.Select(room => Math.Round(room.Area.SquareMetres, 3)).Order());
+    }
 }
