@@ -22,8 +22,8 @@ public class SurfaceZoneItem : CanvasItem
         this.scale = scale;
         this.lines = lines;
         IsSelectable = false;
-        // Each ring of the shape, holes included, becomes its own polygon, and every one is filled
-        // when rendering.
+        // Each ring of the shape, holes included, is kept; the rings are filled together with the
+        // even-odd rule when rendering, so holes stay empty.
         rings = [.. GeometryDrawing.Rings(shape).Select(ring => ring.Coordinates.Select(point => new SKPoint((float)point.X, (float)point.Y)).ToArray())];
         // Proposed covering: every ring of each piece is drawn.
         pieces = covering is null ? [] : [.. covering.Pieces.SelectMany(piece => GeometryDrawing.Rings(piece.Shape))
@@ -53,12 +53,10 @@ public class SurfaceZoneItem : CanvasItem
         // An alpha of 96 out of 255 keeps the fill translucent, so overlapping zones and the
         // drawing underneath stay visible.
         var paint = context.Fill(new FillStyle(color.WithAlpha(96)));
+        using var zonePath = new SKPath { FillType = SKPathFillType.EvenOdd };
         foreach (var ring in rings)
-        {
-            using var path = new SKPath();
-            path.AddPoly(ring);
-            context.Canvas.DrawPath(path, paint);
-        }
+            zonePath.AddPoly(ring);
+        context.Canvas.DrawPath(zonePath, paint);
         // Dashed outline marks the proposed covering; the zone behind stays readable through the transparent fill.
         foreach (var piece in pieces)
         {

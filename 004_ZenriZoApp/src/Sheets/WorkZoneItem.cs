@@ -66,13 +66,12 @@ public sealed class WorkZoneItem : CanvasItem
     {
         var fill = context.Fill(new FillStyle(color.WithAlpha(64)));
         var outline = context.Stroke(new StrokeStyle(color, LineWeight.PaperMillimetres(0.25)));
+        // The rings are filled together with the even-odd rule, so holes stay empty.
+        using var path = new SKPath { FillType = SKPathFillType.EvenOdd };
         foreach (var ring in rings)
-        {
-            using var path = new SKPath();
             path.AddPoly(ring);
-            context.Canvas.DrawPath(path, fill);
-            context.Canvas.DrawPath(path, outline);
-        }
+        context.Canvas.DrawPath(path, fill);
+        context.Canvas.DrawPath(path, outline);
         // A label moved off the shape is tied back to it by a thin leader.
         if (centre != anchor)
             context.Canvas.DrawLine((float)anchor.X, (float)anchor.Y, (float)centre.X, (float)centre.Y,
