@@ -213,6 +213,7 @@ public sealed partial class CableDesignViewModel : ObservableObject
         {
             return;
         }
+        Error = null;
         // The edit goes through EditPlan as one undoable step; AppLog.Run reports failure as false
         // instead of throwing here.
         if (!AppLog.Run("Edit cable design", () => context.Document.EditPlan(plan => plan with { Electrical = plan.Electrical with { Circuits = plan.Electrical.Circuits.SetItem(id, plan.Electrical.Circuits[id] with { Design = design }) } }, ZenriZo.App.Resources.Strings.UndoElectrical)))
