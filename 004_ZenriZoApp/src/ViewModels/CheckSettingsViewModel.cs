@@ -171,10 +171,19 @@ public sealed partial class CheckSettingsViewModel(EditorContext context) : Obse
                 NewKitchen();
                 NewSpatial();
             }
-            // LoadKitchen is called here directly because the change handler is suppressed while
-            // refreshing.
-            if (Kitchen is not null) LoadKitchen(Kitchen.Value);
-            if (SpatialRule is not null) LoadSpatial(SpatialRule.Value);
+            // The kitchen and spatial drafts keep their fields and only rematch their fixtures in
+            // the rebuilt list.
+            if (Kitchen is not null)
+            {
+                Refrigerator = Fixtures.FirstOrDefault(choice => choice.Value == Refrigerator?.Value);
+                Sink = Fixtures.FirstOrDefault(choice => choice.Value == Sink?.Value);
+                Cooktop = Fixtures.FirstOrDefault(choice => choice.Value == Cooktop?.Value);
+            }
+            if (SpatialRule is not null)
+            {
+                First = Fixtures.FirstOrDefault(choice => choice.Value == First?.Value);
+                Second = Fixtures.FirstOrDefault(choice => choice.Value == Second?.Value);
+            }
 
             KitchenSummary = string.Join(Environment.NewLine, Settings.Kitchens.Select(item => DescribeKitchen(
                 ErgonomicGeometry.Kitchen(context.Document.Plan, item, catalog,

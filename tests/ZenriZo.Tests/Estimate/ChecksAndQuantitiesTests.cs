@@ -72,6 +72,15 @@ public sealed class ChecksAndQuantitiesTests
 
         window.ViewModel.UndoCommand.Execute(null);
         Assert.Equal(2, window.ViewModel.Problems.Lines.Count);
+
+        // A limit typed for a saved kitchen stays in its field while another rule is applied.
+        checks.MinimumLeg = "0";
+        checks.ApplyKitchenCommand.Execute(null);
+        checks.MinimumLeg = "1200";
+        panel.GetLogicalDescendants().OfType<Button>().Single(button => Equals(button.Content, Strings.RulesApply)).Command!.Execute(null);
+        EstimateDesk.Settle(window);
+        Assert.NotSame(settings, window.ViewModel.Document.Plan.CheckSettings);
+        Assert.Equal("1200", checks.MinimumLeg);
     }
 
     [AvaloniaFact]
