@@ -88,7 +88,16 @@ public sealed partial class EstimateViewModel : ObservableObject
     public static string StatusOf(ProjectDocument current)
     {
         // A zero or negative total shows the no-prices warning instead of a zero sum.
-        var total = Count(current).Total;
+        decimal total;
+        try
+        {
+            total = Count(current).Total;
+        }
+        catch (FormulaException exception)
+        {
+            AppLog.Warning(exception, "Cannot calculate estimate formula");
+            total = 0;
+        }
         return total > 0
             ? string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.StatusEstimate,
                 EstimateWorkRow.Money(total))
