@@ -186,9 +186,8 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         document.Apply((document.Project with { CustomFixtureTypes = document.Project.CustomFixtureTypes.Add(type) })
             .UpdateVariant(document.Floor, document.Variant,
                            plan => plan with { Fixtures = plan.Fixtures.Add(instance.Id, instance) }), Strings.UndoFixtureCatalog);
-        // Types is only refreshed through RefreshTypes, so this may resolve to null until the list
-        // is rebuilt.
-        SelectedType = Types.FirstOrDefault(choice => choice.Value.Code == type.Code);
+        RefreshTypes();
+        SelectedType = Types.FirstOrDefault(choice => choice.Value.Code == type.Code) ?? SelectedType;
         Error = null;
     }
     /// <summary>Creates a custom type from the selected fixture, or else from the selected type, scaling its outline.</summary>
@@ -228,7 +227,8 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         var document = context.Document;
         document.Apply(document.Project with { CustomFixtureTypes = document.Project.CustomFixtureTypes.Add(custom) },
                        Strings.UndoFixtureCatalog);
-        SelectedType = Types.FirstOrDefault(choice => choice.Value.Code == custom.Code);
+        RefreshTypes();
+        SelectedType = Types.FirstOrDefault(choice => choice.Value.Code == custom.Code) ?? SelectedType;
         Error = null;
     }
     [RelayCommand]
