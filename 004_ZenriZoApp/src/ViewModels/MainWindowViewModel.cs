@@ -599,7 +599,15 @@ public sealed partial class MainWindowViewModel : ObservableObject
         var path = await context.Shell.PickPngToSave(
             Document.DisplayName + " — " + Sheets.First(sheet => sheet.Kind == SheetKind.Survey).Name);
         if (path is null) return;
-        await System.IO.File.WriteAllBytesAsync(path, result.Bytes);
+        try
+        {
+            await System.IO.File.WriteAllBytesAsync(path, result.Bytes);
+        }
+        catch (Exception exception) when (exception is IOException or UnauthorizedAccessException)
+        {
+            AppLog.Warning(exception, "Cannot export sheet image");
+            await context.Shell.ShowError(string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.SaveFailed, exception.Message));
+        }
     }
 
     [RelayCommand]

@@ -26,8 +26,15 @@ public sealed partial class ProblemReportViewModel : ObservableObject {
         // unchanged.
         string? target = await shell.PickReportToSave();
         if (target is not null) {
-            await File.WriteAllTextAsync(target, Text);
-            // Set only after the write completes, so a throwing write shows no notice.
+            try {
+                await File.WriteAllTextAsync(target, Text);
+            }
+            catch (Exception exception) when (exception is IOException or UnauthorizedAccessException) {
+                AppLog.Warning(exception, "Cannot save problem report");
+                await shell.ShowError(string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.SaveFailed, exception.Message));
+                return;
+            }
+            // Set only after the write completes, so a failed write shows no notice.
             Notice = Strings.ReportSaved;
         }
     }
