@@ -44,7 +44,8 @@ public sealed partial class ObjectPropertiesViewModel : ObservableObject
     /// <summary>True when every selected object is an electrical panel.</summary>
     public bool HasPanels =>
         objects.Length > 0 &&
-        objects.All(id => document().Plan.Objects[id].Kind == PlanObjectKind.ElectricalPanel);
+        objects.All(id => !document().Plan.Objects.ContainsKey(id)
+            || document().Plan.Objects[id].Kind == PlanObjectKind.ElectricalPanel);
 
     public string Heading =>
         string.Format(CultureInfo.CurrentCulture, Strings.SelectedObjects, objects.Length);
