@@ -385,6 +385,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
         // Change reapplies the lambda to the stored climate, so the add or replace is based on the
         // document at edit time rather than on the captured copy.
         Change(id, design => design with { Envelope = index < 0 ? design.Envelope.Add(element) : design.Envelope.SetItem(index, element) });
+        if (Error is not null) return;
         // Reloads from the document so the rows show the saved data; selection is restored
         // afterwards because Show matches by the old selection id, which is null for a new row.
         Show(document().Plan.Rooms[id]);
@@ -398,6 +399,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
         // Removal by id leaves the order of the other rows unchanged; removing an id that is
         // already gone is a no-op edit.
         Change(id, design => design with { Envelope = [.. design.Envelope.Where(item => item.Id != element.Id)] });
+        if (Error is not null) return;
         Show(document().Plan.Rooms[id]);
         NewEnvelope();
     }
@@ -471,6 +473,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
         // copied from the stored climate instead of taken from the draft, which would otherwise
         // clear them.
         Change(id, current => draft with { Envelope = current.Envelope, FloorHeating = current.FloorHeating });
+        if (Error is not null) return;
         // The room may be gone if the edit failed or the plan changed, so Show is called only when
         // it still exists.
         if (document().Plan.Rooms.TryGetValue(id, out var room)) Show(room);
@@ -486,7 +489,7 @@ public sealed partial class RoomClimateViewModel : ObservableObject
         }, Strings.ClimateUndo)))
         {
             // A failed edit keeps the panel contents as typed and only reports the error; callers
-            // still reload afterwards.
+            // skip the reload while it is set.
             Error = Strings.OperationFailed;
             return;
         }
