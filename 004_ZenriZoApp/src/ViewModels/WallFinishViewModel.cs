@@ -235,7 +235,12 @@ public sealed partial class WallFinishViewModel : ObservableObject
 
         // The grid is read from the current document, not from the view model, so the room's
         // latest wall tile settings are copied onto the section.
-        var grid = document().Plan.Rooms[id].Finish.WallTiles;
+        if (!document().Plan.Rooms.TryGetValue(id, out var room))
+        {
+            return;
+        }
+
+        var grid = room.Finish.WallTiles;
         if (grid is null)
         {
             Error = Strings.WallTileSectionHint;
