@@ -23,8 +23,8 @@ using CanvasControl = ForgeCanvas.Controls.Canvas;
 
 namespace ZenriZo.Tests.Engineering;
 
-/// <summary>The electrical design jobs (J64–J69) and the climate, heating, pipework and hydraulics jobs
-/// (J62, J63, J70–J72), driven through the main window as the program opens it behind the licence check.</summary>
+/// <summary>The electrical design jobs and the climate, heating, pipework and hydraulics jobs,
+/// driven through the main window as the program opens it behind the licence check.</summary>
 public sealed class EngineeringTests
 {
     private static AppWindow Open(SheetKind sheet) => TestWindow.Open(sheet);
@@ -102,7 +102,7 @@ public sealed class EngineeringTests
     private static string Format(string format, params object[] values) => string.Format(CultureInfo.CurrentCulture, format, values);
 
     [AvaloniaFact]
-    public void J64_ACircuitGetsADrawnRouteAndItsCableIsCounted()
+    public void ACircuitGetsADrawnRouteAndItsCableIsCounted()
     {
         var window = Open(SheetKind.Electrics);
         var electrical = window.ViewModel.Electrical;
@@ -139,7 +139,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J64_ASwitchIsLinkedToTheLightsSelectedWithItOnTheElectricsSheet()
+    public void ASwitchIsLinkedToTheLightsSelectedWithItOnTheElectricsSheet()
     {
         var window = Open(SheetKind.Electrics);
         var catalog = FixtureCatalog.BuiltIn();
@@ -155,7 +155,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J65_CableSizingStoresTheDesignAndComputesTheFaultCurrent()
+    public void CableSizingStoresTheDesignAndComputesTheFaultCurrent()
     {
         var window = Open(SheetKind.Electrics);
         var circuit = Circuit(window);
@@ -177,7 +177,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J66_TheInstallationOfARouteIsStoredAndAnUnreadableCoverIsRefused()
+    public void TheInstallationOfARouteIsStoredAndAnUnreadableCoverIsRefused()
     {
         var window = Open(SheetKind.Electrics);
         Circuit(window);
@@ -198,7 +198,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J67_TheSafetyDeclarationOfACircuitIsStored()
+    public void TheSafetyDeclarationOfACircuitIsStored()
     {
         var window = Open(SheetKind.Electrics);
         var circuit = Circuit(window);
@@ -216,7 +216,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public async Task J68_ALowVoltageLineGetsARouteAndIsSavedWithTheProject()
+    public async Task ALowVoltageLineGetsARouteAndIsSavedWithTheProject()
     {
         var window = Open(SheetKind.Electrics);
         var lines = window.ViewModel.LowVoltage;
@@ -247,7 +247,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J69_TheLightingDesignOfARoomCountsTheLightsItNeeds()
+    public void TheLightingDesignOfARoomCountsTheLightsItNeeds()
     {
         var window = Open(SheetKind.Rooms);
         var (room, area) = Room(window);
@@ -272,7 +272,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J62_TheRoomClimateAddsTheEnvelopeAndTheAirToTheHeatLoss()
+    public void TheRoomClimateAddsTheEnvelopeAndTheAirToTheHeatLoss()
     {
         var window = Open(SheetKind.Rooms);
         var (room, area) = Room(window);
@@ -298,7 +298,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J63_AFloorHeatingZoneIsDrawnInTheRoomAndItsCircuitShowsInHydraulics()
+    public void AFloorHeatingZoneIsDrawnInTheRoomAndItsCircuitShowsInHydraulics()
     {
         var window = Open(SheetKind.Rooms);
         var (room, _) = Room(window);
@@ -316,7 +316,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J70_AServiceRouteIsDrawnWithItsHeightsSpreadAlongIt()
+    public void AServiceRouteIsDrawnWithItsHeightsSpreadAlongIt()
     {
         var window = Open(SheetKind.Plumbing);
         var services = window.ViewModel.Services;
@@ -338,7 +338,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J71_TheOutletHeightOfASewerIsItsAxisLessHalfThePipe()
+    public void TheOutletHeightOfASewerIsItsAxisLessHalfThePipe()
     {
         var window = Open(SheetKind.Plumbing);
         var services = window.ViewModel.Services;
@@ -357,7 +357,7 @@ public sealed class EngineeringTests
     }
 
     [AvaloniaFact]
-    public void J72_HydraulicsFollowsTheSelectedRouteAndSuggestsTheSmallestPipeWithinTheVelocity()
+    public void HydraulicsFollowsTheSelectedRouteAndSuggestsTheSmallestPipeWithinTheVelocity()
     {
         var window = Open(SheetKind.Plumbing);
         var services = window.ViewModel.Services;

@@ -15,7 +15,7 @@ using CanvasControl = ForgeCanvas.Controls.Canvas;
 
 namespace ZenriZo.Tests.Estimate;
 
-/// <summary>The project checks, their settings, the room schedule and the wall quantities (J73–J76).</summary>
+/// <summary>The project checks, their settings, the room schedule and the wall quantities.</summary>
 public sealed class ChecksAndQuantitiesTests
 {
     private static readonly CultureInfo Culture = CultureInfo.CurrentCulture;

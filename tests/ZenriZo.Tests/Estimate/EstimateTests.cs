@@ -18,7 +18,7 @@ using AppWindow = ZenriZo.App.MainWindow;
 
 namespace ZenriZo.Tests.Estimate;
 
-/// <summary>The estimate sheet: works and materials, the catalogue update, the price list and profile cutting (J77–J80).</summary>
+/// <summary>The estimate sheet: works and materials, the catalogue update, the price list and profile cutting.</summary>
 public sealed class EstimateTests
 {
     private static readonly CultureInfo Culture = CultureInfo.CurrentCulture;

@@ -13,7 +13,7 @@ using ZenriZo.Domain.Units;
 
 namespace ZenriZo.Tests.Finishes;
 
-/// <summary>Wall finishes, floor and ceiling zones and the covering layout of the selected room (J48–J51).</summary>
+/// <summary>Wall finishes, floor and ceiling zones and the covering layout of the selected room.</summary>
 public sealed class RoomFinishesTests
 {
     private static string Quantity(string finish, decimal squareMetres) =>

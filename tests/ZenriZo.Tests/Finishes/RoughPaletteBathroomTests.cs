@@ -17,7 +17,7 @@ using ZenriZo.Tests.Platform;
 
 namespace ZenriZo.Tests.Finishes;
 
-/// <summary>Rough works, the colour palette and the bathroom zones of the selected room (J52–J54).</summary>
+/// <summary>Rough works, the colour palette and the bathroom zones of the selected room.</summary>
 public sealed class RoughPaletteBathroomTests
 {
     [AvaloniaFact]

@@ -20,7 +20,7 @@ using ZenriZo.Domain.Units;
 
 namespace ZenriZo.Tests.Plan;
 
-/// <summary>Drawing and editing the plan on the canvas (J32–J41), through the tool panel and the canvas.</summary>
+/// <summary>Drawing and editing the plan on the canvas, through the tool panel and the canvas.</summary>
 public sealed class DrawingTests
 {
     private static readonly Point[] Flat = [new(0, 0), new(4000, 0), new(4000, 3000), new(0, 3000)];

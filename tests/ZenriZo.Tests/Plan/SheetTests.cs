@@ -17,7 +17,7 @@ using ZenriZo.Domain.Units;
 
 namespace ZenriZo.Tests.Plan;
 
-/// <summary>Sheets, floors, variants and the view (J24–J31), driven through the main window.</summary>
+/// <summary>Sheets, floors, variants and the view, driven through the main window.</summary>
 public sealed class SheetTests
 {
     private static readonly Point[] Flat = [new(0, 0), new(4000, 0), new(4000, 3000), new(0, 3000)];
