@@ -17,7 +17,7 @@ public static class AlbumFonts {
   public static SKTypeface NarrowBold => NarrowBoldFace.Value;
 
   /// <summary>Všechny dodané řezy s názvem rodiny a příznakem tučnosti.</summary>
-  public static IEnumerable<(string Family, SKTypeface Typeface, bool Outline)> All() {
+  public static IEnumerable<(string Family, SKTypeface Typeface, bool Bold)> All() {
     yield return (Family, Regular, false);
     yield return (Family, Bold, true);
     yield return (NarrowFamily, Narrow, false);

@@ -59,7 +59,7 @@ public static class AlbumTable {
     var limit = Math.Max(1, (int)Math.Floor((available - 2 * Padding - inset) / LineStep));
     // Heading rows wrap across the full table width with a larger bold font; Total rows are
     // wrapped bold.
-    var lines = (heading ? row.Cells : row.Cells.Take(widths.Length)).Select((cell, index) => AlbumText.Wrap((string)cell, (heading ? widths.Sum() : widths[index]) - 2 * Padding, heading ? 2.6f : 2.2f, heading || row.Kind == ReportRowKind.Total, false)).ToArray();
+    var lines = (heading ? row.Cells : row.Cells.Take(widths.Length)).Select((cell, index) => AlbumText.Wrap((string)cell, (heading ? widths.Sum() : widths[index]) - 2 * Padding, heading ? 2.6f : TextHeight, heading || row.Kind == ReportRowKind.Total, false)).ToArray();
     var longest = lines.DefaultIfEmpty(Array.Empty<string>()).Max(cell => cell.Count);
     // Each part takes the same range of wrapped lines from every cell, so the columns stay lined
     // up across the split parts.

@@ -51,11 +51,11 @@ public static class CoordinateInput
                         result = new Point(x, y);
                         return true;
                     }
-                    if (basePoint is not { } baseX)
+                    if (basePoint is not { } origin)
                     {
                         return false;
                     }
-                    result = baseX + new Vector(x, y);
+                    result = origin + new Vector(x, y);
                     return true;
                 }
                 // A lone number is a signed distance toward the cursor. "@5" is rejected.

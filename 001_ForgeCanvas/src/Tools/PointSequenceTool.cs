@@ -115,9 +115,9 @@ namespace ForgeCanvas.Tools {
         public void TypedInputCommitted(string text) {
 
             // The last placed point, if any, serves as the base for relative input.
-            var base_ = points.Count > 0 ? (Point?)points[^1] : null;
+            var basePoint = points.Count > 0 ? (Point?)points[^1] : null;
 
-            if (CoordinateInput.TryParse(text, base_, cursor.Point, out var typedPoint)) {
+            if (CoordinateInput.TryParse(text, basePoint, cursor.Point, out var typedPoint)) {
                 AddPoint(typedPoint);
                 return;
             }
@@ -126,7 +126,7 @@ namespace ForgeCanvas.Tools {
                 // With no base point, input that only a base could resolve gets the base point
                 // message; anything else is reported as unreadable. In both cases the current step
                 // prompt is appended.
-                bool needsBase = base_ is null && CoordinateInput.NeedsBasePoint(text);
+                bool needsBase = basePoint is null && CoordinateInput.NeedsBasePoint(text);
                 Host.Prompt = (needsBase ? MissingBasePointMessage : InvalidInputMessage(text))
                             + " " + PromptFor(points.Count);
             }

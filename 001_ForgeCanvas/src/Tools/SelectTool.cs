@@ -307,7 +307,7 @@ public sealed class SelectTool : ICanvasTool
 
     private void DrawSelectionWindow(SKCanvas canvas)
     {
-        var remote = currentScreen.X < pressScreen.X;
+        var crossing = currentScreen.X < pressScreen.X;
         var rect = SKRect.Create(
             (float)Math.Min(pressScreen.X, currentScreen.X),
             (float)Math.Min(pressScreen.Y, currentScreen.Y),
@@ -315,9 +315,9 @@ public sealed class SelectTool : ICanvasTool
             (float)Math.Abs(currentScreen.Y - pressScreen.Y));
         // A crossing window is drawn green and dashed so it can be told apart from an enclosing
         // window.
-        var color = remote ? new SKColor(46, 158, 68) : OverlayPainter.Accent;
+        var color = crossing ? new SKColor(46, 158, 68) : OverlayPainter.Accent;
         using var fill = new SKPaint { Color = color.WithAlpha(34) };
-        using var effect = remote ? SKPathEffect.CreateDash([5, 3], 0) : null;
+        using var effect = crossing ? SKPathEffect.CreateDash([5, 3], 0) : null;
         using var stroke = new SKPaint { Color = color, Style = SKPaintStyle.Stroke, StrokeWidth = 1, PathEffect = effect };
         canvas.DrawRect(rect, fill);
         canvas.DrawRect(rect, stroke);

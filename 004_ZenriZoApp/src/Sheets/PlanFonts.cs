@@ -15,7 +15,7 @@ public static class PlanFonts
     private static readonly Lazy<bool> Registration = new(() =>
     {
         foreach (var family in AlbumFonts.All())
-            CanvasFonts.Register(family.Family, family.Typeface, family.Outline);
+            CanvasFonts.Register(family.Family, family.Typeface, family.Bold);
         // The default family is set after the loop, so that face is already registered when it is
         // made the default.
         CanvasFonts.DefaultFamily = "PT Sans Narrow";
