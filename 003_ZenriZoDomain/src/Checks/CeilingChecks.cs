@@ -35,9 +35,8 @@ public static class CeilingChecks
         var detected = RoomDetection.Detect(plan.Walls, PlanView.ToBe);
 
         // the same condition as the takeoff
-        foreach (var withZones in plan.Rooms.Values.Where(r => !r.Finish.CeilingZones.IsEmpty))
+        foreach (var room in plan.Rooms.Values.Where(r => !r.Finish.CeilingZones.IsEmpty))
         {
-            var room = withZones;
             var outline = RoomDetection.OutlineOf(room, detected);
             if (outline == null) continue; // the orphan check has the finding already
 

@@ -42,8 +42,8 @@ public static class ElectricalChecks
             // The problem is anchored at the first consumer that still exists as a fixture. If
             // none exists, the default id is used and the point falls back to the origin.
             var element = line.Circuit.Consumers.FirstOrDefault(plan.Fixtures.ContainsKey);
-            var point = plan.Fixtures.TryGetValue(element, out var position)
-                ? position.Position.ToVec2() : new Vec2(0, 0);
+            var point = plan.Fixtures.TryGetValue(element, out var fixture)
+                ? fixture.Position.ToVec2() : new Vec2(0, 0);
             Problem P(ProblemKind kind, Severity severity) => new(kind, severity, element, point)
             { CircuitName = line.Circuit.Name };
             // The overload problem is built directly, so unlike the other circuit problems it

@@ -81,14 +81,14 @@ public sealed record CableCalculation(
         {
             // The divisor turns conductor resistance per kilometre into a value per metre of
             // route.
-            const decimal Accuracy = 1000m;
+            const decimal MetresPerKilometre = 1000m;
             const decimal Percent = 100m;
             var factor = circuit.Phases == 3 ? (decimal)Math.Sqrt(3) : 2m;
             decimal? dropVolts = length is decimal measured && knownLoad
                 ? factor * line.CurrentAmps
                     * (reference.CopperResistance / section * cos + reference.Reactance * sine)
                     * measured
-                    / Accuracy
+                    / MetresPerKilometre
                 : null;
             // The upstream drop is added to this cable's own drop, so the result is the drop at
             // the far end.

@@ -113,7 +113,7 @@ public sealed record Catalog(
 
         // A set of codes, so duplicate materials collapse here; the duplicates are reported
         // separately below.
-        var material = Materials.Select(material => material.Code).ToHashSet();
+        var materials = Materials.Select(material => material.Code).ToHashSet();
         problems.AddRange(Materials.GroupBy(material => material.Code).Where(group => group.Count() > 1).Select(group => $"Material code '{group.Key}' is used twice."));
         problems.AddRange(Works.GroupBy(work => work.Code).Where(group => group.Count() > 1).Select(group => $"Work code '{group.Key}' is used twice."));
         // A zero or negative package size would leave nothing to round purchases up to.
@@ -159,7 +159,7 @@ public sealed record Catalog(
             {
                 // This is checked against the set of codes, so an unknown material is reported
                 // rather than thrown by Material.
-                if (!material.Contains(use.Material))
+                if (!materials.Contains(use.Material))
                     problems.Add($"Work '{work.Code}' uses unknown material '{use.Material}'.");
                 else if (use.Cut && Material(use.Material).Bar is not > 0)
                     problems.Add($"Work '{work.Code}' cuts material '{use.Material}', which has no bar length.");

@@ -3,7 +3,7 @@ using ZenriZo.Domain.Model;
 
 namespace ZenriZo.Domain.Estimating;
 
-/// <summary>De catalogus-rij uit spec 2.4: hoe een materiaal geverpakt wordt.</summary>
+/// <summary>De catalogus-rij: hoe een materiaal geverpakt wordt.</summary>
 public sealed record CatalogMaterial(
     string Code, string Name, string Unit,
     decimal Package, string PackageName, decimal WastePercent)
@@ -14,7 +14,7 @@ public sealed record CatalogMaterial(
 
 /// <summary>Eén materiaalverbruik van een werkpost. <see cref="Cut"/>
 /// geeft aan of de hoeveelheid in de optimizer gaat — juiste lengtes bij de
-/// juiste materialen (spec 9.4).</summary>
+/// juiste materialen.</summary>
 public sealed record MaterialUse(string Material, Formula Amount, string Source)
 {
     /// <summary>
@@ -57,6 +57,6 @@ public sealed record LayerLimits(
     string Product, string Source,
     decimal? UnderTileMinimum = null);
 
-/// <summary>De bijlage 1-sjablonen (2.5).</summary>
+/// <summary>De sjablonen.</summary>
 public sealed record EstimateTemplate(
     string Code, string Name, ImmutableArray<string> Works);

@@ -131,19 +131,19 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                     var place = new WorkPlace(work.Code, room.Id);
                     // The per-room choice overrides the catalog's default for that room.
                     if (!settings.Choices.GetValueOrDefault(place, catalog.IsDoneByDefault(work, room))) continue;
-                    var roomChoices = measures;
+                    var roomMeasures = measures;
                     // A ceiling finish's work reads the area its finish covers.
                     if (catalog.FinishesOf(FinishSurface.Ceiling).Any(finish => finish.Works.Contains(work.Code)))
                     {
                         var ceilingArea = ceilings.Value.AreaForWork(catalog, work.Code);
                         // A hand-chosen work that covers nothing takes the whole surface.
-                        roomChoices = roomChoices.SetItem("CeilingArea", ceilingArea == decimal.Zero
+                        roomMeasures = roomMeasures.SetItem("CeilingArea", ceilingArea == decimal.Zero
                             && settings.Choices.GetValueOrDefault(place) ? measures["CeilingArea"] : ceilingArea);
                     }
                     // Only where this work's quantity actually reads the measure.
                     if (work.Quantity.Measures.Contains("FloorJointLength"))
                     {
-                        roomChoices = roomChoices.SetItem("FloorJointLength",
+                        roomMeasures = roomMeasures.SetItem("FloorJointLength",
                             (decimal)FloorFinishLayout.Joints(floorRegions.Value).Sum(joint => joint.Length) / 1000m);
                     }
                     if (work.Quantity.Measures.Contains("LayerArea") ||
@@ -160,10 +160,10 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                         {
                             // The reveal volume is area times the assumed layer in metres: 2 m² at
                             // a 20 mm layer adds 0.04 m³.
-                            area += roomChoices["RevealArea"];
-                            volume += roomChoices["RevealArea"] * room.Rough.AssumedPlasterLayer.In(LengthUnit.Metre);
+                            area += roomMeasures["RevealArea"];
+                            volume += roomMeasures["RevealArea"] * room.Rough.AssumedPlasterLayer.In(LengthUnit.Metre);
                         }
-                        roomChoices = roomChoices.SetItem("LayerArea", area).SetItem("LayerVolume", volume)
+                        roomMeasures = roomMeasures.SetItem("LayerArea", area).SetItem("LayerVolume", volume)
                             .SetItem("PlasterBeacons", rates.Sum(quantity => quantity.BeaconProfiles))
                             .SetItem("PlasterMeshArea", rates.Sum(quantity => quantity.MeshArea));
                         // A drawn rough zone for this work stands in for every surface measure, so
@@ -171,7 +171,7 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                         // perimeter are zeroed so they add nothing.
                         if (room.Rough.Zones.Any(zone => zone.Kind != default && zone.Code == work.Code))
                         {
-                            roomChoices = roomChoices.SetItem("WallArea", area).SetItem("FloorArea", area)
+                            roomMeasures = roomMeasures.SetItem("WallArea", area).SetItem("FloorArea", area)
                                 .SetItem("CeilingArea", area).SetItem("RevealArea", 0m)
                                 .SetItem("Perimeter", 0m);
                         }
@@ -183,18 +183,18 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                     {
                         var area = elevations.Value.Sum(elevation => elevation.AreaForWork(catalog, work.Code));
                         // A hand-chosen work that covers nothing takes the whole lining.
-                        roomChoices = roomChoices.SetItem("WallArea",
+                        roomMeasures = roomMeasures.SetItem("WallArea",
                             area == 0 && settings.Choices.GetValueOrDefault(place) ? measures["WallArea"] : area);
-                        roomChoices = roomChoices.SetItem("WallTilePurchase", roomChoices["WallArea"]);
+                        roomMeasures = roomMeasures.SetItem("WallTilePurchase", roomMeasures["WallArea"]);
                     }
                     // The floor area is that of the regions whose finish lists the work.
                     if (catalog.FinishesOf(FinishSurface.Floor).Any(finish => finish.Works.Contains(work.Code)))
                     {
                         var area = floorRegions.Value.Where(region => catalog.Finish(region.Finish)?.Works.Contains(work.Code) == true)
                             .Sum(region => region.SquareMetres);
-                        roomChoices = roomChoices.SetItem("FloorArea",
+                        roomMeasures = roomMeasures.SetItem("FloorArea",
                             area == 0 && settings.Choices.GetValueOrDefault(place) ? measures["FloorArea"] : area);
-                        roomChoices = roomChoices.SetItem("FloorCoveringPurchase", roomChoices["FloorArea"]);
+                        roomMeasures = roomMeasures.SetItem("FloorCoveringPurchase", roomMeasures["FloorArea"]);
                     }
 
                     // Coverings bought by their cut plan add the cut waste to the covered area.
@@ -204,8 +204,8 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                         // regions whose finish lists this work do.
                         var under = floorCoverings.Value.Where(purchase => catalog.Finishes.IsEmpty ||
                             catalog.Finish(purchase.Finish)?.Works.Contains(work.Code) == true).ToArray();
-                        roomChoices = roomChoices.SetItem("FloorCoveringPurchase",
-                            roomChoices["FloorArea"] +
+                        roomMeasures = roomMeasures.SetItem("FloorCoveringPurchase",
+                            roomMeasures["FloorArea"] +
                             under.Sum(purchase => purchase.Layout.PurchaseSquareMetres - purchase.CoveredArea));
                         foreach (var purchase in under)
                             if (!coverings.Contains(purchase)) coverings.Add(purchase);
@@ -213,8 +213,8 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                     if (work.Materials.Any(use => use.Amount.Measures.Contains("WallTilePurchase")) &&
                         wallCoverings.Value.Length > 0)
                     {
-                        roomChoices = roomChoices.SetItem("WallTilePurchase",
-                            roomChoices["WallArea"] + wallCoverings.Value.Sum(purchase =>
+                        roomMeasures = roomMeasures.SetItem("WallTilePurchase",
+                            roomMeasures["WallArea"] + wallCoverings.Value.Sum(purchase =>
                                 purchase.Layout.PurchaseSquareMetres - purchase.CoveredArea));
                         // These are added for every work that reads the tile purchase, without the
                         // duplicate check the floor coverings get.
@@ -223,7 +223,7 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
 
                     // Wallpaper is bought in rolls off the room's strip layout; a hand-chosen work
                     // in a room with no wallpaper finish lays it out as if the walls had one.
-                    if (work.Code == "wall-wallpaper" && roomChoices.GetValueOrDefault("WallArea") > 0)
+                    if (work.Code == "wall-wallpaper" && roomMeasures.GetValueOrDefault("WallArea") > 0)
                     {
                         var layout = wallpaperLayout.Value;
                         // The fallback layout applies only to an explicit choice and only when the
@@ -234,11 +234,11 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                                 Finish = room.Finish with { Walls = "wallpaper", LowerWalls = null,
                                     WallSections = ImmutableArray<WallFinishSection>.Empty }
                             }, outline, floor.CeilingHeight, catalog);
-                        roomChoices = roomChoices.SetItem("WallpaperRolls", (decimal)layout.Cut.BarCount);
+                        roomMeasures = roomMeasures.SetItem("WallpaperRolls", (decimal)layout.Cut.BarCount);
                         wallpaper.Add(new WallpaperPurchase(room, layout));
                     }
 
-                    Add(work, place, room, roomChoices, measured, floor);
+                    Add(work, place, room, roomMeasures, measured, floor);
                 }
                 // A room whose rough layout some work read books its rough purchase.
                 if (roughLayout.IsValueCreated)
@@ -294,32 +294,32 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
             // The quantity is rounded to two places, midpoint away from zero, before anything
             // compares against it; a manual quantity is compared to this rounded value, so 12.345
             // measured becomes 12.35 and a manual 12.35 counts as unchanged.
-            var narrow = Math.Round(work.Quantity.Evaluate(measures), 2, MidpointRounding.AwayFromZero);
-            var quantity = settings.ManualQuantities.GetValueOrDefault(place, narrow);
+            var counted = Math.Round(work.Quantity.Evaluate(measures), 2, MidpointRounding.AwayFromZero);
+            var quantity = settings.ManualQuantities.GetValueOrDefault(place, counted);
             // A zero or negative quantity, measured or manual, adds neither the work line nor any
             // material.
             if (quantity <= 0) return; // unmeasured in this project: neither the row nor its material
-            works.Add(new WorkLine(work, place, room, narrow, quantity, settings.WorkPrices.GetValueOrDefault(work.Code), settings.RegionFactor)
+            works.Add(new WorkLine(work, place, room, counted, quantity, settings.WorkPrices.GetValueOrDefault(work.Code), settings.RegionFactor)
             { IsOwn = settings.OwnWorks.Contains(place) });
             var priced = new Dictionary<string, decimal>(measures) { ["Work"] = quantity };
             // Rolls scale with the changed quantity and round up to whole rolls: 7 measured rolls
             // at 20 m² changed to 25 m² gives ceiling(8.75) = 9 rolls. A zero measured quantity
             // skips this to avoid dividing by zero.
-            if (narrow > 0 && quantity != narrow && priced.TryGetValue("WallpaperRolls", out var rolls))
-                priced["WallpaperRolls"] = Math.Ceiling(rolls * quantity / narrow);
+            if (counted > 0 && quantity != counted && priced.TryGetValue("WallpaperRolls", out var rolls))
+                priced["WallpaperRolls"] = Math.Ceiling(rolls * quantity / counted);
             // A manual quantity replaces the purchase areas outright and scales the plaster
             // figures by quantity over measured; with no measured quantity those plaster figures
             // become zero.
-            if (quantity != narrow)
+            if (quantity != counted)
             {
                 // A changed quantity stands for the coverings' purchase areas.
                 priced["FloorCoveringPurchase"] = quantity;
                 priced["WallTilePurchase"] = quantity;
                 // The plaster's layer and beacon columns scale with the changed quantity, or it
                 // strands them at the measured area.
-                priced["LayerVolume"] = narrow > 0 ? priced.GetValueOrDefault("LayerVolume") * quantity / narrow : 0m;
-                priced["PlasterBeacons"] = narrow > 0 ? priced.GetValueOrDefault("PlasterBeacons") * quantity / narrow : 0m;
-                priced["PlasterMeshArea"] = narrow > 0 ? priced.GetValueOrDefault("PlasterMeshArea") * quantity / narrow : 0m;
+                priced["LayerVolume"] = counted > 0 ? priced.GetValueOrDefault("LayerVolume") * quantity / counted : 0m;
+                priced["PlasterBeacons"] = counted > 0 ? priced.GetValueOrDefault("PlasterBeacons") * quantity / counted : 0m;
+                priced["PlasterMeshArea"] = counted > 0 ? priced.GetValueOrDefault("PlasterMeshArea") * quantity / counted : 0m;
             }
             foreach (var use in work.Materials.Where(use => !settings.DisabledNorms.Contains(new NormKey(work.Code, use.Material))))
             {
@@ -340,11 +340,11 @@ public sealed record Estimate(ImmutableArray<WorkLine> Works, ImmutableArray<Mat
                         // The plan work's quantity is re-evaluated over the remaining floors only,
                         // then scaled by the manual ratio; with no measured quantity the ratio is
                         // taken as 1.
-                        sharedMeasures["Work"] = work.Quantity.Evaluate(sharedMeasures) * (narrow > 0 ? quantity / narrow : 1);
+                        sharedMeasures["Work"] = work.Quantity.Evaluate(sharedMeasures) * (counted > 0 ? quantity / counted : 1);
                         needed[use.Material] = needed.GetValueOrDefault(use.Material) + use.Amount.Evaluate(sharedMeasures);
                     }
                 }
-                else if (use.Cut && quantity == narrow && Measures.RunsOf(work.Quantity) is { } key &&
+                else if (use.Cut && quantity == counted && Measures.RunsOf(work.Quantity) is { } key &&
                     runs.GetValueOrDefault(key) is { } spans)
                 {
                     pieces.TryGetValue(use.Material, out var list);

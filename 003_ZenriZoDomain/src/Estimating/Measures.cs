@@ -230,12 +230,12 @@ public static class Measures
         // This holds every through opening visible in the to-be view, windows included. Blind
         // openings and those not shown in the to-be plan add to neither doors, windows nor
         // reveals.
-        var doors = faces.SelectMany(entry => plan.Walls.OpeningsIn(entry.Wall.Id)
+        var openings = faces.SelectMany(entry => plan.Walls.OpeningsIn(entry.Wall.Id)
             .Where(opening => opening.Status.IsVisibleIn(PlanView.ToBe) && opening.GoesThrough)).ToArray();
         // A doorway is counted as a door here. It breaks the skirting and counts in Doors just
         // like a door leaf does.
-        var through = doors.Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.Doorway).ToArray();
-        var windows = doors.Where(opening => opening.Kind == OpeningKind.Window).ToArray();
+        var through = openings.Where(opening => opening.Kind is OpeningKind.Door or OpeningKind.Doorway).ToArray();
+        var windows = openings.Where(opening => opening.Kind == OpeningKind.Window).ToArray();
 
         // A door reveal counts in full only when the opening leads nowhere else. When a
         // neighbouring room is found on either side, each room takes half, so the shared reveal is

@@ -30,7 +30,7 @@ public sealed record WallpaperLayout(ImmutableArray<WallpaperStrip> Strips, Line
             var regions = elevation.Finishes.Where(region =>
                     catalog.Finish(region.Finish) is { } finish && finish.Works.Contains("wall-wallpaper"))
                 .ToArray();
-            var width = (double)settings.Width.ToDouble();
+            var width = settings.Width.ToDouble();
             var count = (int)Math.Ceiling(elevation.Face.Length.ToDouble() / width);
             // This caps the strip count per wall, so a tiny roll width cannot produce an unbounded
             // loop.

@@ -107,73 +107,73 @@ public sealed record BathroomLayout(Model.Room Room, DetectedRoom Outline, Geome
             }
         }
 
-        var occluded = false;
+        var missingSource = false;
         var bathingFixtures = plan.Fixtures.Values
             .Where(fixture => outline.Contains(fixture.Position.ToVec2()) && IsBathing(fixture, fixtures))
             .ToArray();
         // A room with no bathing fixture, an invalid bathing setup, or a fixture without outlets
         // marks the layout as missing source data. It still returns whatever zones could be built.
-        occluded |= bathingFixtures.Length == 0;
+        missingSource |= bathingFixtures.Length == 0;
         foreach (var fixture in bathingFixtures)
         {
             var bathing = fixture.Bathing;
             if (bathing is null || !bathing.IsValid)
             {
-                occluded = true;
+                missingSource = true;
                 continue;
             }
 
-            occluded |= bathing.Outlets.IsEmpty;
+            missingSource |= bathing.Outlets.IsEmpty;
             var basin = Footprint.Corners(fixture.Position.ToVec2(), (double)bathing.BasinWidth, (double)bathing.BasinDepth, fixture.Rotation);
             var footprint = Factory.CreatePolygon(basin.Select(point => new Coordinate(point.X, point.Y)).Concat([ new Coordinate(basin[0].X, basin[0].Y) ]).ToArray());
             var outlets = bathing.Outlets.Select(outlet => CircularBuffer(Factory.CreatePoint(new Coordinate(outlet.Position(fixture).X, outlet.Position(fixture).Y)), rules.WaterRadius)).ToArray();
             var wet = outlets.Length > 0 ? UnaryUnionOp.Union(outlets) : Factory.CreatePolygon();
             // Zones 1 and 2 rise to whichever is higher, the rule's zone height or the highest
             // outlet.
-            var three = Math.Max((double)rules.ZoneHeight, bathing.Outlets.Select(outlet => (double)outlet.Height).DefaultIfEmpty(0).Max());
+            var zoneTop = Math.Max((double)rules.ZoneHeight, bathing.Outlets.Select(outlet => (double)outlet.Height).DefaultIfEmpty(0).Max());
             // A shower without a tray has no footprint zone 0, 1 or 2. Its zones come only from
             // the water radius around each outlet, and its zone 0 is the low no-tray height.
-            var dish = bathing.Kind == BathingKind.ShowerWithoutTray;
+            var trayless = bathing.Kind == BathingKind.ShowerWithoutTray;
             // With barriers, each zone is a full box around its seed so that the reach can clip it
             // later. Without barriers, the code below builds exclusive rings instead.
             if (barriers.Items.Count > 0)
             {
-                if (!dish)
+                if (!trayless)
                 {
                     Box(0, (double)bathing.BasinBottom, (double)bathing.BasinTop, footprint, 0);
                 }
 
-                if (!dish)
+                if (!trayless)
                 {
-                    Box(1, 0, three, footprint, 0);
-                    Box(2, 0, three, footprint, rules.ZoneTwoWidth);
+                    Box(1, 0, zoneTop, footprint, 0);
+                    Box(2, 0, zoneTop, footprint, rules.ZoneTwoWidth);
                     Box(3, 0, rules.ZoneHeight, footprint, rules.ZoneTwoWidth + rules.ZoneThreeWidth);
                     Box(3, rules.ZoneHeight, rules.UpperLimit, footprint, rules.ZoneTwoWidth + rules.ZoneThreeWidth);
                 }
 
                 // Outlet circles are added on top of the footprint boxes, unless the basis is the
                 // figure footprint. A tray-less shower always uses the outlets.
-                if (dish || room.Bathroom?.Basis != BathroomGeometryBasis.FigureFootprint)
+                if (trayless || room.Bathroom?.Basis != BathroomGeometryBasis.FigureFootprint)
                 {
                     foreach (var outlet in bathing.Outlets)
                     {
                         var point = outlet.Position(fixture);
                         var mouth = Factory.CreatePoint(new Coordinate(point.X, point.Y));
-                        if (dish)
+                        if (trayless)
                         {
                             Box(0, 0, rules.NoTrayZeroHeight, mouth, rules.WaterRadius);
                         }
 
-                        Box(1, 0, three, mouth, rules.WaterRadius);
-                        if (!dish)
+                        Box(1, 0, zoneTop, mouth, rules.WaterRadius);
+                        if (!trayless)
                         {
-                            Box(2, 0, three, mouth, rules.WaterRadius + rules.ZoneTwoWidth);
+                            Box(2, 0, zoneTop, mouth, rules.WaterRadius + rules.ZoneTwoWidth);
                         }
 
                         // Zone 3 reaches the water radius plus the zone 2 width plus the zone 3
                         // width. The zone 2 width is left out for a tray-less shower, which has no
                         // zone 2.
-                        var rule = rules.WaterRadius + (dish ? 0 : rules.ZoneTwoWidth) + rules.ZoneThreeWidth;
+                        var rule = rules.WaterRadius + (trayless ? 0 : rules.ZoneTwoWidth) + rules.ZoneThreeWidth;
                         Box(3, 0, rules.ZoneHeight, mouth, rule);
                         Box(3, rules.ZoneHeight, rules.UpperLimit, mouth, rule);
                     }
@@ -181,27 +181,27 @@ public sealed record BathroomLayout(Model.Room Room, DetectedRoom Outline, Geome
             }
             else
             {
-                var floorSeed = dish ? wet : footprint;
-                var dryCover = dish ? wet : room.Bathroom?.Basis == BathroomGeometryBasis.FigureFootprint ? footprint : footprint.Union(wet);
-                Shape(0, dish ? 0 : (double)bathing.BasinBottom, dish ? rules.NoTrayZeroHeight : (double)bathing.BasinTop, floorSeed);
-                Shape(1, 0, three, dryCover);
+                var floorSeed = trayless ? wet : footprint;
+                var dryCover = trayless ? wet : room.Bathroom?.Basis == BathroomGeometryBasis.FigureFootprint ? footprint : footprint.Union(wet);
+                Shape(0, trayless ? 0 : (double)bathing.BasinBottom, trayless ? rules.NoTrayZeroHeight : (double)bathing.BasinTop, floorSeed);
+                Shape(1, 0, zoneTop, dryCover);
                 // Zone 2 is the zone 2 ring minus zone 1's cover, so the two never overlap. A
                 // tray-less shower gets an empty zone 2.
-                var two0 = dish ? Factory.CreatePolygon() : CircularBuffer(dryCover, rules.ZoneTwoWidth).Difference(dryCover);
-                if (!dish)
+                var zoneTwo = trayless ? Factory.CreatePolygon() : CircularBuffer(dryCover, rules.ZoneTwoWidth).Difference(dryCover);
+                if (!trayless)
                 {
-                    Shape(2, 0, three, two0);
+                    Shape(2, 0, zoneTop, zoneTwo);
                 }
 
-                var three0 = CircularBuffer(dish ? dryCover : dryCover.Union(two0), rules.ZoneThreeWidth);
+                var zoneThree = CircularBuffer(trayless ? dryCover : dryCover.Union(zoneTwo), rules.ZoneThreeWidth);
                 // Below the zone height, zone 3 is only the outer ring. Above it, the whole disc
                 // counts as zone 3, because zones 1 and 2 stop there.
-                Shape(3, 0, rules.ZoneHeight, three0.Difference(dryCover.Union(two0)));
-                Shape(3, rules.ZoneHeight, Math.Min(rules.UpperLimit, height.ToDouble()), three0);
+                Shape(3, 0, rules.ZoneHeight, zoneThree.Difference(dryCover.Union(zoneTwo)));
+                Shape(3, rules.ZoneHeight, Math.Min(rules.UpperLimit, height.ToDouble()), zoneThree);
             }
         }
 
-        return new BathroomLayout(room, outline, boundary, zones, occluded, height) { Barriers = barriers };
+        return new BathroomLayout(room, outline, boundary, zones, missingSource, height) { Barriers = barriers };
     }
 
     /// <summary>

@@ -125,12 +125,12 @@ public sealed record CeilingFinishLayout(IReadOnlyList<CeilingRegion> Regions, I
                 ]);
             foreach (var region in Regions)
             {
-                foreach (var lie in Lines(line.Intersection(region.Shape)))
+                foreach (var piece in Lines(line.Intersection(region.Shape)))
                 {
                     // Distances are measured from the face's start: the segment's offset along the
                     // face plus the projection onto the segment. For example, a segment starting
                     // 2000 along, with a point 500 further on, gives 2500.
-                    var distances = lie.Coordinates.Select(point => along + Vec2.Dot(new Vec2(point.X, point.Y) - start, direction)).ToArray();
+                    var distances = piece.Coordinates.Select(point => along + Vec2.Dot(new Vec2(point.X, point.Y) - start, direction)).ToArray();
                     yield return (region, distances.Min(), distances.Max());
                 }
             }

@@ -53,7 +53,7 @@ public static class ClimateCalculation
                 : null;
             // An explicit positive area always wins; otherwise the area comes from the plan, and
             // only when the needed face exists.
-            decimal? yielded = element.Area > 0 ? element.Area : element.Kind switch
+            decimal? elementArea = element.Area > 0 ? element.Area : element.Kind switch
             {
                 EnvelopeKind.Ceiling or EnvelopeKind.Floor => area,
                 EnvelopeKind.Wall when face is not null => face.Net.SquareMetres,
@@ -67,7 +67,7 @@ public static class ClimateCalculation
             };
             // Elements without usable area are skipped, but the warning later blocks the heat
             // total so a partial sum is never reported.
-            if (yielded is null || yielded <= 0m)
+            if (elementArea is null || elementArea <= 0m)
             {
                 warnings.Add("envelope-geometry");
                 continue;
@@ -88,8 +88,8 @@ public static class ClimateCalculation
                     * (face.Side == WallSide.Left ? -1 : 1), northAngle));
             // Loss in watts is area × U × ΔT × direction factor, e.g. 10 m² × 0.3 × 30 K × 1.05 =
             // 94.5 W.
-            losses.Add(new EnvelopeLoss(element, yielded.Value,
-                yielded.Value * element.Transmittance * difference * element.DirectionFactor,
+            losses.Add(new EnvelopeLoss(element, elementArea.Value,
+                elementArea.Value * element.Transmittance * difference * element.DirectionFactor,
                 orientation));
         }
 
@@ -187,10 +187,9 @@ public static class ClimateCalculation
             }
         }
 
-        var result = new ClimateResult(room, area, volume, losses, ventilationLoss, heatNeeded,
+        return new ClimateResult(room, area, volume, losses, ventilationLoss, heatNeeded,
             output, sections, heatLoad, air, HeatedFloor(plan, room, footprint, catalog),
             warnings.Distinct().ToList());
-        return result;
     }
 
     /// <summary>The rated output of one emitter section at the design temperature.</summary>

@@ -12,14 +12,14 @@ public sealed record KitchenResult(KitchenWorkTriangle Kitchen, IReadOnlyList<Wo
     public decimal Perimeter => Legs.Sum(leg => leg.Millimetres);
 }
 
-/// C1: distances and clashes are computed once, here, and consumed by the validator, the
+/// Distances and clashes are computed once, here, and consumed by the validator, the
 /// placement and the kitchen metrics. This owns the vocabulary and the directions so they
 /// cannot drift.
 public static class ErgonomicGeometry
 {
     private static readonly GeometryFactory Factory = new();
 
-    /// C2: the front is the rotation, not an axis. Once furniture turns for walking space,
+    /// The front is the rotation, not an axis. Once furniture turns for walking space,
     /// a centre or front measured on world X/Y no longer follows the object.
     public static Vec2 Front(Fixture fixture)
     {
@@ -50,7 +50,7 @@ public static class ErgonomicGeometry
         {
             SpatialMeasure.CentreDistance when second is not null => (decimal)Vec2.Distance(first.Position.ToVec2(), second.Position.ToVec2()),
             SpatialMeasure.FrontDistance when second is not null => (decimal)Vec2.Distance(Front(first), Front(second)),
-            // C1: the same polygons the validator tests.
+            // The same polygons the validator tests.
             SpatialMeasure.PlanClearance when second is not null =>
                 (decimal)FurnitureAccessGeometry.Polygon(first.Corners(catalog.Type(first.Type)))
                     .Distance(FurnitureAccessGeometry.Polygon(second.Corners(catalog.Type(second.Type)))),
@@ -61,7 +61,7 @@ public static class ErgonomicGeometry
             SpatialMeasure.Width => first.Width.Millimetres,
             SpatialMeasure.Depth => first.Depth.Millimetres,
             SpatialMeasure.Height when first.Height.IsPositive => first.Height.Millimetres,
-            // L4: a named source's draw, or nothing. Zero would read as a source nobody blamed.
+            // A named source's draw, or nothing. Zero would read as a source nobody blamed.
             SpatialMeasure.Power when first.PowerWatts > 0 => first.PowerWatts,
             _ => null
         };
@@ -85,7 +85,7 @@ public static class ErgonomicGeometry
         // Only wall parts within the floor-to-clear-height band can block a leg.
         var walls = FurnitureAccessGeometry.Walls(plan, building, 0m, kitchen.ClearHeight).ToArray();
 
-        // L2: a work centre and whatever it is attached to, followed up the chain, belong to
+        // A work centre and whatever it is attached to, followed up the chain, belong to
         // the triangle and are never obstacles on its legs.
         var owners = centres.Select(centre => centre.Fixture.Id).ToHashSet();
 
@@ -107,7 +107,7 @@ public static class ErgonomicGeometry
             .Where(fixture => !owners.Contains(fixture.Id) && FurnitureAccessGeometry.OverlapHeight(0m, kitchen.ClearHeight, fixture))
             .Select(fixture => FurnitureAccessGeometry.Polygon(fixture.Corners(catalog.Type(fixture.Type)))).ToList();
 
-        // L1: plan objects obstruct a leg too. Beams and electrical panels are left out.
+        // Plan objects obstruct a leg too. Beams and electrical panels are left out.
         obstacles.AddRange(plan.Objects.Values
             .Where(item => item.Status.IsVisibleIn(PlanView.ToBe)
                 && item.Kind != PlanObjectKind.Beam && item.Kind != PlanObjectKind.ElectricalPanel)
@@ -129,7 +129,7 @@ public static class ErgonomicGeometry
             return new KitchenLeg(centre, next, metres, blocked, wall);
         }).ToArray();
 
-        // C5: a passage whose axis crosses the area between the three fronts runs through
+        // A passage whose axis crosses the area between the three fronts runs through
         // the triangle.
         var area = FurnitureAccessGeometry.Polygon(centres.Select(centre => centre.Front).ToArray());
 
@@ -154,7 +154,7 @@ public sealed record FloorFinishRegion(FloorFinishZone? Zone, string Finish, Net
 
 public static class FloorFinishLayout
 {
-    /// The finish at a point (M5): the last zone that covers it, else the room's floor
+    /// The finish at a point: the last zone that covers it, else the room's floor
     /// finish from the catalog.
     public static string? At(Room room, Vec2 point, Estimating.Catalog catalog)
     {
@@ -168,8 +168,8 @@ public static class FloorFinishLayout
             ?? catalog.FinishOf(room, FinishSurface.Floor)?.Code;
     }
 
-    /// Where two different finishes meet, one joint per pair of regions that share a boundary
-    /// (doc 14 §8.3). Derives from the regions; stored nowhere, per A3.
+    /// Where two different finishes meet, one joint per pair of regions that share a boundary.
+    /// Derives from the regions; stored nowhere.
     public static IReadOnlyList<NetTopologySuite.Geometries.Geometry> Joints(IReadOnlyList<FloorFinishRegion> regions)
     {
         var joints = new List<NetTopologySuite.Geometries.Geometry>();
@@ -198,7 +198,7 @@ public static class FloorFinishLayout
         return joints;
     }
 
-    /// The room's floor split by its zones in order (doc 14 §8.3): the room's own material and
+    /// The room's floor split by its zones in order: the room's own material and
     /// layout everywhere no zone has claimed yet, each zone's own over what it draws. Later
     /// zones win where they overlap, the order the document already draws them in.
     public static IReadOnlyList<FloorFinishRegion> OfRoom(Room room, DetectedRoom outline, Estimating.Catalog catalog)

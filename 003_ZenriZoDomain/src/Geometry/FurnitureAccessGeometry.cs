@@ -117,8 +117,8 @@ public static class FurnitureAccessGeometry
                 {
                     continue;
                 }
-                var anchor = path.TangentAt(path.Length / 2);
-                var normal = anchor.LeftNormal();
+                var tangent = path.TangentAt(path.Length / 2);
+                var normal = tangent.LeftNormal();
                 // Twice the thickness plus a millimetre on each side, so the cut clears both faces
                 // whatever the path's offset within the wall.
                 double thickness = plan.Walls.Walls[wall.Wall].Thickness.ToDouble() * 2 + 1;

@@ -21,10 +21,10 @@ public static class OutletHeight
         if (innerDiameterMillimetres is not (>= 1 and <= 3000))
             throw new ArgumentOutOfRangeException(nameof(innerDiameterMillimetres));
         // For example, an axis of 500 mm with a 110 mm pipe gives 445 mm.
-        var crown = axisMillimetres - innerDiameterMillimetres.Value / 2;
+        var invert = axisMillimetres - innerDiameterMillimetres.Value / 2;
         // Subtracting the half diameter can push a height that was in range below −100 m, so the
         // result is checked again.
-        if (crown < -100000) throw new ArgumentOutOfRangeException(nameof(axisMillimetres));
-        return crown;
+        if (invert < -100000) throw new ArgumentOutOfRangeException(nameof(axisMillimetres));
+        return invert;
     }
 }

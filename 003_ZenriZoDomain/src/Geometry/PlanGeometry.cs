@@ -38,7 +38,7 @@ public sealed class WallPath
         double length = chord.Length;
         // A bulge under StraightBulge in magnitude, or a degenerate chord, gives a straight path;
         // the dummy center and zero sweep keep IsArc false.
-        if (Math.Abs(bulge) < StraightBulge || length < 1e-9)
+        if (Math.Abs(bulge) < StraightBulge || length < Vec2.Epsilon)
         {
             return new WallPath(start, end, start, 0, 0, 0);
         }
@@ -105,11 +105,11 @@ public sealed class WallPath
         {
             return [from, to];
         }
-        // Despite its name, this is the arc length whose chord sags by ArcTolerance; Max(-1, …)
+        // This is the arc length whose chord sags by ArcTolerance; Max(-1, …)
         // keeps Acos defined when radius is below half the tolerance.
-        double chordDeviation = 2 * this.radius * Math.Acos(Math.Max(-1, 1 - ArcTolerance / this.radius));
+        double arcStep = 2 * this.radius * Math.Acos(Math.Max(-1, 1 - ArcTolerance / this.radius));
         // At least one segment, so the list always holds both ends.
-        int count = Math.Max(1, (int)Math.Ceiling((to - from) / chordDeviation));
+        int count = Math.Max(1, (int)Math.Ceiling((to - from) / arcStep));
         var stations = new List<double>();
         stations.AddRange(Enumerable.Range(0, count + 1).Select(i => from + (to - from) * i / count));
         return stations.AsReadOnly();

@@ -76,7 +76,7 @@ public sealed record RoughLayout(
         var profile = FloorLevelProfile.Of(plan, outline, room.Rough.AssumedBaseLevel);
         // Without a "plaster-beacon" material, or with a zero bar length, beaconLength is 0 and no
         // beacon profiles are counted.
-        var beaconLength = (decimal)(catalog.Materials.FirstOrDefault(material => material.Code == "plaster-beacon")?.Bar ?? 0);
+        var beaconLength = catalog.Materials.FirstOrDefault(material => material.Code == "plaster-beacon")?.Bar ?? 0;
         var quantities = new List<RoughQuantity>();
         // Default wall plaster over every elevation applies only when the user drew no wall
         // plaster zone at all; one drawn zone disables the defaults for all walls.

@@ -94,14 +94,14 @@ public sealed record SurfaceLayout(
         {
             var pitchLength = length + gap;
             var pitchWidth = width + gap;
-            var local2Points = new[] { new Vec2(envelope.MinX - origin.X, envelope.MinY - origin.Y), new Vec2(envelope.MaxX - origin.X, envelope.MinY - origin.Y), new Vec2(envelope.MaxX - origin.X, envelope.MaxY - origin.Y), new Vec2(envelope.MinX - origin.X, envelope.MaxY - origin.Y) };
+            var corners = new[] { new Vec2(envelope.MinX - origin.X, envelope.MinY - origin.Y), new Vec2(envelope.MaxX - origin.X, envelope.MinY - origin.Y), new Vec2(envelope.MaxX - origin.X, envelope.MaxY - origin.Y), new Vec2(envelope.MinX - origin.X, envelope.MaxY - origin.Y) };
             // Herringbone cells run on diagonal axes: u follows x+y and v follows y-x, each
             // spanning two pitches, so the envelope corners are projected onto both; two extra
             // cells each side cover the pattern's overhang.
-            var uMin = (int)Math.Floor(local2Points.Select(point => (point.X + point.Y) / (2 * pitchLength)).Min()) - 2;
-            var uMax = (int)Math.Ceiling(local2Points.Select(point => (point.X + point.Y) / (2 * pitchLength)).Max()) + 2;
-            var vMin = (int)Math.Floor(local2Points.Select(point => (point.Y - point.X) / (2 * pitchWidth)).Min()) - 2;
-            var vMax = (int)Math.Ceiling(local2Points.Select(point => (point.Y - point.X) / (2 * pitchWidth)).Max()) + 2;
+            var uMin = (int)Math.Floor(corners.Select(point => (point.X + point.Y) / (2 * pitchLength)).Min()) - 2;
+            var uMax = (int)Math.Ceiling(corners.Select(point => (point.X + point.Y) / (2 * pitchLength)).Max()) + 2;
+            var vMin = (int)Math.Floor(corners.Select(point => (point.Y - point.X) / (2 * pitchWidth)).Min()) - 2;
+            var vMax = (int)Math.Ceiling(corners.Select(point => (point.Y - point.X) / (2 * pitchWidth)).Max()) + 2;
             // Two pieces per cell, one flat and one turned.
             Guard((long)(uMax - uMin + 1) * (vMax - vMin + 1) * 2);
             for (var u = uMin; u <= uMax; u++)
@@ -138,11 +138,11 @@ public sealed record SurfaceLayout(
         var reusableWaste = pieces.Where(piece => piece.Reusable).ToArray();
         // Reusable offcuts are packed like bars of one full piece length, so purchases become the
         // bars needed plus every non-reusable piece.
-        var oddJobCut = settings.ReuseOffcuts && reusableWaste.Length > 0
+        var reuseCut = settings.ReuseOffcuts && reusableWaste.Length > 0
             ? LinearCutting.Cut(reusableWaste.Select(piece => new LinearPiece(room, piece.CutLength)), settings.Length.Millimetres)
             : null;
-        var purchased = oddJobCut is null ? pieces.Count : oddJobCut.BarCount + pieces.Count(piece => !piece.Reusable);
-        return new SurfaceLayout(settings, [.. pieces], purchased, oddJobCut);
+        var purchased = reuseCut is null ? pieces.Count : reuseCut.BarCount + pieces.Count(piece => !piece.Reusable);
+        return new SurfaceLayout(settings, [.. pieces], purchased, reuseCut);
     }
 
     /// <summary>Tries sixteen grid phases and keeps the one with the fewest narrow cuts, then the widest narrowest cut, then the fewest purchased pieces.</summary>

@@ -58,10 +58,10 @@ public readonly record struct Vec2(double X, double Y)
         var u = Cross(b1 - a1, da) / denominator;
         // Margin is a distance and is converted into each segment's parameter range; a zero-length
         // segment gives an infinite margin and no crossing.
-        var tuMargin = margin / da.Length;
-        var vuMargin = margin / db.Length;
+        var tMargin = margin / da.Length;
+        var uMargin = margin / db.Length;
         // Crossings within margin of any endpoint are rejected, including touching ends.
-        if (t <= tuMargin || t >= 1 - tuMargin || u <= vuMargin || u >= 1 - vuMargin) return false;
+        if (t <= tMargin || t >= 1 - tMargin || u <= uMargin || u >= 1 - uMargin) return false;
         crossing = a1 + da * t;
         alongFirst = t;
         return true;

@@ -11,10 +11,10 @@ public sealed record WallFace(WallId Wall, WallSide Side, Vec2 Start, Vec2 End, 
 
     public Vec2 PointAt(double distance, double leftOffset = 0)
     {
-        var sum = Segments().ToArray();
+        var segments = Segments().ToArray();
         // Picks the first segment whose end reaches the distance; past the end it falls back to
         // the last segment. Throws if there are no segments, which needs a trace of one point.
-        var (a,b,start,end) = sum.FirstOrDefault(s => s.DistanceEnd>=distance, sum[^1]);
+        var (a,b,start,end) = segments.FirstOrDefault(s => s.DistanceEnd>=distance, segments[^1]);
         var n=(b-a).Normalized();
         // Clamping keeps the point on the chosen segment, so distances outside the face snap to an
         // end. A positive offset moves to the left of the travel direction.

@@ -51,16 +51,16 @@ public sealed record Underlay(
 
         // This is a correction factor, not an absolute scale. For example, a 100-unit segment that
         // is really 2000 mm gives 20.
-        decimal mm = realDistance.Millimetres / pixels.Millimetres;
+        decimal factor = realDistance.Millimetres / pixels.Millimetres;
 
         // the origin's new position, scaled about the first point
         Vec2 o = first.ToVec2();
         // Scaling about the first point keeps that point where it was. With a factor of 2, an
         // origin 10 away from it ends up 20 away.
-        Vec2 newOrigin = o + (Origin.ToVec2() - o) * (double)mm;
+        Vec2 newOrigin = o + (Origin.ToVec2() - o) * (double)factor;
 
         // The scale multiplies, so repeated calibrations compound. The pixel size, opacity and
         // visibility carry over unchanged.
-        return this with { Origin = PlanPoint.FromComputed(newOrigin), MillimetresPerPixel = MillimetresPerPixel * mm };
+        return this with { Origin = PlanPoint.FromComputed(newOrigin), MillimetresPerPixel = MillimetresPerPixel * factor };
     }
 }

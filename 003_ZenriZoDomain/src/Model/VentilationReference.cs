@@ -31,13 +31,13 @@ public sealed record VentilationReference
     /// <summary>Fresh air required as full changes of a room's air every hour.</summary>
     public decimal AirChanges { get; init; }
 
-    /// <summary>Fresh air required per occupant, in litres per second.</summary>
+    /// <summary>Fresh air required per occupant, in cubic metres per hour.</summary>
     public decimal PerPerson { get; init; }
 
-    /// <summary>Fresh air required per square metre of the room's whole floor, in litres per second.</summary>
+    /// <summary>Fresh air required per square metre of the room's whole floor, in cubic metres per hour.</summary>
     public decimal PerSquareMetre { get; init; }
 
-    /// <summary>A flat per-room minimum, in litres per second.</summary>
+    /// <summary>A flat per-room minimum, in cubic metres per hour.</summary>
     public decimal Minimum { get; init; }
 
     /// <summary>Dwelling-unit changes per hour, met at the dwelling's whole air volume.</summary>

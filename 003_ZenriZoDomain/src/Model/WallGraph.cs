@@ -240,12 +240,12 @@ public sealed record WallGraph(
         var position = point.ToVec2();
         foreach (var wall in Walls.Values.Where(wall => !wall.IsArc && ignore?.Invoke(wall) != true))
         {
-            var value = PositionOf(wall.Start).ToVec2();
+            var start = PositionOf(wall.Start).ToVec2();
             var end = PositionOf(wall.End).ToVec2();
-            var parameter = Vec2.ProjectionParameter(position, value, end);
+            var parameter = Vec2.ProjectionParameter(position, start, end);
             // The parameter test excludes the endpoints, so a point near a wall's end matches the
             // node there through FindNode rather than this wall.
-            if (parameter > 0 && parameter < 1 && Vec2.DistanceToSegment(position, value, end) <= tolerance.ToDouble())
+            if (parameter > 0 && parameter < 1 && Vec2.DistanceToSegment(position, start, end) <= tolerance.ToDouble())
             {
                 return wall.Id;
             }

@@ -54,7 +54,7 @@ public sealed record Wall(
     public bool IsLoadBearing { get; init; }
 
     /// <summary>True when this wall is curved rather than straight.</summary>
-    public bool IsArc => Math.Abs(Bulge.ToDouble()) >= 0.5;
+    public bool IsArc => Math.Abs(Bulge.ToDouble()) >= Geometry.WallPath.StraightBulge;
 }
 
 /// <summary>The measurable data of a wall, without its identity or connections.</summary>

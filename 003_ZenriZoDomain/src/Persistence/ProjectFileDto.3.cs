@@ -20,7 +20,7 @@ internal sealed record WallFinishDto(
 	List<CeilingZoneDto>? CeilingZones = null);
 
 /// <summary>
-/// A ceiling covering area (decision 2025-09-09), inverse to
+/// A ceiling covering area, inverse to
 /// <see cref="FloorZoneDto"/> — exactly as the model half is
 /// inverse to <c>FloorZone</c>. The covering inset and the
 /// plan height are not persisted: they live once, on the room.

@@ -140,7 +140,7 @@ internal static class ProjectMapping
     /// </summary>
     public static Project FromDto(ProjectDto dto)
     {
-        var project = new Project(
+        return new Project(
             dto.Name,
             new ProjectSettings(
                 dto.Settings.DisplayUnit,
@@ -212,7 +212,6 @@ internal static class ProjectMapping
                 (dto.ColorSwatches ?? []).ToImmutableArray()),
             Revisions = ControlMapping.Revisions(dto.Revisions),
         };
-        return project;
     }
 
     /// <summary>

@@ -5,7 +5,7 @@ namespace ZenriZo.Domain.Persistence;
 
 /// <summary>
 /// The common covering basis: remembered parameters for the floor and wall surfaces,
-/// but never as a live binding (decisions pack, Q1).
+/// but never as a live binding.
 /// </summary>
 internal static class TilingMapping
 {
