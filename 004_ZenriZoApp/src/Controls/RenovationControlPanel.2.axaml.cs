@@ -38,7 +38,7 @@ public partial class RenovationControlPanel : UserControl
 	/// <summary>
 	/// Text takes a fixed 240-pixel column; the bar gets the rest.
 	/// </summary>
-	private static Control BuildSliderRowTemplate()
+	private static Control BuildGanttRowTemplate()
 	{
 		var grid = new Grid
 		{
@@ -66,35 +66,35 @@ public partial class RenovationControlPanel : UserControl
 
 		// Left alignment keeps the bar at its bound widths instead of stretching across the
 		// column.
-		var sliderPanel = new StackPanel
+		var barPanel = new StackPanel
 		{
 			Orientation = Orientation.Horizontal,
 			VerticalAlignment = VerticalAlignment.Center,
 			HorizontalAlignment = HorizontalAlignment.Left
 		};
-		Grid.SetColumn(sliderPanel, 1);
-		sliderPanel.Bind(Layoutable.MarginProperty, new Binding("Offset"));
-		grid.Children.Add(sliderPanel);
+		Grid.SetColumn(barPanel, 1);
+		barPanel.Bind(Layoutable.MarginProperty, new Binding("Offset"));
+		grid.Children.Add(barPanel);
 
-		var track = new Border
+		var workBar = new Border
 		{
 			Height = 18
 		};
-		track.Bind(Layoutable.WidthProperty, new Binding("WorkWidth"));
+		workBar.Bind(Layoutable.WidthProperty, new Binding("WorkWidth"));
 		// The brush comes from a resource observable rather than a one-off lookup, so the bar
 		// picks up a new brush when that resource changes.
-		track.Bind(Border.BackgroundProperty, track.GetResourceObservable("UiPartBorderBrush"));
-		sliderPanel.Children.Add(track);
+		workBar.Bind(Border.BackgroundProperty, workBar.GetResourceObservable("UiPartBorderBrush"));
+		barPanel.Children.Add(workBar);
 
-		// The thumb follows the track with no gap, so the track's width sets where the marker
-		// starts.
-		var thumb = new Border
+		// The pause bar follows the work bar with no gap, so the work bar's width sets where the
+		// marker starts.
+		var pauseBar = new Border
 		{
 			Height = 18
 		};
-		thumb.Bind(Layoutable.WidthProperty, new Binding("PauseWidth"));
-		thumb.Bind(Border.BackgroundProperty, thumb.GetResourceObservable("UiSoftBrush"));
-		sliderPanel.Children.Add(thumb);
+		pauseBar.Bind(Layoutable.WidthProperty, new Binding("PauseWidth"));
+		pauseBar.Bind(Border.BackgroundProperty, pauseBar.GetResourceObservable("UiSoftBrush"));
+		barPanel.Children.Add(pauseBar);
 
 		return grid;
 	}

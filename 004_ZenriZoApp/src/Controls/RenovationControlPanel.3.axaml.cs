@@ -8,13 +8,13 @@ namespace ZenriZo.App.Controls
 {
     public partial class RenovationControlPanel : UserControl
     {
-        private partial class XamlClosure_3
+        private partial class ComparisonRowTemplate
         {
             /// <summary>
             /// Builds one cost-list row; the bindings have no Source, so each resolves against the
             /// DataContext inherited from wherever the returned grid is placed.
             /// </summary>
-            public static object Build_3(IServiceProvider serviceProvider)
+            public static object Build(IServiceProvider serviceProvider)
             {
                 // Fixed pixel widths keep the five columns aligned from row to row, since each row
                 // is its own Grid and star or auto sizing would differ per row.
@@ -41,19 +41,19 @@ namespace ZenriZo.App.Controls
                 countText.Bind(TextBlock.TextProperty, new Binding("Fixtures") { StringFormat = "{0} шт" });
                 grid.Children.Add(countText);
 
-                var rateText = new TextBlock();
-                Grid.SetColumn(rateText, 3);
+                var costText = new TextBlock();
+                Grid.SetColumn(costText, 3);
                 // N2 always shows two decimals with culture group separators, e.g. 1500 shows
                 // "1,500.00 ₽" in an invariant culture.
-                rateText.Bind(TextBlock.TextProperty, new Binding("Cost") { StringFormat = "{0:N2} ₽" });
-                grid.Children.Add(rateText);
+                costText.Bind(TextBlock.TextProperty, new Binding("Cost") { StringFormat = "{0:N2} ₽" });
+                grid.Children.Add(costText);
 
-                var totalText = new TextBlock();
-                Grid.SetColumn(totalText, 4);
-                // No StringFormat, so the total shows the source value's own string form, unlike
-                // the rate column.
-                totalText.Bind(TextBlock.TextProperty, new Binding("Problems"));
-                grid.Children.Add(totalText);
+                var problemsText = new TextBlock();
+                Grid.SetColumn(problemsText, 4);
+                // No StringFormat, so the problem count shows the source value's own string form,
+                // unlike the cost column.
+                problemsText.Bind(TextBlock.TextProperty, new Binding("Problems"));
+                grid.Children.Add(problemsText);
 
                 return grid;
             }

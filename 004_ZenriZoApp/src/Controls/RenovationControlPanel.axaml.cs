@@ -17,7 +17,7 @@ public partial class RenovationControlPanel : UserControl
     {
         // Call first so markup-defined child controls exist before use.
         InitializeComponent();
-        GanttList.ItemTemplate = new FuncDataTemplate<GanttRow>((_, _) => BuildSliderRowTemplate());
-        ComparisonList.ItemTemplate = new FuncDataTemplate<VariantComparisonRow>((_, _) => (Control)XamlClosure_3.Build_3(null!));
+        GanttList.ItemTemplate = new FuncDataTemplate<GanttRow>((_, _) => BuildGanttRowTemplate());
+        ComparisonList.ItemTemplate = new FuncDataTemplate<VariantComparisonRow>((_, _) => (Control)ComparisonRowTemplate.Build(null!));
     }
 }

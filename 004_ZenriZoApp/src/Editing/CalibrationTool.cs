@@ -7,7 +7,7 @@ using ForgeCanvas.Tools;
 namespace ZenriZo.App.Editing;
 
 /// <summary>
-/// Известная длина (гл. 2, §7): две точки на подложке, расстояние между
+/// Известная длина: две точки на подложке, расстояние между
 /// которыми пользователь уже знает.
 /// </summary>
 public sealed class CalibrationTool : PointSequenceTool

@@ -13,7 +13,7 @@ namespace ZenriZo.App.Editing;
 public sealed record DimensionPrompts(string FirstPoint, string SecondPoint, string Placement);
 
 /// <summary>
-/// Указание размера (гл. 2, §7): две точки на измеряемом, затем точка
+/// Указание размера: две точки на измеряемом, затем точка
 /// размещения линии, которая вычерчивается, пока движется указатель.
 /// </summary>
 public sealed class DimensionTool : PointSequenceTool

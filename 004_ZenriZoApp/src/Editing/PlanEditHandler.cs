@@ -80,7 +80,7 @@ public sealed class PlanEditHandler : ICanvasEditHandler
 
     /// <summary>
     /// Grip ids mean different things for each item kind. A route grip is a point index. A fixture
-    /// grip is 1 for position and anything else for rotation. A note grip is 0 for the target and
+    /// grip is 0 for position and anything else for rotation. A note grip is 0 for the target and
     /// anything else for the shelf. A wall grip is 0 for the start, 1 for the end, 3 for the bulge,
     /// and anything else moves the whole wall.
     /// </summary>
@@ -256,13 +256,13 @@ public sealed class PlanEditHandler : ICanvasEditHandler
         var target = PlanPoint.FromComputed(new(position.X, position.Y));
         switch (grip.Id)
         {
-            case 0:
+            case WallItem.StartGrip:
                 DragCorner(phase, wallItem.Wall.Start, target);
                 break;
-            case 1:
+            case WallItem.EndGrip:
                 DragCorner(phase, wallItem.Wall.End, target);
                 break;
-            case 3:
+            case WallItem.BulgeGrip:
                 var id = wallItem.Wall.Id;
                 Drag(
                     phase,
@@ -480,13 +480,13 @@ public sealed class PlanEditHandler : ICanvasEditHandler
         // A wall dimension takes only grip 2, its offset, and any other grip leaves it as it is.
         var updated = dimension switch
         {
-            FreeDimension free when grip == 0 => free with { From = point },
-            FreeDimension free when grip == 1 => free with { To = point },
+            FreeDimension free when grip == DimensionItem.FromGrip => free with { From = point },
+            FreeDimension free when grip == DimensionItem.ToGrip => free with { To = point },
             FreeDimension free => free with
             {
                 Offset = Length.FromComputed(SignedDistance(free.From.ToVec2(), free.To.ToVec2(), position))
             },
-            WallDimension wall when grip == 2 => FaceOf(plan.Walls, wall) is var face && face.HasValue
+            WallDimension wall when grip == DimensionItem.LineGrip => FaceOf(plan.Walls, wall) is var face && face.HasValue
                 ? wall with
                 {
                     Offset = Length.FromComputed(

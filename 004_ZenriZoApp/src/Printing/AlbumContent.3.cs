@@ -104,9 +104,9 @@ public static partial class AlbumContent
                         $"{equipment.SupplyVoltage:0.##} В {(equipment.DirectCurrent ? "DC" : "AC")}; {Resources.Strings.BathFixed}: {BoolCell(equipment.Fixed)}; {Resources.Strings.BathPermanent}: {BoolCell(equipment.PermanentConnection)}. {Resources.Strings.BathApproved0}: {BoolCell(equipment.ApprovedZone0)}; {Resources.Strings.BathApproved1}: {BoolCell(equipment.ApprovedZone1)}. {Resources.Strings.BathPowerOutside}: {BoolCell(equipment.PowerSourceOutside01)}; {Resources.Strings.BathBasicVerified}: {BoolCell(equipment.BasicProtectionVerified)}; {Resources.Strings.BathRazorVerified}: {BoolCell(equipment.RazorStandardVerified)}; {Resources.Strings.BathSplashPossible}: {BoolCell(equipment.DirectSplashPossible)}. {equipment.Evidence}";
                     // Only the bathroom findings about this fixture are listed. Distinct drops
                     // repeated descriptions when one check reports the same fixture more than once.
-                    var ids = problems.Where(problem => Equals(problem.Element, fixture.Id)).Select(ProblemsViewModel.Describe).Distinct();
+                    var findings = problems.Where(problem => Equals(problem.Element, fixture.Id)).Select(ProblemsViewModel.Describe).Distinct();
                     rows.Add(new ReportRow([fixture.Label ?? catalog.Type(fixture.Type)?.Name ?? fixture.Type,
-                        string.Join(", ", layout.ZonesOf(fixture, catalog)), equipment?.IngressProtection, provenance, string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
+                        string.Join(", ", layout.ZonesOf(fixture, catalog)), equipment?.IngressProtection, provenance, string.Join(Environment.NewLine, findings)], ReportRowKind.Normal));
                 }
 
                 // Routes are sorted by id before numbering, so the printed number (index + 1)
@@ -116,13 +116,13 @@ public static partial class AlbumContent
                     .OrderBy(route => route.Id.Value)
                     .Select((route, index) => (route, index)))
                 {
-                    string[] ids = [.. problems.Where(problem => Equals(problem.Element, route.route.Id)).Select(ProblemsViewModel.Describe).Distinct()];
+                    string[] findings = [.. problems.Where(problem => Equals(problem.Element, route.route.Id)).Select(ProblemsViewModel.Describe).Distinct()];
                     // A route with nothing to report is skipped when it enters none of the zones 0
                     // to 2.
-                    if (ids.Length is 0 && Enumerable.Range(0, 3).All(zone => !layout.RouteIntersects(plan, route.route, zone)))
+                    if (findings.Length is 0 && Enumerable.Range(0, 3).All(zone => !layout.RouteIntersects(plan, route.route, zone)))
                         continue;
                     rows.Add(new ReportRow([$"{Resources.Strings.AlbumCableRoutes} {route.index + 1} · {plan.Electrical.Circuits.GetValueOrDefault(route.route.Circuit)?.Name}",
-                        null, null, InstallationDescription(route.route.Installation), string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
+                        null, null, InstallationDescription(route.route.Installation), string.Join(Environment.NewLine, findings)], ReportRowKind.Normal));
                 }
 
                 // Only circuits with safety data are listed, so safety is never null inside this
@@ -137,10 +137,10 @@ public static partial class AlbumContent
                         ElectricalProtectiveMeasure.Separation => Resources.Strings.BathSeparation,
                         _ => Resources.Strings.BathAutomatic
                     };
-                    string[] ids = [.. problems.Where(problem => Equals(problem.Element, circuit.Id)).Select(ProblemsViewModel.Describe).Distinct()];
+                    string[] findings = [.. problems.Where(problem => Equals(problem.Element, circuit.Id)).Select(ProblemsViewModel.Describe).Distinct()];
                     rows.Add(new ReportRow([circuit.Name, null, null,
                         $"{measure}; {Resources.Strings.AlbumRcdMilliamps}: {circuit.RcdMilliamps:0.##}; {Resources.Strings.BathNeutralVerified}: {BoolCell(safety?.NeutralDisconnection)}; {Resources.Strings.BathEarthVerified}: {BoolCell(safety?.ProtectiveEarth)}; {Resources.Strings.BathSpecialVerified}: {BoolCell(safety?.SpecialMeasureVerified)}; {Resources.Strings.BathRcdCompatibleVerified}: {BoolCell(safety?.RcdCompatible)}. {safety?.Evidence}",
-                        string.Join(Environment.NewLine, ids)], ReportRowKind.Normal));
+                        string.Join(Environment.NewLine, findings)], ReportRowKind.Normal));
                 }
             }
         }

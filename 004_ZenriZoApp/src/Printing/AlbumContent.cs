@@ -181,7 +181,7 @@ public static partial class AlbumContent
                         // The flag passed to the panel page is false for the first block of
                         // circuits and true for every later block of the same panel. It is reset
                         // for each panel, so each panel's sequence starts over.
-                        var first = false;
+                        var continuation = false;
                         foreach (var block in blocks)
                         {
                             // The title repeats the floor name and the panel label, falling back
@@ -189,16 +189,16 @@ public static partial class AlbumContent
                             // equally named panels on different floors be told apart.
                             pages.Add(new ElectricalPanelPage(assembly, block,
                                 $"{Strings.AlbumElectricalDiagram} · {floor.Name} · "
-                                + $"{panel.Label ?? Strings.ElectricalPanel}", first));
+                                + $"{panel.Label ?? Strings.ElectricalPanel}", continuation));
                             // Set after the first page is added, so only the first block of each
                             // panel gets false.
-                            first = true;
+                            continuation = true;
                         }
                         // The layout prints eight rows per page, and the last page takes whatever
                         // is left. For example, 19 rows give pages starting at rows 0, 8 and 16,
                         // holding 8, 8 and 3 rows. A panel with zero rows gets no layout page.
-                        for (var row = 0; row < assembly.Rows; row += 8)
-                            pages.Add(new ElectricalPanelLayoutPage(assembly, row, Math.Min(8, assembly.Rows - row),
+                        for (var row = 0; row < assembly.Rows; row += ElectricalPanelLayoutPage.RowsPerPage)
+                            pages.Add(new ElectricalPanelLayoutPage(assembly, row, Math.Min(ElectricalPanelLayoutPage.RowsPerPage, assembly.Rows - row),
                                 $"{Strings.AlbumElectricalLayout} · {floor.Name} · "
                                 + $"{panel.Label ?? Strings.ElectricalPanel}"));
                     }

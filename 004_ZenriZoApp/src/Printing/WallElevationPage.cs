@@ -136,9 +136,9 @@ public sealed class WallElevationPage : IAlbumPage
             white.Color = SKColors.White;
             canvas.DrawPath(shape, white);
             canvas.DrawPath(shape, line);
-            var arc = opening.EnvelopeInternal;
-            canvas.DrawLine(Screen(new(arc.MinX, arc.MinY)), Screen(new(arc.MaxX, arc.MaxY)), line);
-            canvas.DrawLine(Screen(new(arc.MinX, arc.MaxY)), Screen(new(arc.MaxX, arc.MinY)), line);
+            var envelope = opening.EnvelopeInternal;
+            canvas.DrawLine(Screen(new(envelope.MinX, envelope.MinY)), Screen(new(envelope.MaxX, envelope.MaxY)), line);
+            canvas.DrawLine(Screen(new(envelope.MinX, envelope.MaxY)), Screen(new(envelope.MaxX, envelope.MinY)), line);
         }
 
         // Приборы у этой стены в той же развёртке, что проёмы и отделка,
@@ -150,22 +150,22 @@ public sealed class WallElevationPage : IAlbumPage
             ? path.Project(point) * width / path.Length
             : Vec2.Dot(point - elevation.Face.Start, along);
         using var dashed = new SKPaint { Color = SKColors.DimGray, IsAntialias = true, Style = SKPaintStyle.Stroke, StrokeWidth = 0.2f };
-        foreach (var cut in nearWall)
+        foreach (var fixture in nearWall)
         {
-            var type = fixtures.Type(cut.Type);
-            double across = Across(cut.Position.ToVec2());
+            var type = fixtures.Type(fixture.Type);
+            double across = Across(fixture.Position.ToVec2());
             // The footprint corners are projected too, so a fixture's drawn width follows its plan
             // extent along the wall.
-            double[] onWall = [.. cut.Corners(type).Select(Across)];
+            double[] onWall = [.. fixture.Corners(type).Select(Across)];
 
-            double lift = cut.Elevation.ToDouble();
+            double lift = fixture.Elevation.ToDouble();
             // A zero elevation on equipment is read as unset. The fixture is placed at the local
             // ceiling height, or at the sheet height when no ceiling region covers its point.
             if (type is { Discipline: FixtureDiscipline.Lighting } && lift == 0)
             {
                 // Без заданной отметки прибор поднимается к потолку
                 // помещения в своей точке.
-                var position = cut.Position.ToVec2();
+                var position = fixture.Position.ToVec2();
                 var ceilingRegion = ceiling.Regions.FirstOrDefault(region
                     => region.Shape.Covers(new GeometryFactory().CreatePoint(new Coordinate(position.X, position.Y))));
                 lift = ceilingRegion is null ? height : ceilingRegion.Height.ToDouble();
@@ -177,14 +177,14 @@ public sealed class WallElevationPage : IAlbumPage
                 // higher than the sheet.
                 if (across >= 0 && across <= width && lift <= height)
                 {
-                    var label = Screen(new(across, lift));
-                    canvas.DrawCircle(label, 1.4f, dashed);
-                    canvas.DrawText(cut.Label ?? type.Name, label.X + 2, label.Y - 1, SKTextAlign.Left, font, text);
+                    var anchor = Screen(new(across, lift));
+                    canvas.DrawCircle(anchor, 1.4f, dashed);
+                    canvas.DrawText(fixture.Label ?? type.Name, anchor.X + 2, anchor.Y - 1, SKTextAlign.Left, font, text);
                 }
             }
-            else if (cut.Height.IsPositive && onWall.Max() > 0 && onWall.Min() < width && lift < height)
+            else if (fixture.Height.IsPositive && onWall.Max() > 0 && onWall.Min() < width && lift < height)
             {
-                var lowerLeft = Screen(new(Math.Max(0, onWall.Min()), Math.Min(height, lift + cut.Height.ToDouble())));
+                var lowerLeft = Screen(new(Math.Max(0, onWall.Min()), Math.Min(height, lift + fixture.Height.ToDouble())));
                 var upperRight = Screen(new(Math.Min(width, onWall.Max()), lift));
                 // Min and max are taken on X because the mirroring of left-side faces can swap the
                 // corners' screen order.

@@ -2,8 +2,8 @@ using ZenriZo.App.ViewModels;
 
 namespace ZenriZo.App.Services;
 
-/// <summary>Everything the ViewModels need from the window they run in (item
-/// 13.3): the file dialogs and the few questions the program asks. Behind an
+/// <summary>Everything the ViewModels need from the window they run in: the
+/// file dialogs and the few questions the program asks. Behind an
 /// interface so the view models hold no reference to Avalonia — they are
 /// testable without a UI thread.</summary>
 public interface IShell
@@ -20,14 +20,14 @@ public interface IShell
     /// <summary>"The plan has unsaved changes" — answered by the user.</summary>
     Task<SaveDecision> AskSaveChanges(string documentName);
 
-    /// <summary>Whether to take the work the program kept (platform plan,
-    /// point 1): <c>true</c> restores it, <c>false</c> discards it.</summary>
+    /// <summary>Whether to take the work the program kept:
+    /// <c>true</c> restores it, <c>false</c> discards it.</summary>
     Task<bool> AskRestore(DateTime savedAt);
 
     /// <summary>Tells the user a file could not be opened or saved.</summary>
     Task ShowError(string message);
 
-    /// <summary>Asks a contour for a room (item 13.3) — by the walls' lengths,
+    /// <summary>Asks a contour for a room — by the walls' lengths,
     /// their vertices, or with the last corner's angle. <c>null</c> if the
     /// dialog was closed.</summary>
     Task<RoomRequest?> AskRoom();
@@ -39,7 +39,7 @@ public interface IShell
     /// if cancelled.</summary>
     Task<string?> AskText(string title, string question);
 
-    /// <summary>The price list to open (item 13.9); <c>null</c> if cancelled.</summary>
+    /// <summary>The price list to open; <c>null</c> if cancelled.</summary>
     Task<string?> PickPriceListToOpen();
 
     /// <summary>Where to save the price list; <c>null</c> if cancelled.</summary>
@@ -57,7 +57,7 @@ public interface IShell
     /// <summary>Where to save a workbook; <c>null</c> if cancelled.</summary>
     Task<string?> PickWorkbookToSave(string suggestedName);
 
-    /// <summary>The album of the plan's rooms (item 13.12).</summary>
+    /// <summary>The album of the plan's rooms.</summary>
     Task ShowAlbum(AlbumViewModel album);
     /// <summary>
     /// Shows the project card built by the caller. The returned task tells the caller when the
@@ -70,21 +70,21 @@ public interface IShell
     /// </summary>
     Task ShowAbout();
 
-    /// <summary>An ordinary question with a yes or no answer (point 12).</summary>
+    /// <summary>An ordinary question with a yes or no answer.</summary>
     Task<bool> AskYesNo(string title, string question);
 
-    /// <summary>The licence screen (point 12).</summary>
+    /// <summary>The licence screen.</summary>
     Task ShowLicense(LicenseViewModel license);
 
     /// <summary>Where to save the request for a licence; <c>null</c> if
     /// cancelled.</summary>
     Task<string?> PickLicenseRequestToSave();
 
-    /// <summary>The licence the seller sent, to add to this computer
-    /// (point 12); <c>null</c> if cancelled.</summary>
+    /// <summary>The licence the seller sent, to add to this computer;
+    /// <c>null</c> if cancelled.</summary>
     Task<string?> PickLicenseFileToOpen();
 
-    /// <summary>Starts the programme again — after its renewal (item 13.6).</summary>
+    /// <summary>Starts the programme again — after its renewal.</summary>
     void Restart(string executable);
 
     /// <summary>

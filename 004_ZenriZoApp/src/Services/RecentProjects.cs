@@ -3,7 +3,7 @@ using System.Text.Json;
 
 namespace ZenriZo.App.Services;
 
-/// <summary>The recently opened planning files (item 13.6).</summary>
+/// <summary>The recently opened planning files.</summary>
 public sealed record RecentProject(string Path, DateTime OpenedAt);
 
 /// <summary>A bounded file-based recent history; JSON failure cannot stop opening a plan.</summary>
@@ -48,7 +48,7 @@ public sealed class RecentProjects(string file)
         Store(entries.ToImmutableList());
     }
 
-    /// <summary>Two paths name one file when both resolve to it (item 13.6);
+    /// <summary>Two paths name one file when both resolve to it;
     /// the comparison ignores case, as Windows paths do.</summary>
     private static bool SamePath(string left, string right) =>
         string.Equals(System.IO.Path.GetFullPath(left), System.IO.Path.GetFullPath(right),

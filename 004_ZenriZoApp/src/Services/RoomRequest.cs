@@ -3,7 +3,7 @@ using ZenriZo.Domain.Units;
 
 namespace ZenriZo.App.Services;
 
-/// <summary>The contour a designer described in numbers (item 13.3): the
+/// <summary>The contour a designer described in numbers: the
 /// lengths of its walls — or its vertices outright — and, when the last
 /// meeting is not right angled, the corner angle instead.</summary>
 public sealed record RoomRequest(IReadOnlyList<RoomSide> Sides,

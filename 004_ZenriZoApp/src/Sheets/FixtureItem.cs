@@ -333,13 +333,13 @@ public sealed class FixtureItem : CanvasItem
     {
         double r = SignRadius * 0.8;
         // Places is clamped to 1..6 plates.
-        int pairs = Math.Clamp(Fixture.Places, 1, 6);
+        int plates = Math.Clamp(Fixture.Places, 1, 6);
         Vec2 wall = Local(0, -HalfDepth);
-        for (int k = 0; k < pairs; k++)
+        for (int k = 0; k < plates; k++)
         {
             // Plates sit 2.1 r apart, centred on the -v edge; three plates fall at -2.1r, 0 and
             // +2.1r.
-            Vec2 at = wall + (along * ((k - ((pairs - 1) / 2.0)) * r * 2.1));
+            Vec2 at = wall + (along * ((k - ((plates - 1) / 2.0)) * r * 2.1));
             using var plate = new SKPath();
             Vec2 start = at - (along * r);
             plate.MoveTo((float)start.X, (float)start.Y);

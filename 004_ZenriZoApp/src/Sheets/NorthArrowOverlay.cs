@@ -30,7 +30,7 @@ public sealed class NorthArrowOverlay(Func<double> northAngle, Func<bool>? isVis
             return;
         // The ring's centre sits Margin plus Radius in from the right edge, so the ring stays
         // clear of that edge.
-        var left = (float)viewport.ScreenSize.Width - Margin - Radius;
+        var cx = (float)viewport.ScreenSize.Width - Margin - Radius;
         // The vertical position is a fixed number of pixels from the top and does not depend on
         // the viewport height.
         var cy = 60.0f;
@@ -40,7 +40,7 @@ public sealed class NorthArrowOverlay(Func<double> northAngle, Func<bool>? isVis
         canvas.Save();
         // The ring is drawn before the rotation, so only the arrow and the letter turn with the
         // north angle.
-        canvas.Translate(left, cy);
+        canvas.Translate(cx, cy);
         canvas.DrawCircle(0, 0, Radius, ring);
         canvas.RotateDegrees((float)northAngle());
         using (var arrow = new SKPath())

@@ -448,11 +448,10 @@ public sealed class PlanSceneBuilder
                     // Names longer than 24 characters are cut to 24 and an ellipsis is added.
                     var name = route.Name.Length > 24 ? route.Name[..24] + "…" : route.Name;
                     var label = $"{name} · DN{route.Diameter:0.##} · {route.LengthMetres(plan):0.##} м";
-                    var points2 = route.ResolvedPoints(plan);
                     // The label is placed on the first segment longer than 1 unit. If every point
                     // lies within 1 unit of the first, the direction is zero and the label sits at
                     // the first point.
-                    var first = points2[0].PlanPoint;
+                    var first = route.ResolvedPoints(plan)[0].PlanPoint;
                     var second = route.ResolvedPoints(plan).Skip(1).Select(point => point.PlanPoint)
                         .FirstOrDefault(point => Vec2.Distance(first, point) > 1, first);
                     var direction = (second - first).Normalized();
@@ -510,15 +509,15 @@ public sealed class PlanSceneBuilder
                     {
                         var start = WallItem.ToPoint(leg.From.Front);
                         var end = WallItem.ToPoint(leg.To.Front);
-                        var path = SKColors.SlateBlue;
+                        var colour = SKColors.SlateBlue;
                         KitchenPaths.Add(new PolylineItem([start, end], false, new StrokeStyle(
-                            path, LineWeight.PaperMillimetres(0.35), [4, 2])) { IsSelectable = false });
+                            colour, LineWeight.PaperMillimetres(0.35), [4, 2])) { IsSelectable = false });
                         var normal = (leg.To.Front - leg.From.Front).Normalized().LeftNormal()
                             * 3 * settings.DrawingScale;
                         KitchenPaths.Add(new TextItem(
                             WallItem.ToPoint((leg.From.Front + leg.To.Front) / 2 + normal),
                             leg.Millimetres.ToString("0", CultureInfo.CurrentCulture),
-                            new ForgeCanvas.Rendering.TextStyle(path, 2.5 * settings.DrawingScale),
+                            new ForgeCanvas.Rendering.TextStyle(colour, 2.5 * settings.DrawingScale),
                             vertical: VerticalAnchor.Top) { IsSelectable = false });
                     }
             if (sheet.ShowHeatingZones)

@@ -50,12 +50,12 @@ public sealed class WorkZoneItem : CanvasItem
         // same strip.
         label = $"{number}. {Zone.Name}" + (Zone.Surface == FinishSurface.Ceiling ? $" · {Strings.RoomFinishCeiling}" : "");
         // The font is only measured here, to size the label box for Bounds, and disposed at once.
-        using var measure = RenderContext.CreateFont(new TextStyle(color, 3 * scale));
-        var text = measure.MeasureText(label);
+        using var font = RenderContext.CreateFont(new TextStyle(color, 3 * scale));
+        var width = font.MeasureText(label);
         // Bounds covers both the shape and the label box, padded by 10 horizontally, so a redraw
         // of either is not clipped.
         Bounds = new Aabb(span.MinX, span.MinY, span.MaxX, span.MaxY)
-            .Union(new Aabb(centre.X - text / 2 - 10, centre.Y - 3 * scale, centre.X + text / 2 + 10, centre.Y + scale));
+            .Union(new Aabb(centre.X - width / 2 - 10, centre.Y - 3 * scale, centre.X + width / 2 + 10, centre.Y + scale));
     }
 
     public WorkZone Zone { get; }

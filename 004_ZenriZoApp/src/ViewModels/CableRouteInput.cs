@@ -110,7 +110,7 @@ public sealed partial class CableRouteInput : ObservableObject
             .FirstOrDefault();
         // Reusing replaceId lets an edited run replace the one it came from instead of sitting
         // beside it as a new route.
-        var route = new CableRoute(replaceId ?? CableRouteId.New(), circuit, [.. locations])
+        return new CableRoute(replaceId ?? CableRouteId.New(), circuit, [.. locations])
         {
             Elevation = elevation,
             StartElevation = startElevation,
@@ -122,7 +122,6 @@ public sealed partial class CableRouteInput : ObservableObject
             InConduit = InConduit,
             InChase = InChase,
         };
-        return route;
     }
 
     /// <summary>Loads a route's values, for editing it again.</summary>

@@ -160,9 +160,9 @@ public sealed partial class CheckSettingsViewModel(EditorContext context) : Obse
             // Kitchens are matched by id, not by reference, because each refresh builds new choice
             // objects around the saved records.
             Kitchen = Kitchens.FirstOrDefault(item => item.Value.Id == active);
-            var cut = new List<Choice<SpatialRule>>();
-            cut.AddRange(Settings.SpatialRules.Select(item => new Choice<SpatialRule>(item, item.Name)));
-            SpatialRules = cut;
+            var spatialRules = new List<Choice<SpatialRule>>();
+            spatialRules.AddRange(Settings.SpatialRules.Select(item => new Choice<SpatialRule>(item, item.Name)));
+            SpatialRules = spatialRules;
             SpatialRule = SpatialRules.FirstOrDefault(item => item.Value.Id == activeRule);
             // Draft fields are reset only for a new view; otherwise unsaved edits in the fields
             // survive a refresh.

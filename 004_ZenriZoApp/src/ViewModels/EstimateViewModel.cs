@@ -500,8 +500,7 @@ public sealed partial class EstimateViewModel : ObservableObject
         var invariant = text!.Replace(" ", string.Empty, StringComparison.Ordinal)
             .Replace(" ", string.Empty, StringComparison.Ordinal)
             .Replace(',', '.');
-        var culture = System.Globalization.CultureInfo.InvariantCulture;
-        if (decimal.TryParse(invariant, System.Globalization.NumberStyles.AllowDecimalPoint, culture, out var amount))
+        if (decimal.TryParse(invariant, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.InvariantCulture, out var amount))
         {
             return amount;
         }

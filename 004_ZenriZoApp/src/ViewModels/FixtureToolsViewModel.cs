@@ -18,7 +18,7 @@ using SkiaSharp;
 namespace ZenriZo.App.ViewModels;
 
 /// <summary>
-/// The fixtures of the view being edited (ADR-0014): pick a fixture type from the
+/// The fixtures of the view being edited: pick a fixture type from the
 /// catalogue, then tap the place to put it there. What may be placed depends on the
 /// kinds of fixture the view allows. The catalogue can be replaced from a file or
 /// exported to one.
@@ -33,7 +33,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
     private bool refreshingTypes;
     /// <summary>Which kinds of fixture this view may place, or none on a sheet with none.</summary>
     private ImmutableHashSet<FixtureDiscipline> trades = ImmutableHashSet<FixtureDiscipline>.Empty;
-    /// <summary>The passages being edited (PR.1, ADR-0074).</summary>
+    /// <summary>The passages being edited.</summary>
     public PassagesViewModel Passages { get; }
     [ObservableProperty] public partial string KitchenWidthsText { get; set; } = "600 600 600 600";
     [ObservableProperty] public partial bool KitchenWallMounted { get; set; }
@@ -205,7 +205,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         Error = null;
     }
 
-    /// <summary>Creates a custom type (CZ.1.1): a name plus the dimensions of the selected particular copy.</summary>
+    /// <summary>Creates a custom type: a name plus the dimensions of the selected particular copy.</summary>
     [RelayCommand]
     private async Task CreateType()
     {
@@ -306,7 +306,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
 
     /// <summary>The catalogue including custom types, for export and the tile list.</summary>
     public FixtureCatalog Catalog => FixtureCatalog.Of(context.Document.Project);
-    /// <summary>The filtered tile grid, already rendered (CZ.1.1).</summary>
+    /// <summary>The filtered tile grid, already rendered.</summary>
     [ObservableProperty] public partial IReadOnlyList<FixtureTile> Types { get; private set; } = [];
     /// <summary>
     /// With no trades the fixture tools are unavailable.
@@ -384,7 +384,7 @@ public sealed partial class FixtureToolsViewModel : ObservableObject
         }
     }
 
-    /// <summary>Chooses tap-to-place; the canvas then reports the tap (§2.16).</summary>
+    /// <summary>Chooses tap-to-place; the canvas then reports the tap.</summary>
     [RelayCommand(CanExecute = nameof(CanUseSelectedType))]
     private void Place() => tools.Use(placeTool);
 

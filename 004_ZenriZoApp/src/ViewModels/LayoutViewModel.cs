@@ -19,11 +19,11 @@ namespace ZenriZo.App.ViewModels;
 /// </summary>
 public sealed partial class LayoutViewModel : ObservableObject
 {
-    private readonly EditorContext boh;
+    private readonly EditorContext context;
 
-    public LayoutViewModel(EditorContext context) => boh = context;
+    public LayoutViewModel(EditorContext context) => this.context = context;
 
-    private ProjectDocument Document => boh.Document;
+    private ProjectDocument Document => context.Document;
 
     /// <summary>
     /// True while Refresh raises the choices: a list control re-selecting its old item in a new list
@@ -129,7 +129,7 @@ public sealed partial class LayoutViewModel : ObservableObject
     [RelayCommand]
     private async Task SetNorth()
     {
-        var answer = await boh.Shell.AskText(Strings.NorthTitle, Strings.NorthQuestion);
+        var answer = await context.Shell.AskText(Strings.NorthTitle, Strings.NorthQuestion);
         if (answer is null)
             return;
 
@@ -137,7 +137,7 @@ public sealed partial class LayoutViewModel : ObservableObject
         // degrees whatever the culture.
         if (!double.TryParse(answer.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var degrees))
         {
-            await boh.Shell.ShowError(string.Format(CultureInfo.CurrentCulture, Strings.InvalidInput, answer));
+            await context.Shell.ShowError(string.Format(CultureInfo.CurrentCulture, Strings.InvalidInput, answer));
             return;
         }
 

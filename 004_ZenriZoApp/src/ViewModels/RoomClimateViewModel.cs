@@ -95,28 +95,28 @@ public sealed partial class RoomClimateViewModel : ObservableObject
         // leaves the fields untouched.
         if (roomId is null || VentilationReference is null) return;
         var selected = VentilationReference.Value;
-        var area = ZenriZo.Domain.Model.VentilationReference.Of(selected);
+        var reference = ZenriZo.Domain.Model.VentilationReference.Of(selected);
         // Apartment volume is read only for references that need it; for the others it stays null
         // and is left out of the source text.
-        var volume = area.RequiresApartmentVolume ? Parse(ApartmentVolume) : null;
+        var volume = reference.RequiresApartmentVolume ? Parse(ApartmentVolume) : null;
         // Volume must be above 0 and at most 1,000,000; a blank or unparsable entry is null and
         // fails the same test.
-        if (area.RequiresApartmentVolume && volume is not (> 0 and <= 1000000))
+        if (reference.RequiresApartmentVolume && volume is not (> 0 and <= 1000000))
         {
             Invalid();
             return;
         }
         // The reference is applied to a default climate, so only the four ventilation fields below
         // come from it; nothing is saved until Apply.
-        var values = area.Apply(new RoomClimate(), volume);
+        var values = reference.Apply(new RoomClimate(), volume);
         RequiredAirChanges = Format(values.RequiredAirChanges);
         AirflowPerPerson = Format(values.AirflowPerPerson);
         AirflowPerSquareMetre = Format(values.AirflowPerSquareMetre);
         MinimumAirflow = Format(values.MinimumAirflow);
         // With a volume the source also records the calculation, for example V=150 and a factor of
         // 0.5 gives "0.5×V=75 м³/ч".
-        VentilationSource = $"{ReferenceName(selected)}. {ReferenceHint(selected)} {area.Source}" +
-            (volume is null ? "" : $"; V={Format(volume.Value)} м³; {Format(area.ApartmentAirChanges)}×V={Format(values.MinimumAirflow)} м³/ч");
+        VentilationSource = $"{ReferenceName(selected)}. {ReferenceHint(selected)} {reference.Source}" +
+            (volume is null ? "" : $"; V={Format(volume.Value)} м³; {Format(reference.ApartmentAirChanges)}×V={Format(values.MinimumAirflow)} м³/ч");
         // Using a reference turns ventilation on for the room, but the change is stored only when
         // Apply is run.
         VentilationEnabled = true;

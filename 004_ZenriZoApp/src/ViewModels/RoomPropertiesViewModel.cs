@@ -13,7 +13,7 @@ using ZenriZo.Domain.Units;
 namespace ZenriZo.App.ViewModels;
 
 /// <summary>
-/// Room properties edited in place (task 64): name, type, ceiling height, and what the
+/// Room properties edited in place: name, type, ceiling height, and what the
 /// surface finish follows for each surface. Edits apply back to the selected rooms through
 /// the document, so undo and the rest of the plan follow it.
 /// </summary>
@@ -51,31 +51,31 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
         refreshing = false;
     }
 
-    /// <summary>Wall colours of the selected room (task 65).</summary>
+    /// <summary>Wall colours of the selected room.</summary>
     public WallFinishViewModel WallFinishes { get; }
 
-    /// <summary>Shell and services work of the selected room (task 69).</summary>
+    /// <summary>Shell and services work of the selected room.</summary>
     public RoughViewModel Rough { get; }
 
-    /// <summary>Floor build-up of the selected room, per zone (task 68).</summary>
+    /// <summary>Floor build-up of the selected room, per zone.</summary>
     public FloorZonesViewModel FloorZones { get; }
 
-    /// <summary>Ceiling build-up of the selected room, per zone (task 67).</summary>
+    /// <summary>Ceiling build-up of the selected room, per zone.</summary>
     public CeilingZonesViewModel CeilingZones { get; }
 
-    /// <summary>Lighting of the selected room (task 70).</summary>
+    /// <summary>Lighting of the selected room.</summary>
     public LightingDesignViewModel Lighting { get; }
 
-    /// <summary>Wet-room settings of the selected room (task 43).</summary>
+    /// <summary>Wet-room settings of the selected room.</summary>
     public BathroomRoomViewModel Bathroom { get; }
 
-    /// <summary>Heating of the selected room (task 100).</summary>
+    /// <summary>Heating of the selected room.</summary>
     public RoomClimateViewModel Climate { get; }
 
-    /// <summary>Tiles on the floor (task 66).</summary>
+    /// <summary>Tiles on the floor.</summary>
     public TilingViewModel Flooring { get; }
 
-    /// <summary>Tiles on the wall (task 66).</summary>
+    /// <summary>Tiles on the wall.</summary>
     public TilingViewModel WallTiles { get; }
 
     public IReadOnlyList<Choice<RoomType>> Types { get; }
@@ -98,13 +98,13 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
     public partial string? Error { get; private set; }
 
     /// <summary>Area, perimeter and volume of the selected room, read from the drawing,
-    /// with the ceiling finish's own deductions when one is laid (task 293).</summary>
+    /// with the ceiling finish's own deductions when one is laid.</summary>
     public string Measurements { get; private set; }
 
-    /// <summary>What is still to be measured in the selected room (task 271).</summary>
+    /// <summary>What is still to be measured in the selected room.</summary>
     public string ToMeasure { get; private set; }
 
-    /// <summary>Whether each room work in the catalogue is done in the selected room (task 122).</summary>
+    /// <summary>Whether each room work in the catalogue is done in the selected room.</summary>
     public IReadOnlyList<RoomWorkChoice> Works { get; private set; }
 
     /// <summary>What the surface follows, the room's type or a finish chosen for the room. One per
@@ -126,12 +126,11 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
 
     partial void OnTypeChanged(Choice<RoomType>? value)
     {
-        var type = value;
-        if (refreshing || type is null)
+        if (refreshing || value is null)
         {
             return;
         }
-        Apply(room => room with { Type = type.Value });
+        Apply(room => room with { Type = value.Value });
     }
 
     partial void OnHeightTextChanged(string value)
@@ -173,7 +172,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
     };
 
     /// <summary>What the room is called on screen and in the lists: its own name or else the
-    /// word for its type (task 309).</summary>
+    /// word for its type.</summary>
     public static string DisplayName(Room? room) => room?.Name ?? TypeName(room?.Type ?? RoomType.Unspecified);
 
     /// <summary>Shows the rooms selected in the drawing. Only rooms are edited;
@@ -250,7 +249,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
         // from the room by the volume calculations.
         var height = current.Project.Floor(current.Floor).CeilingHeight;
         // A ceiling finish gives the room its own volume, where the plain height is the
-        // rule for a room that has none (task 293).
+        // rule for a room that has none.
         var volume = room.Finish.CeilingZones.IsEmpty
                 ? RoomAreas.VolumeCubicMetres(outline.Area, room, height)
                 : CeilingFinishLayout.OfRoom(current.Plan, room, outline, height).VolumeCubicMetres;
@@ -260,7 +259,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
             volume.ToString("0.0", CultureInfo.CurrentCulture));
     }
 
-    /// <summary>What the room's survey still lacks (task 271).</summary>
+    /// <summary>What the room's survey still lacks.</summary>
     private static string Gaps(ProjectDocument current, Room room)
     {
         var outline = RoomDetection.OutlineOf(room, RoomDetection.Detect(current.Walls, PlanView.ToBe));
@@ -363,7 +362,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
 
     /// <summary>
     /// The room works the catalogue lists, each ticked as the room's type suggests unless
-    /// a choice was recorded for this room (task 122).
+    /// a choice was recorded for this room.
     /// </summary>
     private static IReadOnlyList<RoomWorkChoice> WorksOf(ProjectDocument current, Room room)
     {
@@ -415,7 +414,7 @@ public sealed partial class RoomPropertiesViewModel : ObservableObject
 }
 
 /// <summary>What a surface follows and the finishes the catalogue offers for it, one picker
-/// per surface (task 64).</summary>
+/// per surface.</summary>
 public sealed class RoomFinishPicker
 {
     public RoomFinishPicker(FinishSurface surface, string name, IReadOnlyList<FinishOption> options,

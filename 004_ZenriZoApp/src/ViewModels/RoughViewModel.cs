@@ -27,7 +27,7 @@ public sealed partial class RoughViewModel : ObservableObject
         _ => Strings.RoomFinishFloor,
     };
 
-    private readonly Func<ProjectDocument> czm;
+    private readonly Func<ProjectDocument> document;
     private RoomId? roomId;
     /// <summary>Whether a room is loaded to edit.</summary>
     public bool IsAvailable => roomId is not null;
@@ -39,7 +39,7 @@ public sealed partial class RoughViewModel : ObservableObject
     private (ProjectDocument Document, RoomId Room, WorkZone Zone, Guid? ReplaceIdentity)? drawing;
     private bool refreshing;
 
-    public RoughViewModel(Func<ProjectDocument> document) => czm = document;
+    public RoughViewModel(Func<ProjectDocument> document) => this.document = document;
 
     public event EventHandler? DrawRequested;
 
@@ -86,7 +86,7 @@ public sealed partial class RoughViewModel : ObservableObject
         // Loads the chosen zone back into the editor fields. Kind and Surface are set first
         // because they rebuild Works, which the Work lookup then searches.
         if (refreshing || value is null || roomId is not RoomId id) { return; }
-        WorkZone? zone = czm().Plan.Rooms[id].Rough.Zones.FirstOrDefault(item => item.Id == value.Id);
+        WorkZone? zone = document().Plan.Rooms[id].Rough.Zones.FirstOrDefault(item => item.Id == value.Id);
         if (zone is null) { return; }
         Kind = Kinds.First(choice => choice.Value == zone.Kind);
         Surface = Surfaces.First(choice => choice.Value == zone.Surface);
@@ -138,7 +138,7 @@ public sealed partial class RoughViewModel : ObservableObject
         try
         {
             roomId = room?.Id;
-            ProjectDocument document = czm();
+            ProjectDocument document = this.document();
             Catalog catalog = CatalogFile.Of(document.Project);
             WallFaceOption? selectedFace = Face;
             DetectedRoom? detected = room is null ? null : RoomDetection.OutlineOf(room,
@@ -186,7 +186,7 @@ public sealed partial class RoughViewModel : ObservableObject
     private void RefreshWorks()
     {
         string? code = Work?.Value;
-        Catalog catalog = CatalogFile.Of(czm().Project);
+        Catalog catalog = CatalogFile.Of(document().Project);
         string[] codes = Kind?.Value switch
         {
             WorkZoneKind.Plaster when IsWall => ["wall-plaster"],
@@ -233,7 +233,7 @@ public sealed partial class RoughViewModel : ObservableObject
         {
             // Applies the same finished floor level and screed-to-level flag to every room in the
             // plan, not just the one shown, in a single undo step.
-            czm().EditPlan(plan => plan with { Rooms = plan.Rooms.ToImmutableDictionary(pair => pair.Key, pair =>
+            document().EditPlan(plan => plan with { Rooms = plan.Rooms.ToImmutableDictionary(pair => pair.Key, pair =>
                 pair.Value with { Rough = pair.Value.Rough with { ScreedToLevel = true, FinishedFloorLevel = level } }) },
                 Strings.UndoRough);
         }
@@ -244,7 +244,7 @@ public sealed partial class RoughViewModel : ObservableObject
     {
         if (!IsWall && roomId is RoomId id && ReadZone() is { } zone)
         {
-            drawing = (czm(), id, zone, null);
+            drawing = (document(), id, zone, null);
             DrawRequested?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -254,7 +254,7 @@ public sealed partial class RoughViewModel : ObservableObject
         // A finished polygon only applies to the same document instance and a room that still
         // exists. Otherwise the drawn points would be written into a plan they were not drawn
         // against.
-        if (drawing is not { } request || request.Document != czm() || !czm().Plan.Rooms.ContainsKey(request.Room))
+        if (drawing is not { } request || request.Document != document() || !document().Plan.Rooms.ContainsKey(request.Room))
         { Error = Strings.RoughInvalid; return; }
         // A redraw reuses the old identity, so Add replaces the zone in place instead of appending
         // a copy.
@@ -282,9 +282,9 @@ public sealed partial class RoughViewModel : ObservableObject
     [RelayCommand]
     private void RedrawZone()
     {
-        if (SelectedZone is not { } selected || roomId is not RoomId id || czm().Plan.Rooms[id].Rough.Zones
+        if (SelectedZone is not { } selected || roomId is not RoomId id || document().Plan.Rooms[id].Rough.Zones
             .FirstOrDefault(zone => zone.Id == selected.Id) is not { Surface: not FinishSurface.Walls } zone) { return; }
-        drawing = (czm(), id, zone, zone.Id);
+        drawing = (document(), id, zone, zone.Id);
         DrawRequested?.Invoke(this, EventArgs.Empty);
     }
 
@@ -302,7 +302,7 @@ public sealed partial class RoughViewModel : ObservableObject
         // Kind and surface cannot change on update, because the work code and geometry depend on
         // them. Changing them needs a remove and re-add.
         if (roomId is not RoomId id
-            || czm().Plan.Rooms[id].Rough.Zones.FirstOrDefault(zone => zone.Id == selected.Id) is not { } original
+            || document().Plan.Rooms[id].Rough.Zones.FirstOrDefault(zone => zone.Id == selected.Id) is not { } original
             || original.Kind != updated.Kind || original.Surface != updated.Surface) { Error = Strings.RoughInvalid; return; }
         WallZoneFace? changedFace = original.Face;
         if (original.Surface == FinishSurface.Walls)
@@ -340,7 +340,7 @@ public sealed partial class RoughViewModel : ObservableObject
 
     private void Add(WorkZone zone, RoomId room, Guid? replacement = null)
     {
-        ProjectDocument document = czm();
+        ProjectDocument document = this.document();
         Room current = document.Plan.Rooms[room];
         // Without a detected room outline no layout can be checked, so nothing is added and no
         // error is set.
@@ -363,10 +363,10 @@ public sealed partial class RoughViewModel : ObservableObject
 
     private void Change(Func<Room, Room> change)
     {
-        RoomId? id = roomId; if (id is not RoomId room) { return; }
+        if (roomId is not RoomId room) { return; }
         // AppLog.Run reports failure as false. The edit is then treated as not applied, and a
         // general error is shown.
-        if (!AppLog.Run("Edit rough layers", () => czm().EditPlan(plan => plan with { Rooms = plan.Rooms.SetItem(room, change(plan.Rooms[room])) },
+        if (!AppLog.Run("Edit rough layers", () => document().EditPlan(plan => plan with { Rooms = plan.Rooms.SetItem(room, change(plan.Rooms[room])) },
             Strings.UndoRough))) { Error = Strings.OperationFailed; }
     }
 
