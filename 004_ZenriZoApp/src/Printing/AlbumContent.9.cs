@@ -1,5 +1,0 @@
-namespace ZenriZo.App.Printing;
-
-public static partial class AlbumContent
-{
-}
