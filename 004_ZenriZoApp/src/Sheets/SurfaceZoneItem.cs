@@ -10,7 +10,7 @@ using SkiaSharp;
 /// <summary>A zone's shape drawn translucent with a legend at its centre.</summary>
 public class SurfaceZoneItem : CanvasItem
 {
-    private readonly SKPoint[][] rings;
+    private readonly Geometry shape;
     private readonly SKPoint[][] pieces;
     private readonly SKPoint centre;
     private readonly string[] lines;
@@ -22,9 +22,8 @@ public class SurfaceZoneItem : CanvasItem
         this.scale = scale;
         this.lines = lines;
         IsSelectable = false;
-        // Each ring of the shape, holes included, is kept; the rings are filled together with the
-        // even-odd rule when rendering, so holes stay empty.
-        rings = [.. GeometryDrawing.Rings(shape).Select(ring => ring.Coordinates.Select(point => new SKPoint((float)point.X, (float)point.Y)).ToArray())];
+        // The shape is kept and filled with the even-odd rule when rendering, so holes stay empty.
+        this.shape = shape;
         // Proposed covering: every ring of each piece is drawn.
         pieces = covering is null ? [] : [.. covering.Pieces.SelectMany(piece => GeometryDrawing.Rings(piece.Shape))
             .Select(ring => ring.Coordinates.Select(point => new SKPoint((float)point.X, (float)point.Y)).ToArray())];
@@ -53,9 +52,7 @@ public class SurfaceZoneItem : CanvasItem
         // An alpha of 96 out of 255 keeps the fill translucent, so overlapping zones and the
         // drawing underneath stay visible.
         var paint = context.Fill(new FillStyle(color.WithAlpha(96)));
-        using var zonePath = new SKPath { FillType = SKPathFillType.EvenOdd };
-        foreach (var ring in rings)
-            zonePath.AddPoly(ring);
+        using var zonePath = shape.PathOf(point => new SKPoint((float)point.X, (float)point.Y));
         context.Canvas.DrawPath(zonePath, paint);
         // Dashed outline marks the proposed covering; the zone behind stays readable through the transparent fill.
         foreach (var piece in pieces)

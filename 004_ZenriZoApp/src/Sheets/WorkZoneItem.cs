@@ -15,7 +15,7 @@ namespace ZenriZo.App.Sheets;
 /// </summary>
 public sealed class WorkZoneItem : CanvasItem
 {
-    private readonly SKPoint[][] rings;
+    private readonly NetTopologySuite.Geometries.Geometry shape;
     private readonly string label;
     private readonly Point centre;
     private readonly Point anchor;
@@ -31,9 +31,7 @@ public sealed class WorkZoneItem : CanvasItem
         color = ColorOf(Zone.Kind);
         // On an elevation the zone is two-dimensional there (a floor finish is a strip of
         // wall, not a patch of floor), so the plan shows its projection on the wall's face.
-        var shape = PlanShape(zone);
-        // Each ring, outer and holes alike, is converted once to Skia points for drawing.
-        rings = [.. GeometryDrawing.Rings(shape).Select(ring => ring.Coordinates.Select(point => new SKPoint((float)point.X, (float)point.Y)).ToArray())];
+        shape = PlanShape(zone);
 
         var span = shape.EnvelopeInternal;
         var interior = shape.InteriorPoint.Coordinate;
@@ -66,10 +64,8 @@ public sealed class WorkZoneItem : CanvasItem
     {
         var fill = context.Fill(new FillStyle(color.WithAlpha(64)));
         var outline = context.Stroke(new StrokeStyle(color, LineWeight.PaperMillimetres(0.25)));
-        // The rings are filled together with the even-odd rule, so holes stay empty.
-        using var path = new SKPath { FillType = SKPathFillType.EvenOdd };
-        foreach (var ring in rings)
-            path.AddPoly(ring);
+        // The path is filled with the even-odd rule, so holes stay empty.
+        using var path = shape.PathOf(point => new SKPoint((float)point.X, (float)point.Y));
         context.Canvas.DrawPath(path, fill);
         context.Canvas.DrawPath(path, outline);
         // A label moved off the shape is tied back to it by a thin leader.
