@@ -146,15 +146,16 @@ public static class BathroomChecks
 			{
 				continue;
 			}
+			var fixtureZones = layout.ZonesOf(fixture, catalog);
 			// Zone 0 routes count as supplying whenever an end fixture lies there; in zones 1 and
 			// 2 an insulating surface also qualifies.
-			if ((zones.Contains(0) && layout.ZonesOf(fixture, catalog).Contains(0)) || fixture.SurfaceMaterial == ElectricalEquipmentSurfaceMaterial.Insulating)
+			if ((zones.Contains(0) && fixtureZones.Contains(0)) || fixture.SurfaceMaterial == ElectricalEquipmentSurfaceMaterial.Insulating)
 			{
 				return true;
 			}
 			// Otherwise a zone 1 or 2 end needs a separation circuit feeding exactly this one
 			// single-place fixture.
-			if (zones.Any(number => number is 1 or 2 && layout.ZonesOf(fixture, catalog).Contains(number)) && circuit.Safety?.Measure == ElectricalProtectiveMeasure.Separation && circuit.Consumers.Count == 1 && circuit.Consumers.Single() == fixture.Id && fixture.Places == 1)
+			if (zones.Any(number => number is 1 or 2 && fixtureZones.Contains(number)) && circuit.Safety?.Measure == ElectricalProtectiveMeasure.Separation && circuit.Consumers.Count == 1 && circuit.Consumers.Single() == fixture.Id && fixture.Places == 1)
 			{
 				return true;
 			}
