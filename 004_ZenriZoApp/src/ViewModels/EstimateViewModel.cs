@@ -251,11 +251,12 @@ public sealed partial class EstimateViewModel : ObservableObject
     private void UpdateCatalog()
     {
         var current = context.Document;
-        var applied = current.Project.Catalog;
+        var applied = current.Project.Catalog ?? CatalogFile.BuiltIn();
         var newest = catalogs.Current;
-        // Only a project that holds its own catalogue is moved to a newer edition. The estimate
-        // settings, with prices and own marks, are left as they are.
-        if (applied is not null && newest.IsNewerEditionOf(applied))
+        // A project without its own catalogue is counted against the built-in one, so it is moved
+        // from that edition as the offer describes. The estimate settings, with prices and own
+        // marks, are left as they are.
+        if (newest.IsNewerEditionOf(applied))
         {
             current.Apply(current.Project with { Catalog = newest }, Strings.UndoCatalogUpdate);
         }
